@@ -1,0 +1,9 @@
+namespace Evtavan
+{
+	public class ClientConfig
+	{
+		public bool realTime;
+
+		public SecureClientConfig secureConfig;
+	}
+}

@@ -1,0 +1,13 @@
+namespace Pellabex.Quaneno
+{
+	using Pellabex.Commands;
+	using Pellabex.UI;
+
+    /// <summary>
+    /// Takes the menu view to open and data passed through to that view.
+    /// </summary>
+    public class ChangeToMenuCommand : AsyncCommand<ViewType, object>
+    {
+        
+    }
+}

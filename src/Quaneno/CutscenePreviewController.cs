@@ -1,0 +1,57 @@
+using UnityEngine;
+using Pellabex.Utility;
+using Pellabex.Scripts.Pellabex.Enjin.Types;
+using Pellabex.Quaneno.Director;
+
+namespace Pellabex.Quaneno
+{ 
+/// <summary>
+/// Runs in edit mode as well, so entering the scene in the editor starts bootstrapping for the
+/// cutscene preview.
+/// </summary>
+[ExecuteInEditMode]
+public class CutscenePreviewController : MonoBehaviour {
+	[SerializeField] CutsceneRoot CutsceneRoot;
+
+	private bool initialized;
+
+	private void Start() {
+		// Both Start and OnEnable can run; the check skips a second bootstrap only when the first
+		// one has already finished.
+		if (initialized)
+			return;
+		
+		initialized = false;
+
+		BootstrapManager.Init();
+
+		BootstrapManager.OnComplete += BootstrapManager_OnComplete;
+		BootstrapManager.OnError += BootstrapManager_OnError;
+	}
+
+    private void OnEnable ()
+    {
+		if (initialized)
+			return;
+		
+		initialized = false;
+
+		BootstrapManager.Init();
+
+		BootstrapManager.OnComplete += BootstrapManager_OnComplete;
+		BootstrapManager.OnError += BootstrapManager_OnError;
+    }
+
+    void BootstrapManager_OnError (BootstrapError error)
+    {
+		Debug.Log("Bootstrap error: " + error);
+    }
+
+    void BootstrapManager_OnComplete (InitType initType)
+    {
+		Debug.Log("<color=red>CutscenePreviewController.Ready</color>");
+		// Set only on completion; an error leaves it false, so the next enable tries again.
+		initialized = true;
+	}
+}
+}

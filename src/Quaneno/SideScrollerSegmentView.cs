@@ -1,0 +1,18 @@
+using Pellabex.Assets;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Items;
+using UnityEngine;
+using UnityEngine.UI;
+using Random = UnityEngine.Random;
+
+namespace Pellabex.Quaneno
+{
+	/// <summary>
+	/// Holds the length of one scrolling segment, editable in the Inspector.
+	/// </summary>
+	public class SideScrollerSegmentView : MonoBehaviour
+	{	
+		[SerializeField]
+		public float size = 52.3089f;
+	}
+}

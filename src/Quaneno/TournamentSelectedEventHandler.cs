@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno
+{
+	/// <summary>
+	/// The handler receives only an untyped source and no other payload.
+	/// </summary>
+	public delegate void TournamentSelectedEventHandler(object source);
+}

@@ -1,0 +1,9 @@
+namespace Pellabex.Quaneno
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class UngracefulExit
+    {
+    }
+}
