@@ -1,4 +1,3 @@
-using UnityEngine;
 
 namespace Evtavan.Protocols.Websockets {
 	public class WebsocketConfig {
