@@ -104,7 +104,7 @@ namespace Evtavan {
 				if(this.secureClientConfig.certificate != null) {
 					X509Certificate2 clientCertificate = new X509Certificate2(this.secureClientConfig.certificate, this.secureClientConfig.password);
 					X509Certificate2Collection clientCertificateCollection = new X509Certificate2Collection(new X509Certificate2[]{ clientCertificate });
-					if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsClient(this.secureClientConfig.targetHost, clientCertificateCollection, SslProtocols.Default, false);
+					if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsClient(this.secureClientConfig.targetHost, clientCertificateCollection, SslProtocols.None, false);
 				} else {
 					if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsClient(this.secureClientConfig.targetHost);
 				}
@@ -112,7 +112,7 @@ namespace Evtavan {
 				this.stream = new SslStream(this.stream, false, CertificateValidationCallback);
 				// Certificate is a PKCS, but can contain certificate and private key.
 				X509Certificate2 serverCertificate = new X509Certificate2(this.secureServerConfig.certificate, this.secureServerConfig.password);
-				if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsServer((X509Certificate2) serverCertificate, this.secureServerConfig.clientCertificateRequired, SslProtocols.Default, false);
+				if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsServer((X509Certificate2) serverCertificate, this.secureServerConfig.clientCertificateRequired, SslProtocols.None, false);
 			}
         }
 
