@@ -14,6 +14,7 @@ namespace Evtavan.Protocols.Websockets {
 
 		private Connection connection = null;
 		private TextConnection textConnection = null;
+		private TextProtocol handshakeLines = new TextProtocol (Encoding.UTF8, "\r\n");
 
 		private bool receivingRequest = false;
 
@@ -49,7 +50,7 @@ namespace Evtavan.Protocols.Websockets {
 				this.config = config;
 			}
 			message = new byte[0];
-			textConnection.OnTextReceived += TextConnection_OnTextReceived;
+			connection.OnDataReceived += Connection_OnDataReceived;
 			this.connection = connection;
 			if (isClient) {
 				SendUpgradeRequest (this.config);
@@ -64,7 +65,7 @@ namespace Evtavan.Protocols.Websockets {
 
 		public void Close() {
 			if (Connected) {
-				SendCloseFrame (0);
+				SendCloseFrame (1000);
 			}
 			connection.Close ();
 		}
@@ -116,9 +117,7 @@ namespace Evtavan.Protocols.Websockets {
 		private void SwitchToBinary() {
 			binaryMode = true;
 			state = 0;
-			textConnection.OnTextReceived -= TextConnection_OnTextReceived;
 			textConnection = null;
-			connection.OnDataReceived += Connection_OnDataReceived;
 			connection.OnConnectionClosed += Connection_OnConnectionClosed;
 			if (OnWebsocketConnectionEstablished != null) {
 				OnWebsocketConnectionEstablished.Invoke (this);
@@ -133,7 +132,14 @@ namespace Evtavan.Protocols.Websockets {
 		}
 
 		private void Connection_OnDataReceived (Connection connection, byte[] data) {
-			BinaryDataReceived (data);
+			// The handshake is read a byte at a time, so frames that follow its end in the same read are kept
+			int i = 0;
+			for (; i < data.Length && textConnection != null; i++) {
+				foreach (string line in handshakeLines.Decode (new byte[] { data [i] })) {
+					TextConnection_OnTextReceived (textConnection, line);
+				}
+			}
+			BinaryDataReceived (data [i..]);
 		}
 
 		internal void OnStringReceived_server (string str) {
@@ -350,7 +356,7 @@ namespace Evtavan.Protocols.Websockets {
 					}
 					break;
 				case 9:// Ping frame
-					SendFrame (10, true, false, false, this.frameData, 0, this.frameData.Length);
+					SendFrame (10, true, false, isClient, this.frameData, 0, this.frameData.Length);
 					break;
 				case 10:// Pong frame
 					break;
@@ -363,7 +369,7 @@ namespace Evtavan.Protocols.Websockets {
 
 		public void SendCloseFrame (int reason) {
 			closing = true;
-			SendFrame (8, true, false, isClient, BitConverter.GetBytes (Convert.ToUInt16 (reason)), 0, 2);
+			SendFrame (8, true, false, isClient, new byte[] { (byte)(reason >> 8), (byte)reason }, 0, 2); // network byte order
 		}
 
 		public void SendPingFrame (string msg) {
