@@ -160,8 +160,9 @@ namespace Evtavan.Protocols.AMF3
       len /= 2;
       string result;
       if (key == 1) {
-        result = string.Empty;
-        for (int i=0; i<len; i++) { result += Convert.ToChar(ReadByte()); }
+        byte[] bytes = new byte[len];
+        for (int i=0; i<len; i++) { bytes[i] = ReadByte(); }
+        result = System.Text.Encoding.UTF8.GetString(bytes); // AMF3 strings are UTF-8
         if (result != string.Empty) { stringlist.Add(result); }
       }
       else {

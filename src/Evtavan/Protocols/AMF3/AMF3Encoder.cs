@@ -38,8 +38,10 @@ namespace Evtavan.Protocols.AMF3
     private void WriteData(Object data) {
       if (data == null) { WriteByte(0x01); }
       else if (data is bool) { if (!(bool)data) { WriteByte(0x02); } else { WriteByte(0x03); } }
-      else if (data is int) { WriteByte(0x04); WriteInt((Int32)data); }
-      else if (data is uint) { WriteByte(0x04); WriteInt((Int32)(uint)data); }
+      // AMF3 integers hold 29 bits; wider ones go as a double
+      else if (data is int && (int)data >= -0x10000000 && (int)data <= 0x0fffffff) { WriteByte(0x04); WriteInt((Int32)data); }
+      else if (data is uint && (uint)data <= 0x0fffffff) { WriteByte(0x04); WriteInt((Int32)(uint)data); }
+      else if (data is int || data is uint) { WriteByte(0x05); WriteFloat(Convert.ToDouble(data)); }
       else if (data is double) { WriteByte(0x05); WriteFloat((Double)data); }
 	    else if (data is float) { WriteByte(0x05); WriteFloat((Double)Convert.ToDouble(data)); }
       else if (data is String) { WriteByte(0x06); WriteString((string)data); }
@@ -88,11 +90,9 @@ namespace Evtavan.Protocols.AMF3
     }
 
     private void WriteString(string data) {
-      int len = data.Length;
-      WriteInt((len << 1) + 1);
-      for (int i = 0; i < len; i++) {
-        WriteByte((byte)data[i]);
-      }
+      byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data); // AMF3 strings are UTF-8
+      WriteInt((bytes.Length << 1) + 1);
+      ns.Write(bytes, 0, bytes.Length);
     }
 
     private void WriteDate(DateTime data) {
