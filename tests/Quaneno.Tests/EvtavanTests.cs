@@ -132,7 +132,8 @@ namespace Quaneno.Tests
 		static List<(int op, bool masked, byte[] payload)> ClientFrames(List<byte> raw)
 		{
 			var frames = new List<(int, bool, byte[])>();
-			byte[] bytes = raw.ToArray();
+			byte[] bytes;
+			lock (raw) bytes = raw.ToArray(); // another test class may pump the shared queue
 			int i = bytes.AsSpan().IndexOf("\r\n\r\n"u8) + 4;
 			while (i >= 4 && i + 2 <= bytes.Length) {
 				bool masked = bytes[i + 1] >= 0x80;
@@ -156,7 +157,7 @@ namespace Quaneno.Tests
 			string gotServer = null, gotClient = null;
 			bool serverClosed = false;
 			server.OnClientConnected += c => {
-				c.OnDataReceived += (conn, data) => raw.AddRange(data);
+				c.OnDataReceived += (conn, data) => { lock (raw) raw.AddRange(data); };
 				atServer = new WebsocketConnection(c, WebsocketMode.MESSAGE, false);
 				// sent at once after the upgrade reply, so it tends to arrive in the same read as the handshake's end
 				atServer.OnWebsocketConnectionEstablished += w => w.SendTextMessage("welcome", 1024);
