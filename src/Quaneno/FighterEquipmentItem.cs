@@ -409,6 +409,44 @@ namespace Pellabex.Quaneno
 			}
 		}
 
+		/// <summary>
+		/// The defensive tactic duration has no tag list, so it applies to every tactic.
+		/// </summary>
+		public float GetDefensiveTacticDurationModifier(string[] tags)
+		{
+			return SmEquipmentLevel.DefensiveTacticDuration;
+		}
+
+		/// <summary>
+		/// The level's damage bonus when it has no tags or shares one with the tactic, else 0.
+		/// </summary>
+		public float GetDamageModifier(string[] tags)
+		{
+			return TagsMatch(SmEquipmentLevel.DamageTags, tags) ? SmEquipmentLevel.Damage : 0f;
+		}
+
+		/// <summary>
+		/// The level's resistance (negative lowers damage taken) when it has no tags or shares one
+		/// with the tactic, else 0.
+		/// </summary>
+		public float GetResistanceModifier(string[] tags)
+		{
+			return TagsMatch(SmEquipmentLevel.ResistanceTags, tags) ? SmEquipmentLevel.Resistance : 0f;
+		}
+
+		private static bool TagsMatch(string[] itemTags, string[] tacticTags)
+		{
+			if (itemTags == null)
+			{
+				return true;
+			}
+			if (tacticTags == null)
+			{
+				return false;
+			}
+			return Array.Exists(itemTags, tag => Array.IndexOf(tacticTags, tag) > -1);
+		}
+
 		public float ParryChanceModifier
 		{
 			get

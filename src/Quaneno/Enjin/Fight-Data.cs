@@ -1,8 +1,5 @@
 using UnityEngine;
 using Pellabex.DLS;
-using Pellabex.Quaneno.View;
-using Pellabex.Quaneno.View.View;
-using Pellabex.Quaneno.View.Component;
 
 namespace Pellabex.Quaneno.Enjin
 {

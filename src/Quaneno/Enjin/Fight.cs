@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Pellabex.Utils;
-using Pellabex.Quaneno.View;
-using Pellabex.Quaneno.View.View;
 using Pellabex.DLS;
 
 namespace Pellabex.Quaneno.Enjin
@@ -606,7 +604,7 @@ namespace Pellabex.Quaneno.Enjin
 
 					StartKnockoutPause ();
 
-					FinishRound (teamWhichMightWin, perfect ? ResultIconViewType.Perfect : ResultIconViewType.KO   );
+					FinishRound (teamWhichMightWin, perfect ? ResultIconViewType.Perfect : ResultIconViewType.Victory);
 
 					break;
 				}
@@ -1233,7 +1231,7 @@ namespace Pellabex.Quaneno.Enjin
 
 			StartTimeoutPause();
 
-			ResultIconViewType type = teamWithMostHealthPoints == -1 ? ResultIconViewType.Draw : ResultIconViewType.TimeUp;
+			ResultIconViewType type = teamWithMostHealthPoints == -1 ? ResultIconViewType.Draw : ResultIconViewType.Timeout;
 			FinishRound (teamWithMostHealthPoints, type);
 		}
 

@@ -185,7 +185,7 @@ namespace Pellabex.Quaneno.Enjin
                 {
                     return User.Name;
                 }
-                return Global.Get("TXT_LOBBY_UNKNOWN");
+                return LocalisationManager.GetLocale("TXT_LOBBY_UNKNOWN");
             }
             set
             {
@@ -548,8 +548,24 @@ namespace Pellabex.Quaneno.Enjin
             }
         }
 
+        /// <summary>
+        /// A finished tactic spends its card: a hand card starts burning (recharging), and the
+        /// special goes back to its queue and empties the meter.
+        /// </summary>
         private void TacticRunner_OnTacticFinished(Tactic tactic)
         {
+            if (Deck != null)
+            {
+                if (tactic.Special)
+                {
+                    Deck.ReturnSpecialTactic();
+                    ResetSpecialPoints();
+                }
+                else
+                {
+                    Deck.BurnTactic(tactic.Id);
+                }
+            }
             if (OnTacticFinished != null)
             {
                 OnTacticFinished(this, tactic);
@@ -1122,7 +1138,7 @@ namespace Pellabex.Quaneno.Enjin
         {
             if (tacticRunner != null)
             {
-                tacticRunner.AddTactic(new SetFlag(CurrentTactic.Id, CurrentTactic.Label, ev.flagName, 0, ev.time, false, false, 0f));
+                tacticRunner.AddTactic(new SetFlag(CurrentTactic.Id, CurrentTactic.Label, ev.flagName, 0, ev.time, false, false, 0));
             }
         }
 
@@ -2066,6 +2082,10 @@ namespace Pellabex.Quaneno.Enjin
 
         public void StartVirtualMove(string move)
         {
+            if (OnVirtualMoveStarted != null)
+            {
+                OnVirtualMoveStarted(this, move);
+            }
         }
         
         public void ProcessSwipe(Side direction)

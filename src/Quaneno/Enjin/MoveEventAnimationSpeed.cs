@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventAnimationSpeed : MoveEvent
+	{
+		public float speed;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventCutscene : MoveEvent
+	{
+		public string cutsceneId;
+	}
+}

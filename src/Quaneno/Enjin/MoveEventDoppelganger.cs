@@ -1,0 +1,6 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventDoppelganger : MoveEvent
+	{
+	}
+}

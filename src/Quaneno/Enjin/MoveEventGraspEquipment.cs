@@ -1,0 +1,9 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventGraspEquipment : MoveEvent
+	{
+		public string bone;
+		public Point3D position;
+		public Point3D rotation;
+	}
+}

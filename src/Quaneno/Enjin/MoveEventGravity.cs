@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventGravity : MoveEvent
+	{
+		public float gravity;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventImpulse : MoveEvent
+	{
+		public Point2D impulse;
+	}
+}

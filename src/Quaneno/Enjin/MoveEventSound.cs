@@ -1,0 +1,7 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventSound : MoveEvent
+	{
+		public string eventName;
+	}
+}

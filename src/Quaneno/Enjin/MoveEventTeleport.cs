@@ -1,0 +1,9 @@
+namespace Pellabex.Quaneno.Enjin
+{
+	public class MoveEventTeleport : MoveEvent
+	{
+		public float threshold;
+		public float farDistance;
+		public float closeDistance;
+	}
+}
