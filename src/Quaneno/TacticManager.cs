@@ -236,8 +236,8 @@ namespace Pellabex.Quaneno
             if(id == "mortar_bot")
             {
                 Move m = GetMove("mortar");
-                // Tactic levels are 1-based here, since move level index is level - 1. Level 0
-                // would throw.
+                // Tactic levels are 1-based here, since move level index is level - 1.
+                // Move.GetLevel clamps the index, so level 0 reads the first level.
                 MoveEvent[] moveEvents = m.GetLevel(level - 1).Events;
                 for (int i = 0; i < moveEvents.Length; i++)
                 {

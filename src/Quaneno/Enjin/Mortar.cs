@@ -22,6 +22,11 @@ namespace Pellabex.Quaneno.Enjin
 			if (mortarBot != null && fighter.Opponent != null)
 			{
 				position = mortarBot.Position;
+				// Update treats anything below half the height as the floor.
+				if (position.y < height / 2)
+				{
+					position.y = height / 2;
+				}
 				lastPosition = position;
 				Point3D target = fighter.Opponent.Position;
 				target.y = height / 2;
@@ -39,7 +44,8 @@ namespace Pellabex.Quaneno.Enjin
 			base.Update();
 
 			flight++;
-			if (flight >= flightTime || position.y <= height / 2)
+			// Reaching the floor on the way down, or the end of the flight, sets it off.
+			if (flight >= flightTime || (position.y <= height / 2 && lastPosition.y > position.y))
 			{
 				life = 0;
 				if (OnMortarExplode != null)
