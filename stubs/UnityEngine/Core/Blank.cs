@@ -1,0 +1,77 @@
+// Part of the UnityEngine stand-in: blank placeholders for art and prefabs the project doesn't hold.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	internal static class Blank
+	{
+		const int MaxDepth = 3;
+
+		internal static GameObject Prefab(string name)
+		{
+			return new GameObject(name, true) { isBlank = true };
+		}
+
+		// A blank object asked for a component it lacks gets it, its serialized object references filled by placeholders.
+		internal static Component AddMissing(GameObject go, Type type)
+		{
+			if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
+			var c = (Component)SerialFields.New(type);
+			Fill(c, go, Depth(go));
+			Engine.Attach(go, c);
+			return c;
+		}
+
+		static int Depth(GameObject go)
+		{
+			int d = 0;
+			for (var t = go.transform.m_Parent; t != null && t.gameObject.isBlank; t = t.m_Parent) d++;
+			return d;
+		}
+
+		internal static void Fill(object target, GameObject owner, int depth)
+		{
+			foreach (var f in SerialFields.Fields(target.GetType()))
+			{
+				if (SerialFields.IsStub(f) || f.GetValue(target) != null) continue;
+				var v = Make(f.FieldType, f.Name, owner, depth);
+				if (v != null) f.SetValue(target, v);
+			}
+		}
+
+		internal static object Make(Type type, string name, GameObject owner, int depth)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type.IsAbstract || type.IsInterface) return null;
+			if (typeof(Object).IsAssignableFrom(type))
+			{
+				if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type))
+				{
+					if (owner == null || depth >= MaxDepth) return null;
+					var child = new GameObject(name, owner.isAsset) { isBlank = true };
+					child.transform.m_Parent = owner.transform;
+					owner.transform.m_Children.Add(child.transform);
+					if (!child.isAsset) child.activeCached = child.activeInHierarchy;
+					if (type == typeof(GameObject)) return child;
+					if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
+					return AddMissing(child, type);
+				}
+				if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+				var o = (Object)SerialFields.New(type);
+				o.name = name;
+				return o;
+			}
+			if (SerialFields.IsSerializableClass(type) && depth < MaxDepth)
+			{
+				var v = SerialFields.New(type);
+				Fill(v, owner, depth + 1);
+				return v;
+			}
+			return null;
+		}
+	}
+}
