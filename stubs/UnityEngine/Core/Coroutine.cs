@@ -28,20 +28,15 @@ namespace UnityEngine
 		internal bool Ready(bool endOfFrame)
 		{
 			if (owner.destroyed) { Stop(); return false; }
+			if (waitingOn is WaitForEndOfFrame) return endOfFrame && (Time.frameCount > yieldFrame || !yieldedAtEnd);
+			if (endOfFrame || Time.frameCount <= yieldFrame) return false;
 			switch (waitingOn)
 			{
-				case WaitForEndOfFrame _:
-					return endOfFrame && (Time.frameCount > yieldFrame || !yieldedAtEnd);
-				case WaitForSeconds w:
-					return !endOfFrame && Time.time >= resumeAt;
-				case CustomYieldInstruction c:
-					return !endOfFrame && !c.keepWaiting;
-				case Coroutine c:
-					return !endOfFrame && c.done;
-				case AsyncOperation a:
-					return !endOfFrame && a.isDone;
-				default:
-					return !endOfFrame && Time.frameCount > yieldFrame;
+				case WaitForSeconds _: return Time.time >= resumeAt;
+				case CustomYieldInstruction c: return !c.keepWaiting;
+				case Coroutine c: return c.done;
+				case AsyncOperation a: return a.isDone;
+				default: return true;
 			}
 		}
 

@@ -194,6 +194,7 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 			FlushDestroyed(true);
 			behaviours.RemoveAll(b => b.destroyed);
+			Input.EndFrame();
 		}
 
 		static void ForEachRunning(string message)
