@@ -16,6 +16,10 @@ namespace UnityEngine
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
 		internal static bool inEndOfFrame;
 		static float fixedAccumulator;
+		static readonly List<Action> later = new List<Action>();
+
+		// Runs the action at the start of the next frame (web answers arrive a frame after the request).
+		internal static void Later(Action action) => later.Add(action);
 
 		internal sealed class InvokeEntry
 		{
@@ -167,6 +171,13 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			FlushDestroyed(false);
+			var due = later.ToArray();
+			later.Clear();
+			foreach (var a in due)
+			{
+				try { a(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 
 			fixedAccumulator += Time.deltaTime;
 			while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
@@ -237,6 +248,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			destroyQueue.Clear();
+			later.Clear();
 			fixedAccumulator = 0f;
 		}
 	}

@@ -1,0 +1,149 @@
+// The player's host part (stand-in for what the Unity player does around the game): runs frames, finds, taps, drags, types, reads the screen.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+	public static class Player
+	{
+		// Errors and exceptions logged since the last Reset (Debug.LogError/LogException, exceptions in messages and coroutines).
+		public static IReadOnlyList<string> Errors => Debug.errors;
+
+		public static float FrameTime { get => Time.captureDeltaTime; set => Time.captureDeltaTime = value; }
+
+		public static void RunFrames(int count)
+		{
+			for (int i = 0; i < count; i++) Engine.Frame();
+		}
+
+		public static void RunSeconds(float seconds)
+		{
+			float end = Time.unscaledTime + seconds - FrameTime * 0.5f;
+			while (Time.unscaledTime < end) Engine.Frame();
+		}
+
+		// Runs frames until the condition holds (checked before each frame) or the time is up; says whether it held.
+		public static bool RunUntil(Func<bool> condition, float maxSeconds)
+		{
+			float end = Time.unscaledTime + maxSeconds;
+			while (!condition())
+			{
+				if (Time.unscaledTime >= end) return false;
+				Engine.Frame();
+			}
+			return true;
+		}
+
+		// An active object by name, or by path "Parent/Child" (ending there).
+		public static GameObject Find(string nameOrPath) => GameObject.Find(nameOrPath);
+
+		public static GameObject[] FindAll(string name)
+			=> Engine.gameObjects.Where(g => !g.destroyed && g.activeInHierarchy && g.name == name).ToArray();
+
+		public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+		// Taps the object as a finger would: pointer down/up, then click on the nearest click handler (Button, Toggle, IPointerClickHandler) up its parents.
+		public static bool Tap(GameObject target)
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			var data = Pointer(target, Vector2.zero);
+			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+			return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
+		}
+
+		public static bool Tap(string nameOrPath) => Tap(Find(nameOrPath));
+
+		// Drags over the object by delta (screen pixels) in the given number of steps, one frame a step.
+		public static bool Drag(GameObject target, Vector2 delta, int steps = 5)
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			steps = Math.Max(1, steps);
+			var cam = Camera.main;
+			var pos = cam != null ? (Vector2)cam.WorldToScreenPoint(target.transform.position) : Vector2.zero;
+			var data = Pointer(target, pos);
+			data.dragging = true;
+			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			var handler = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler) ?? target;
+			data.pointerDrag = handler;
+			for (int i = 0; i < steps; i++)
+			{
+				data.delta = delta / steps;
+				data.position += data.delta;
+				ExecuteEvents.ExecuteHierarchy(handler, data, ExecuteEvents.dragHandler);
+				Engine.Frame();
+			}
+			ExecuteEvents.ExecuteHierarchy(handler, data, ExecuteEvents.endDragHandler);
+			data.dragging = false;
+			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+			return true;
+		}
+
+		public static bool Swipe(GameObject target, Vector2 delta) => Drag(target, delta, 3);
+
+		// Types into an InputField or TMP_InputField on (or under) the object and confirms it (onValueChanged, onEndEdit).
+		public static bool Type(GameObject target, string text)
+		{
+			if (target == null) return false;
+			var tmp = target.GetComponentInChildren<TMPro.TMP_InputField>();
+			if (tmp != null) { tmp.Type(text); return true; }
+			var field = target.GetComponentInChildren<InputField>();
+			if (field != null) { field.Type(text); return true; }
+			return false;
+		}
+
+		// "Look at the screen": the texts of active Text and TMP_Text components, in hierarchy order.
+		public static List<string> Texts() => TextsByObject().Select(t => t.text).ToList();
+
+		public static List<(GameObject gameObject, string text)> TextsByObject()
+		{
+			var list = new List<(GameObject, string)>();
+			foreach (var go in Engine.gameObjects.ToArray())
+			{
+				if (go.destroyed || !go.activeInHierarchy || go.transform.parent != null) continue;
+				foreach (var g in go.GetComponentsInChildren<Graphic>())
+				{
+					if (!g.enabled) continue;
+					if (g is Text t && !string.IsNullOrEmpty(t.text)) list.Add((g.gameObject, t.text));
+					else if (g is TMPro.TMP_Text tmp && !string.IsNullOrEmpty(tmp.text)) list.Add((g.gameObject, tmp.GetParsedText()));
+				}
+			}
+			return list;
+		}
+
+		public static void SetPersistentDataPath(string path)
+		{
+			Application.SetPersistentDataPath(path);
+			PlayerPrefs.Reset();
+			SystemInfo.Reset();
+		}
+
+		public static void SetResourcesFolder(string path)
+		{
+			Resources.Root = path;
+			Resources.Reset();
+		}
+
+		// Destroys every live object and resets time, input, logged errors, loaded resources and unsaved PlayerPrefs (for tests).
+		public static void Reset()
+		{
+			Engine.Reset();
+			Time.Reset();
+			Input.Reset();
+			Resources.Reset();
+			PlayerPrefs.Reset();
+			Debug.errors.Clear();
+		}
+
+		static PointerEventData Pointer(GameObject target, Vector2 position)
+			=> new PointerEventData(EventSystem.current)
+			{
+				button = PointerEventData.InputButton.Left, position = position, pressPosition = position,
+				pointerPress = target, rawPointerPress = target, pointerEnter = target, clickCount = 1, eligibleForClick = true,
+				clickTime = Time.unscaledTime
+			};
+	}
+}
