@@ -28,14 +28,14 @@ namespace UnityEngine
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+			if (f.IsStatic || (f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
 			if (IsStub(f)) return true;
 			if (f.IsInitOnly) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
 		internal static bool IsSerializableClass(Type t)
-			=> t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && t.IsSerializable && !t.IsArray
+			=> t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsArray
 				&& !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType && t.Namespace == "System.Collections.Generic");
 
 		internal static object New(Type t)

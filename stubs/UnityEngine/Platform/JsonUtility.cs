@@ -78,7 +78,7 @@ namespace UnityEngine
 				var list = new List<FieldInfo>();
 				for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour); t = t.BaseType)
 					foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!fi.IsNotSerialized && !fi.IsInitOnly && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), true)) && Serializable(fi.FieldType))
+						if ((fi.Attributes & FieldAttributes.NotSerialized) == 0 && !fi.IsInitOnly && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), true)) && Serializable(fi.FieldType))
 							list.Add(fi);
 				f = list.ToArray();
 				cache[type] = f;
@@ -95,7 +95,7 @@ namespace UnityEngine
 
 		static bool Element(Type t)
 			=> t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
-				|| (t.IsValueType && (t.IsSerializable || t.Namespace == "UnityEngine"))
+				|| (t.IsValueType && ((t.Attributes & TypeAttributes.Serializable) != 0 || t.Namespace == "UnityEngine"))
 				|| SerialFields.IsSerializableClass(t);
 
 		protected override List<MemberInfo> GetSerializableMembers(Type objectType)
