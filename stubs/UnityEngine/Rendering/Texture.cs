@@ -55,6 +55,7 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 		public bool LoadImage(byte[] data) => data != null && data.Length > 0;
+		public void Compress(bool highQuality) { }
 		public byte[] EncodeToPNG() => Array.Empty<byte>();
 		public byte[] EncodeToJPG() => Array.Empty<byte>();
 		public byte[] GetRawTextureData() => Array.Empty<byte>();
