@@ -151,7 +151,7 @@ namespace Pellabex.Quaneno.Net {
 		/// Must be called before any message arrives, since ConnectionOnTextReceived relies on the
 		/// cached FromJson method set here.
 		/// </summary>
-		public void Init(String name, bool reconnectOnDisconnection) {
+		public void Init(String name, bool reconnectOnDisconnection = false) {
 			this.reconnectOnDisconnection = reconnectOnDisconnection;
 			this.emptyFightUpdateMessage.data = new FightUserTacticData[0];
 			this.gameObject.name = name;
