@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Pellabex.Utils;
-using Stores.Shared;
 
 namespace Pellabex.Quaneno
 {

@@ -1,5 +1,3 @@
-using Stores.Shared;
-
 namespace Pellabex.Quaneno
 {
 	/// <summary>
@@ -10,7 +8,7 @@ namespace Pellabex.Quaneno
 		public string id;
 		public int index;
 
-		public FighterEmote(SMEmote smEmote, int index)
+		public FighterEmote(SMEmote smEmote, int index = -1)
 		{
 			id = smEmote.Id;
 			this.index = index;

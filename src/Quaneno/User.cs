@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using Pellabex.Quaneno.Net;
 using Pellabex.Quaneno.Notifications;
-using Pellabex.Quaneno.Localization;
 
 namespace Pellabex.Quaneno
 {
@@ -59,7 +58,7 @@ namespace Pellabex.Quaneno
         public FighterRewardData[] VictoryRewards { get; set; }
 
         // Local creation of a player
-        public void Init(UserData data, FighterRewardData[] rewards)
+        public void Init(UserData data, FighterRewardData[] rewards = null)
         {
             Id = data.id;
             Uid = data.uid;
