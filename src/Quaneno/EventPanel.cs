@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using Pellabex.Quaneno.Net;
 using Pellabex.UI;
+using Pellabex.Utils;
 using UnityEngine;
 using Zenject;
 
@@ -192,15 +193,15 @@ namespace Pellabex.Quaneno
             switch(source.data.eventType)
             {
                 case EventType.Reward:
-                    changeViewCommand.Execute(ViewType.ShopPanel);
+                    changeViewCommand.Execute(ViewType.ShopPanel, null, false);
                     break;
 
                 case EventType.Tactic:
-                    changeViewCommand.Execute(ViewType.DojoPanel);
+                    changeViewCommand.Execute(ViewType.DojoPanel, null, false);
                     break;
 
                 case EventType.RankChange:
-                    changeViewCommand.Execute(ViewType.LeaderboardPanel);
+                    changeViewCommand.Execute(ViewType.LeaderboardPanel, PersistentSingleton<App>.Instance.activeView, false);
                     break;
 
                 case EventType.StreamStart:
@@ -213,19 +214,19 @@ namespace Pellabex.Quaneno
                     break;
 
                 case EventType.TournamentFightStart:
-                    changeViewCommand.Execute(ViewType.TournamentView);
+                    changeViewCommand.Execute(ViewType.TournamentView, null, false);
                     break;
 
                 case EventType.TournamentFightComplete:
-                    changeViewCommand.Execute(ViewType.TournamentView);
+                    changeViewCommand.Execute(ViewType.TournamentView, null, false);
                     break;
 
                 case EventType.TournamentFightOdds:
-                    changeViewCommand.Execute(ViewType.TournamentView);
+                    changeViewCommand.Execute(ViewType.TournamentView, null, false);
                     break;
 
                 case EventType.Tournament:
-                    changeViewCommand.Execute(ViewType.TournamentView);
+                    changeViewCommand.Execute(ViewType.TournamentView, null, false);
                     break;
             }
         }

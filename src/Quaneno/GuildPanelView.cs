@@ -1,7 +1,6 @@
 namespace Pellabex.Quaneno
 {
     using Pellabex.Assets;
-    using Pellabex.DataStreamer;
     using Pellabex.UI;
     using Pellabex.Utils;
     using TMPro;

@@ -244,7 +244,7 @@ namespace Pellabex.Quaneno {
 
     void OnRankLockedNodePopupAccept()
     {
-      changeViewCommand.Execute(ViewType.MainMenu);
+      changeViewCommand.Execute(ViewType.MainMenu, null, false);
     }
 
     void OnLevelLockedNodePopupAccept()

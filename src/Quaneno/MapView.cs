@@ -6,13 +6,11 @@ namespace Pellabex.Quaneno
     using Zenject;
 
     using UnityEngine;
-    using UnityEngine.Analytics;
     using UnityEngine.SceneManagement;
     using UnityEngine.UI;
 
     using Pellabex.Assets;
     using Pellabex.DLS;
-    using Pellabex.Telemetry;
     using Pellabex.UI;
 
     /// <summary>

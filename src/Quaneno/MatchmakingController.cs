@@ -76,7 +76,7 @@ namespace Pellabex.Quaneno
             state = MatchmakingState.Initial;
             StartMatchmaking();
 
-            BackButtonManager.Register(OnBackButton);
+            BackButtonManager.Register(OnBackButton, 1);
         }
 
         public override void Deactivate(bool force)
@@ -380,7 +380,7 @@ namespace Pellabex.Quaneno
             cameraController.EnableCameras();
             ViewUtils.HideLoadingPanel();
             SwitchState(MatchmakingState.Cancelled);
-            changeViewCommand.Execute(ViewType.MainMenu);
+            changeViewCommand.Execute(ViewType.MainMenu, null, false);
 
             if (showError)
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Pellabex.DLS;
 using Pellabex.UI;
 using Zenject;
-using Pellabex.Localisation;
 
 namespace Pellabex.Quaneno
 {
@@ -58,7 +57,7 @@ namespace Pellabex.Quaneno
 		{
 			if (!firstActivation)
 			{
-				getNewsFeedNetworkCommand.Execute(obj => Populate());
+				getNewsFeedNetworkCommand.Execute(obj => Populate(), null);
 			}
 			else
 			{

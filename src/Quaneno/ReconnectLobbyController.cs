@@ -166,7 +166,7 @@ namespace Pellabex.Quaneno
 
             NetworkManager.CloseFightClient();
 
-            ViewType view = config.tournament ? ViewType.TournamentPanel : ViewType.MainMenu;
+            ViewType view = config.tournament ? ViewType.TournamentView : ViewType.MainMenu;
             changeToMenuCommand.Execute(null, null, view, null);
         }
 

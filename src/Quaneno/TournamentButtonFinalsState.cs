@@ -3,7 +3,6 @@ using Pellabex.Utils;
 using Pellabex.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using GameAnalyticsSDK;
 
 namespace Pellabex.Quaneno
 {

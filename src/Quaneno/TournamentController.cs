@@ -74,7 +74,7 @@ namespace Pellabex.Quaneno
             // The main menu camera's snapshot is cleared in Deactivate.
             cameraController.GetCamera<MainMenuCamera>().CreateSnapshot();
 
-            BackButtonManager.Register(OnBackButton);
+            BackButtonManager.Register(OnBackButton, 1);
         }
 
         private void OnBackButton()

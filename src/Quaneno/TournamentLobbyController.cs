@@ -476,7 +476,7 @@ namespace Pellabex.Quaneno
             changeToMenuCommand.Execute(obj =>
             {
                 ViewUtils.HideBlackLoadingPanel(true);
-            }, null, ViewType.TournamentView);
+            }, null, ViewType.TournamentView, null);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.Quaneno.Gui;
 using Pellabex.Utils;
 
 namespace Pellabex.Quaneno

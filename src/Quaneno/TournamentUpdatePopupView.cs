@@ -1,5 +1,4 @@
 using Pellabex.Quaneno.Controller;
-using Pellabex.Quaneno.UI;
 using Pellabex.UI;
 using System;
 using TMPro;

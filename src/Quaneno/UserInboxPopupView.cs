@@ -7,7 +7,6 @@ using Pellabex.DLS;
 using Pellabex.Assets;
 using Pellabex.Quaneno.Controller;
 using Pellabex.Quaneno.Net;
-using Pellabex.Services.Permission;
 
 namespace Pellabex.Quaneno
 {

@@ -62,6 +62,8 @@ namespace Pellabex.Quaneno.Controller {
             GuildMaxUsers = ConfigManager.GetConfig<int>("guild_max_users");
 
             view.Init();
+
+            initialised = true;
         }
 
         /// <summary>
