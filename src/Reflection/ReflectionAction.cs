@@ -352,7 +352,7 @@ namespace Pellabex.Reflection
 				break;
 
 				case ReflectionActionType.SetGameObjectMonoBehaviourMemberWithTag:
-					returnObject = Reflection.SetGameObjectMonoBehaviorMemberWithName(
+					returnObject = Reflection.SetGameObjectMonoBehaviorMemberWithTag(
 						gameObjectNameOrTag, className, 
 						memberName, memberValue);
 				break;
