@@ -32,6 +32,7 @@ public class ColorTimer : MonoBehaviour {
     private Tactic tactic;
     private int maxTime;
     private int virtualEnergy;
+    private bool disabled;
 
     private void Start() {
         SetColorListLengths();
@@ -65,7 +66,7 @@ public class ColorTimer : MonoBehaviour {
 
     private void Pulse(AbstractGoTween tween) {
         ClearScaleTween();
-        if (tactic.Burning) {
+        if (tactic.Burning && !disabled) {
             StartScaleTween();
         }
     }
@@ -89,6 +90,10 @@ public class ColorTimer : MonoBehaviour {
     }
 
     private void SetTimerColors() {
+        // A disabled timer keeps the default gray set by SetDisabledStatus.
+        if (disabled) {
+            return;
+        }
         for (int i = 0; i < colorChangeProportions.Count - 1; i++) {
             // Values of exactly 0 or above the first bound match no band and leave the colour
             // unchanged.
@@ -132,7 +137,18 @@ public class ColorTimer : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// A disabled tactic's ring turns gray and stops pulsing until it is enabled again.
+    /// </summary>
     public void SetDisabledStatus(bool disabled) {
+        this.disabled = disabled;
+        if (disabled) {
+            ClearScaleTween();
+            fillGraphic.color = defaultColor;
+            ringGraphic.color = defaultColor;
+        } else {
+            SetTimerColors();
+        }
     }
 
     public void UpdateAll(bool predictive) {

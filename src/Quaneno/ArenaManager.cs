@@ -1,7 +1,5 @@
-using Pellabex.Data.Static;
 using Pellabex.Quaneno.Enjin;
 using Pellabex.Quaneno.Net;
-using Pellabex.Load;
 using Pellabex.Utils;
 using System.Collections;
 using System.Collections.Generic;

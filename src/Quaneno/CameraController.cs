@@ -215,7 +215,7 @@ namespace Pellabex.Quaneno {
       return !cameraMovementMap.ContainsKey(cameraMovementType) ? null : cameraMovementMap[cameraMovementType];
     }
 
-    public void SwitchTo<TCameraMovement>(object data, bool force = false) where TCameraMovement : CameraMovement {
+    public void SwitchTo<TCameraMovement>(object data = null, bool force = false) where TCameraMovement : CameraMovement {
       SwitchTo(typeof(TCameraMovement), data, force);
     }
 

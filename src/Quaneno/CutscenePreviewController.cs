@@ -1,6 +1,4 @@
 using UnityEngine;
-using Pellabex.Utility;
-using Pellabex.Scripts.Pellabex.Enjin.Types;
 using Pellabex.Quaneno.Director;
 
 namespace Pellabex.Quaneno

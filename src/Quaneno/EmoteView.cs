@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Pellabex.Assets;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Quaneno;
 using UnityEngine.UI;
 
 namespace Pellabex.Quaneno

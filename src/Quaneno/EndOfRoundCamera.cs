@@ -1,7 +1,6 @@
 using DarkTonic.MasterAudio;
 using TMPro;
 using UnityEngine;
-using Tween = TweenSystem;
 using Pellabex.Effects;
 using Pellabex.Utils;
 using UnityEngine.UI;

@@ -18,9 +18,9 @@ namespace Pellabex.Quaneno
             Net.FightCompleteMessage message,
             bool isTournament,
             FightResult result,
-            bool isReplay,
-            bool isTraining,
-            bool isMapNode
+            bool isReplay = false,
+            bool isTraining = false,
+            bool isMapNode = false
         )
         {
             this.winnerIndex = winnerIndex;

@@ -3,9 +3,6 @@ using Pellabex.Quaneno.Net;
 using Pellabex.Utils;
 using Pellabex.DLS;
 using Pellabex.Quaneno;
-using Pellabex.Quaneno.Matchmaking;
-using Pellabex.Quaneno.FightArenas;
-using Pellabex.Quaneno.Cameras.Tournament;
 
 namespace Pellabex.Quaneno
 {

@@ -7,8 +7,6 @@ namespace Pellabex.Quaneno {
     using UnityEngine;
     using Pellabex.Utils;
     using Pellabex.Quaneno.Director;
-    using Pellabex.Signals.CutsceneStart;
-    using Pellabex.Signals.CutsceneEnd;
 
     public class FightGameView : GameViewBase {
         public GroundInteractable groundInteractable;
@@ -253,8 +251,8 @@ namespace Pellabex.Quaneno {
         }
 
         /// <summary>
-        /// Only death triggers that have no loot view yet are given one, so a trigger is never
-        /// handed two loots; an empty, null or unknown id does nothing.
+        /// The loot goes to the first death trigger that has no loot view yet, so a trigger is
+        /// never handed two loots; an empty, null or unknown id does nothing.
         /// </summary>
         public void AnimateLoot(string lootId)
         {
@@ -265,6 +263,7 @@ namespace Pellabex.Quaneno {
                     if(!deathTriggers[i].HasLootView)
                     {
                         lootViews[lootId].SetDeathTrigger(deathTriggers[i]);
+                        break;
                     }
                 }
             }

@@ -166,6 +166,7 @@ namespace Pellabex.Quaneno {
 
         public void SetDeathTrigger(DeathVfxTrigger deathTrigger) {
             this.deathTrigger = deathTrigger;
+            deathTrigger.SetLootView();
             transform.SetParent(deathTrigger.transform.parent);
             // If the fighter has already burned, show the card now; otherwise wait for
             // BurnComplete, which calls Animate at the trigger's position.

@@ -1,8 +1,6 @@
 using System;
 using Pellabex.Assets;
-using Pellabex.DesignKit.Classes;
 using Pellabex.Extensions;
-using Pellabex.External;
 using Pellabex.Quaneno.Net;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Pellabex.DesignKit.Classes;
 using Pellabex.Extensions;
 using TMPro;
 using UnityEngine;

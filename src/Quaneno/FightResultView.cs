@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pellabex.Quaneno.Model;
 using Pellabex.Quaneno.Net;
-using Pellabex.Runtime;
 using Pellabex.UI;
 using Pellabex.Utils;
 using TMPro;

@@ -7,7 +7,6 @@ using Pellabex.DLS;
 using Proyecto26;
 using Pellabex.Utils;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.Quaneno.Enjin.Moves;
 using TMPro;
 using Pellabex.UI;
 
@@ -31,7 +30,7 @@ namespace Pellabex.Quaneno
 			public override FightUIView Create ()
 			{
 				var view = base.Create ();
-				parent.SetActiveView (view as MonoBehaviour);
+				parent.SetActiveView (view);
 				return view;
 			}
 		}

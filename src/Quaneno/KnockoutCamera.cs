@@ -2,7 +2,6 @@ using DarkTonic.MasterAudio;
 using Pellabex.Quaneno.Enjin;
 using TMPro;
 using UnityEngine;
-using Tween = TweenSystem;
 using Pellabex.Effects;
 
 namespace Pellabex.Quaneno {

@@ -4,7 +4,6 @@ namespace Pellabex.Quaneno
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Pellabex.Utils;
-	using Pellabex.Garage;
 	using Pellabex.UI;
 	using Pellabex.Audio;
 	using Pellabex.Quaneno.Net;

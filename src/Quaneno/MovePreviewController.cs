@@ -3,10 +3,7 @@ using Pellabex.Quaneno.Enjin;
 using Pellabex.UI;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Nidin;
-using Tactics;
 using Color = UnityEngine.Color;
-using FrameworkGame = Nidin.FrameworkGame;
 using Pellabex.Quaneno;
 
 namespace Pellabex.Quaneno

@@ -4,7 +4,6 @@ namespace Pellabex.Quaneno
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Pellabex.Utils;
-	using Pellabex.Garage;
 	using Pellabex.UI;
 	using Pellabex.Audio;
 	using Pellabex.Quaneno.Net;
@@ -12,9 +11,7 @@ namespace Pellabex.Quaneno
 	using Zenject;
 
 	using Pellabex.Quaneno.Enjin;
-	using Pellabex.Quaneno.LevelManager;
 	using Pellabex.Quaneno.Model;
-	using Pellabex.Model;
 
 	/// <summary>
 	/// Game controller for online fights: tactics go to the server, and the fight advances only on

@@ -63,7 +63,7 @@ namespace Pellabex.Quaneno {
 			cameraData.currentCameraPosition = basePosition;
 			cameraData.currentLookAtPosition = lookatPos;
 			cameraData.fieldOfView = baseFieldOfView;
-			cameraData.ApplyTransform(molaMode: true);
+			cameraData.ApplyTransform(clampPosition: false);
 		}
 
 		private void OnDrawGizmos() {
@@ -149,7 +149,7 @@ namespace Pellabex.Quaneno {
 		}
 
 		public override void Apply() {
-			cameraData.ApplyTransform(molaMode: true);
+			cameraData.ApplyTransform(clampPosition: false);
 			cameraData.ApplyAllFOV();
 		}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.SaveDataSystem;
 
 namespace Pellabex.Quaneno
 {

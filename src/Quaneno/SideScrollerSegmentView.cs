@@ -1,6 +1,5 @@
 using Pellabex.Assets;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.Quaneno.Items;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

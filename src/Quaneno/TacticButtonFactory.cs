@@ -2,9 +2,7 @@ using Zenject;
 using Pellabex.Assets;
 using Pellabex.Quaneno;
 using Pellabex.UI.Controller;
-using Pellabex.Services;
 using Pellabex.GameEvents;
-using Pellabex.Gameplay;
 using Pellabex.Utils;
 
 namespace Pellabex.Quaneno

@@ -3,7 +3,6 @@ namespace Pellabex.Quaneno
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Pellabex.Utils;
-	using Pellabex.Garage;
 	using Pellabex.UI;
 	using Pellabex.Quaneno.Net;
 	using Zenject;

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Pellabex.Quaneno
 {
     [ExecuteInEditMode]
-    public class VfxBackDrop : MonoBehaviour
+    public class VfxBackdrop : MonoBehaviour
     {
         [SerializeField] private Camera targetCamera;
         [SerializeField] private float distance;

@@ -49,7 +49,7 @@ namespace Pellabex.Utils
         }
         public virtual void Release()
         {
-
+            this.InUse = false;
         }
 
         public virtual void OnDestroy()

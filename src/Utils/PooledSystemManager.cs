@@ -100,6 +100,7 @@ namespace Pellabex.Utils
         {
             pooledSystem.SetParentAndResetLocalTransform(transform);
             pooledSystem.Deactivate();
+            pooledSystem.Release();
         }
 
         public void AddPrepopulatedParticles(PrepopulatedPooledGroup group)
@@ -109,7 +110,7 @@ namespace Pellabex.Utils
             {
                 PooledSystem pooledSystem =
                     InstantiatePooledSystem(systemPrefabPath, @group.pooledSystemType, transform);
-                pooledSystem.Release();
+                Release(pooledSystem);
             }
         }
 
@@ -122,7 +123,7 @@ namespace Pellabex.Utils
                 {
                     foreach (PooledSystem pooledSystem in group.Where(pooledSystem => pooledSystem.InUse))
                     {
-                        pooledSystem.Release();
+                        Release(pooledSystem);
                     }
                 }
             }

@@ -343,7 +343,7 @@ public class TMP_Effect_Flash : TMP_Effect
 	}
 	#endregion
 
-	void Destroy()
+	void OnDestroy()
 	{
 		ClearFlashTween();
 	}

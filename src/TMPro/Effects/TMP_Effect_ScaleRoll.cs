@@ -223,7 +223,7 @@ namespace TMPro.Effects
             }
         }
 
-        private void Destroy()
+        private void OnDestroy()
         {
             ClearScaleTween();
             ClearScaleTimerTween();
