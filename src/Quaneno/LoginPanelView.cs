@@ -1,4 +1,3 @@
-using Pellabex.Assets.Models;
 using Pellabex.DLS;
 using Pellabex.Quaneno.Net;
 using TMPro;

@@ -1,12 +1,8 @@
 using Pellabex.Commands;
-using Pellabex.DevSettings;
 using Pellabex.Quaneno;
-using Pellabex.Quaneno.AI;
-using Pellabex.Quaneno.Commands;
 using Pellabex.Quaneno.Controller;
 using Pellabex.Quaneno.Interactables;
 using Pellabex.Quaneno.Net;
-using Pellabex.Quaneno.Streaming;
 using Pellabex.Signals;
 using Pellabex.UI;
 using Pellabex.Utils;

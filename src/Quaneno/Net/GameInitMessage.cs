@@ -1,5 +1,4 @@
 using System;
-using Pellabex.Quaneno.Mission;
 
 namespace Pellabex.Quaneno.Net
 {
