@@ -1,4 +1,5 @@
 using System;
+using Pellabex.Assets;
 using Pellabex.Quaneno.Net;
 using UnityEngine;
 
@@ -47,13 +48,13 @@ namespace Pellabex.Quaneno
 		}
 
 		/// <summary>
-		/// The images are local resources named by the feed; each is loaded once and kept.
+		/// The images are local assets named by the feed; each is loaded once and kept.
 		/// </summary>
 		public void RequestThumbnailImage(Action<Sprite> callback)
 		{
 			if (thumbnail == null)
 			{
-				thumbnail = Resources.Load<Sprite>(data.thumbnail);
+				thumbnail = AssetManager.GetUnityAsset<Sprite>(data.thumbnail);
 			}
 			callback(thumbnail);
 		}
@@ -62,7 +63,7 @@ namespace Pellabex.Quaneno
 		{
 			if (image == null)
 			{
-				image = Resources.Load<Sprite>(data.image);
+				image = AssetManager.GetUnityAsset<Sprite>(data.image);
 			}
 			callback(image);
 		}
