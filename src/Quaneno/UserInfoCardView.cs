@@ -183,7 +183,7 @@ namespace Pellabex.Quaneno
                 FighterTactic tactic = user.Fighter.tactics.Find((FighterTactic t) => { return t.Id == workingDeckTactic.Id; });
                 SMTactic smTactic = smTactics[tactic.Id];
                 SMTacticRarity smRarity = smTacticRarities[smTactic.Rarity.Id];
-                SMTacticParameters smParameters = StaticModelUtils.GetParametersForTactic(smTactic.Id, tactic.Level);
+                SMTacticParameters smParameters = TacticManager.GetTacticParameters(smTactic.Id, tactic.Level);
 
                 // Tactics with no parameters for their level are skipped, leaving that card slot
                 // unset.

@@ -309,7 +309,7 @@ namespace Pellabex.Quaneno.Controller
 
         if (tactic != null)
         {
-          var parameters = StaticModelUtils.GetParametersForTactic(smAvailableTactic.Id, fighterTactic.Level);
+          var parameters = TacticManager.GetTacticParameters(smAvailableTactic.Id, fighterTactic.Level);
           if (parameters != null)
           {
             var card = new TacticCard(tactic, fighterTactic, smAvailableTactic, parameters, rarity, true, user.SoftCurrency, workingModel.ClassIndex);
@@ -318,7 +318,7 @@ namespace Pellabex.Quaneno.Controller
         }
         else
         {
-          var parameters = StaticModelUtils.GetParametersForTactic(smAvailableTactic.Id, 1);
+          var parameters = TacticManager.GetTacticParameters(smAvailableTactic.Id, 1);
           var card = new TacticCard(smAvailableTactic, parameters, smAvailableTactic.Rarity, isFound: false);
           view.AddCardToFind(card);
         }
@@ -342,7 +342,7 @@ namespace Pellabex.Quaneno.Controller
         var smTactic = smTactics[fighterTactic.Id];
         var rarity = smTacticRarities[smTactic.Rarity.Id];
 
-        var parameters = StaticModelUtils.GetParametersForTactic(smTactic.Id, fighterTactic.Level);
+        var parameters = TacticManager.GetTacticParameters(smTactic.Id, fighterTactic.Level);
         if (parameters != null)
         {
           var card = new TacticCard(workingDeckTactic, fighterTactic, smTactic, parameters, rarity, true, user.SoftCurrency, workingModel.ClassIndex);

@@ -68,7 +68,7 @@ namespace Pellabex.Quaneno.Controller
 					var unlockingTactics = smTactics.Values.Where(smt => smt.UnlockRank == smRank.Rank && smt.Selectable);
 					foreach (var smTactic in unlockingTactics)
 					{
-						SMTacticParameters smParams = StaticModelUtils.GetParametersForTactic(smTactic.Id, 1);
+						SMTacticParameters smParams = TacticManager.GetTacticParameters(smTactic.Id, 1);
 						TacticCard tacticCard = new TacticCard(smTactic,smParams,smTactic.Rarity,true);
 						tacticCards.Add(tacticCard);
 					}
