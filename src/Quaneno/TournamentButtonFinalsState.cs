@@ -2,6 +2,7 @@ using Pellabex.Quaneno.Net;
 using Pellabex.Utils;
 using Pellabex.Utils.Extensions;
 using UnityEngine;
+using TMPro;
 using UnityEngine.UI;
 
 namespace Pellabex.Quaneno
