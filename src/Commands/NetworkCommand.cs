@@ -28,8 +28,8 @@ namespace Pellabex.Commands
 		protected System.Action<ServerError> param2;
 
 		public override void Execute(
-			System.Action<object> param1,
-			System.Action<ServerError> param2
+			System.Action<object> param1 = null,
+			System.Action<ServerError> param2 = null
 			)
 		{
 			// Fields are assigned before enqueueing because AddQueuedCommand calls ExecuteQueued
