@@ -7,9 +7,7 @@ using Pellabex.UI;
 using Pellabex.Utils;
 using Pellabex.Extensions;
 using Pellabex.Quaneno.Net;
-using Pellabex.Quaneno.Cloud;
 using Pellabex.Quaneno.Controller;
-using Pellabex.Quaneno.UI;
 using Pellabex.Signals;
 
 

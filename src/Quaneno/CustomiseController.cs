@@ -30,7 +30,7 @@ namespace Pellabex.Quaneno {
 			SwitchToCloseUpCamera();
 
 			// Assumes a MenuFighterView exists in the scene; Idle would throw if none is found.
-			menuFighterView = FindObjectOfType<MenuFighterView>();
+			menuFighterView = Object.FindObjectOfType<MenuFighterView>();
 			menuFighterView.Idle();
 		}
 

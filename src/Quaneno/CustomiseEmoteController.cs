@@ -6,7 +6,6 @@ namespace Pellabex.Quaneno
     using UI;
     using UnityEngine;
     using Zenject;
-    using Locale.Extensions;
     using Signals;
 
     /// <summary>

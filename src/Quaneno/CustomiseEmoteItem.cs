@@ -1,5 +1,4 @@
 using Pellabex.Assets;
-using Pellabex.View;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -7,7 +7,6 @@ namespace Pellabex.Quaneno
 	using Pellabex.Signals;
 	using Pellabex.UI;
 	using Zenject;
-    using Locale.Extensions;
     using UnityEngine;
 
 	/// <summary>

@@ -77,7 +77,7 @@ namespace Pellabex.Quaneno
             Color colorToSet = new Color(rarityArray[0], rarityArray[1], rarityArray[2]);
             // Blends the rarity colour toward white, so the name colour comes from the rarity but
             // is not the raw rarity value.
-            nameText.color = GumUtil.GetProportionalColor(colorToSet, Color.white);
+            nameText.color = GumUtil.GetProportionalColor(colorToSet, Color.white, 0.5f);
             iconImage.sprite = AssetManager.GetUnityAsset<Sprite>(FighterEquipmentItem.IconId);
 
             // The rooster badge is keyed by menu type and item id, so clicking the card can clear

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using Zenject;
 
 using Pellabex.Assets;
-using Pellabex.Core;
 using Pellabex.Extensions;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Enjin;
@@ -561,7 +560,7 @@ namespace Pellabex.Quaneno
             // used.
             if (scrollRect.horizontalNormalizedPosition > 0f)
             {
-                scrollRect.AnimateHorizontalNormalisedPosition(0f);
+                scrollRect.AnimateHorizontalNormalisedPosition(0f, 0.5f);
             }
         }
 
@@ -582,8 +581,8 @@ namespace Pellabex.Quaneno
 
         private void OnTacticCardSelect(TacticCardView source)
         {
-            var containerBounds = this.GetComponent<RectTransform>().CalculateRelativeRectTransformBounds(scrollRect.GetComponent<RectTransform>());
-            var sourceBounds = this.GetComponent<RectTransform>().CalculateRelativeRectTransformBounds(source.GetComponent<RectTransform>(), true);
+            var containerBounds = RectTransformUtils.CalculateRelativeRectTransformBounds(this.GetComponent<RectTransform>(), scrollRect.GetComponent<RectTransform>(), false);
+            var sourceBounds = RectTransformUtils.CalculateRelativeRectTransformBounds(this.GetComponent<RectTransform>(), source.GetComponent<RectTransform>(), true);
 
             // Bounds are taken in this view's space. A negative left distance means the card is
             // cut off on the left, so the strip scrolls by that amount minus the padding.

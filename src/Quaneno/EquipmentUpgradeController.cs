@@ -2,7 +2,6 @@ using UnityEngine;
 using Pellabex.UI;
 using Pellabex.Quaneno.Net;
 using Zenject;
-using Pellabex.Localisation;
 using Pellabex.Signals;
 using Pellabex.Analytics;
 

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using Pellabex.Assets;
-using Pellabex.Data;
 using Pellabex.Extensions;
 using Pellabex.Quaneno.Controller;
 using Pellabex.Quaneno.Model;
 using Pellabex.Quaneno.Net;
-using Pellabex.Localization;
-using Pellabex.Net;
 using Pellabex.UI;
 using Pellabex.Utils;
 using TMPro;

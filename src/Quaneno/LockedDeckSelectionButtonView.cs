@@ -1,5 +1,4 @@
 using Pellabex.Assets;
-using Pellabex.Assets.Models;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

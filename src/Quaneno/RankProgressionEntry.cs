@@ -8,7 +8,6 @@ using TMPro;
 using Pellabex.Utils;
 using Pellabex.Assets;
 using Pellabex.Extensions;
-using Pellabex.SaveDataSystem;
 
 namespace Pellabex.Quaneno
 {

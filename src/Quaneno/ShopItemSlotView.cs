@@ -30,6 +30,9 @@ public class ShopItemSlotView : MonoBehaviour
     [SerializeField] private TextMeshProUGUI currentLevelProgressText;
     [SerializeField] private TextMeshProUGUI title;
 
+    public int CurrentLevelXP { get; private set; }
+    public int CurrentLevelMaxXP { get; private set; }
+
     public void HideImage()
     {
         itemImage.gameObject.SetActive(false);
@@ -82,6 +85,8 @@ public class ShopItemSlotView : MonoBehaviour
 
     public void SetLevelProgress(int currentXP, int levelMaxXP)
     {
+        CurrentLevelXP = currentXP;
+        CurrentLevelMaxXP = levelMaxXP;
         levelProgressBar.SetActive(true);
         currentLevelProgressText.text = currentXP + "/" + levelMaxXP;
         // At or above the level cap, the upgradable fill replaces the progress bar. Min caps the

@@ -1,5 +1,4 @@
 using Pellabex.Assets;
-using Pellabex.GoKitExtensions;
 using Pellabex.Quaneno.Net;
 using Pellabex.Utils;
 using System;
@@ -320,8 +319,7 @@ namespace Pellabex.Quaneno
 
         public ShopMultiSlotItemView AddOfferItem(SMReward smReward, string name, int hardCurrencyAmount, int softCurrencyAmount, int hardCurrencyPrice)
         {
-            // One shared offer view; slots are added on each call, so calling this again without
-            // clearing the view's slots stacks them.
+            // One shared offer view; Init below removes the slots of the previous call.
             if (offerShopItemView == null)
             {
                 var go = Instantiate(Resources.Load("Prefabs/Meta/ShopOfferItemView")) as GameObject;

@@ -1,8 +1,6 @@
 using Zenject;
 using Pellabex.Assets;
 using Pellabex.Quaneno;
-using Pellabex.UI.Controller;
-using Pellabex.GameEvents;
 using Pellabex.Utils;
 
 namespace Pellabex.Quaneno

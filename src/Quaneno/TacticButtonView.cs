@@ -3,7 +3,6 @@ using Pellabex.Quaneno.Enjin;
 using Pellabex.Utils;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.UI;
 
 namespace Pellabex.Quaneno
@@ -100,7 +99,7 @@ namespace Pellabex.Quaneno
 					layout.gameObject.SetActive(true);
 					gumPulse.enabled = true;
 					gumPulse.ClearAllTweensAndTimers();
-					gumPulse.StartPulse();
+					gumPulse.StartCoroutine(gumPulse.StartPulse());
 				}
 
 				moveNameText.text = tactic.Label.ToUpper();
@@ -308,7 +307,7 @@ namespace Pellabex.Quaneno
 		public void FinalizeAll()
 		{
 			gumPulse.ClearAllTweensAndTimers();
-			gumPulse.StartPulse();
+			gumPulse.StartCoroutine(gumPulse.StartPulse());
 			TweenSystem.RemoveTween(tween);
 		}
 	}

@@ -70,7 +70,7 @@ namespace Pellabex.Quaneno
             }
         }
 
-        public void SetCard(TacticCard tacticCard, bool isButton, bool showInfoOnly = false)
+        public void SetCard(TacticCard tacticCard, bool isButton = true, bool showInfoOnly = false)
         {
             Card = tacticCard;
 

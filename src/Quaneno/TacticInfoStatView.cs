@@ -91,7 +91,7 @@ namespace Pellabex.Quaneno
             // Rows without an info key open no popup.
             if (!string.IsNullOrEmpty(localeId))
             {
-                ViewUtils.ShowInfoPopup(source, this.localeId);
+                ViewUtils.ShowInfoPopup(source, this.localeId, PopupOrientation.Down, false);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using Pellabex.Components;
 using Pellabex.UI;
 using Pellabex.Utils;
 using UnityEngine;
@@ -170,7 +169,7 @@ namespace Pellabex.Quaneno
 
         public void OnInfoClick(RectTransform source)
         {
-            ViewUtils.ShowInfoPopup(victoryCapsuleImage.GetComponent<RectTransform>(), "victory_crate_info", PopupOrientation.Up);
+            ViewUtils.ShowInfoPopup(victoryCapsuleImage.GetComponent<RectTransform>(), "victory_crate_info", PopupOrientation.Up, false);
         }
 
         protected override void OnDestroy()

@@ -1,6 +1,5 @@
 using Pellabex.DLS;
 using Pellabex.Quaneno.Net;
-using Pellabex.Scripts.Quaneno;
 using Pellabex.Signals;
 using Pellabex.UI;
 using System.Linq;

@@ -19,7 +19,7 @@ namespace Pellabex.Quaneno.Controller {
 		private int selectedSlotIndex = -1;
 
 		public override void Activate(object passthroughData, bool force) {
-			menuFighterView = FindObjectOfType<MenuFighterView>();
+			menuFighterView = Object.FindObjectOfType<MenuFighterView>();
 
 			FighterDye dyeA, dyeB;
 			user.Fighter.GetDyesForClass(classTacticsWorkingModel.ClassIndex, out dyeA, out dyeB);

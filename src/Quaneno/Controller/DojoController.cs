@@ -100,7 +100,7 @@ namespace Pellabex.Quaneno.Controller
       playerDetails.fighter.dyes = new FighterDyeData[0];
       playerDetails.fighter.emotes = new FighterEmoteData[0];
       playerDetails.fighter.equipments = new FighterEquipmentData[0];
-      user.Init(playerDetails);
+      user.Init(playerDetails, null);
 
       List<SMTactic> tacticList = new List<SMTactic>();
       List<SMTactic> specialTacticList = new List<SMTactic>();

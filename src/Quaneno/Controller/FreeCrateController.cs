@@ -1,13 +1,10 @@
 using UnityEngine;
-using Pellabex.Debugging;
 using Pellabex.Quaneno.Net;
 using Pellabex.Quaneno.Model;
 using Zenject;
 using Pellabex.Signals;
 using System.Collections.Generic;
 using Pellabex.UI;
-using Pellabex.Quaneno.Components;
-using Pellabex.Apps;
 using Pellabex.Assets;
 using Pellabex.Quaneno.Controller;
 

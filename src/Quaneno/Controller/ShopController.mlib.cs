@@ -820,7 +820,7 @@ namespace Pellabex.Quaneno.Controller
                 {
                     if (rewardEmoteData.isNew)
                     {
-                        FighterEmote newPlayerEmote = new FighterEmote(emotes[rewardEmoteData.id]);
+                        FighterEmote newPlayerEmote = new FighterEmote(emotes[rewardEmoteData.id], -1);
                         playerEmotes.Add(newPlayerEmote);
 
                         RoosterManager.AddNewRooster(RoosterMenuType.EmotesMenu, rewardEmoteData.id);

@@ -22,7 +22,7 @@ namespace Pellabex.Quaneno.Controller
 			view.CloseClick += OnCloseRequest;
 			view.SelectedLanguage += OnSelectedLanguage;
 
-			BackButtonManager.Register( OnBackButton );
+			BackButtonManager.Register( OnBackButton, 3 );
 		}
 
 		public void OnSelectedLanguage( string languageKey )

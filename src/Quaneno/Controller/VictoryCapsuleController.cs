@@ -79,7 +79,7 @@ namespace Pellabex.Quaneno.Controller
         private void OnOpenFail(ServerError error)
         {
             capsuleOpenFailTrigger.Fire();
-            popupFactory.CreatePopup(new ErrorPopupView.Data("error_generic_title", "error_unable_to_open_reward"));
+            popupFactory.CreatePopup(new ErrorPopupView.Data("error_generic_title", "error_unable_to_open_reward", "ok"));
         }
 
         private void OnOpenSuccess(object data)
