@@ -291,7 +291,7 @@ namespace Pellabex.Quaneno.Controller
             if (!victoryRewardWaiting || victoryRewardWaiting && victoryCountersReset)
             {
                 //Bring in the victory/defeat/draw icon.
-                if (fightResult.resultScreenType != ResultScreenType.Pvp)
+                if (fightResult.resultScreenType != ResultScreenType.VS)
                 {
                     view.HideResultIconsAfter();
                     view.AddResultIcons(fightResult);
