@@ -37,7 +37,7 @@ namespace Pellabex.Quaneno
 
 		public static void Init()
         {
-            adminModel = Resources.Load("Data/Admin/QuanenoAdminModel") as QuanenoAdminModel;
+            adminModel = Resources.Load<QuanenoAdminModel>("Data/Admin/QuanenoAdminModel");
 
             LoadConfig();
         }
