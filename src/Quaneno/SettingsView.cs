@@ -1,11 +1,8 @@
-using Firebase.Analytics;
 using Pellabex.UI;
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Events;
 
 namespace Pellabex.Quaneno
 {

@@ -1,4 +1,3 @@
-using Firebase.Analytics;
 using Pellabex.UI;
 using TMPro;
 using UnityEngine;

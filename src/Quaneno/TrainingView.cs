@@ -1,7 +1,6 @@
 using Zenject;
 using UnityEngine;
 using TMPro;
-using DG.Tweening;
 using Pellabex.UI;
 using Pellabex.Utils.Extensions;
 using Pellabex.Quaneno.Net;

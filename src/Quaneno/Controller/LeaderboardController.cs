@@ -8,7 +8,6 @@ using Pellabex.Signals;
 using Pellabex.UI;
 using Pellabex.Utils;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Zenject;
 
 namespace Pellabex.Quaneno.Controller
