@@ -87,10 +87,10 @@ namespace Pellabex.Quaneno
             fighter.OnImpactCreated += Fighter_OnImpactCreated;
             fighter.OnVfxTriggered += Fight_OnVfxTriggered;
 
-            fisherman.Initialize(fighter);
-            gladiator.Initialize(fighter);
-            rogue.Initialize(fighter);
-            sackman.Initialize(fighter);
+            fisherman.Initialize(fighter, null, null, false, false, new List<FighterEquipmentInstance>());
+            gladiator.Initialize(fighter, null, null, false, false, new List<FighterEquipmentInstance>());
+            rogue.Initialize(fighter, null, null, false, false, new List<FighterEquipmentInstance>());
+            sackman.Initialize(fighter, null, null, false, false, new List<FighterEquipmentInstance>());
 
             SetMove(fighter.CurrentMove);
 
@@ -104,7 +104,7 @@ namespace Pellabex.Quaneno
 
             // The fighter's frame is drawn in black, impacts in red and block volumes in cyan, so
             // they can be told apart.
-            debugManager.AddFrame(fighter, Color.black);
+            debugManager.AddFrame(fighter, Color.black, null);
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Pellabex.Quaneno
 
             if (impact != null)
             {
-                debugManager.AddFrame(impact, Color.red);
+                debugManager.AddFrame(impact, Color.red, null);
                 impacts.Add(impact);
             }
 
@@ -292,7 +292,7 @@ namespace Pellabex.Quaneno
 
                 frameIndicator.text = "" + fighter.CurrentMoveFrame + "/" + moveLevel.duration;
 
-                fighter.UpdateAll();
+                fighter.UpdateAll(null, false);
 
                 fighterView.UpdateAll(false);
 
@@ -314,7 +314,7 @@ namespace Pellabex.Quaneno
                     currentBlock = new Rectangle(new Point2D(blockingVolume.origin.x, blockingVolume.origin.y), blockingVolume.radius * 2, blockingVolume.height);
                     blocking = true;
 
-                    debugManager.AddFrame(currentBlock, Color.cyan);
+                    debugManager.AddFrame(currentBlock, Color.cyan, null);
                 }
             }
             else
