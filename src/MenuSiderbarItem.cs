@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Detection for what menu item is clicked. Used to
 /// point users in the right direction.
 /// </summary>
-public enum MenuSiderbarItem
+public enum MenuSidebarItem
 {
     /// <summary>
     /// Values count from zero in this order; reordering changes serialized choices.
@@ -15,5 +15,6 @@ public enum MenuSiderbarItem
     ShopButton,
     CustomiseButton,
     MovesButton,
-    FightButton
+    FightButton,
+    MapButton
 }

@@ -8,6 +8,9 @@ namespace Pellabex.Quaneno
     /// </summary>
     public class ChangeToMenuCommand : AsyncCommand<ViewType, object>
     {
-        
+        public void Execute(System.Action<object> onSuccess, System.Action onFail, ViewType menuToLoad)
+        {
+            Execute(onSuccess, onFail, menuToLoad, null);
+        }
     }
 }

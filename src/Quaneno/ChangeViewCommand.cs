@@ -13,6 +13,10 @@ namespace Pellabex.Quaneno
 	/// </summary>
 	public class ChangeViewCommand : Command<ViewType, object, bool>
 	{
+		public void Execute(ViewType viewType, object passthroughData = null)
+		{
+			Execute(viewType, passthroughData, false);
+		}
 	}
 
 	public class ChangeViewCommandHandler : ICommandHandler<ViewType, object, bool>

@@ -35,12 +35,12 @@ namespace Pellabex.Quaneno
         public class Data
         {
             /// <summary>
-            /// The default empty cancel label hides the cancel button; DestroyOnClose defaults to
-            /// true.
+            /// The accept label defaults to "ok". The default empty cancel label hides the cancel
+            /// button; DestroyOnClose defaults to true.
             /// </summary>
             public Data(string title,
                         string body,
-                        string acceptButtonLabel,
+                        string acceptButtonLabel = "ok",
                         System.Action acceptCallback = null,
                         string cancelButtonLabel = "",
                         System.Action cancelCallback = null,

@@ -1,6 +1,5 @@
 using Pellabex.Assets;
 using Pellabex.Quaneno.Controller;
-using Pellabex.Quaneno.Data;
 using Pellabex.UI;
 using System.Collections.Generic;
 using System.Linq;

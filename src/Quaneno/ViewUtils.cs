@@ -383,7 +383,7 @@ namespace Pellabex.Quaneno
 
         /* Info Popup */
 
-        public static void ShowInfoPopup(RectTransform source, string locale, PopupOrientation popupOrientation, bool useSmallPopup)
+        public static void ShowInfoPopup(RectTransform source, string locale, PopupOrientation popupOrientation, bool useSmallPopup = false)
         {
             GameObject infoPopup = GameObjectUtils.InstantiatePrefab("Meta/InfoPopup", "InfoPopup", ViewLayer);
             InfoTextPopup infoTextPopup = infoPopup.GetComponent<InfoTextPopup>();
@@ -431,7 +431,7 @@ namespace Pellabex.Quaneno
 
         }
 
-        public static void HideBlackLoadingPanel(bool fade, Action onComplete = null)
+        public static void HideBlackLoadingPanel(bool fade = true, Action onComplete = null)
         {
             if (blackLoadingPanel == null) return;
 

@@ -24,7 +24,7 @@ namespace Pellabex.UI
 		{
 			text.text = content;
 			frames = 0;
-			text.alpha = 1f;
+			SetAlpha(1f);
 		}
 
 		public void Init(string localeKey, string param)
@@ -40,11 +40,18 @@ namespace Pellabex.UI
 				return;
 			}
 
-			text.alpha *= fadeFactor;
-			if (text.alpha < MIN_ALPHA)
+			SetAlpha(text.color.a * fadeFactor);
+			if (text.color.a < MIN_ALPHA)
 			{
 				Destroy(gameObject);
 			}
+		}
+
+		private void SetAlpha(float alpha)
+		{
+			Color color = text.color;
+			color.a = alpha;
+			text.color = color;
 		}
 	}
 }

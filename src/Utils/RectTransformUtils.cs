@@ -4,7 +4,7 @@ namespace Pellabex.Utils
 {
     public static class RectTransformUtils
     {
-        public static Rect GetScreenSpaceRect(RectTransform source, Camera camera = null)
+        public static Rect GetScreenSpaceRect(this RectTransform source, Camera camera = null)
         {
             Rect screenRect;
             Vector3[] worldCorners = new Vector3[4];
@@ -34,7 +34,7 @@ namespace Pellabex.Utils
         /// <remarks>
         /// Recursively iterates through all transforms beneath the root transform, applying root's inverse world matrix.
         /// </remarks>
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child, bool includeChildren)
+        public static Bounds CalculateRelativeRectTransformBounds(this Transform root, Transform child, bool includeChildren = false)
         {
             if (includeChildren)
             {

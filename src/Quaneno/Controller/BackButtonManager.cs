@@ -31,7 +31,7 @@ namespace Pellabex.Quaneno.Controller {
 			}
         }
 
-		public static void Register(System.Action callback, int priority) {
+		public static void Register(System.Action callback, int priority = 0) {
             // A handler can be registered only once; registering it again does not change its
             // priority.
             if (!callbacks.Contains(callback)) {

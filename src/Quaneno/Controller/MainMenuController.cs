@@ -3,22 +3,14 @@ using Pellabex.Utils;
 using Pellabex.Assets;
 using Pellabex.DLS;
 using Pellabex.UI;
-using Pellabex.Data.Static;
 using Zenject;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Pellabex.Quaneno.Model;
-using Pellabex.Quaneno.Data;
-using Pellabex.Quaneno.Database.Enjin;
-using Pellabex.Quaneno.Data.Static;
 using Pellabex.Quaneno.Net;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.Quaneno.Database;
-using Pellabex.Quaneno.Input;
 using Pellabex.Signals;
 using System;
-using Pellabex.Config;
-using Pellabex.Load;
 
 namespace Pellabex.Quaneno.Controller
 {

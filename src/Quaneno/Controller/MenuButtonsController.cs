@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Pellabex.Audio;
 using Pellabex.DLS;
-using Pellabex.Lib.Data;
 using Pellabex.Signals;
 using Pellabex.UI;
 using Pellabex.Utils;
 using Zenject;
 using UnityEngine;
-using Pellabex.Controllers;
 using Pellabex.Assets;
 
 namespace Pellabex.Quaneno.Controller
