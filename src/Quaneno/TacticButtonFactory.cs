@@ -1,10 +1,6 @@
 using Zenject;
 using Pellabex.Assets;
 using Pellabex.Quaneno;
-using Pellabex.UI.Controller;
-using Pellabex.Services;
-using Pellabex.GameEvents;
-using Pellabex.Gameplay;
 using Pellabex.Utils;
 
 namespace Pellabex.Quaneno

@@ -2,8 +2,8 @@ using Pellabex.Quaneno.Net;
 using Pellabex.Utils;
 using Pellabex.Utils.Extensions;
 using UnityEngine;
+using TMPro;
 using UnityEngine.UI;
-using GameAnalyticsSDK;
 using System;
 
 namespace Pellabex.Quaneno

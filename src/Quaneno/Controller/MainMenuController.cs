@@ -3,22 +3,14 @@ using Pellabex.Utils;
 using Pellabex.Assets;
 using Pellabex.DLS;
 using Pellabex.UI;
-using Pellabex.Data.Static;
 using Zenject;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Pellabex.Quaneno.Model;
-using Pellabex.Quaneno.Data;
-using Pellabex.Quaneno.Database.Enjin;
-using Pellabex.Quaneno.Data.Static;
 using Pellabex.Quaneno.Net;
 using Pellabex.Quaneno.Enjin;
-using Pellabex.Quaneno.Database;
-using Pellabex.Quaneno.Input;
 using Pellabex.Signals;
 using System;
-using Pellabex.Config;
-using Pellabex.Load;
 
 namespace Pellabex.Quaneno.Controller
 {
@@ -291,7 +283,7 @@ namespace Pellabex.Quaneno.Controller
             if (!victoryRewardWaiting || victoryRewardWaiting && victoryCountersReset)
             {
                 //Bring in the victory/defeat/draw icon.
-                if (fightResult.resultScreenType != ResultScreenType.Pvp)
+                if (fightResult.resultScreenType != ResultScreenType.VS)
                 {
                     view.HideResultIconsAfter();
                     view.AddResultIcons(fightResult);
