@@ -82,7 +82,7 @@ namespace Pellabex.GameServer
 		{
 			session.User = user;
 			session.Send(Message(ServerCommand.GameInit, new JObject {
-				["user"] = Public(user), ["guild"] = new JObject(), ["rewards"] = user["_rewards"] ?? new JArray(),
+				["user"] = Public(user), ["guild"] = UserGuild(user) != null ? GuildData(UserGuild(user)) : new JObject(), ["rewards"] = Rewards(user).DeepClone(),
 				["serverUTCDate"] = DateTime.UtcNow.ToString("o"), ["recovered"] = false, ["groups"] = "", ["overrides"] = new JArray() }));
 			return Message(ServerCommand.Experiments, new JObject { ["groups"] = "", ["overrides"] = new JArray() });
 		}

@@ -17,12 +17,24 @@ namespace Pellabex.GameServer
 		readonly object sync = new object();
 		readonly Dictionary<ClientCommand, Func<Session, JObject, JObject>> handlers = new Dictionary<ClientCommand, Func<Session, JObject, JObject>>();
 
+		/// <summary>Commands answered before a login (or a fight's FightInit).</summary>
+		static readonly ClientCommand[] open = { ClientCommand.GameFirstInit, ClientCommand.GameInit, ClientCommand.GamePlatformInit,
+			ClientCommand.CheckUserPlatformCredentials, ClientCommand.Ping, ClientCommand.FightInit };
+
 		public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
 		public Server(IPAddress address, int port)
 		{
 			listener = new TcpListener(address, port);
 			RegisterAccount();
+			RegisterShop();
+			RegisterRewards();
+			RegisterDojo();
+			RegisterLeaderboards();
+			RegisterGuilds();
+			RegisterMap();
+			RegisterTournament();
+			RegisterFight();
 		}
 
 		public void Start()
@@ -52,7 +64,10 @@ namespace Pellabex.GameServer
 
 		internal void Closed(Session session)
 		{
-			lock (sync) sessions.Remove(session);
+			lock (sync) {
+				sessions.Remove(session);
+				LeftFight(session);
+			}
 		}
 
 		internal void Handle(Session session, string text)
@@ -65,6 +80,8 @@ namespace Pellabex.GameServer
 				if (!handlers.TryGetValue(command, out handler)) {
 					Console.WriteLine("GameServer: no handler for " + command);
 					reply = Error(command, ServerError.Command);
+				} else if (session.User == null && !open.Contains(command)) {
+					reply = Error(command, ServerError.Flow);
 				} else {
 					reply = handler(session, request);
 				}
@@ -110,6 +127,7 @@ namespace Pellabex.GameServer
 		readonly TcpClient client;
 		readonly NetworkStream stream;
 		public JObject User;
+		public Fight Fight;
 
 		public Session(Server server, TcpClient client)
 		{
