@@ -60,8 +60,34 @@ namespace Pellabex.GameServer
 			user["fighter"]["id"] = id;
 			user["_platformUserId"] = (string)request["platformUserId"];
 			user["_messages"] = new JArray();
+			if (!user["fighter"]["classIds"].Any()) StartingFighter((JObject)user["fighter"]);
 			Users[id] = user;
 			return user;
+		}
+
+		/// <summary>
+		/// When new_user.json names no class, the fighter starts from the static model: the selectable classes open at
+		/// rank 1 (by initialIndex) with their initialDyes, the initial tactics placed in each class's startDeck, and
+		/// the initial equipment (initialSelected ones worn by the classes that may wear them).
+		/// </summary>
+		void StartingFighter(JObject f)
+		{
+			var classes = Rows("SMFighterClass").Where(c => (bool?)c["selectable"] != false && ((int?)c["unlockRank"] ?? 0) <= 1).OrderBy(c => (int?)c["initialIndex"] ?? 0).ToList();
+			if (classes.Count == 0) return;
+			var dyes = classes.Select(c => c["initialDyes"]?.Select(d => (string)d).ToArray() ?? new string[0]).ToList();
+			f["classIds"] = new JArray(classes.Select(c => c["id"]));
+			f["dye0Ids"] = new JArray(dyes.Select(d => d.ElementAtOrDefault(0) ?? ""));
+			f["dye1Ids"] = new JArray(dyes.Select(d => d.ElementAtOrDefault(1) ?? d.ElementAtOrDefault(0) ?? ""));
+			f["dyes"] = new JArray(dyes.SelectMany(d => d).Distinct().Select(d => new JObject { ["id"] = d }));
+			f["classIndex"] = 0;
+			f["classId"] = f["classIds"][0];
+			f["dye0Id"] = f["dye0Ids"][0];
+			f["dye1Id"] = f["dye1Ids"][0];
+			var decks = classes.Select(c => c["startDeck"]?.Select(t => (string)t).ToList() ?? new List<string>()).ToList();
+			var tactics = Rows("SMTactic").Where(t => (bool?)t["initial"] == true).Select(t => (string)t["id"]).Union(decks.SelectMany(d => d));
+			f["tactics"] = new JArray(tactics.Select(id => new JObject { ["id"] = id, ["level"] = 1, ["xp"] = 0, ["indexes"] = new JArray(decks.Select(d => d.IndexOf(id))) }));
+			f["equipments"] = new JArray(Rows("SMEquipment").Where(e => (bool?)e["initial"] == true).Select(e => new JObject { ["id"] = e["id"], ["level"] = 1, ["xp"] = 0,
+				["indexes"] = new JArray(classes.Select(c => (bool?)e["initialSelected"] == true && (e["fighterClass"] == null || !e["fighterClass"].Any() || e["fighterClass"].Any(x => (string)x == (string)c["id"])) ? (int?)e["type"] ?? 0 : -1)) }));
 		}
 
 		JObject FindByPlatform(string platformUserId)
