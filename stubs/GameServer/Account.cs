@@ -67,12 +67,12 @@ namespace Pellabex.GameServer
 
 		/// <summary>
 		/// When new_user.json names no class, the fighter starts from the static model: the selectable classes open at
-		/// rank 1 (by initialIndex) with their initialDyes, the initial tactics placed in each class's startDeck, and
+		/// the user's rank (by initialIndex) with their initialDyes, the initial tactics placed in each class's startDeck, and
 		/// the initial equipment (initialSelected ones worn by the classes that may wear them).
 		/// </summary>
 		void StartingFighter(JObject f)
 		{
-			var classes = Rows("SMFighterClass").Where(c => (bool?)c["selectable"] != false && ((int?)c["unlockRank"] ?? 0) <= 1).OrderBy(c => (int?)c["initialIndex"] ?? 0).ToList();
+			var classes = Rows("SMFighterClass").Where(c => (bool?)c["selectable"] != false && ((int?)c["unlockRank"] ?? 0) >= (int)f["rank"]).OrderBy(c => (int?)c["initialIndex"] ?? 0).ToList();
 			if (classes.Count == 0) return;
 			var dyes = classes.Select(c => c["initialDyes"]?.Select(d => (string)d).ToArray() ?? new string[0]).ToList();
 			f["classIds"] = new JArray(classes.Select(c => c["id"]));
