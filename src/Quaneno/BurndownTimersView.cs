@@ -9,7 +9,6 @@ namespace Pellabex.Quaneno
 {
 	using Extensions;
 	using Enjin;
-	using Managers;
 
     public class BurndownTimersView : MonoBehaviour
     {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Pellabex.Audio;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Purchasing;
 using Pellabex.Extensions;
 using Pellabex.Quaneno.Enjin;
 using Pellabex.DLS;

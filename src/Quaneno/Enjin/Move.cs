@@ -7,6 +7,7 @@ namespace Pellabex.Quaneno.Enjin
 	{
 		public string id;
 		public MoveLevel[] levels;
+		public bool layerSwap;
 
 		public Move()
 		{
