@@ -306,7 +306,7 @@ namespace Pellabex.Quaneno
                 cacheTransform = targetTransform;
                 targetTransform = cutsceneTransform;
             }
-            cutsceneMode = false;
+            cutsceneMode = true;
         }
 
         public void DisableCutsceneMode()
