@@ -1,6 +1,5 @@
 using Pellabex.Commands;
 using Pellabex.Quaneno.Net;
-using Pellabex.Signals.Callbacks;
 using Zenject;
 
 namespace Pellabex.Quaneno
