@@ -177,9 +177,13 @@ namespace Pellabex.Quaneno
 
 			bool flipFighters = userTeamIndex == 1;
 			gameView.Initialize(fight, flipFighters, teams, scrollerMode, gameController);
+			fight.OnSynchronizeAnimations += gameView.SynchronizeAnimations;
 			if (scrollerMode)
 			{
 				gameView.InitialiseScrollMode(config);
+				gameView.OnTapOnGround += GameView_OnTapOnGround;
+				gameView.OnFighterSelected += GameView_OnFighterSelected;
+				fight.OnFightersConfront += gameView.SetFighterContainer;
 			}
 
 			bool realtime = gameController is NetworkGameController;
@@ -202,6 +206,20 @@ namespace Pellabex.Quaneno
 		private void GameController_OnFightStartRequested()
 		{
 			startRequested = true;
+		}
+
+		/// <summary>
+		/// Scroller: a tap on the ground walks the user there (views are in hundredths of fight
+		/// units).
+		/// </summary>
+		private void GameView_OnTapOnGround(Vector3 position)
+		{
+			UserFighter.ProcessGroundTap(new Point3D(position.x * 100f, position.y * 100f, position.z * 100f));
+		}
+
+		private void GameView_OnFighterSelected(Fighter fighter)
+		{
+			fight.FighterSelected(fighter);
 		}
 
 		private void IndexFighters(Team team)
@@ -602,6 +620,13 @@ namespace Pellabex.Quaneno
 
 			fight.OnRoundFinished -= Fight_OnRoundFinished;
 			fight.OnSoundEvent -= Fight_OnSoundEvent;
+			fight.OnSynchronizeAnimations -= gameView.SynchronizeAnimations;
+			if (scrollerMode)
+			{
+				gameView.OnTapOnGround -= GameView_OnTapOnGround;
+				gameView.OnFighterSelected -= GameView_OnFighterSelected;
+				fight.OnFightersConfront -= gameView.SetFighterContainer;
+			}
 			gameController.OnFightStartRequested -= GameController_OnFightStartRequested;
 			uiView.OnExitButton -= ExitFight;
 			uiView.OnEmote -= gameController.AddEmote;
