@@ -27,9 +27,7 @@ public enum GoTweenState
 
 public enum GoShakeType
 {
-	Position,
-	Scale,
-	Eulers
+	Position
 }
 
 public static class Go

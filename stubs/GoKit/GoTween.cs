@@ -6,18 +6,14 @@ using System.Linq;
 
 public abstract class AbstractGoTween
 {
-	public int id;
 	public GoTweenState state { get; protected set; } = GoTweenState.Paused;
 	public float duration { get; protected set; }
 	public float delay { get; protected set; }
 	public int iterations { get; protected set; } = 1;
 	public GoLoopType loopType { get; protected set; }
 	public GoUpdateType updateType { get; protected set; }
-	public float timeScale { get; set; } = 1f;
 	public bool autoRemoveOnComplete { get; set; } = true;
-	public bool isReversed { get; protected set; }
 	public float totalDuration => iterations < 0 ? float.PositiveInfinity : duration * iterations;
-	public float totalElapsedTime => Math.Max(0f, time - delay);
 
 	protected float time;
 	internal bool didBegin;
@@ -30,7 +26,6 @@ public abstract class AbstractGoTween
 	public void setOnBeginHandler(Action<AbstractGoTween> handler) { onBegin = handler; }
 	public void setOnUpdateHandler(Action<AbstractGoTween> handler) { onUpdate = handler; }
 	public void setOnCompleteHandler(Action<AbstractGoTween> handler) { onComplete = handler; }
-	public void setOnIterationEndHandler(Action<AbstractGoTween> handler) { onIterationEnd = handler; }
 
 	protected void setHandlers(Action<AbstractGoTween> begin, Action<AbstractGoTween> update, Action<AbstractGoTween> complete, Action<AbstractGoTween> iterationEnd)
 	{
@@ -53,11 +48,6 @@ public abstract class AbstractGoTween
 		if (!inCollection) Go.addTween(this);
 	}
 
-	public void pause()
-	{
-		if (state == GoTweenState.Running) state = GoTweenState.Paused;
-	}
-
 	public void complete()
 	{
 		if (iterations >= 0 && state != GoTweenState.Destroyed) apply(delay + totalDuration);
@@ -72,11 +62,6 @@ public abstract class AbstractGoTween
 	{
 		goTo(time, skipDelay);
 		play();
-	}
-
-	public void reverse()
-	{
-		isReversed = !isReversed;
 	}
 
 	public void destroy()
@@ -95,7 +80,7 @@ public abstract class AbstractGoTween
 			destroy();
 			return true;
 		}
-		apply(time + deltaTime * timeScale * (isReversed ? -1f : 1f));
+		apply(time + deltaTime);
 		return state == GoTweenState.Complete;
 	}
 
@@ -114,7 +99,6 @@ public abstract class AbstractGoTween
 		}
 		float t = Math.Max(0f, time - delay);
 		bool atEnd = iterations >= 0 && t >= totalDuration;
-		bool atStart = isReversed && t <= 0f;
 		int now = duration > 0f ? (atEnd ? iterations - 1 : (int)(t / duration)) : Math.Max(0, iterations - 1);
 		float local = duration > 0f ? (atEnd ? duration : t - now * duration) : 0f;
 		if (loopType == GoLoopType.PingPong && now % 2 == 1) local = duration - local;
@@ -122,13 +106,13 @@ public abstract class AbstractGoTween
 		iteration = now;
 		tick(local);
 		onUpdate?.Invoke(this);
-		if ((atEnd || atStart) && state != GoTweenState.Complete && state != GoTweenState.Destroyed)
+		if (atEnd && state != GoTweenState.Complete && state != GoTweenState.Destroyed)
 		{
-			if (atEnd) onIterationEnd?.Invoke(this);
+			onIterationEnd?.Invoke(this);
 			state = GoTweenState.Complete;
 			onComplete?.Invoke(this);
 		}
-		else if (!atEnd && !atStart && state == GoTweenState.Complete)
+		else if (!atEnd && state == GoTweenState.Complete)
 		{
 			state = GoTweenState.Running;
 		}
@@ -166,7 +150,6 @@ public class GoTween : AbstractGoTween
 		updateType = config.propertiesUpdateType;
 		easeType = config.easeType;
 		isFrom = config.isFrom;
-		timeScale = config.timeScale;
 		properties = config.tweenProperties.ToList();
 		onInit = config.onInitHandler;
 		setHandlers(config.onBeginHandler, config.onUpdateHandler, onComplete ?? config.onCompleteHandler, config.onIterationEndHandler);

@@ -8,10 +8,8 @@ using UnityEngine;
 public class GoTweenConfig
 {
 	public List<AbstractTweenProperty> tweenProperties = new List<AbstractTweenProperty>();
-	public int id;
 	public float delay;
 	public int iterations = 1;
-	public float timeScale = 1f;
 	public GoLoopType loopType;
 	public GoEaseType easeType;
 	public bool isFrom;
@@ -37,7 +35,7 @@ public class GoTweenConfig
 	public GoTweenConfig rotation(Vector3 endValue, bool isRelative = false) { return add(new MemberTweenProperty("eulerAngles", endValue, isRelative, true)); }
 	public GoTweenConfig localRotation(Vector3 endValue, bool isRelative = false) { return add(new MemberTweenProperty("localEulerAngles", endValue, isRelative, true)); }
 	public GoTweenConfig positionPath(GoSpline path, bool isRelative = false) { return add(new PathTweenProperty(path, isRelative)); }
-	public GoTweenConfig shake(Vector3 shakeMagnitude, GoShakeType shakeType = GoShakeType.Position, int frameMod = 1) { return add(new ShakeTweenProperty(shakeMagnitude, shakeType, frameMod)); }
+	public GoTweenConfig shake(Vector3 shakeMagnitude, GoShakeType shakeType = GoShakeType.Position, int frameMod = 1) { return add(new ShakeTweenProperty(shakeMagnitude, frameMod)); }
 
 	public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
 	public GoTweenConfig setEaseType(GoEaseType easeType) { this.easeType = easeType; return this; }
@@ -213,21 +211,19 @@ internal class PathTweenProperty : AbstractTweenProperty
 	}
 }
 
-// Jolts a transform's local position, scale or rotation at random within a magnitude that fades over the tween,
-// every frameMod-th tick, and puts it back at the end.
+// Jolts a transform's local position at random within a magnitude that fades over the tween, every frameMod-th
+// tick, and puts it back at the end.
 internal class ShakeTweenProperty : AbstractTweenProperty
 {
 	readonly Vector3 magnitude;
-	readonly GoShakeType shakeType;
 	readonly int frameMod;
 	Transform target;
 	Vector3 original;
 	int ticks;
 
-	internal ShakeTweenProperty(Vector3 magnitude, GoShakeType shakeType, int frameMod) : base(false)
+	internal ShakeTweenProperty(Vector3 magnitude, int frameMod) : base(false)
 	{
 		this.magnitude = magnitude;
-		this.shakeType = shakeType;
 		this.frameMod = Math.Max(1, frameMod);
 	}
 
@@ -239,31 +235,19 @@ internal class ShakeTweenProperty : AbstractTweenProperty
 
 	public override void prepareForUse()
 	{
-		original = Get();
+		original = target.localPosition;
 	}
 
 	public override void tick(float totalElapsedTime)
 	{
 		if (totalElapsedTime >= _ownerTween.duration)
 		{
-			Set(original);
+			target.localPosition = original;
 			return;
 		}
 		if (ticks++ % frameMod != 0) return;
 		float left = 1f - totalElapsedTime / _ownerTween.duration;
-		Set(original + new Vector3(UnityEngine.Random.Range(-1f, 1f) * magnitude.x, UnityEngine.Random.Range(-1f, 1f) * magnitude.y, UnityEngine.Random.Range(-1f, 1f) * magnitude.z) * left);
-	}
-
-	Vector3 Get()
-	{
-		return shakeType == GoShakeType.Position ? target.localPosition : shakeType == GoShakeType.Scale ? target.localScale : target.localEulerAngles;
-	}
-
-	void Set(Vector3 value)
-	{
-		if (shakeType == GoShakeType.Position) target.localPosition = value;
-		else if (shakeType == GoShakeType.Scale) target.localScale = value;
-		else target.localEulerAngles = value;
+		target.localPosition = original + new Vector3(UnityEngine.Random.Range(-1f, 1f) * magnitude.x, UnityEngine.Random.Range(-1f, 1f) * magnitude.y, UnityEngine.Random.Range(-1f, 1f) * magnitude.z) * left;
 	}
 }
 
