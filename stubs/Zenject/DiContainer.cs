@@ -48,11 +48,6 @@ namespace Zenject
 			return new Binder(this, contractType, identifier);
 		}
 
-		public void Unbind<TContract>(string identifier = null)
-		{
-			Unbind(typeof(TContract), identifier);
-		}
-
 		public void Unbind(Type contractType, string identifier = null)
 		{
 			bindings.Remove((contractType, identifier));
@@ -323,11 +318,6 @@ namespace Zenject
 		public void ToSingle<TConcrete>() where TConcrete : TContract
 		{
 			ToSingle(typeof(TConcrete));
-		}
-
-		public void ToTransient<TConcrete>() where TConcrete : TContract
-		{
-			container.AddBinding(contractType, identifier, () => container.Instantiate(typeof(TConcrete)));
 		}
 	}
 }
