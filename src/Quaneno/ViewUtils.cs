@@ -1,6 +1,7 @@
 using Pellabex.Assets;
 using Pellabex.Bugeye;
 using Pellabex.DLS;
+using Pellabex.UI;
 using Pellabex.Utils;
 using Prime31;
 using UnityEngine;
