@@ -217,6 +217,11 @@ namespace UnityEngine
 		public bool IsTag(string tag) => false;
 	}
 
+	public partial struct AnimatorTransitionInfo
+	{
+		public bool anyState => false;
+	}
+
 	public partial struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
@@ -294,8 +299,11 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
 		public void CrossFade(int hash, float duration) => Play(hash);
 		public void CrossFade(int hash, float duration, int layer) => Play(hash, layer);
+		public void CrossFade(int hash, float duration, int layer, float normalizedTime) => Play(hash, layer, normalizedTime);
 		public void CrossFadeInFixedTime(string stateName, float duration) => Play(stateName);
 		public void CrossFadeInFixedTime(string stateName, float duration, int layer) => Play(stateName, layer);
+		public void CrossFadeInFixedTime(string stateName, float duration, int layer, float fixedTime) => Play(stateName, layer);
+		public void CrossFadeInFixedTime(int hash, float duration, int layer, float fixedTime) => Play(hash, layer);
 		public void PlayInFixedTime(string stateName, int layer, float fixedTime) => Play(stateName, layer);
 		public void Update(float deltaTime) { }
 		public void Rebind() { }
@@ -304,6 +312,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 			=> new AnimatorStateInfo { hash = stateHash, time = Time.time - stateStart, clipLength = 0f };
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
+		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
 		public bool IsInTransition(int layerIndex) => false;
 		public bool HasState(int layerIndex, int stateID) => true;

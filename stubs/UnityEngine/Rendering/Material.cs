@@ -65,6 +65,7 @@ namespace UnityEngine
 
 		T Get<T>(int id, T fallback) => props.TryGetValue(id, out var v) && v is T t ? t : fallback;
 
+		public string GetTag(string tag, bool searchFallbacks) => "";
 		public bool HasProperty(string name) => true;
 		public bool HasProperty(int id) => true;
 		public void EnableKeyword(string keyword) => keywords.Add(keyword);
