@@ -130,10 +130,9 @@ namespace Pellabex.Quaneno
 			{
 				popupFactory.CreatePopup<ErrorPopupView.Data>(
 					new ErrorPopupView.Data(
-						headerTKey: "video_broadcast_popup_header", 
-						bodyTKey: "broadcast_unsupported", 
-						primaryButtonTKey: "ok",
-						showCloseButton: true
+						title: "video_broadcast_popup_header", 
+						body: "broadcast_unsupported", 
+						acceptButtonLabel: "ok"
 					)
 				);
 			}
