@@ -1,8 +1,5 @@
 using Pellabex.Assets;
-using Pellabex.Config;
-using Pellabex.Data.Static;
 using Pellabex.Utils;
-using Pellabex.Variants;
 using UnityEngine;
 
 namespace Pellabex.Quaneno

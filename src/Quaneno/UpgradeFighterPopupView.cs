@@ -1,6 +1,3 @@
-using Assets.Scripts.Pellabex.Services.Config.Static;
-using Pellabex.Common;
-using Pellabex.Quaneno.Audio;
 using Pellabex.Quaneno.Controller;
 using Pellabex.UI;
 using TMPro;

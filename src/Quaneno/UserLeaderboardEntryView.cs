@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Pellabex.UI;
-using Pellabex.UI.Tabs;
-using Pellabex.Quaneno.Utils;
 using Pellabex.Utils.Extensions;
 using Pellabex.Assets;
 
