@@ -146,22 +146,15 @@ namespace Pellabex.Quaneno
 
 		/// <summary>
 		/// The popup prefab's buttons call OnAcceptClick and OnCancelClick. Prefabs are not written
-		/// here, so the blank popup's button labels get those buttons.
+		/// here: the blank popup's button labels, asked for their buttons, get them, and the start
+		/// wires them as the prefab did.
 		/// </summary>
 		private void ShowPopup(ErrorPopupView.Data data)
 		{
 			popupFactory.CreatePopup(data);
 			var popup = topLayer.GetChild(topLayer.childCount - 1).GetComponent<ErrorPopupView>();
-			AddButton(popup.transform.Find("acceptButtonLabelText"), popup.OnAcceptClick);
-			AddButton(popup.transform.Find("cancelButtonLabelText"), popup.OnCancelClick);
-		}
-
-		private static void AddButton(Transform label, UnityEngine.Events.UnityAction onClick)
-		{
-			if (label != null && label.GetComponent<Button>() == null)
-			{
-				label.gameObject.AddComponent<Button>().onClick.AddListener(onClick);
-			}
+			popup.transform.Find("acceptButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnAcceptClick);
+			popup.transform.Find("cancelButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnCancelClick);
 		}
 
 		/// <summary>

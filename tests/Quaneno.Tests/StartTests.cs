@@ -43,10 +43,11 @@ namespace Quaneno.Tests
 			Assert.True(StopsAtError("genuinity"));
 			Assert.True(ConfigManager.GetConfig<bool>("check_genuinity"));
 
+			// Retry closes the popup, loads the config again and stops at a new popup.
+			ErrorPopupView first = Player.Find<ErrorPopupView>();
 			Assert.True(Player.Tap("acceptButtonLabelText"));
-			Player.RunFrames(1);
-			Assert.Null(Player.Find<ErrorPopupView>());
-			Assert.True(StopsAtError("genuinity"));
+			Assert.True(Player.RunUntil(() => first == null && Player.Find<ErrorPopupView>() != null, 5f));
+			Assert.Contains("bootstrap_error_genuinity", Player.Texts());
 		}
 
 		[Theory]
