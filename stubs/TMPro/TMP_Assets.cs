@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's assets, input field, dropdown and event manager (plain: values and events kept).
+// Stand-in for TextMeshPro's assets, input field and event manager (plain: values and events kept).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -108,45 +108,6 @@ namespace TMPro
 			onSubmit.Invoke(m_Text);
 			DeactivateInputField();
 		}
-	}
-
-	public class TMP_Dropdown : Selectable, IPointerClickHandler
-	{
-		[Serializable]
-		public class OptionData
-		{
-			public string text { get; set; }
-			public Sprite image { get; set; }
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-		}
-		[Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-		[SerializeField] int m_Value;
-		public List<OptionData> options { get; set; } = new List<OptionData>();
-		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-		public TMP_Text captionText { get; set; }
-		public TMP_Text itemText { get; set; }
-		public int value
-		{
-			get => m_Value;
-			set
-			{
-				if (options.Count > 0) value = Mathf.Clamp(value, 0, options.Count - 1);
-				if (m_Value == value) return;
-				m_Value = value;
-				RefreshShownValue();
-				onValueChanged.Invoke(m_Value);
-			}
-		}
-		public void RefreshShownValue() { if (captionText != null && m_Value < options.Count) captionText.text = options[m_Value].text; }
-		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
-		public void AddOptions(List<string> o) { foreach (var s in o) options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); m_Value = 0; }
-		public void Show() { }
-		public void Hide() { }
-		public virtual void OnPointerClick(PointerEventData eventData) => Show();
 	}
 
 	public class FastAction<A>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField, Dropdown): state and events real, nothing drawn.
+// Stand-in for UnityEngine.UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): state and events real, nothing drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -359,51 +359,5 @@ namespace UnityEngine.UI
 			DeactivateInputField();
 			m_OnEndEdit.Invoke(m_Text);
 		}
-	}
-
-	public class Dropdown : Selectable, IPointerClickHandler
-	{
-		[Serializable]
-		public class OptionData
-		{
-			public string text { get; set; }
-			public Sprite image { get; set; }
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
-			public OptionData(Sprite image) { this.image = image; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-		}
-		[Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-		[SerializeField] int m_Value;
-		public List<OptionData> options { get; set; } = new List<OptionData>();
-		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-		public Text captionText { get; set; }
-		public Image captionImage { get; set; }
-		public Text itemText { get; set; }
-		public RectTransform template { get; set; }
-		public int value
-		{
-			get => m_Value;
-			set
-			{
-				if (options.Count > 0) value = Mathf.Clamp(value, 0, options.Count - 1);
-				if (m_Value == value) return;
-				m_Value = value;
-				RefreshShownValue();
-				onValueChanged.Invoke(m_Value);
-			}
-		}
-		public void RefreshShownValue()
-		{
-			if (captionText != null && m_Value >= 0 && m_Value < options.Count) captionText.text = options[m_Value].text;
-		}
-		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
-		public void AddOptions(List<string> o) { foreach (var s in o) options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void AddOptions(List<Sprite> o) { foreach (var s in o) options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); m_Value = 0; }
-		public void Show() { }
-		public void Hide() { }
-		public virtual void OnPointerClick(PointerEventData eventData) => Show();
 	}
 }
