@@ -8,6 +8,35 @@ namespace Zenject.Commands
 	{
 	}
 
+	/// <summary>What every CommandBinder shares: binding the command so that its handler comes from the given source.</summary>
+	public abstract class CommandBinderBase<TCommand> where TCommand : ICommand
+	{
+		readonly DiContainer container;
+		readonly string identifier;
+		readonly SingletonProviderCreator singletonProviderCreator;
+
+		protected CommandBinderBase(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+		{
+			this.container = container;
+			this.identifier = identifier;
+			this.singletonProviderCreator = singletonProviderCreator;
+		}
+
+		protected Func<THandler> Single<THandler>() => () => (THandler)singletonProviderCreator.GetInstance(typeof(THandler));
+
+		protected Func<THandler> Transient<THandler>() => () => container.Instantiate<THandler>();
+
+		protected void Bind(Action<TCommand> wire)
+		{
+			container.Bind<TCommand>(identifier).ToLazy(() =>
+			{
+				var command = container.Instantiate<TCommand>();
+				wire(command);
+				return command;
+			});
+		}
+	}
+
 	public interface ICommandHandler<TParam1>
 	{
 		void Execute(TParam1 param1);
@@ -23,37 +52,20 @@ namespace Zenject.Commands
 		}
 	}
 
-	public class CommandBinder<TCommand, TParam1> where TCommand : Command<TParam1>
+	public class CommandBinder<TCommand, TParam1> : CommandBinderBase<TCommand> where TCommand : Command<TParam1>
 	{
-		readonly DiContainer container;
-		readonly string identifier;
-		readonly SingletonProviderCreator singletonProviderCreator;
-
 		public CommandBinder(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+			: base(container, identifier, singletonProviderCreator)
 		{
-			this.container = container;
-			this.identifier = identifier;
-			this.singletonProviderCreator = singletonProviderCreator;
 		}
 
-		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1>
-		{
-			Handle(() => (THandler)singletonProviderCreator.GetInstance(typeof(THandler)));
-		}
+		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1> => Handle(Single<THandler>());
 
-		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1>
-		{
-			Handle(() => container.Instantiate<THandler>());
-		}
+		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1> => Handle(Transient<THandler>());
 
 		void Handle<THandler>(Func<THandler> handler) where THandler : ICommandHandler<TParam1>
 		{
-			container.Bind<TCommand>(identifier).ToLazy(() =>
-			{
-				var command = container.Instantiate<TCommand>();
-				command.handler = (p1) => handler().Execute(p1);
-				return command;
-			});
+			Bind(command => command.handler = (p1) => handler().Execute(p1));
 		}
 	}
 
@@ -72,37 +84,20 @@ namespace Zenject.Commands
 		}
 	}
 
-	public class CommandBinder<TCommand, TParam1, TParam2> where TCommand : Command<TParam1, TParam2>
+	public class CommandBinder<TCommand, TParam1, TParam2> : CommandBinderBase<TCommand> where TCommand : Command<TParam1, TParam2>
 	{
-		readonly DiContainer container;
-		readonly string identifier;
-		readonly SingletonProviderCreator singletonProviderCreator;
-
 		public CommandBinder(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+			: base(container, identifier, singletonProviderCreator)
 		{
-			this.container = container;
-			this.identifier = identifier;
-			this.singletonProviderCreator = singletonProviderCreator;
 		}
 
-		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2>
-		{
-			Handle(() => (THandler)singletonProviderCreator.GetInstance(typeof(THandler)));
-		}
+		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2> => Handle(Single<THandler>());
 
-		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2>
-		{
-			Handle(() => container.Instantiate<THandler>());
-		}
+		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2> => Handle(Transient<THandler>());
 
 		void Handle<THandler>(Func<THandler> handler) where THandler : ICommandHandler<TParam1, TParam2>
 		{
-			container.Bind<TCommand>(identifier).ToLazy(() =>
-			{
-				var command = container.Instantiate<TCommand>();
-				command.handler = (p1, p2) => handler().Execute(p1, p2);
-				return command;
-			});
+			Bind(command => command.handler = (p1, p2) => handler().Execute(p1, p2));
 		}
 	}
 
@@ -121,37 +116,20 @@ namespace Zenject.Commands
 		}
 	}
 
-	public class CommandBinder<TCommand, TParam1, TParam2, TParam3> where TCommand : Command<TParam1, TParam2, TParam3>
+	public class CommandBinder<TCommand, TParam1, TParam2, TParam3> : CommandBinderBase<TCommand> where TCommand : Command<TParam1, TParam2, TParam3>
 	{
-		readonly DiContainer container;
-		readonly string identifier;
-		readonly SingletonProviderCreator singletonProviderCreator;
-
 		public CommandBinder(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+			: base(container, identifier, singletonProviderCreator)
 		{
-			this.container = container;
-			this.identifier = identifier;
-			this.singletonProviderCreator = singletonProviderCreator;
 		}
 
-		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3>
-		{
-			Handle(() => (THandler)singletonProviderCreator.GetInstance(typeof(THandler)));
-		}
+		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3> => Handle(Single<THandler>());
 
-		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3>
-		{
-			Handle(() => container.Instantiate<THandler>());
-		}
+		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3> => Handle(Transient<THandler>());
 
 		void Handle<THandler>(Func<THandler> handler) where THandler : ICommandHandler<TParam1, TParam2, TParam3>
 		{
-			container.Bind<TCommand>(identifier).ToLazy(() =>
-			{
-				var command = container.Instantiate<TCommand>();
-				command.handler = (p1, p2, p3) => handler().Execute(p1, p2, p3);
-				return command;
-			});
+			Bind(command => command.handler = (p1, p2, p3) => handler().Execute(p1, p2, p3));
 		}
 	}
 
@@ -170,37 +148,20 @@ namespace Zenject.Commands
 		}
 	}
 
-	public class CommandBinder<TCommand, TParam1, TParam2, TParam3, TParam4> where TCommand : Command<TParam1, TParam2, TParam3, TParam4>
+	public class CommandBinder<TCommand, TParam1, TParam2, TParam3, TParam4> : CommandBinderBase<TCommand> where TCommand : Command<TParam1, TParam2, TParam3, TParam4>
 	{
-		readonly DiContainer container;
-		readonly string identifier;
-		readonly SingletonProviderCreator singletonProviderCreator;
-
 		public CommandBinder(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+			: base(container, identifier, singletonProviderCreator)
 		{
-			this.container = container;
-			this.identifier = identifier;
-			this.singletonProviderCreator = singletonProviderCreator;
 		}
 
-		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4>
-		{
-			Handle(() => (THandler)singletonProviderCreator.GetInstance(typeof(THandler)));
-		}
+		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4> => Handle(Single<THandler>());
 
-		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4>
-		{
-			Handle(() => container.Instantiate<THandler>());
-		}
+		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4> => Handle(Transient<THandler>());
 
 		void Handle<THandler>(Func<THandler> handler) where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4>
 		{
-			container.Bind<TCommand>(identifier).ToLazy(() =>
-			{
-				var command = container.Instantiate<TCommand>();
-				command.handler = (p1, p2, p3, p4) => handler().Execute(p1, p2, p3, p4);
-				return command;
-			});
+			Bind(command => command.handler = (p1, p2, p3, p4) => handler().Execute(p1, p2, p3, p4));
 		}
 	}
 
@@ -219,37 +180,20 @@ namespace Zenject.Commands
 		}
 	}
 
-	public class CommandBinder<TCommand, TParam1, TParam2, TParam3, TParam4, TParam5> where TCommand : Command<TParam1, TParam2, TParam3, TParam4, TParam5>
+	public class CommandBinder<TCommand, TParam1, TParam2, TParam3, TParam4, TParam5> : CommandBinderBase<TCommand> where TCommand : Command<TParam1, TParam2, TParam3, TParam4, TParam5>
 	{
-		readonly DiContainer container;
-		readonly string identifier;
-		readonly SingletonProviderCreator singletonProviderCreator;
-
 		public CommandBinder(DiContainer container, string identifier, SingletonProviderCreator singletonProviderCreator)
+			: base(container, identifier, singletonProviderCreator)
 		{
-			this.container = container;
-			this.identifier = identifier;
-			this.singletonProviderCreator = singletonProviderCreator;
 		}
 
-		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4, TParam5>
-		{
-			Handle(() => (THandler)singletonProviderCreator.GetInstance(typeof(THandler)));
-		}
+		public void HandleWithSingle<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4, TParam5> => Handle(Single<THandler>());
 
-		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4, TParam5>
-		{
-			Handle(() => container.Instantiate<THandler>());
-		}
+		public void HandleWithTransient<THandler>() where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4, TParam5> => Handle(Transient<THandler>());
 
 		void Handle<THandler>(Func<THandler> handler) where THandler : ICommandHandler<TParam1, TParam2, TParam3, TParam4, TParam5>
 		{
-			container.Bind<TCommand>(identifier).ToLazy(() =>
-			{
-				var command = container.Instantiate<TCommand>();
-				command.handler = (p1, p2, p3, p4, p5) => handler().Execute(p1, p2, p3, p4, p5);
-				return command;
-			});
+			Bind(command => command.handler = (p1, p2, p3, p4, p5) => handler().Execute(p1, p2, p3, p4, p5));
 		}
 	}
 }
