@@ -53,8 +53,7 @@ namespace Pellabex.Quaneno
 			titleText.SetLocale("not_enough_" + data.Currency + "_title", true);
 			bodyText.SetLocale("not_enough_" + data.Currency + "_body", false, new LocaleParam(data.MissingAmount.ToString("n0")));
 
-			// The same gem price as ShopController.GetGoldPrice.
-			int gemPrice = shopItemsModel.softCurrencyMinPrice + (int)Mathf.Floor(data.MissingAmount * shopItemsModel.softCurrencyConversionRate);
+			int gemPrice = shopItemsModel.GetGoldPrice(data.MissingAmount);
 			priceText.text = LocalisationManager.GetFormattedLocale("price_label", gemPrice.ToString("n0"), 0);
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using Pellabex.Quaneno.Net;
+using UnityEngine;
 
 namespace Pellabex.Quaneno
 {
@@ -21,6 +22,15 @@ namespace Pellabex.Quaneno
 		/// is the purchase time in milliseconds since 1970, UTC).
 		/// </summary>
 		public DateTime EquipmentRewardUnlockDateTime { get; private set; }
+
+		/// <summary>
+		/// The gems that buy an amount of gold. Example: a minimum of 5 and a rate of 0.02 for 1000
+		/// gold gives 5 + floor(20) = 25 gems.
+		/// </summary>
+		public int GetGoldPrice(int amount)
+		{
+			return softCurrencyMinPrice + (int)Mathf.Floor(amount * softCurrencyConversionRate);
+		}
 
 		public bool IsEmpty
 		{

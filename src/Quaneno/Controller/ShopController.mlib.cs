@@ -1039,9 +1039,7 @@ namespace Pellabex.Quaneno.Controller
 
         private int GetGoldPrice(int amount)
         {
-            // Example: a minimum of 5 and a rate of 0.02 for 1000 gold gives 5 + floor(20) = 25
-            // gems.
-            return shopItemsModel.softCurrencyMinPrice + (int)Mathf.Floor(amount * shopItemsModel.softCurrencyConversionRate);
+            return shopItemsModel.GetGoldPrice(amount);
         }
 
         private void RewardShopItemViewOnClick(ShopItemView source)
