@@ -29,12 +29,6 @@ namespace TMPro
 		public static TMP_SpriteAsset defaultSpriteAsset => null;
 	}
 
-	public class TMP_Settings : ScriptableObject
-	{
-		public static TMP_FontAsset defaultFontAsset => null;
-		public static TMP_SpriteAsset defaultSpriteAsset => null;
-	}
-
 	public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
 	{
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }

@@ -81,24 +81,10 @@ namespace UnityEngine
 	public sealed class ExecuteInEditMode : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteAlways : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class SelectionBaseAttribute : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
 		public AddComponentMenu(string menuName, int order) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute
-	{
-		public string menuName { get; set; }
-		public string fileName { get; set; }
-		public int order { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]

@@ -88,8 +88,6 @@ namespace UnityEngine
 
 	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }

@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left, Right, Middle }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 

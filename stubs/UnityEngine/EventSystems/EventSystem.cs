@@ -48,20 +48,10 @@ namespace UnityEngine.EventSystems
 		public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
 	}
 
-	public class PhysicsRaycaster : BaseRaycaster
-	{
-		public override Camera eventCamera => GetComponent<Camera>();
-		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
-	}
-
 	public abstract class BaseInputModule : UIBehaviour
 	{
 		public virtual void Process() { }
 	}
-
-	public abstract class PointerInputModule : BaseInputModule { }
-
-	public class StandaloneInputModule : PointerInputModule { }
 
 	public enum EventTriggerType
 	{

@@ -156,11 +156,4 @@ namespace UnityEngine
 		public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep) => Simulate(t, withChildren, restart);
 		public void Emit(int count) { }
 	}
-
-	public partial class ParticleSystemRenderer : Renderer
-	{
-		public Mesh mesh { get; set; }
-		public float lengthScale { get; set; }
-		public float velocityScale { get; set; }
-	}
 }

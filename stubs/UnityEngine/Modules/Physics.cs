@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine's physics values and queries (Ray, RaycastHit, Plane, LayerMask, colliders; casts hit only what a collider's own Raycast finds).
+// Stand-in for UnityEngine's physics values (Ray, RaycastHit, Plane, LayerMask, Collider, Rigidbody; there is no geometry, so nothing is hit).
 using System;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
 	public partial struct Ray
@@ -74,30 +73,6 @@ namespace UnityEngine
 		public Vector3 ClosestPoint(Vector3 position) => transform.position;
 	}
 
-	public partial class BoxCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
-	}
-
-	public partial class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-	}
-
-	public partial class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-	}
-
-	public partial class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-	}
-
 	public partial class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
@@ -113,33 +88,5 @@ namespace UnityEngine
 		public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 		public void Sleep() { }
 		public void WakeUp() { }
-	}
-
-	public static partial class Physics
-	{
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			hitInfo = default;
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
-			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				if (c.Raycast(ray, out var h, maxDistance) && (!found || h.distance < hitInfo.distance)) { hitInfo = h; found = true; }
-			}
-			return found;
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction) => Raycast(new Ray(origin, direction), out _);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(new Ray(origin, direction), out _, maxDistance);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance);
-		public static RaycastHit[] RaycastAll(Ray ray) => Raycast(ray, out var h) ? new[] { h } : new RaycastHit[0];
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => Raycast(ray, out var h, maxDistance) ? new[] { h } : new RaycastHit[0];
-		public static Collider[] OverlapSphere(Vector3 position, float radius) => new Collider[0];
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 	}
 }

@@ -118,20 +118,6 @@ namespace UnityEngine.Networking
 		public UnityWebRequest webRequest { get; internal set; }
 	}
 
-	public static class UnityWebRequestTexture
-	{
-		public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
-		public static UnityWebRequest GetTexture(string uri, bool nonReadable) => GetTexture(uri);
-	}
-
-	public static class UnityWebRequestAssetBundle
-	{
-		public static UnityWebRequest GetAssetBundle(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, 0), null);
-		public static UnityWebRequest GetAssetBundle(string uri, uint crc) => GetAssetBundle(uri);
-		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) => GetAssetBundle(uri);
-		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc) => GetAssetBundle(uri);
-	}
-
 	public abstract partial class DownloadHandler : IDisposable
 	{
 		protected byte[] received;

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, Social = 9, Search = 10 }
-	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
 	public partial struct Resolution
 	{
@@ -34,12 +33,6 @@ namespace UnityEngine
 		public static Resolution[] resolutions => new[] { currentResolution };
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
 		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static partial class SystemInfo

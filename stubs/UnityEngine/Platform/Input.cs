@@ -20,12 +20,6 @@ namespace UnityEngine
 		public float pressure { get; set; }
 	}
 
-	public partial struct AccelerationEvent
-	{
-		public Vector3 acceleration { get; set; }
-		public float deltaTime { get; set; }
-	}
-
 	public static partial class Input
 	{
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();

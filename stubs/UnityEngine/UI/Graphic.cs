@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	public interface IMaterialModifier { Material GetModifiedMaterial(Material baseMaterial); }
-	public interface IMeshModifier { void ModifyMesh(VertexHelper verts); }
 	public interface IClippable { void RecalculateClipping(); }
 	public interface IMaskable { void RecalculateMasking(); }
 	public interface ICanvasElement { void Rebuild(CanvasUpdate executing); Transform transform { get; } }
@@ -112,11 +111,6 @@ namespace UnityEngine.UI
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
 		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public enum OriginHorizontal { Left, Right }
-		public enum OriginVertical { Bottom, Top }
-		public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-		public enum Origin180 { Bottom, Left, Top, Right }
-		public enum Origin360 { Bottom, Right, Top, Left }
 
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's layout family (layout groups place children along an axis as Unity's do; fitters, elements, LayoutUtility, LayoutRebuilder).
+// Stand-in for UnityEngine.UI's layout family (layout groups place children along an axis as Unity's do; elements, LayoutUtility, LayoutRebuilder).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 	}
 	public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
 	public interface ILayoutGroup : ILayoutController { }
-	public interface ILayoutSelfController : ILayoutController { }
 	public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
 	public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
@@ -265,53 +264,11 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-		public override void CalculateLayoutInputHorizontal() { base.CalculateLayoutInputHorizontal(); CalcAlongAxis(0, false); }
-		public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, false);
-		public override void SetLayoutHorizontal() => SetChildrenAlongAxis(0, false);
-		public override void SetLayoutVertical() => SetChildrenAlongAxis(1, false);
-	}
-
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
 		public override void CalculateLayoutInputHorizontal() { base.CalculateLayoutInputHorizontal(); CalcAlongAxis(0, true); }
 		public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, true);
 		public override void SetLayoutHorizontal() => SetChildrenAlongAxis(0, true);
 		public override void SetLayoutVertical() => SetChildrenAlongAxis(1, true);
-	}
-
-	public class GridLayoutGroup : LayoutGroup
-	{
-		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-		public enum Axis { Horizontal, Vertical }
-		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-		public Corner startCorner { get; set; }
-		public Axis startAxis { get; set; }
-		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
-		public Vector2 spacing { get; set; }
-		public Constraint constraint { get; set; }
-		public int constraintCount { get; set; } = 2;
-		public override void CalculateLayoutInputVertical() { }
-		public override void SetLayoutHorizontal() { }
-		public override void SetLayoutVertical() { }
-	}
-
-	public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
-	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit { get; set; }
-		public FitMode verticalFit { get; set; }
-		public virtual void SetLayoutHorizontal() { }
-		public virtual void SetLayoutVertical() { }
-	}
-
-	public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
-	{
-		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-		public AspectMode aspectMode { get; set; }
-		public float aspectRatio { get; set; } = 1f;
-		public virtual void SetLayoutHorizontal() { }
-		public virtual void SetLayoutVertical() { }
 	}
 }

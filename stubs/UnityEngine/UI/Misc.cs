@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's ScrollRect, masks, mesh effects, GraphicRaycaster and CanvasScaler (plain: values and events kept).
+// Stand-in for UnityEngine.UI's ScrollRect, Mask, GraphicRaycaster and CanvasScaler (plain: values and events kept).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -71,37 +71,6 @@ namespace UnityEngine.UI
 		public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
 	}
 
-	public class RectMask2D : UIBehaviour
-	{
-		public Rect canvasRect => (transform as RectTransform).rect;
-		public RectTransform rectTransform => transform as RectTransform;
-		public void PerformClipping() { }
-		public void AddClippable(IClippable clippable) { }
-		public void RemoveClippable(IClippable clippable) { }
-	}
-
-	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
-	{
-		protected Graphic graphic => GetComponent<Graphic>();
-		public abstract void ModifyMesh(VertexHelper vh);
-		public virtual void ModifyMesh(Mesh mesh) { }
-	}
-
-	public class Shadow : BaseMeshEffect
-	{
-		public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-		public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-		public bool useGraphicAlpha { get; set; } = true;
-		public override void ModifyMesh(VertexHelper vh) { }
-	}
-
-	public class Outline : Shadow { }
-
-	public class PositionAsUV1 : BaseMeshEffect
-	{
-		public override void ModifyMesh(VertexHelper vh) { }
-	}
-
 	public class GraphicRaycaster : BaseRaycaster
 	{
 		public enum BlockingObjects { None, TwoD, ThreeD, All }
@@ -115,7 +84,6 @@ namespace UnityEngine.UI
 	{
 		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
 		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-		public enum Unit { Centimeters, Millimeters, Inches, Points, Picas }
 		public ScaleMode uiScaleMode { get; set; }
 		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 		public ScreenMatchMode screenMatchMode { get; set; }
