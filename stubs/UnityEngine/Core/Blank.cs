@@ -41,6 +41,15 @@ namespace UnityEngine
 			}
 		}
 
+		internal static GameObject Child(GameObject owner, string name)
+		{
+			var child = new GameObject(name, owner.isAsset) { isBlank = true };
+			child.transform.m_Parent = owner.transform;
+			owner.transform.m_Children.Add(child.transform);
+			if (!child.isAsset) child.activeCached = child.activeInHierarchy;
+			return child;
+		}
+
 		internal static object Make(Type type, string name, GameObject owner, int depth)
 		{
 			if (type == typeof(string)) return "";
@@ -52,10 +61,7 @@ namespace UnityEngine
 				if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type))
 				{
 					if (owner == null || depth >= MaxDepth) return null;
-					var child = new GameObject(name, owner.isAsset) { isBlank = true };
-					child.transform.m_Parent = owner.transform;
-					owner.transform.m_Children.Add(child.transform);
-					if (!child.isAsset) child.activeCached = child.activeInHierarchy;
+					var child = Child(owner, name);
 					if (type == typeof(GameObject)) return child;
 					if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
 					return AddMissing(child, type);
