@@ -61,6 +61,8 @@ namespace Pellabex.GameServer
 			user["_platformUserId"] = (string)request["platformUserId"];
 			user["_messages"] = new JArray();
 			if (!user["fighter"]["classIds"].Any()) StartingFighter((JObject)user["fighter"]);
+			// The free crate chain starts with the account.
+			GrantReward(user, (string)Rows("SMReward").First(x => (string)x["type"] == "free")["id"]);
 			Users[id] = user;
 			return user;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Pellabex.Quaneno;
 using UnityEngine;
 using Xunit;
@@ -15,13 +16,9 @@ namespace Quaneno.Tests
 	{
 		static bool loaded;
 
-		public static string Root {
-			get {
-				var dir = new DirectoryInfo(AppContext.BaseDirectory);
-				while (!Directory.Exists(Path.Combine(dir.FullName, "data"))) dir = dir.Parent;
-				return dir.FullName;
-			}
-		}
+		public static string Root { get; } = RepoRoot();
+
+		static string RepoRoot([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 
 		public static void Load()
 		{

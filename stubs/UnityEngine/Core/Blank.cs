@@ -2,12 +2,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
 	internal static class Blank
 	{
-		const int MaxDepth = 3;
+		const int MaxDepth = 5;
 
 		internal static GameObject Prefab(string name)
 		{
@@ -20,15 +21,26 @@ namespace UnityEngine
 			if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
 			var c = (Component)SerialFields.New(type);
 			Fill(c, go, Depth(go));
+			JsonPrefab.Authored(c, go);
 			Engine.Attach(go, c);
 			return c;
 		}
 
+		// Placeholder levels above this object within one prefab (an instantiated copy starts again at 0).
 		static int Depth(GameObject go)
 		{
 			int d = 0;
-			for (var t = go.transform.m_Parent; t != null && t.gameObject.isBlank; t = t.m_Parent) d++;
+			for (var g = go; g.isFilled && g.transform.m_Parent != null; g = g.transform.m_Parent.gameObject) d++;
 			return d;
+		}
+
+		// An instantiated copy of a blank gets the placeholders its levels below the prefab's depth lacked.
+		internal static void Refill(GameObject go)
+		{
+			foreach (var c in go.components.ToArray())
+				if (!(c is Transform)) Fill(c, go, Depth(go));
+			foreach (var child in go.transform.m_Children.ToArray())
+				if (child.gameObject.isBlank) Refill(child.gameObject);
 		}
 
 		internal static void Fill(object target, GameObject owner, int depth)
@@ -43,7 +55,7 @@ namespace UnityEngine
 
 		internal static GameObject Child(GameObject owner, string name)
 		{
-			var child = new GameObject(name, owner.isAsset) { isBlank = true };
+			var child = new GameObject(name, owner.isAsset) { isBlank = true, isFilled = true };
 			child.transform.m_Parent = owner.transform;
 			owner.transform.m_Children.Add(child.transform);
 			if (!child.isAsset) child.activeCached = child.activeInHierarchy;

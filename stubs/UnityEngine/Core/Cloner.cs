@@ -25,9 +25,11 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			var root = CloneTree(srcGo, map);
 			root.name = srcGo.name + "(Clone)";
+			root.isFilled = false;
 			foreach (var pair in new List<KeyValuePair<Object, Object>>(map))
 				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, 0);
 
+			if (root.isBlank) Blank.Refill(root);
 			var t = root.transform;
 			if (parent != null)
 			{
@@ -56,6 +58,7 @@ namespace UnityEngine
 			dst.tag = src.tag;
 			dst.layer = src.layer;
 			dst.isBlank = src.isBlank;
+			dst.isFilled = src.isFilled;
 			map[src] = dst;
 			map[src.transform] = dst.transform;
 			foreach (var c in src.components)

@@ -12,6 +12,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool activeCached;
 		[NonSerialized] internal bool isAsset;
 		[NonSerialized] internal bool isBlank;
+		[NonSerialized] internal bool isFilled; // a placeholder child made for a serialized reference
 		[NonSerialized] internal bool dontDestroyOnLoad;
 		[NonSerialized] Transform m_Transform;
 		string m_Tag = "Untagged";

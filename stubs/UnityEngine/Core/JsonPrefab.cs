@@ -1,8 +1,11 @@
-// Part of the UnityEngine stand-in: a prefab or scene object that a job needs, in its plainest working form, as a JSON file
-// under Resources: {"components": {"Full.Type.Name": {serialized fields}}, "children": {"name": {the same}}}. It starts
-// blank, so what it doesn't name is a placeholder as in any blank prefab; a child that a component's reference already
-// placed is taken by its name.
+// Part of the UnityEngine stand-in: what the project's prefabs and scene authored for a component that a job needs, in its
+// plainest working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored
+// fields and children from Resources/Blank/<T's full name>.json:
+//   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
+// A child that a component's reference already placed is taken by its name; children come in the file's order; what the
+// file doesn't name stays blank.
 using System;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -10,25 +13,31 @@ namespace UnityEngine
 {
 	internal static class JsonPrefab
 	{
-		internal static GameObject Load(string name, string json)
+		internal static void Authored(Component component, GameObject go)
 		{
-			var prefab = Blank.Prefab(name);
-			Build(prefab, JObject.Parse(json));
-			return prefab;
+			var file = Resources.FindFile("Blank/" + component.GetType().FullName);
+			if (file == null) return;
+			var spec = JObject.Parse(File.ReadAllText(file));
+			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
+			Children(go, spec);
 		}
 
-		static void Build(GameObject go, JObject spec)
+		static void Children(GameObject go, JObject spec)
 		{
-			if (spec["components"] is JObject components)
-				foreach (var component in components.Properties())
-					JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.GetComponent(FindType(component.Name)));
-			if (spec["children"] is JObject children)
-				foreach (var child in children.Properties())
-					Build((go.transform.Find(child.Name) ?? Blank.Child(go, child.Name).transform).gameObject, (JObject)child.Value);
+			if (!(spec["children"] is JObject children)) return;
+			foreach (var entry in children.Properties())
+			{
+				var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
+				child.transform.SetAsLastSibling();
+				if (entry.Value["components"] is JObject components)
+					foreach (var component in components.Properties())
+						JsonUtility.FromJsonOverwrite(component.Value.ToString(), child.GetComponent(FindType(component.Name)));
+				Children(child, (JObject)entry.Value);
+			}
 		}
 
 		static Type FindType(string name)
 			=> AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
-				?? throw new ArgumentException("No type " + name + " for a JSON prefab");
+				?? throw new ArgumentException("No type " + name + " in an authored prefab");
 	}
 }

@@ -16,13 +16,20 @@ namespace UnityEngine
 
 		public static void RunFrames(int count)
 		{
-			for (int i = 0; i < count; i++) Engine.Frame();
+			for (int i = 0; i < count; i++) Frame();
+		}
+
+		// A frame takes at least a millisecond of real time, so replies from sockets arrive between frames.
+		static void Frame()
+		{
+			Engine.Frame();
+			System.Threading.Thread.Sleep(1);
 		}
 
 		public static void RunSeconds(float seconds)
 		{
 			float end = Time.unscaledTime + seconds - FrameTime * 0.5f;
-			while (Time.unscaledTime < end) Engine.Frame();
+			while (Time.unscaledTime < end) Frame();
 		}
 
 		// Runs frames until the condition holds (checked before each frame) or the time is up; says whether it held.
@@ -32,7 +39,7 @@ namespace UnityEngine
 			while (!condition())
 			{
 				if (Time.unscaledTime >= end) return false;
-				Engine.Frame();
+				Frame();
 			}
 			return true;
 		}

@@ -34,7 +34,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static string FindFile(string path)
+		internal static string FindFile(string path)
 		{
 			if (string.IsNullOrEmpty(Root)) return null;
 			var full = Path.Combine(Root, path.Replace('\\', '/'));
@@ -64,11 +64,6 @@ namespace UnityEngine
 			var bytes = File.ReadAllBytes(file);
 			if (type == typeof(TextAsset) || type == typeof(Object))
 				return new TextAsset(name, bytes);
-			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-			{
-				var prefab = JsonPrefab.Load(name, System.Text.Encoding.UTF8.GetString(bytes));
-				return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
-			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				var so = ScriptableObject.CreateInstance(type);
