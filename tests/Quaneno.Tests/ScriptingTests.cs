@@ -50,10 +50,12 @@ namespace Quaneno.Tests
 		[Fact]
 		public void BootInitialisesDlsAndAScriptRunsTutorialMessagesAndTheLoginPanel()
 		{
-			// Behind the genuineness check: the boot goes on from the static model to the DLS step and stops at the network.
+			// Behind the genuineness check (audio started, then the code's Retry): the boot passes the DLS step and stops at the network.
 			Environment.SetEnvironmentVariable("QUANENO_WEB_ROOT", Path.Combine(Repo, "data"));
 			new GameObject("App").AddComponent<App>();
 			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_genuinity"), 5f));
+			Pellabex.Audio.AudioManager.Init();
+			UnityEngine.Object.Destroy(Player.Find<ErrorPopupView>().gameObject);
 			BootstrapManager.Retry(BootstrapError.StaticModel);
 			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_network"), 10f));
 			Assert.Same(Global.User, DLSManager.Model);
