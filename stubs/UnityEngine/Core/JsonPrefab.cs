@@ -3,7 +3,8 @@
 // fields and children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
 // A child that a component's reference already placed is taken by its name; children come in the file's order; what the
-// file doesn't name stays blank.
+// file doesn't name stays blank. An array of references is authored as the names of children of the component's object;
+// a renderer's materials as the names of their shaders ("materials": ["shader name"]).
 using System;
 using System.IO;
 using System.Linq;
@@ -20,6 +21,18 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Children(go, spec);
+			foreach (var f in SerialFields.Fields(component.GetType()))
+				if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && spec["fields"]?[f.Name] is JArray names)
+				{
+					var type = f.FieldType.GetElementType();
+					var refs = Array.CreateInstance(type, names.Count);
+					for (int i = 0; i < names.Count; i++)
+					{
+						var child = (go.transform.Find((string)names[i]) ?? Blank.Child(go, (string)names[i]).transform).gameObject;
+						refs.SetValue(type == typeof(GameObject) ? child : (object)child.GetComponent(type), i);
+					}
+					f.SetValue(component, refs);
+				}
 		}
 
 		static void Children(GameObject go, JObject spec)
@@ -31,7 +44,12 @@ namespace UnityEngine
 				child.transform.SetAsLastSibling();
 				if (entry.Value["components"] is JObject components)
 					foreach (var component in components.Properties())
-						JsonUtility.FromJsonOverwrite(component.Value.ToString(), child.GetComponent(FindType(component.Name)));
+					{
+						var c = child.GetComponent(FindType(component.Name));
+						JsonUtility.FromJsonOverwrite(component.Value.ToString(), c);
+						if (c is Renderer r && component.Value["materials"] is JArray shaders)
+							r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
+					}
 				Children(child, (JObject)entry.Value);
 			}
 		}

@@ -91,7 +91,8 @@ namespace UnityEngine
 				so.name = name;
 				return so;
 			}
-			var o = (Object)SerialFields.New(type);
+			// Blank art: a sprite is cut from a blank texture.
+			var o = type == typeof(Sprite) ? Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) : (Object)SerialFields.New(type);
 			o.name = name;
 			return o;
 		}
