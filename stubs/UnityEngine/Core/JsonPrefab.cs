@@ -3,9 +3,10 @@
 // fields and children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
 // A child that a component's reference already placed is taken by its name; children come in the file's order; what the
-// file doesn't name stays blank. An array of references is authored as the names of children of the component's object;
+// file doesn't name stays blank. An array or list of references is authored as the names of children of the component's object;
 // a renderer's materials as the names of their shaders ("materials": ["shader name"]).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -22,17 +23,20 @@ namespace UnityEngine
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Children(go, spec);
 			foreach (var f in SerialFields.Fields(component.GetType()))
-				if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && spec["fields"]?[f.Name] is JArray names)
+			{
+				bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+				var type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
+				if (type != null && typeof(Object).IsAssignableFrom(type) && spec["fields"]?[f.Name] is JArray names)
 				{
-					var type = f.FieldType.GetElementType();
 					var refs = Array.CreateInstance(type, names.Count);
 					for (int i = 0; i < names.Count; i++)
 					{
 						var child = (go.transform.Find((string)names[i]) ?? Blank.Child(go, (string)names[i]).transform).gameObject;
 						refs.SetValue(type == typeof(GameObject) ? child : (object)child.GetComponent(type), i);
 					}
-					f.SetValue(component, refs);
+					f.SetValue(component, list ? Activator.CreateInstance(f.FieldType, new object[] { refs }) : refs);
 				}
+			}
 		}
 
 		static void Children(GameObject go, JObject spec)
