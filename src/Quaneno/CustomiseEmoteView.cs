@@ -196,7 +196,7 @@ namespace Pellabex.Quaneno
                 {
                     CustomiseEmoteItem item = availableItems[i];
 
-                    if (item.CustomiseEmoteData != null && item.CustomiseEmoteData.Id == itemToReplace.Id)
+                    if (item.CustomiseEmoteData != null && itemToReplace != null && item.CustomiseEmoteData.Id == itemToReplace.Id)
                     {
                         replaceItem = item;
                         break;

@@ -358,7 +358,7 @@ namespace Pellabex.Quaneno
                     // Kept for the popup's accept callback. Cancelling leaves it set, and the next
                     // prestige prompt overwrites it.
                     equipmentToPrestige = equipmentItemView;
-                    ErrorPopupView.Data errorPopupData = new ErrorPopupView.Data(LocalisationManager.GetFormattedLocale("prestige_popup_title", equipmentItemView.FighterEquipmentItem.EquipmentName),
+                    ErrorPopupView.Data errorPopupData = new ErrorPopupView.Data(LocalisationManager.GetFormattedLocale("prestige_popup_title", LocalisationManager.GetLocale(equipmentItemView.FighterEquipmentItem.EquipmentName)),
                         "prestige_popup_content", "option_accept", PrestigeEquipment, "option_cancel", null, true);
                     popupFactory.CreatePopup<ErrorPopupView.Data>(errorPopupData);
                 }

@@ -115,7 +115,7 @@ namespace Pellabex.Quaneno
 		{
 			emotes[itemToSwapId] = itemToReplaceSlotIndex;
 
-			if (emotes.ContainsKey(itemToReplaceId))
+			if (itemToReplaceId != null && emotes.ContainsKey(itemToReplaceId))
 			{
 				emotes[itemToReplaceId] = -1;
 			}

@@ -4,7 +4,8 @@
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
 // A child that a component's reference already placed is taken by its name; children come in the file's order; what the
 // file doesn't name stays blank. An array or list of references is authored as the names of children of the component's object;
-// a renderer's materials as the names of their shaders ("materials": ["shader name"]).
+// a renderer's materials as the names of their shaders ("materials": ["shader name"]); "enabled": false leaves a
+// behaviour disabled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,7 @@ namespace UnityEngine
 					{
 						var c = child.GetComponent(FindType(component.Name));
 						JsonUtility.FromJsonOverwrite(component.Value.ToString(), c);
+						if (c is Behaviour b && component.Value["enabled"] != null) b.enabled = (bool)component.Value["enabled"];
 						if (c is Renderer r && component.Value["materials"] is JArray shaders)
 							r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
 					}
