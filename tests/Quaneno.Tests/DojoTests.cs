@@ -1,0 +1,264 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pellabex.Audio;
+using Pellabex.DLS;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Net;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Quaneno.Tests
+{
+	// Dojo, decks, tactics (J9), customise and fighter unlock (J10), settings and language (J11), from the open menu.
+	// Blank buttons without their wiring are pressed by calling the handler the prefab's button calls.
+	[Collection("Game")]
+	public class DojoTests
+	{
+		static JObject Fighter(Session s) => (JObject)s.Server.Users[Global.User.Id]["fighter"];
+
+		static JObject Item(Session s, string list, string id) => (JObject)Fighter(s)[list].FirstOrDefault(t => (string)t["id"] == id);
+
+		static T Resolve<T>() => Player.Find<SceneCompositionRoot>().Container.Resolve<T>();
+
+		// The user gets a tactic's cards on the server and in the client, as a purchase gives them.
+		static void GiveTactic(Session s, string id, int level, int xp)
+		{
+			JObject tactic = Item(s, "tactics", id);
+			if (tactic == null) ((JArray)Fighter(s)["tactics"]).Add(tactic = new JObject { ["id"] = id, ["indexes"] = new JArray(-1, -1, -1) });
+			tactic["level"] = level;
+			tactic["xp"] = xp;
+			var client = new FighterTactic();
+			client.Init(JsonUtility.FromJson<FighterTacticData>(tactic.ToString()));
+			Global.User.Fighter.tactics.RemoveAll(t => t.Id == id);
+			Global.User.Fighter.tactics.Add(client);
+			Resolve<ClassTacticsWorkingModel>().SyncDataToUser(true);
+		}
+
+		static void SetGold(Session s, int gold)
+		{
+			s.Server.Users[Global.User.Id]["softCurrency"] = gold;
+			Global.User.SetSoftCurrency(gold);
+		}
+
+		static GameObject Text(string text, string under = "")
+			=> Player.TextsByObject().Where(t => t.text == text && Path(t.gameObject.transform).Contains(under)).Select(t => t.gameObject).FirstOrDefault();
+
+		static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+		static Session ToDojo()
+		{
+			var s = new Session();
+			s.StartToMenu();
+			return s;
+		}
+
+		static void OpenDojo()
+		{
+			Player.Find<MenuButtonsView>().OnDojoClick(null);
+			Player.RunSeconds(0.5f);
+		}
+
+		static void Leave()
+		{
+			Player.Find<MenuButtonsView>().OnFightMenuClick(null);
+			Player.RunSeconds(0.5f);
+		}
+
+		[Fact]
+		public void DojoSwapIsSavedOnLeavingInfoShowsStatsAndUpgradeRaisesTheLevel()
+		{
+			using var s = ToDojo();
+			GiveTactic(s, "mortar_bot", 1, 0);
+			GiveTactic(s, "punch", 1, 10);
+			OpenDojo();
+			Assert.Subset(Player.Texts().ToHashSet(), new[] { "Sackman", "Fisherman", "Rogue", "Punch", "Low Kick", "Mortar Bot" }.ToHashSet());
+
+			// Use the found card and swap it for Low Kick.
+			Assert.True(Player.Tap("tactic_mortar_bot"));
+			Player.Find<TacticCardToolboxView>().OnUseButtonClick();
+			Assert.True(Player.Tap("tactic_low_kick"));
+			Assert.NotNull(Text("Mortar Bot", "TacticSlot1"));
+
+			// Info shows the static model's parameters.
+			Assert.True(Player.Tap("tactic_punch"));
+			Player.Find<TacticCardToolboxView>().OnInfoButtonClick();
+			Player.RunSeconds(0.5f);
+			int energy = TacticManager.GetTacticParameters("punch", 1).EnergyCost;
+			Assert.NotNull(Text(energy + LocalisationManager.GetLocale("short_seconds"), "TacticInfoView"));
+			Player.Find<TacticInfoView>().OnCloseClick();
+
+			// Ten cards fill level 1: the upgrade goes to the server and the view counts to level 2.
+			Assert.True(Player.Tap("tactic_punch"));
+			Player.Find<TacticCardToolboxView>().OnUpgradeButtonClick();
+			Assert.True(Player.RunUntil(() => Text("2", "MoveUpgradeView") != null, 10f));
+			Assert.Equal(2, (int)Item(s, "tactics", "punch")["level"]);
+
+			Leave();
+			Assert.Equal(1, (int)Item(s, "tactics", "mortar_bot")["indexes"][0]);
+			Assert.Equal(-1, (int)Item(s, "tactics", "low_kick")["indexes"][0]);
+		}
+
+		[Fact]
+		public void LockedClassOnlyShowsWhereToUnlockIt()
+		{
+			using var s = ToDojo();
+			OpenDojo();
+			Assert.DoesNotContain("Gladiator", Player.Texts());
+			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
+			Player.RunSeconds(0.5f);
+			Assert.Contains("fighter_locked_popup_title", Player.Texts());
+			Player.Find<ErrorPopupView>().OnCancelClick();
+			Leave();
+			Assert.Equal(0, (int)Fighter(s)["classIndex"]);
+			Assert.Equal("sackman", Global.User.Fighter.ClassId);
+		}
+
+		[Fact]
+		public void UpgradeNeedsTheCardsAndTheGold()
+		{
+			using var s = ToDojo();
+			GiveTactic(s, "punch", 2, 29);
+			OpenDojo();
+			Assert.True(Player.Tap("tactic_punch"));
+			Assert.Null(Player.Find("upgradeButton"));
+
+			// Cards enough, gold short of the 20 the next level costs: the out-of-gold popup, nothing sent.
+			GiveTactic(s, "punch", 2, 30);
+			SetGold(s, 19);
+			Player.Find<MenuButtonsView>().OnFightMenuClick(null);
+			OpenDojo();
+			Assert.True(Player.Tap("tactic_punch"));
+			Assert.NotNull(Player.Find("upgradeButton"));
+			Player.Find<TacticCardToolboxView>().OnUpgradeButtonClick();
+			Player.RunSeconds(1f);
+			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
+			Assert.Null(Player.Find<MoveUpgradeView>());
+			Assert.Equal(2, (int)Item(s, "tactics", "punch")["level"]);
+		}
+
+		[Fact]
+		public void CustomiseChangesDyeEmoteAndEquipmentAndSavesThemOnLeaving()
+		{
+			using var s = ToDojo();
+			((JArray)Fighter(s)["emotes"]).Add(new JObject { ["id"] = "emote_hello", ["index"] = -1 });
+			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModelObject<SMEmote>("emote_hello"), -1));
+			Resolve<CustomiseWorkingModel>().SyncEmotes(true);
+			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Player.RunSeconds(0.5f);
+
+			Assert.True(Player.Tap("DyeTab"));
+			Assert.True(Player.Tap("dyeButtonA"));
+			Assert.True(Player.Tap(Text("Blue", "dyesPanel")));
+			Assert.NotNull(Text("Blue", "dyeButtonA"));
+
+			// The first emote goes into an empty slot of the fight set.
+			Assert.True(Player.Tap("EmoteTab"));
+			Assert.True(Player.Tap(Text("Hello", "availableEmotesContainer")));
+			Assert.True(Player.Tap("EmoteSlot1"));
+			Assert.NotNull(Text("Hello", "EmoteSlot1"));
+
+			Assert.True(Player.Tap("EquipTab"));
+			Assert.True(Player.Tap(Text("Helmet", "equipmentItemContainer")));
+
+			Leave();
+			Assert.Equal("dye_blue", (string)Fighter(s)["dye0Id"]);
+			Assert.Equal(1, (int)Item(s, "emotes", "emote_hello")["index"]);
+			Assert.Equal(0, (int)Item(s, "equipments", "equipment_helmet")["indexes"][0]);
+			Assert.Equal(-1, (int)Item(s, "equipments", "equipment_cap")["indexes"][0]);
+		}
+
+		[Fact]
+		public void EquipmentUpgradeAndPrestigeGoToTheServer()
+		{
+			using var s = ToDojo();
+			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
+			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
+			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Player.RunSeconds(0.5f);
+			CustomiseEquipmentItem Helmet() => Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>();
+
+			Helmet().OnUpgradeClick();
+			Assert.True(Player.RunUntil(() => Text("2", "EquipmentUpgradeView") != null, 10f));
+			Assert.Equal(2, (int)Item(s, "equipments", "equipment_helmet")["level"]);
+
+			// Level 3 is the first prestige level: it asks first.
+			Helmet().OnUpgradeClick();
+			Player.RunSeconds(0.5f);
+			Assert.Contains(LocalisationManager.GetFormattedLocale("prestige_popup_title", "Helmet"), Player.Texts());
+			Player.Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Player.RunUntil(() => (int)Item(s, "equipments", "equipment_helmet")["level"] == 3, 10f));
+			Assert.Equal(1000 - 50, (int)s.Server.Users[Global.User.Id]["softCurrency"]);
+		}
+
+		[Fact]
+		public void EquipmentUpgradeWithTooLittleGoldIsRefused()
+		{
+			using var s = ToDojo();
+			Item(s, "equipments", "equipment_helmet")["xp"] = 5;
+			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(5);
+			SetGold(s, 0);
+			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Player.RunSeconds(0.5f);
+			Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>().OnUpgradeClick();
+			Player.RunSeconds(1f);
+			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
+			Assert.Null(Player.Find<EquipmentUpgradeView>());
+			Assert.Equal(1, (int)Item(s, "equipments", "equipment_helmet")["level"]);
+		}
+
+		[Fact]
+		public void UnlockedFighterIsRevealedWithItsTactics()
+		{
+			using var s = ToDojo();
+			// The gladiator joins the user's classes, as completing its map node does.
+			JObject f = Fighter(s);
+			((JArray)f["classIds"]).Add("gladiator");
+			((JArray)f["dye0Ids"]).Add("dye_red");
+			((JArray)f["dye1Ids"]).Add("dye_blue");
+			foreach (var item in f["tactics"].Concat(f["equipments"])) ((JArray)item["indexes"]).Add(-1);
+			Global.User.Fighter.Init(JsonUtility.FromJson<FighterData>(f.ToString()), Global.User.Name);
+
+			DLSManager.CallAction("MenuButtons.ShowFighterUnlockView", new object[] { "gladiator" }, null);
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Gladiator"), 10f));
+			Assert.Contains("Mortar Bot", Player.Texts());
+		}
+
+		[Fact]
+		public void SettingsKeepVolumesOpenLinksAndSwitchingLanguageRelabelsTexts()
+		{
+			using var s = ToDojo();
+			Player.Find<UserBarView>().OnSettingsClick();
+			Player.RunSeconds(0.5f);
+			var settings = Player.Find<SettingsView>();
+			Player.Find("musicSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.25f;
+			Player.Find("sfxSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
+			AudioManager.Init();
+			Assert.Equal(0.25f, AudioManager.GetAudioChannelVolume(AudioChannelType.Background1));
+			Assert.Equal(0.5f, AudioManager.GetAudioChannelVolume(AudioChannelType.Effects));
+
+			// The stand-in's OpenURL prints the address.
+			var printed = new System.IO.StringWriter();
+			var console = System.Console.Out;
+			System.Console.SetOut(printed);
+			try
+			{
+				settings.OnCommunityClick();
+				settings.OnDiscordClick();
+				settings.OnFeedbackClick();
+			}
+			finally { System.Console.SetOut(console); }
+			Assert.Contains("Application.OpenURL: " + LocalisationManager.GetLocale("community_url"), printed.ToString());
+			Assert.Contains("Application.OpenURL: " + LocalisationManager.GetLocale("discord_url"), printed.ToString());
+			Assert.Contains("Application.OpenURL: mailto:" + LocalisationManager.GetLocale("feedback_email_address"), printed.ToString());
+
+			settings.OnSwitchLanguageClick();
+			Player.RunSeconds(0.5f);
+			Player.Find<SwitchLanguageView>().OnLanguageClick("es");
+			Player.RunSeconds(0.5f);
+			Assert.Contains("LUCHAR", Player.Texts());
+			Assert.DoesNotContain("FIGHT", Player.Texts());
+			Assert.Equal(1, PlayerPrefManager.Language);
+		}
+	}
+}
