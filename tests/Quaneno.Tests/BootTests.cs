@@ -90,5 +90,96 @@ namespace Quaneno.Tests
 			}
 			finally { again.Stop(); }
 		}
+		[Fact]
+		public void NewDeviceCreatesAnAccountAndASecondStartLogsInAsTheSameUser()
+		{
+			using var first = NewSession();
+			Assert.Equal(ClientCommand.GameFirstInit, Login(first).First());
+			int id = Global.User.Id;
+			string data = Application.persistentDataPath;
+
+			// The second start, on the same device, meets a server that doesn't know the user: the login error's Retry
+			// logs in once the server has it.
+			using var second = NewSession();
+			Player.SetPersistentDataPath(data);
+			var sent = Boot(second.Server.Port);
+			Assert.True(Wait(() => Player.Texts().Contains("login_error_content"), 20f));
+			foreach (var user in first.Server.Users) second.Server.Users[user.Key] = user.Value;
+			// Only App wires the blank popup's buttons (for its own popups): the retry is what the accept button calls.
+			Player.Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Wait(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
+			Assert.Equal(new[] { ClientCommand.GameInit, ClientCommand.GameInit }, sent.Take(2));
+			Assert.Equal(id, Global.User.Id);
+			Assert.DoesNotContain(ClientCommand.GameFirstInit, sent);
+		}
+
+		[Fact]
+		public void PushesReachTheirHandlersAndADroppedConnectionLogsInAgain()
+		{
+			using var s = NewSession();
+			Login(s);
+			int port = s.Server.Port, ping = -1, logins = 0;
+			bool called = false, refreshed = false, dropped = false;
+			DLSManager.RegisterAction("Boot.Called", () => called = true);
+			StaticModelManager.OnRefresh += () => refreshed = true;
+			NetworkManager.OnGameClientPing += mean => ping = mean;
+			NetworkManager.OnGameClientDisconnect += () => dropped = true;
+			NetworkManager.OnGameClientMessage += (command, data) => logins += command == ServerCommand.GameInit ? 1 : 0;
+
+			string script = "{\"actions\":[{\"event\":\"BOOT\",\"calls\":[{\"action\":\"Boot.Called\",\"args\":[]}]}]}";
+			s.Server.Command("push DLS " + new Newtonsoft.Json.Linq.JObject { ["data"] = script }.ToString(Newtonsoft.Json.Formatting.None));
+			s.Server.Command("push RefreshStaticModel {\"version\":1}");
+			s.Server.Command("push ClearUser {\"code\":\"other\"}");
+			Assert.True(Wait(() => refreshed, 10f));
+			DLSManager.DispatchEvent("BOOT", null);
+			Assert.True(called);
+			Assert.True(PlayerPrefManager.HasUser);
+
+			// Pongs give a mean ping once the history is full.
+			Assert.True(Wait(() => ping >= 0, 60f));
+
+			logins = 0;
+			s.Server.Stop();
+			Assert.True(Wait(() => dropped, 10f));
+			var again = Restart(s, port);
+			try
+			{
+				Assert.True(Wait(() => logins == 1, 20f), string.Join("\n", Player.Errors));
+				again.Command("push ClearUser {\"code\":\"a83fc890-c818-11e6-9d9d-cec0c932ce01\"}");
+				Assert.True(Wait(() => !PlayerPrefManager.HasUser, 10f));
+			}
+			finally { again.Stop(); }
+		}
+
+		[Fact]
+		public void NetworkCommandsRunOneAtATimeAndFailOnTimeout()
+		{
+			using var s = NewSession();
+			var sent = Login(s);
+			DiContainer container = Player.Find<SceneCompositionRoot>().Container;
+			Wait(() => !container.Resolve<NetworkCommandQueue>().HasQueuedCommands, 10f);
+			sent.Clear();
+			var done = new List<string>();
+			container.Resolve<GetMessagesNetworkCommand>().Execute(data => done.Add("messages"), error => done.Add("failed"));
+			container.Resolve<LoadShopItemsNetworkCommand>().Execute(data => done.Add("shop"), error => done.Add("failed"));
+			Assert.Equal(new[] { ClientCommand.GetMessages }, sent);
+			Assert.True(Wait(() => done.Count == 2, 10f));
+			Assert.Equal(new[] { "messages", "shop" }, done);
+			Assert.Equal(new[] { ClientCommand.GetMessages, ClientCommand.GetShop }, sent);
+
+			// With the connection gone the request is never answered: it fails after network_timeout.
+			bool dropped = false;
+			NetworkManager.OnGameClientDisconnect += () => dropped = true;
+			s.Server.Stop();
+			Assert.True(Wait(() => dropped, 10f));
+			ConfigManager.SetConfig("network_timeout", 1f);
+			ServerError? failed = null;
+			container.Resolve<GetMessagesNetworkCommand>().Execute(data => { }, error => failed = error);
+			Player.RunSeconds(0.9f);
+			Assert.Null(failed);
+			Player.RunSeconds(0.2f);
+			Assert.Equal(ServerError.Undefined, failed);
+			Assert.False(container.Resolve<NetworkCommandQueue>().HasQueuedCommands);
+		}
 	}
 }
