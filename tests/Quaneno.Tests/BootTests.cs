@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Reflection;
-using System.Threading;
 using Pellabex.Audio;
 using Pellabex.Commands;
 using Pellabex.DLS;
@@ -21,21 +19,8 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class BootTests
 	{
-		const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 		// The socket works in wall-clock time while frames run as fast as they can: each frame gives it a millisecond.
-		static bool Wait(Func<bool> condition, float seconds) => Player.RunUntil(() => { Thread.Sleep(1); return condition(); }, seconds);
-
-		// Statics an earlier session leaves behind that a fresh process would not have (Session resets only events).
-		static Session NewSession()
-		{
-			typeof(NetworkManager).GetProperty("Initialised").SetValue(null, false);
-			foreach (var name in new[] { "gameObjectMap", "instances", "leasedObjects" })
-				((dynamic)typeof(FightEffectPoolManager).GetField(name, Statics).GetValue(null)).Clear();
-			((dynamic)typeof(Evtavan.TaskManager).GetField("tasks", Statics).GetValue(null)).Clear();
-			return new Session();
-		}
-
 		// Session.StartToLogin up to the bootstrap's Retry behind the check, without waiting for the login.
 		static List<ClientCommand> Boot(int port)
 		{
@@ -53,7 +38,7 @@ namespace Quaneno.Tests
 		static List<ClientCommand> Login(Session s)
 		{
 			var sent = Boot(s.Server.Port);
-			Assert.True(Wait(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
+			Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
 			return sent;
 		}
 
@@ -70,20 +55,20 @@ namespace Quaneno.Tests
 		[Fact]
 		public void RefusedConnectionGivesTheNetworkErrorAndRetryRunsTheChainToLogin()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			int port = s.Server.Port;
 			s.Server.Stop();
 			InitType? init = null;
 			BootstrapManager.OnComplete += type => init = type;
 			var sent = Boot(port);
-			Assert.True(Wait(() => Player.Texts().Contains("bootstrap_error_network"), 20f));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_network"), 20f));
 			Assert.Null(init);
 
 			var again = Restart(s, port);
 			try
 			{
 				Assert.True(Player.Tap("acceptButtonLabelText"));
-				Assert.True(Wait(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
+				Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
 				Assert.Equal(InitType.Default, init);
 				Assert.Equal(ClientCommand.GameFirstInit, sent.First());
 				Assert.DoesNotContain("bootstrap_error_network", Player.Texts());
@@ -93,21 +78,21 @@ namespace Quaneno.Tests
 		[Fact]
 		public void NewDeviceCreatesAnAccountAndASecondStartLogsInAsTheSameUser()
 		{
-			using var first = NewSession();
+			using var first = new Session();
 			Assert.Equal(ClientCommand.GameFirstInit, Login(first).First());
 			int id = Global.User.Id;
 			string data = Application.persistentDataPath;
 
 			// The second start, on the same device, meets a server that doesn't know the user: the login error's Retry
 			// logs in once the server has it.
-			using var second = NewSession();
+			using var second = new Session();
 			Player.SetPersistentDataPath(data);
 			var sent = Boot(second.Server.Port);
-			Assert.True(Wait(() => Player.Texts().Contains("login_error_content"), 20f));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("login_error_content"), 20f));
 			foreach (var user in first.Server.Users) second.Server.Users[user.Key] = user.Value;
 			// Only App wires the blank popup's buttons (for its own popups): the retry is what the accept button calls.
 			Player.Find<ErrorPopupView>().OnAcceptClick();
-			Assert.True(Wait(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
+			Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
 			Assert.Equal(new[] { ClientCommand.GameInit, ClientCommand.GameInit }, sent.Take(2));
 			Assert.Equal(id, Global.User.Id);
 			Assert.DoesNotContain(ClientCommand.GameFirstInit, sent);
@@ -116,7 +101,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void PushesReachTheirHandlersAndADroppedConnectionLogsInAgain()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			Login(s);
 			int port = s.Server.Port, ping = -1, logins = 0;
 			bool called = false, refreshed = false, dropped = false;
@@ -130,23 +115,23 @@ namespace Quaneno.Tests
 			s.Server.Command("push DLS " + new Newtonsoft.Json.Linq.JObject { ["data"] = script }.ToString(Newtonsoft.Json.Formatting.None));
 			s.Server.Command("push RefreshStaticModel {\"version\":1}");
 			s.Server.Command("push ClearUser {\"code\":\"other\"}");
-			Assert.True(Wait(() => refreshed, 10f));
+			Assert.True(Player.RunUntil(() => refreshed, 10f));
 			DLSManager.DispatchEvent("BOOT", null);
 			Assert.True(called);
 			Assert.True(PlayerPrefManager.HasUser);
 
 			// Pongs give a mean ping once the history is full.
-			Assert.True(Wait(() => ping >= 0, 60f));
+			Assert.True(Player.RunUntil(() => ping >= 0, 60f));
 
 			logins = 0;
 			s.Server.Stop();
-			Assert.True(Wait(() => dropped, 10f));
+			Assert.True(Player.RunUntil(() => dropped, 10f));
 			var again = Restart(s, port);
 			try
 			{
-				Assert.True(Wait(() => logins == 1, 20f), string.Join("\n", Player.Errors));
+				Assert.True(Player.RunUntil(() => logins == 1, 20f), string.Join("\n", Player.Errors));
 				again.Command("push ClearUser {\"code\":\"a83fc890-c818-11e6-9d9d-cec0c932ce01\"}");
-				Assert.True(Wait(() => !PlayerPrefManager.HasUser, 10f));
+				Assert.True(Player.RunUntil(() => !PlayerPrefManager.HasUser, 10f));
 			}
 			finally { again.Stop(); }
 		}
@@ -154,16 +139,16 @@ namespace Quaneno.Tests
 		[Fact]
 		public void NetworkCommandsRunOneAtATimeAndFailOnTimeout()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			var sent = Login(s);
 			DiContainer container = Player.Find<SceneCompositionRoot>().Container;
-			Wait(() => !container.Resolve<NetworkCommandQueue>().HasQueuedCommands, 10f);
+			Player.RunUntil(() => !container.Resolve<NetworkCommandQueue>().HasQueuedCommands, 10f);
 			sent.Clear();
 			var done = new List<string>();
 			container.Resolve<GetMessagesNetworkCommand>().Execute(data => done.Add("messages"), error => done.Add("failed"));
 			container.Resolve<LoadShopItemsNetworkCommand>().Execute(data => done.Add("shop"), error => done.Add("failed"));
 			Assert.Equal(new[] { ClientCommand.GetMessages }, sent);
-			Assert.True(Wait(() => done.Count == 2, 10f));
+			Assert.True(Player.RunUntil(() => done.Count == 2, 10f));
 			Assert.Equal(new[] { "messages", "shop" }, done);
 			Assert.Equal(new[] { ClientCommand.GetMessages, ClientCommand.GetShop }, sent);
 
@@ -171,7 +156,7 @@ namespace Quaneno.Tests
 			bool dropped = false;
 			NetworkManager.OnGameClientDisconnect += () => dropped = true;
 			s.Server.Stop();
-			Assert.True(Wait(() => dropped, 10f));
+			Assert.True(Player.RunUntil(() => dropped, 10f));
 			ConfigManager.SetConfig("network_timeout", 1f);
 			ServerError? failed = null;
 			container.Resolve<GetMessagesNetworkCommand>().Execute(data => { }, error => failed = error);
