@@ -23,7 +23,6 @@ namespace Pellabex.Quaneno
 		private DiContainer container;
 		private PopupFactory popupFactory;
 		private LoginController loginController;
-		private Transform topLayer;
 
 		protected override void Awake()
 		{
@@ -79,7 +78,7 @@ namespace Pellabex.Quaneno
 			var canvas = new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			Layer("MainLayer", canvas.transform);
 			Layer("PopupLayer", canvas.transform);
-			topLayer = Layer("TopLayer", canvas.transform);
+			Layer("TopLayer", canvas.transform);
 			Layer("TutorialLayer", canvas.transform);
 			new GameObject("TopCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			new GameObject("UICamera", typeof(Camera)).tag = "UICamera";
@@ -130,7 +129,7 @@ namespace Pellabex.Quaneno
 		/// </summary>
 		private void BootstrapManagerOnError(BootstrapError error)
 		{
-			ShowPopup(new ErrorPopupView.Data(
+			popupFactory.CreatePopup(new ErrorPopupView.Data(
 				LocalisationManager.GetLocale("bootstrap_error_title"),
 				LocalisationManager.GetLocale("bootstrap_error_" + error.ToString().ToLower()),
 				LocalisationManager.GetLocale("option_retry"), () => BootstrapManager.Retry(error)));
@@ -139,24 +138,11 @@ namespace Pellabex.Quaneno
 		public void ShowSendToBackgroundPopup()
 		{
 			// Application.Quit is the player's nearest to sending the app to the background.
-			ShowPopup(new ErrorPopupView.Data(
+			popupFactory.CreatePopup(new ErrorPopupView.Data(
 				LocalisationManager.GetLocale("send_to_background_title"),
 				LocalisationManager.GetLocale("send_to_background_content"),
 				LocalisationManager.GetLocale("ok"), Application.Quit,
 				LocalisationManager.GetLocale("option_cancel"), null));
-		}
-
-		/// <summary>
-		/// The popup prefab's buttons call OnAcceptClick and OnCancelClick. Prefabs are not written
-		/// here: the blank popup's button labels, asked for their buttons, get them, and the start
-		/// wires them as the prefab did.
-		/// </summary>
-		private void ShowPopup(ErrorPopupView.Data data)
-		{
-			popupFactory.CreatePopup(data);
-			var popup = topLayer.GetChild(topLayer.childCount - 1).GetComponent<ErrorPopupView>();
-			popup.transform.Find("acceptButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnAcceptClick);
-			popup.transform.Find("cancelButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnCancelClick);
 		}
 
 		/// <summary>

@@ -112,7 +112,8 @@ namespace Pellabex.Quaneno
 				ViewUtils.HideBlackLoadingPanel();
 
 				// Show our view
-				viewLauncher.ChangeView(menuToLoad, passthroughData);
+				// Entering the menu is a full entry: the menu sets up its network and DLS on a forced activation.
+				viewLauncher.ChangeView(menuToLoad, passthroughData, true);
 				viewChangedTrigger.Fire(menuToLoad);
 			}
 		}

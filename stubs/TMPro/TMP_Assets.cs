@@ -44,11 +44,13 @@ namespace TMPro
 		[SerializeField] protected TMP_Text m_TextComponent;
 		[SerializeField] protected Graphic m_Placeholder;
 
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 		public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
 		public SelectionEvent onSelect { get; set; } = new SelectionEvent();
 		public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
-		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public OnValidateInput onValidateInput { get; set; }
 		public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
 		public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }

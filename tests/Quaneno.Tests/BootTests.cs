@@ -9,6 +9,7 @@ using Pellabex.DLS;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Net;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using GameServer = server::Pellabex.GameServer.Server;
@@ -90,12 +91,30 @@ namespace Quaneno.Tests
 			var sent = Boot(second.Server.Port);
 			Assert.True(Player.RunUntil(() => Player.Texts().Contains("login_error_content"), 20f));
 			foreach (var user in first.Server.Users) second.Server.Users[user.Key] = user.Value;
-			// Only App wires the blank popup's buttons (for its own popups): the retry is what the accept button calls.
-			Player.Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
 			Assert.Equal(new[] { ClientCommand.GameInit, ClientCommand.GameInit }, sent.Take(2));
 			Assert.Equal(id, Global.User.Id);
 			Assert.DoesNotContain(ClientCommand.GameFirstInit, sent);
+		}
+
+		[Fact]
+		public void NewUserEntersANameAndATooShortOneLeavesAcceptDisabled()
+		{
+			using var s = new Session();
+			s.StartToLogin();
+			// A user who has played the tutorial's map nodes but not yet chosen a name: the menu's script asks for one.
+			Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<LoginPanelView>() != null, 10f));
+			var accept = Player.Find("acceptButton").GetComponent<Button>();
+			Assert.True(Player.Type(Player.Find("userNameInputField"), "Jo"));
+			Assert.False(accept.interactable);
+			Player.Type(Player.Find("userNameInputField"), "Joe");
+			Assert.True(accept.interactable);
+			Assert.True(Player.Tap(accept.gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<LoginPanelView>() == null, 10f));
+			Assert.Equal("Joe", Global.User.Name);
+			Assert.Equal("Joe", (string)s.Server.Users[Global.User.Id]["name"]);
 		}
 
 		[Fact]
@@ -142,6 +161,9 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			var sent = Login(s);
 			DiContainer container = Player.Find<SceneCompositionRoot>().Container;
+			// The menu's own requests go first.
+			Player.RunUntil(() => Player.Find<MainMenuView>() != null, 10f);
+			Player.RunSeconds(1f);
 			Player.RunUntil(() => !container.Resolve<NetworkCommandQueue>().HasQueuedCommands, 10f);
 			sent.Clear();
 			var done = new List<string>();

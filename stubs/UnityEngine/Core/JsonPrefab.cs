@@ -1,13 +1,17 @@
-// Part of the UnityEngine stand-in: what the project's prefabs and scene authored for a component that a job needs, in its
-// plainest working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored
-// fields and children from Resources/Blank/<T's full name>.json:
-//   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
-// A child that a component's reference already placed is taken by its name; children come in the file's order; what the
-// file doesn't name stays blank.
+// Part of the UnityEngine stand-in: what the project's prefabs and scene authored that a job needs, in its plainest
+// working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
+// children from Resources/Blank/<T's full name>.json:
+//   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
+//     "events": {"Full.Type.Name.eventMember": "T's method"}, "children": {...}}}}
+// and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
+// "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
+// reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -19,21 +23,41 @@ namespace UnityEngine
 			if (file == null) return;
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
-			Children(go, spec);
+			Build(go, spec, component);
 		}
 
-		static void Children(GameObject go, JObject spec)
+		internal static GameObject Prefab(string name, string json)
 		{
-			if (!(spec["children"] is JObject children)) return;
-			foreach (var entry in children.Properties())
-			{
-				var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
-				child.transform.SetAsLastSibling();
-				if (entry.Value["components"] is JObject components)
-					foreach (var component in components.Properties())
-						JsonUtility.FromJsonOverwrite(component.Value.ToString(), child.GetComponent(FindType(component.Name)));
-				Children(child, (JObject)entry.Value);
-			}
+			var prefab = Blank.Prefab(name);
+			Build(prefab, JObject.Parse(json), null);
+			return prefab;
+		}
+
+		static void Build(GameObject go, JObject spec, Component owner)
+		{
+			if (spec["components"] is JObject components)
+				foreach (var component in components.Properties())
+				{
+					var added = go.GetComponent(FindType(component.Name));
+					JsonUtility.FromJsonOverwrite(component.Value.ToString(), added);
+					owner = owner ?? added;
+				}
+			if (spec["events"] is JObject events)
+				foreach (var call in events.Properties())
+				{
+					int dot = call.Name.LastIndexOf('.');
+					var component = go.GetComponent(FindType(call.Name.Substring(0, dot)));
+					var member = component.GetType().GetProperty(call.Name.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public);
+					var unityEvent = (UnityEventBase)(member != null ? member.GetValue(component) : component.GetType().GetField(call.Name.Substring(dot + 1)).GetValue(component));
+					unityEvent.m_PersistentCalls.Add(new PersistentCall { target = owner, method = (string)call.Value });
+				}
+			if (spec["children"] is JObject children)
+				foreach (var entry in children.Properties())
+				{
+					var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
+					child.transform.SetAsLastSibling();
+					Build(child, (JObject)entry.Value, owner);
+				}
 		}
 
 		static Type FindType(string name)

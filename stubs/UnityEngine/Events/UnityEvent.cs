@@ -10,16 +10,35 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+	// A call the prefab authored: a method of an object, by name (copied with the prefab, its target into the copy).
+	[Serializable]
+	internal class PersistentCall
+	{
+		public Object target;
+		public string method;
+	}
+
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
+		[SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
 		protected void Add(Delegate d) { listeners.Add(d); }
 		protected void Remove(Delegate d) { listeners.Remove(d); }
 		public void RemoveAllListeners() => listeners.Clear();
-		public int GetPersistentEventCount() => 0;
-		protected Delegate[] Snapshot() => listeners.ToArray();
+		public int GetPersistentEventCount() => m_PersistentCalls.Count;
+
+		// Runs the authored calls, then hands over the runtime listeners to run.
+		protected Delegate[] Snapshot(params object[] args)
+		{
+			foreach (var call in m_PersistentCalls.ToArray())
+			{
+				var method = call.target.GetType().GetMethod(call.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args);
+			}
+			return listeners.ToArray();
+		}
 	}
 
 	[Serializable]
@@ -35,7 +54,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
 		public void RemoveListener(UnityAction<T0> call) => Remove(call);
-		public void Invoke(T0 a0) { foreach (UnityAction<T0> d in Snapshot()) d(a0); }
+		public void Invoke(T0 a0) { foreach (UnityAction<T0> d in Snapshot(a0)) d(a0); }
 	}
 
 	[Serializable]
@@ -43,7 +62,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1> call) => Add(call);
 		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-		public void Invoke(T0 a0, T1 a1) { foreach (UnityAction<T0, T1> d in Snapshot()) d(a0, a1); }
+		public void Invoke(T0 a0, T1 a1) { foreach (UnityAction<T0, T1> d in Snapshot(a0, a1)) d(a0, a1); }
 	}
 
 	[Serializable]
@@ -51,7 +70,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
 		public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-		public void Invoke(T0 a0, T1 a1, T2 a2) { foreach (UnityAction<T0, T1, T2> d in Snapshot()) d(a0, a1, a2); }
+		public void Invoke(T0 a0, T1 a1, T2 a2) { foreach (UnityAction<T0, T1, T2> d in Snapshot(a0, a1, a2)) d(a0, a1, a2); }
 	}
 
 	[Serializable]
@@ -59,6 +78,6 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
 		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
-		public void Invoke(T0 a0, T1 a1, T2 a2, T3 a3) { foreach (UnityAction<T0, T1, T2, T3> d in Snapshot()) d(a0, a1, a2, a3); }
+		public void Invoke(T0 a0, T1 a1, T2 a2, T3 a3) { foreach (UnityAction<T0, T1, T2, T3> d in Snapshot(a0, a1, a2, a3)) d(a0, a1, a2, a3); }
 	}
 }

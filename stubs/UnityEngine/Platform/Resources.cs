@@ -64,6 +64,11 @@ namespace UnityEngine
 			var bytes = File.ReadAllBytes(file);
 			if (type == typeof(TextAsset) || type == typeof(Object))
 				return new TextAsset(name, bytes);
+			if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && file.EndsWith(".json"))
+			{
+				var prefab = JsonPrefab.Prefab(name, System.Text.Encoding.UTF8.GetString(bytes));
+				return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				var so = ScriptableObject.CreateInstance(type);
