@@ -93,12 +93,20 @@ namespace Pellabex.Quaneno
 			// MainInstaller binds whatever ArenaManager.Instance holds when it runs.
 			ArenaManager arenaManager = ArenaManager.Instance;
 
-			// The context is built inactive so its root runs the installers only once both are
-			// in place; it then injects the scene's behaviours.
+			// MainInstaller is the global installer: the objects that inject themselves through
+			// GlobalCompositionHelper (NewRooster, NetworkGameController, VideoPanelIOSView) need its
+			// bindings, and every scene's container sees them as its parent's.
+			var global = new GameObject("GlobalCompositionRoot");
+			global.SetActive(false);
+			global.AddComponent<GlobalCompositionRoot>().Installers = new MonoInstaller[] { global.AddComponent<MainInstaller>() };
+			global.SetActive(true);
+
+			// The contexts are built inactive so their roots run the installers only once they are
+			// in place; the scene's then injects the scene's behaviours.
 			var context = new GameObject("SceneContext");
 			context.SetActive(false);
 			var root = context.AddComponent<SceneCompositionRoot>();
-			root.Installers = new MonoInstaller[] { context.AddComponent<MainInstaller>(), context.AddComponent<MainSceneInstaller>() };
+			root.Installers = new MonoInstaller[] { context.AddComponent<MainSceneInstaller>() };
 			context.SetActive(true);
 
 			container = root.Container;
