@@ -59,6 +59,12 @@ namespace Pellabex.Quaneno
 		{
 			// Socket callbacks reach the game only through this pump.
 			Evtavan.TaskManager.ProcessPendingTasks();
+
+			// The device's back key (Escape on Android) goes to the handlers registered for it.
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				Controller.BackButtonManager.ProcessBackButton();
+			}
 		}
 
 		private void OnDestroy()
@@ -89,6 +95,7 @@ namespace Pellabex.Quaneno
 			new GameObject("IAPManager", typeof(IAP.IAPManager));
 			SceneObject<ViewUtils>("ViewUtils", null);
 			SceneObject<ConnectionPopUpView>("ConnectionPopUpView", canvas.transform);
+			SceneObject<EventPanel>("EventPanel", canvas.transform);
 			SceneObject<CameraController>("CameraController", null);
 			// MainInstaller binds whatever ArenaManager.Instance holds when it runs.
 			ArenaManager arenaManager = ArenaManager.Instance;

@@ -1,25 +1,157 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Net;
+using Pellabex.Signals;
 using Pellabex.UI;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Quaneno.Tests
 {
+	// The menu shell (J5) and the user bar with its badges and ticker (J6), from the start to the open menu. The
+	// sidebar's and bar's buttons are blank placeholders without the prefab's wiring: a test calls the view handler
+	// the prefab's button calls.
 	[Collection("Game")]
 	public class MenuTests
 	{
-		[Fact]
-		public void Try()
+		static DiContainer Container => GlobalCompositionRoot.Instance.Container;
+
+		const System.Reflection.BindingFlags Statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+
+		// A fresh process: the statics an earlier session leaves behind (Session resets only events).
+		static Session NewSession()
 		{
-			using var s = new Session();
-			s.StartToMenu();
-			Player.RunSeconds(2f);
-			Console.WriteLine("=== TEXTS");
-			foreach (var t in Player.TextsByObject()) Console.WriteLine($"{t.gameObject.name}: {t.text}");
-			Console.WriteLine("=== ERRORS");
-			foreach (var e in Player.Errors) Console.WriteLine(e.Split('\n')[0]);
+			typeof(NetworkManager).GetProperty("Initialised").SetValue(null, false);
+			foreach (var name in new[] { "gameObjectMap", "instances", "leasedObjects" })
+				((dynamic)typeof(FightEffectPoolManager).GetField(name, Statics).GetValue(null)).Clear();
+			typeof(Pellabex.Quaneno.Installers.GlobalCompositionHelper).GetField("loginCompleteProcessed", Statics).SetValue(null, false);
+			RoosterManager.roosters.Clear();
+			return new Session();
+		}
+
+		// A player past the tutorial (its four map nodes) reaches the open menu.
+		static void StartToMenuPastTutorial(Session s)
+		{
+			s.StartToLogin();
+			Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(0.5f);
+		}
+
+		static void Back()
+		{
+			Input.SetKey(KeyCode.Escape, true);
+			Player.RunFrames(1);
+			Input.SetKey(KeyCode.Escape, false);
+			Player.RunSeconds(0.2f);
+		}
+
+		[Fact]
+		public void SidebarChangesPanelsMainMenuAsksServerAndBackKeyAsksToLeave()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			var launcher = Container.Resolve<ViewLauncher>();
+			var sidebar = Player.Find<MenuButtonsView>();
+			var mainMenu = Player.Find<MainMenuView>();
+			var replies = new List<ServerCommand>();
+			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
+			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
+
+			sidebar.OnShopClick(null);
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.ShopPanel, launcher.CurrentView);
+			Assert.True(Player.Find<ShopView>().gameObject.activeInHierarchy);
+			Assert.False(mainMenu.gameObject.activeInHierarchy);
+			Assert.Contains("SHOP", Player.Texts());
+
+			sidebar.OnCustomiseClick(null);
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.Customise, launcher.CurrentView);
+			Assert.False(Player.Find<ShopView>() != null);
+
+			// Back to the fight hub: a forced entry, which asks for the inbox and the tournament.
+			sidebar.OnFightMenuClick(null);
+			Assert.True(Player.RunUntil(() => replies.Contains(ServerCommand.GetMessages) && replies.Contains(ServerCommand.GetTournament), 5f));
+			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
+			Assert.True(mainMenu.gameObject.activeInHierarchy);
+
+			// The back key on the hub asks to leave; the popup's own handler (higher priority) then closes it alone.
+			Back();
+			Assert.Contains("Leave the game?", Player.Texts());
+			Back();
+			Assert.DoesNotContain("Leave the game?", Player.Texts());
+			Assert.Null(Player.Find<ErrorPopupView>());
+		}
+
+		[Fact]
+		public void UserBarShowsGameInitFollowsChangesAndOpensLevelUp()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			var bar = Player.Find<UserBarView>();
+			string[] BarTexts() => bar.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+			Assert.Equal(new[] { "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
+
+			// The shop's reply to a gold purchase: 1,250 gold for 40 gems.
+			Container.Resolve<UpdateSoftCurrencyDisplaySignal.Trigger>().Fire(1250, 1000, 40, Vector3.zero);
+			Assert.True(Player.RunUntil(() => BarTexts().Contains("1,250") && BarTexts().Contains("40"), 5f));
+			Assert.Equal(1250, Global.User.SoftCurrency);
+
+			// An upgrade's reply: 150 XP passes level 1's 100, the level-up opens and the bar shows level 2.
+			Container.Resolve<UpdateXPDisplaySignal.Trigger>().Fire(150, 0, Vector3.zero);
+			Assert.True(Player.RunUntil(() => Player.Find<UserLevelUpView>() != null, 10f), string.Join("\n", Player.Errors));
+			Assert.Equal(ViewType.UserLevelUpView, Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.Equal(2, Global.User.Fighter.Level);
+			Assert.Contains("2", BarTexts());
+
+		}
+
+		// The known fault: a NewRooster injects itself through the global container, where the refresh trigger must
+		// resolve, or its Remove throws. A new item's badge lives in PlayerPrefs; seeing the item clears it and the
+		// sidebar's badge.
+		[Fact]
+		public void SeenNewItemClearsItsSavedBadgeAndTheSidebarBadge()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			var badge = Player.Find("movesButton/redRooster/roosterImage").GetComponent<UnityEngine.UI.Image>();
+			RoosterManager.AddNewRooster(RoosterMenuType.MovesMenu, "tactic_fireball");
+			Container.Resolve<RefreshRoostersSignal.Trigger>().Fire();
+			Assert.True(badge.enabled);
+			Assert.Equal(1, PlayerPrefs.GetInt("MovesMenu"));
+
+			var rooster = Player.Find<NewRooster>();
+			rooster.Init(RoosterMenuType.MovesMenu, "tactic_fireball");
+			rooster.Remove();
+			Assert.Equal(0, PlayerPrefs.GetInt("MovesMenu"));
+			Assert.Equal(0, PlayerPrefs.GetInt("tactic_fireball"));
+			Assert.False(badge.enabled);
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("NewRooster"));
+		}
+
+		// The fight button's countdown: hidden inside a session window, else the time to the next window's start.
+		[Fact]
+		public void MatchmakingCountdownHiddenInSessionElseCountsToNextStart()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			var view = Player.Find<MainMenuView>();
+			var now = DateTime.UtcNow.TimeOfDay;
+			ConfigManager.SetConfig("matchmaking_start_times", "00:00");
+			ConfigManager.SetConfig("matchmaking_end_times", "23:59:59");
+			view.ProcessMatchmakingSessionTime();
+			Assert.False(Player.Find("fightButtonDisabled") != null);
+
+			var start = now.Add(TimeSpan.FromMinutes(121));
+			ConfigManager.SetConfig("matchmaking_start_times", $"{start.Hours % 24:00}:{start.Minutes:00}");
+			ConfigManager.SetConfig("matchmaking_end_times", $"{start.Hours % 24:00}:{start.Minutes:00}");
+			Player.RunSeconds(1.1f);
+			Assert.NotNull(Player.Find("fightButtonDisabled"));
+			Assert.StartsWith("2h ", Player.Find("fightButtonDisabledText").GetComponent<TMPro.TMP_Text>().text);
 		}
 	}
 }
