@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Net;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Quaneno.Tests
+{
+	// Leaderboards, rank and guilds (J12, J13): the game's user against a second user on the same server. Buttons whose
+	// prefab wiring is not written are pressed by calling the handler the prefab's button calls.
+	[Collection("Game")]
+	public class GuildTests
+	{
+		/// <summary>A second user on the server, speaking the client's protocol (JSON objects ended by a NUL byte).</summary>
+		sealed class Other : IDisposable
+		{
+			readonly TcpClient tcp;
+			readonly List<JObject> received = new List<JObject>();
+			public readonly int Id;
+
+			public Other(int port, string name)
+			{
+				tcp = new TcpClient("127.0.0.1", port);
+				new Thread(() => {
+					var pending = new List<byte>();
+					var buffer = new byte[4096];
+					int n;
+					try {
+						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+							for (int i = 0; i < n; i++)
+								if (buffer[i] != 0) pending.Add(buffer[i]);
+								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (received) received.Add(m); }
+					} catch (Exception) { }
+				}) { IsBackground = true }.Start();
+				Id = (int)Send(ClientCommand.GameFirstInit, new JObject(), ServerCommand.GameInit)["user"]["id"];
+				Send(ClientCommand.SetUserName, new JObject { ["name"] = name }, ServerCommand.Ack);
+			}
+
+			/// <summary>Sends a command and waits for the next message of the reply command.</summary>
+			public JObject Send(ClientCommand command, JObject data, ServerCommand reply)
+			{
+				int from;
+				lock (received) from = received.Count;
+				data["cmd"] = (int)command;
+				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
+				tcp.GetStream().Write(bytes, 0, bytes.Length);
+				return Wait(reply, from);
+			}
+
+			public JObject Wait(ServerCommand reply, int from = 0)
+			{
+				for (int t = 0; t < 500; t++, Thread.Sleep(10))
+					lock (received) { var m = received.Skip(from).FirstOrDefault(x => (int)x["cmd"] == (int)reply); if (m != null) return m; }
+				throw new TimeoutException(reply.ToString());
+			}
+
+			public JObject CreateGuild(string name, bool open = true) => Send(ClientCommand.CreateGuild, new JObject { ["name"] = name, ["description"] = "We fight",
+				["open"] = open, ["minimumRank"] = 11, ["badgeBackground"] = 1, ["badgeForeground"] = 1, ["badgeBackgroundDye0"] = 1, ["badgeBackgroundDye1"] = 0,
+				["badgeForegroundDye"] = 1 }, ServerCommand.CreateGuild);
+
+			public void Dispose() => tcp.Close();
+		}
+
+		static T Find<T>() where T : UnityEngine.Object => Player.Find<T>();
+
+		static void Run() => Player.RunSeconds(0.5f);
+
+		static bool Shows(params string[] texts) => texts.All(Player.Texts().Contains);
+
+		static void OpenGuild()
+		{
+			Find<MenuButtonsView>().OnGuildClick(null);
+			Run();
+		}
+
+		static GuildUserView Member(string name)
+			=> UnityEngine.Object.FindObjectsOfType<GuildUserView>().First(u => u.transform.Find("textName").GetComponent<TextMeshProUGUI>().text == name);
+
+		[Fact]
+		public void OtherUsersGuildIsSearchedViewedJoinedChattedDonatedToAndLeft()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			using var bea = new Other(s.Server.Port, "Bea");
+			bea.CreateGuild("Dragons");
+			OpenGuild();
+
+			Player.Type(Player.Find("searchInputField"), "zzz");
+			Find<GuildExplorerView>().OnSearchButtonClick();
+			Run();
+			Assert.True(Player.Find("noResultsGroup") != null && !Shows("Dragons"));
+			Player.Type(Player.Find("searchInputField"), "drag");
+			Find<GuildExplorerView>().OnSearchButtonClick();
+			Run();
+			Find<GuildEntryView>().OnClick();
+			Run();
+			Assert.True(Shows("Dragons", "We fight", "Bea", "guild_user_role_owner"));
+			Find<GuildView>().OnJoinButtonClick();
+			Run();
+			Assert.Equal((int?)s.Server.Users[bea.Id]["_guildId"], (int?)s.Server.Users[Global.User.Id]["_guildId"]);
+
+			// Chat both ways: the own line goes to Bea, hers arrives on the open chat.
+			Player.Type(Player.Find("inputField"), "hello Bea");
+			Find<GuildChatView>().OnMessageButtonClick();
+			Assert.EndsWith("~hello Bea", (string)bea.Wait(ServerCommand.GuildChat)["message"]);
+			bea.Send(ClientCommand.GuildChat, new JObject { ["message"] = "hi there" }, ServerCommand.GuildChat);
+			Run();
+			Assert.True(Shows("hello Bea", "hi there"));
+
+			// A tactic request from the panel; Bea donates 3 XP, which arrives when the chat opens again.
+			Find<GuildChatView>().OnRequestTacticButtonClick();
+			Find<GuildRequestTacticView>().OnClick();
+			Run();
+			string tactic = (string)s.Server.Users[Global.User.Id]["_request"]["tacticId"];
+			s.Server.Users[bea.Id]["fighter"]["tactics"].First(t => (string)t["id"] == tactic)["xp"] = 5;
+			bea.Send(ClientCommand.DonateGuildTactic, new JObject { ["userId"] = Global.User.Id, ["tacticId"] = tactic, ["tacticXp"] = 3 }, ServerCommand.DonateGuildTactic);
+			Find<MenuButtonsView>().OnFightMenuClick(null);
+			OpenGuild();
+			Assert.Equal(3, Global.User.Fighter.GetTactic(tactic).XpRelativeToLevel);
+			Assert.Contains(Player.Texts(), t => t.StartsWith("Received 3") && t.EndsWith("from Bea"));
+
+			Find<GuildChatView>().OnGuildInfoButtonClick();
+			Run();
+			Find<GuildView>().OnLeaveButtonClick();
+			Find<ErrorPopupView>().OnAcceptClick();
+			Run();
+			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
+			Assert.NotNull(Find<GuildExplorerView>());
+		}
+
+		[Fact]
+		public void OwnerCreatesGuildWithBadgeThenKicksAndTransfers()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			using var bea = new Other(s.Server.Port, "Bea");
+			OpenGuild();
+			Assert.True(Player.Tap("CreateTab"));
+			var create = Find<CreateGuildView>();
+			create.OnEditBadgeButtonClick();
+			Find<EditGuildBadgeView>().OnNextBackgroundButtonClick();
+			Find<EditGuildBadgeView>().OnNextForegroundColorButtonClick();
+			Assert.True(Shows("Shield 2", "Red"));
+			Find<EditGuildBadgeView>().OnDoneButtonClick();
+			Player.Type(Player.Find("nameInputField"), "Lions");
+			Player.Type(Player.Find("descriptionInputField"), "Only the brave");
+			create.OnDescriptionInputFieldValueChanged("Only the brave");
+			create.OnCreateButtonClick();
+			Run();
+			int id = (int)s.Server.Users[Global.User.Id]["_guildId"];
+			JObject Guild() => bea.Send(ClientCommand.GetGuild, new JObject { ["id"] = id }, ServerCommand.GetGuild);
+			Assert.Equal(new[] { 1, 0, 0, 0, 1 }, new[] { "badgeBackground", "badgeForeground", "badgeBackgroundDye0", "badgeBackgroundDye1", "badgeForegroundDye" }.Select(k => (int)Guild()["guild"][k]));
+			Assert.Equal(0, Global.User.SoftCurrency);
+			Assert.True(Shows("Lions"));
+
+			bea.Send(ClientCommand.JoinGuild, new JObject { ["id"] = id }, ServerCommand.JoinGuild);
+			Find<GuildChatView>().OnGuildInfoButtonClick();
+			Run();
+			Member("Bea").OnKickButtonClick();
+			Run();
+			Assert.False(Shows("Bea"));
+			Assert.Single(Guild()["users"]);
+
+			bea.Send(ClientCommand.JoinGuild, new JObject { ["id"] = id }, ServerCommand.JoinGuild);
+			Find<GuildView>().OnCloseButtonClick();
+			Find<GuildChatView>().OnGuildInfoButtonClick();
+			Run();
+			Member("Bea").OnTransferButtonClick();
+			Find<ErrorPopupView>().OnAcceptClick();
+			Run();
+			Assert.Equal("OWNER", (string)s.Server.Users[bea.Id]["_guildRole"]);
+			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
+			Assert.True(Shows("Lions", "Bea", "guild_user_role_owner"));
+		}
+
+		[Fact]
+		public void CreateStaysOffUntilNameAndDescriptionHaveThreeLetters()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			OpenGuild();
+			Player.Tap("CreateTab");
+			var button = Player.Find("createButton").GetComponent<Button>();
+			Player.Type(Player.Find("descriptionInputField"), "Only the brave");
+			Find<CreateGuildView>().OnDescriptionInputFieldValueChanged("Only the brave");
+			Assert.False(button.interactable);
+			Player.Type(Player.Find("nameInputField"), "ab");
+			Find<CreateGuildView>().OnNameInputFieldValueChanged("ab");
+			Assert.False(button.interactable);
+			Player.Type(Player.Find("nameInputField"), "abc");
+			Find<CreateGuildView>().OnNameInputFieldValueChanged("abc");
+			Assert.True(button.interactable);
+		}
+
+		[Fact]
+		public void JoinRefusedByTheServerShowsTheErrorAndResyncs()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			using var bea = new Other(s.Server.Port, "Bea");
+			bea.CreateGuild("Closed", open: false);
+			OpenGuild();
+			Find<GuildEntryView>().OnClick();
+			Run();
+			Assert.False(Player.Find("joinButton") != null);
+			Find<GuildView>().OnJoinButtonClick();
+			Run();
+			Assert.True(Shows("guild_flow_command_error_title"));
+			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
+			Assert.True(Shows("Closed"));
+		}
+	}
+}
