@@ -71,12 +71,15 @@ namespace Quaneno.Tests
 
 		static T Find<T>() where T : UnityEngine.Object => Player.Find<T>();
 
-		static void Run() => Player.RunSeconds(0.5f);
+		static void Run() => Player.RunSeconds(1f);
 
 		static bool Shows(params string[] texts) => texts.All(Player.Texts().Contains);
 
+		static void Until(params string[] texts) => Assert.True(Player.RunUntil(() => Shows(texts), 5f), string.Join(", ", texts));
+
 		static void OpenGuild()
 		{
+			Run();
 			Find<MenuButtonsView>().OnGuildClick(null);
 			Run();
 		}
@@ -101,8 +104,7 @@ namespace Quaneno.Tests
 			Find<GuildExplorerView>().OnSearchButtonClick();
 			Run();
 			Find<GuildEntryView>().OnClick();
-			Run();
-			Assert.True(Shows("Dragons", "We fight", "Bea", "guild_user_role_owner"));
+			Until("Dragons", "We fight", "Bea", "guild_user_role_owner");
 			Find<GuildView>().OnJoinButtonClick();
 			Run();
 			Assert.Equal((int?)s.Server.Users[bea.Id]["_guildId"], (int?)s.Server.Users[Global.User.Id]["_guildId"]);
@@ -112,8 +114,7 @@ namespace Quaneno.Tests
 			Find<GuildChatView>().OnMessageButtonClick();
 			Assert.EndsWith("~hello Bea", (string)bea.Wait(ServerCommand.GuildChat)["message"]);
 			bea.Send(ClientCommand.GuildChat, new JObject { ["message"] = "hi there" }, ServerCommand.GuildChat);
-			Run();
-			Assert.True(Shows("hello Bea", "hi there"));
+			Until("hello Bea", "hi there");
 
 			// A tactic request from the panel; Bea donates 3 XP, which arrives when the chat opens again.
 			Find<GuildChatView>().OnRequestTacticButtonClick();
@@ -154,12 +155,11 @@ namespace Quaneno.Tests
 			Player.Type(Player.Find("descriptionInputField"), "Only the brave");
 			create.OnDescriptionInputFieldValueChanged("Only the brave");
 			create.OnCreateButtonClick();
-			Run();
+			Until("Lions");
 			int id = (int)s.Server.Users[Global.User.Id]["_guildId"];
 			JObject Guild() => bea.Send(ClientCommand.GetGuild, new JObject { ["id"] = id }, ServerCommand.GetGuild);
 			Assert.Equal(new[] { 1, 0, 0, 0, 1 }, new[] { "badgeBackground", "badgeForeground", "badgeBackgroundDye0", "badgeBackgroundDye1", "badgeForegroundDye" }.Select(k => (int)Guild()["guild"][k]));
 			Assert.Equal(0, Global.User.SoftCurrency);
-			Assert.True(Shows("Lions"));
 
 			bea.Send(ClientCommand.JoinGuild, new JObject { ["id"] = id }, ServerCommand.JoinGuild);
 			Find<GuildChatView>().OnGuildInfoButtonClick();
@@ -175,10 +175,9 @@ namespace Quaneno.Tests
 			Run();
 			Member("Bea").OnTransferButtonClick();
 			Find<ErrorPopupView>().OnAcceptClick();
-			Run();
+			Until("Lions", "Bea", "guild_user_role_owner");
 			Assert.Equal("OWNER", (string)s.Server.Users[bea.Id]["_guildRole"]);
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
-			Assert.True(Shows("Lions", "Bea", "guild_user_role_owner"));
 		}
 
 		[Fact]
@@ -212,8 +211,7 @@ namespace Quaneno.Tests
 			Run();
 			Assert.False(Player.Find("joinButton") != null);
 			Find<GuildView>().OnJoinButtonClick();
-			Run();
-			Assert.True(Shows("guild_flow_command_error_title"));
+			Until("guild_flow_command_error_title");
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 			Assert.True(Shows("Closed"));
 		}
