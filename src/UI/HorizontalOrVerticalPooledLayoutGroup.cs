@@ -46,7 +46,10 @@ namespace Pellabex.UI
 			{
 				pool.Push(CreateEntry());
 			}
+			// Layout sizes count only active elements, so the entry is measured while shown.
+			pool.Peek().gameObject.SetActive(true);
 			CalculateDims();
+			pool.Peek().gameObject.SetActive(false);
 			CalculatePoolCount();
 			while (pool.Count < poolCount)
 			{

@@ -185,7 +185,9 @@ namespace TMPro
 					wordStart = -1;
 				}
 			}
-			info.wordInfo = words.ToArray();
+			// Like characterInfo, the array has room past the last word (entries beyond wordCount are blank).
+			info.wordInfo = new TMP_WordInfo[Math.Max(8, words.Count)];
+			words.CopyTo(info.wordInfo);
 			info.wordCount = words.Count;
 			info.spaceCount = n - CountVisible(info);
 			info.lineCount = n > 0 ? 1 : 0;
