@@ -59,6 +59,7 @@ namespace Pellabex.GameServer
 				}
 			} catch (SocketException) {
 			} catch (ObjectDisposedException) {
+			} catch (InvalidOperationException) {
 			}
 		}
 

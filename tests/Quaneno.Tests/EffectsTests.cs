@@ -168,5 +168,35 @@ namespace Quaneno.Tests
 			Assert.Equal("10@-1000,11@-1100,12@-1200,13@-1300,14@-1400", shown());
 			Assert.Equal(5, scroll.content.childCount);
 		}
+
+		[Fact]
+		public void J28_MovePreviewBootsBehindTheCheckAndStepsAMove()
+		{
+			using var session = new Session();
+			var preview = UnityEngine.Object.Instantiate(Resources.Load<MovePreviewController>("Scenes/MovePreview/MovePreview"));
+			preview.fighterView = preview.fisherman;
+			BootstrapError? stop = null;
+			BootstrapManager.OnError += e => stop = e;
+			// The tool's start stops at the genuineness check; the test goes on behind it as the config step would.
+			Assert.True(Player.RunUntil(() => stop != null, 10f));
+			Assert.Equal(BootstrapError.Genuinity, stop);
+			ConfigManager.SetConfig("aite_port", session.Server.Port);
+			AudioManager.Init();
+			BootstrapManager.Retry(BootstrapError.StaticModel);
+			Assert.True(Player.RunUntil(() => Field<bool>(preview, "initialized"), 20f), string.Join("\n", Player.Errors));
+
+			// The move picked in the tool's panel: a key a frame on the timeline, then stepping it frame by frame.
+			MovePreviewConfig.Move = TacticManager.GetMove("punch");
+			Player.RunFrames(1);
+			Assert.Equal(30, preview.timelineKeyContainer.transform.childCount);
+			Assert.Equal("1/30", preview.frameIndicator.text);
+			Transform frames = GameObject.Find("DebugContainer").transform;
+			Assert.Equal(1, frames.childCount);
+			for (int i = 0; i < 10; i++) preview.DoStep();
+			// The punch's impact (frame 8) gets a debug frame beside the fighter's.
+			Assert.Equal("10/30", preview.frameIndicator.text);
+			Assert.Equal(2, frames.childCount);
+			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject")));
+		}
 	}
 }
