@@ -13,20 +13,6 @@ public class CutscenePreviewController : MonoBehaviour {
 
 	private bool initialized;
 
-	private void Start() {
-		// Both Start and OnEnable can run; the check skips a second bootstrap only when the first
-		// one has already finished.
-		if (initialized)
-			return;
-		
-		initialized = false;
-
-		BootstrapManager.Init();
-
-		BootstrapManager.OnComplete += BootstrapManager_OnComplete;
-		BootstrapManager.OnError += BootstrapManager_OnError;
-	}
-
     private void OnEnable ()
     {
 		if (initialized)

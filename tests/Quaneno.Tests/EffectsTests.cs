@@ -198,5 +198,16 @@ namespace Quaneno.Tests
 			Assert.Equal(2, frames.childCount);
 			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject")));
 		}
+
+		[Fact]
+		public void CutscenePreviewStartsOneBootstrap()
+		{
+			using var session = new Session();
+			new GameObject("CutscenePreview").AddComponent<CutscenePreviewController>();
+			int errors = 0;
+			BootstrapManager.OnError += e => errors++;
+			Player.RunSeconds(1f);
+			Assert.Equal(1, errors);
+		}
 	}
 }
