@@ -30,11 +30,12 @@ namespace Quaneno.Tests
 		static void SetField(object o, string name, object value, Type type = null)
 			=> (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
-		static TextMeshProUGUI Text(string text, Color color)
+		static TextMeshProUGUI Text<T>(string text) where T : Component
 		{
 			var t = new GameObject("text").AddComponent<TextMeshProUGUI>();
 			t.text = text;
-			t.color = color;
+			t.color = Color.black;
+			t.gameObject.AddComponent<T>();
 			return t;
 		}
 
@@ -49,18 +50,12 @@ namespace Quaneno.Tests
 		[Fact]
 		public void J26_WritersRevealAndEffectsAnimateCharacters()
 		{
-			var character = Text("Hi there you", Color.black);
-			character.gameObject.AddComponent<TMP_Writer_Character>();
-			var word = Text("Hi there you", Color.black);
-			word.gameObject.AddComponent<TMP_Writer_Word>();
-			var limit = Text("Hi there you", Color.black);
-			limit.gameObject.AddComponent<TMP_Writer_Limit>();
-			var cycler = Text("Wow", Color.black);
-			cycler.gameObject.AddComponent<TMP_Effect_ColorCycler>();
-			var scale = Text("Scale", Color.black);
-			scale.gameObject.AddComponent<TMP_Effect_Scale>();
-			var flash = Text("Flashing text", Color.black);
-			flash.gameObject.AddComponent<GumTimer>();
+			var character = Text<TMP_Writer_Character>("Hi there you");
+			var word = Text<TMP_Writer_Word>("Hi there you");
+			var limit = Text<TMP_Writer_Limit>("Hi there you");
+			var cycler = Text<TMP_Effect_ColorCycler>("Wow");
+			var scale = Text<TMP_Effect_Scale>("Scale");
+			var flash = Text<GumTimer>("Flashing text");
 			flash.gameObject.AddComponent<TMP_Effect_Flash>();
 
 			Player.RunSeconds(0.1f);
@@ -89,8 +84,7 @@ namespace Quaneno.Tests
 		{
 			var panel = new GameObject("panel", typeof(RectTransform));
 			panel.AddComponent<GumPanel>();
-			var pulse = new GameObject("pulse", typeof(RectTransform));
-			pulse.AddComponent<GumTimer>();
+			var pulse = new GameObject("pulse", typeof(RectTransform), typeof(GumTimer));
 			pulse.AddComponent<GumPulse>();
 			var holder = new Holder();
 			var tween = new Tween(holder, "Value", 10f, 5, TweenFunction.Linear);
