@@ -103,13 +103,12 @@ namespace Quaneno.Tests
 			// A timer ring: fill and colour follow the tactic's energy, it pulses while burning, a disabled one turns grey.
 			var tactic = new Tactic("t", "t", 5, true, false, 0) { Burning = true, Energy = 150 };
 			var timer = UnityEngine.Object.Instantiate(Resources.Load<ColorTimer>("Prefabs/Fight/ColorTimer"));
-			Field<List<Color>>(timer, "colorChangeTargetColors").AddRange(new[] { Color.green, Color.green, Color.yellow, Color.yellow, Color.red, Color.red });
 			timer.SetMaxTime(300);
 			timer.Initialise(tactic, 0);
 			timer.UpdateAll(false);
 			var fill = Field<Image>(timer, "fillGraphic");
 			Assert.Equal(0.5f, fill.fillAmount);
-			Assert.Equal(Color.yellow, fill.color);
+			Assert.Equal((Color32)Field<List<Color>>(timer, "colorChangeTargetColors")[3], (Color32)fill.color);
 			Player.RunSeconds(0.3f);
 			Assert.True(timer.transform.localScale.x > 1.05f);
 			timer.SetDisabledStatus(true);
@@ -167,7 +166,9 @@ namespace Quaneno.Tests
 		public void J28_MovePreviewBootsBehindTheCheckAndStepsAMove()
 		{
 			using var session = new Session();
-			var preview = UnityEngine.Object.Instantiate(Resources.Load<MovePreviewController>("Scenes/MovePreview/MovePreview"));
+			var tool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MovePreview"));
+			tool.GetComponent<DebugManager>();
+			var preview = tool.GetComponent<MovePreviewController>();
 			preview.fighterView = preview.fisherman;
 			BootstrapError? stop = null;
 			BootstrapManager.OnError += e => stop = e;
