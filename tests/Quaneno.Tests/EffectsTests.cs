@@ -5,6 +5,7 @@ using System.Reflection;
 using Pellabex.Audio;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Net;
 using Pellabex.UI;
 using Pellabex.Utils;
 using TMPro;
@@ -29,6 +30,17 @@ namespace Quaneno.Tests
 
 		static void SetField(object o, string name, object value, Type type = null)
 			=> (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+
+		// As BootTests.NewSession: statics an earlier boot leaves that a fresh process would not have.
+		static Session NewSession()
+		{
+			var statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			typeof(NetworkManager).GetProperty("Initialised").SetValue(null, false);
+			foreach (var name in new[] { "gameObjectMap", "instances", "leasedObjects" })
+				((dynamic)typeof(FightEffectPoolManager).GetField(name, statics).GetValue(null)).Clear();
+			((dynamic)typeof(Evtavan.TaskManager).GetField("tasks", statics).GetValue(null)).Clear();
+			return new Session();
+		}
 
 		static TextMeshProUGUI Text<T>(string text) where T : Component
 		{
@@ -165,7 +177,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void J28_MovePreviewBootsBehindTheCheckAndStepsAMove()
 		{
-			using var session = new Session();
+			using var session = NewSession();
 			var tool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MovePreview"));
 			tool.GetComponent<DebugManager>();
 			var preview = tool.GetComponent<MovePreviewController>();
@@ -178,7 +190,7 @@ namespace Quaneno.Tests
 			ConfigManager.SetConfig("aite_port", session.Server.Port);
 			AudioManager.Init();
 			BootstrapManager.Retry(BootstrapError.StaticModel);
-			Assert.True(Player.RunUntil(() => Field<bool>(preview, "initialized"), 20f), string.Join("\n", Player.Errors));
+			Assert.True(Player.RunUntil(() => { System.Threading.Thread.Sleep(1); return Field<bool>(preview, "initialized"); }, 20f), string.Join("\n", Player.Errors));
 
 			// The move picked in the tool's panel: a key a frame on the timeline, then stepping it frame by frame.
 			MovePreviewConfig.Move = TacticManager.GetMove("punch");
@@ -197,7 +209,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void CutscenePreviewStartsOneBootstrap()
 		{
-			using var session = new Session();
+			using var session = NewSession();
 			new GameObject("CutscenePreview").AddComponent<CutscenePreviewController>();
 			int errors = 0;
 			BootstrapManager.OnError += e => errors++;
