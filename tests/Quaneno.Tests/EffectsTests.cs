@@ -31,17 +31,6 @@ namespace Quaneno.Tests
 		static void SetField(object o, string name, object value, Type type = null)
 			=> (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
-		// As BootTests.NewSession: statics an earlier boot leaves that a fresh process would not have.
-		static Session NewSession()
-		{
-			var statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-			typeof(NetworkManager).GetProperty("Initialised").SetValue(null, false);
-			foreach (var name in new[] { "gameObjectMap", "instances", "leasedObjects" })
-				((dynamic)typeof(FightEffectPoolManager).GetField(name, statics).GetValue(null)).Clear();
-			((dynamic)typeof(Evtavan.TaskManager).GetField("tasks", statics).GetValue(null)).Clear();
-			return new Session();
-		}
-
 		static TextMeshProUGUI Text<T>(string text) where T : Component
 		{
 			var t = new GameObject("text").AddComponent<TextMeshProUGUI>();
@@ -177,7 +166,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void J28_MovePreviewBootsBehindTheCheckAndStepsAMove()
 		{
-			using var session = NewSession();
+			using var session = new Session();
 			var tool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MovePreview"));
 			tool.GetComponent<DebugManager>();
 			var preview = tool.GetComponent<MovePreviewController>();
@@ -209,7 +198,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void CutscenePreviewStartsOneBootstrap()
 		{
-			using var session = NewSession();
+			using var session = new Session();
 			new GameObject("CutscenePreview").AddComponent<CutscenePreviewController>();
 			int errors = 0;
 			BootstrapManager.OnError += e => errors++;

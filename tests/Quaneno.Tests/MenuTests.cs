@@ -19,19 +19,6 @@ namespace Quaneno.Tests
 	{
 		static DiContainer Container => GlobalCompositionRoot.Instance.Container;
 
-		const System.Reflection.BindingFlags Statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-
-		// A fresh process: the statics an earlier session leaves behind (Session resets only events).
-		static Session NewSession()
-		{
-			typeof(NetworkManager).GetProperty("Initialised").SetValue(null, false);
-			foreach (var name in new[] { "gameObjectMap", "instances", "leasedObjects" })
-				((dynamic)typeof(FightEffectPoolManager).GetField(name, Statics).GetValue(null)).Clear();
-			typeof(Pellabex.Quaneno.Installers.GlobalCompositionHelper).GetField("loginCompleteProcessed", Statics).SetValue(null, false);
-			RoosterManager.roosters.Clear();
-			return new Session();
-		}
-
 		// A player past the tutorial (its four map nodes) reaches the open menu.
 		static void StartToMenuPastTutorial(Session s)
 		{
@@ -52,14 +39,16 @@ namespace Quaneno.Tests
 		[Fact]
 		public void SidebarChangesPanelsMainMenuAsksServerAndBackKeyAsksToLeave()
 		{
-			using var s = NewSession();
+			using var s = new Session();
+			var replies = new List<ServerCommand>();
+			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
 			StartToMenuPastTutorial(s);
 			var launcher = Container.Resolve<ViewLauncher>();
 			var sidebar = Player.Find<MenuButtonsView>();
 			var mainMenu = Player.Find<MainMenuView>();
-			var replies = new List<ServerCommand>();
-			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
 			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
+			// Entering the menu is a full entry, which asks for the inbox and the tournament.
+			Assert.True(Player.RunUntil(() => replies.Contains(ServerCommand.GetMessages) && replies.Contains(ServerCommand.GetTournament), 5f));
 
 			sidebar.OnShopClick(null);
 			Player.RunSeconds(0.5f);
@@ -73,9 +62,8 @@ namespace Quaneno.Tests
 			Assert.Equal(ViewType.Customise, launcher.CurrentView);
 			Assert.False(Player.Find<ShopView>() != null);
 
-			// Back to the fight hub: a forced entry, which asks for the inbox and the tournament.
 			sidebar.OnFightMenuClick(null);
-			Assert.True(Player.RunUntil(() => replies.Contains(ServerCommand.GetMessages) && replies.Contains(ServerCommand.GetTournament), 5f));
+			Player.RunSeconds(0.5f);
 			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
 			Assert.True(mainMenu.gameObject.activeInHierarchy);
 
@@ -90,11 +78,11 @@ namespace Quaneno.Tests
 		[Fact]
 		public void UserBarShowsGameInitFollowsChangesAndOpensLevelUp()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			var bar = Player.Find<UserBarView>();
 			string[] BarTexts() => bar.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
-			Assert.Equal(new[] { "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
+			Assert.Equal(new[] { "You", "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
 
 			// The shop's reply to a gold purchase: 1,250 gold for 40 gems.
 			Container.Resolve<UpdateSoftCurrencyDisplaySignal.Trigger>().Fire(1250, 1000, 40, Vector3.zero);
@@ -116,7 +104,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void SeenNewItemClearsItsSavedBadgeAndTheSidebarBadge()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			var badge = Player.Find("movesButton/redRooster/roosterImage").GetComponent<UnityEngine.UI.Image>();
 			RoosterManager.AddNewRooster(RoosterMenuType.MovesMenu, "tactic_fireball");
@@ -137,7 +125,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void MatchmakingCountdownHiddenInSessionElseCountsToNextStart()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			var view = Player.Find<MainMenuView>();
 			var now = DateTime.UtcNow.TimeOfDay;
