@@ -23,7 +23,6 @@ namespace Pellabex.Quaneno
 		private DiContainer container;
 		private PopupFactory popupFactory;
 		private LoginController loginController;
-		private Transform topLayer;
 
 		protected override void Awake()
 		{
@@ -59,6 +58,12 @@ namespace Pellabex.Quaneno
 		{
 			// Socket callbacks reach the game only through this pump.
 			Evtavan.TaskManager.ProcessPendingTasks();
+
+			// The device's back key (Escape on Android) goes to the handlers registered for it.
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				Controller.BackButtonManager.ProcessBackButton();
+			}
 		}
 
 		private void OnDestroy()
@@ -79,7 +84,7 @@ namespace Pellabex.Quaneno
 			var canvas = new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			Layer("MainLayer", canvas.transform);
 			Layer("PopupLayer", canvas.transform);
-			topLayer = Layer("TopLayer", canvas.transform);
+			Layer("TopLayer", canvas.transform);
 			Layer("TutorialLayer", canvas.transform);
 			new GameObject("TopCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			new GameObject("UICamera", typeof(Camera)).tag = "UICamera";
@@ -89,16 +94,25 @@ namespace Pellabex.Quaneno
 			new GameObject("IAPManager", typeof(IAP.IAPManager));
 			SceneObject<ViewUtils>("ViewUtils", null);
 			SceneObject<ConnectionPopUpView>("ConnectionPopUpView", canvas.transform);
+			SceneObject<EventPanel>("EventPanel", canvas.transform);
 			SceneObject<CameraController>("CameraController", null);
 			// MainInstaller binds whatever ArenaManager.Instance holds when it runs.
 			ArenaManager arenaManager = ArenaManager.Instance;
 
-			// The context is built inactive so its root runs the installers only once both are
-			// in place; it then injects the scene's behaviours.
+			// MainInstaller is the global installer: the objects that inject themselves through
+			// GlobalCompositionHelper (NewRooster, NetworkGameController, VideoPanelIOSView) need its
+			// bindings, and every scene's container sees them as its parent's.
+			var global = new GameObject("GlobalCompositionRoot");
+			global.SetActive(false);
+			global.AddComponent<GlobalCompositionRoot>().Installers = new MonoInstaller[] { global.AddComponent<MainInstaller>() };
+			global.SetActive(true);
+
+			// The contexts are built inactive so their roots run the installers only once they are
+			// in place; the scene's then injects the scene's behaviours.
 			var context = new GameObject("SceneContext");
 			context.SetActive(false);
 			var root = context.AddComponent<SceneCompositionRoot>();
-			root.Installers = new MonoInstaller[] { context.AddComponent<MainInstaller>(), context.AddComponent<MainSceneInstaller>() };
+			root.Installers = new MonoInstaller[] { context.AddComponent<MainSceneInstaller>() };
 			context.SetActive(true);
 
 			container = root.Container;
@@ -130,7 +144,7 @@ namespace Pellabex.Quaneno
 		/// </summary>
 		private void BootstrapManagerOnError(BootstrapError error)
 		{
-			ShowPopup(new ErrorPopupView.Data(
+			popupFactory.CreatePopup(new ErrorPopupView.Data(
 				LocalisationManager.GetLocale("bootstrap_error_title"),
 				LocalisationManager.GetLocale("bootstrap_error_" + error.ToString().ToLower()),
 				LocalisationManager.GetLocale("option_retry"), () => BootstrapManager.Retry(error)));
@@ -139,24 +153,11 @@ namespace Pellabex.Quaneno
 		public void ShowSendToBackgroundPopup()
 		{
 			// Application.Quit is the player's nearest to sending the app to the background.
-			ShowPopup(new ErrorPopupView.Data(
+			popupFactory.CreatePopup(new ErrorPopupView.Data(
 				LocalisationManager.GetLocale("send_to_background_title"),
 				LocalisationManager.GetLocale("send_to_background_content"),
 				LocalisationManager.GetLocale("ok"), Application.Quit,
 				LocalisationManager.GetLocale("option_cancel"), null));
-		}
-
-		/// <summary>
-		/// The popup prefab's buttons call OnAcceptClick and OnCancelClick. Prefabs are not written
-		/// here: the blank popup's button labels, asked for their buttons, get them, and the start
-		/// wires them as the prefab did.
-		/// </summary>
-		private void ShowPopup(ErrorPopupView.Data data)
-		{
-			popupFactory.CreatePopup(data);
-			var popup = topLayer.GetChild(topLayer.childCount - 1).GetComponent<ErrorPopupView>();
-			popup.transform.Find("acceptButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnAcceptClick);
-			popup.transform.Find("cancelButtonLabelText").GetComponent<Button>().onClick.AddListener(popup.OnCancelClick);
 		}
 
 		/// <summary>
