@@ -48,8 +48,12 @@ namespace Quaneno.Tests
 
 		static Session ToDojo()
 		{
+			// A player past the tutorial's map nodes reaches the open menu.
 			var s = new Session();
-			s.StartToMenu();
+			s.StartToLogin();
+			Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(0.5f);
 			return s;
 		}
 
@@ -73,6 +77,7 @@ namespace Quaneno.Tests
 			GiveTactic(s, "punch", 1, 10);
 			OpenDojo();
 			Assert.Subset(Player.Texts().ToHashSet(), new[] { "Sackman", "Fisherman", "Rogue", "Punch", "Low Kick", "Mortar Bot" }.ToHashSet());
+
 
 			// Use the found card and swap it for Low Kick.
 			Assert.True(Player.Tap("tactic_mortar_bot"));
@@ -195,16 +200,19 @@ namespace Quaneno.Tests
 		public void EquipmentUpgradeWithTooLittleGoldIsRefused()
 		{
 			using var s = ToDojo();
-			Item(s, "equipments", "equipment_helmet")["xp"] = 5;
-			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(5);
-			SetGold(s, 0);
+			// Level 2 to 3 costs 50 gold; the player has the cards and 49 gold.
+			Item(s, "equipments", "equipment_helmet")["level"] = 2;
+			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
+			Global.User.Fighter.GetEquipment("equipment_helmet").IncLevel();
+			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
+			SetGold(s, 49);
 			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
 			Player.RunSeconds(0.5f);
 			Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>().OnUpgradeClick();
 			Player.RunSeconds(1f);
 			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
 			Assert.Null(Player.Find<EquipmentUpgradeView>());
-			Assert.Equal(1, (int)Item(s, "equipments", "equipment_helmet")["level"]);
+			Assert.Equal(2, (int)Item(s, "equipments", "equipment_helmet")["level"]);
 		}
 
 		[Fact]

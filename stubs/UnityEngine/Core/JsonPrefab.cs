@@ -6,8 +6,9 @@
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
-// An array or list of references is authored as the names of children of the component's object; a renderer's materials
-// as the names of their shaders ("materials": ["shader name"]); "enabled": false leaves a behaviour disabled.
+// A reference (or an array or list of them) is authored as the name of a child of the authored object; a
+// renderer's materials as the names of their shaders ("materials": ["shader name"]); "enabled": false leaves a behaviour
+// disabled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,21 +28,31 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
+			References(component, spec["fields"], go);
+		}
+
+		// Reference fields authored as the names of children of root: one name, or an array or list of them.
+		static void References(Component component, JToken fields, GameObject root)
+		{
 			foreach (var f in SerialFields.Fields(component.GetType()))
 			{
 				bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
 				var type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
-				if (type != null && typeof(Object).IsAssignableFrom(type) && spec["fields"]?[f.Name] is JArray names)
+				if (fields?[f.Name] is JValue name && name.Type == JTokenType.String && typeof(Object).IsAssignableFrom(f.FieldType))
+					f.SetValue(component, Child(root, (string)name, f.FieldType));
+				else if (type != null && typeof(Object).IsAssignableFrom(type) && fields?[f.Name] is JArray names)
 				{
 					var refs = Array.CreateInstance(type, names.Count);
-					for (int i = 0; i < names.Count; i++)
-					{
-						var child = (go.transform.Find((string)names[i]) ?? Blank.Child(go, (string)names[i]).transform).gameObject;
-						refs.SetValue(type == typeof(GameObject) ? child : (object)child.GetComponent(type), i);
-					}
+					for (int i = 0; i < names.Count; i++) refs.SetValue(Child(root, (string)names[i], type), i);
 					f.SetValue(component, list ? Activator.CreateInstance(f.FieldType, new object[] { refs }) : refs);
 				}
 			}
+		}
+
+		static object Child(GameObject root, string name, Type type)
+		{
+			var child = (root.transform.Find(name) ?? Blank.Child(root, name).transform).gameObject;
+			return type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 		}
 
 		internal static GameObject Prefab(string name, string json)
@@ -51,8 +62,9 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		static void Build(GameObject go, JObject spec, Component owner)
+		static void Build(GameObject go, JObject spec, Component owner, GameObject root = null)
 		{
+			root = root ?? go;
 			if (spec["components"] is JObject components)
 				foreach (var component in components.Properties())
 				{
@@ -62,6 +74,7 @@ namespace UnityEngine
 					if (added is Renderer r && component.Value["materials"] is JArray shaders)
 						r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
 					owner = owner ?? added;
+					References(added, component.Value, root);
 				}
 			if (spec["events"] is JObject events)
 				foreach (var call in events.Properties())
@@ -77,7 +90,7 @@ namespace UnityEngine
 				{
 					var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
 					child.transform.SetAsLastSibling();
-					Build(child, (JObject)entry.Value, owner);
+					Build(child, (JObject)entry.Value, owner, root);
 				}
 		}
 
