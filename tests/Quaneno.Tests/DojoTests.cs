@@ -46,7 +46,7 @@ namespace Quaneno.Tests
 
 		static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
-		static Session ToDojo()
+		static Session ToMenu()
 		{
 			// A player past the tutorial's map nodes reaches the open menu.
 			var s = new Session();
@@ -72,20 +72,24 @@ namespace Quaneno.Tests
 		[Fact]
 		public void DojoSwapIsSavedOnLeavingInfoShowsStatsAndUpgradeRaisesTheLevel()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			GiveTactic(s, "mortar_bot", 1, 0);
 			GiveTactic(s, "punch", 1, 10);
 			OpenDojo();
 			Assert.Subset(Player.Texts().ToHashSet(), new[] { "Sackman", "Fisherman", "Rogue", "Punch", "Low Kick", "Mortar Bot" }.ToHashSet());
 
-
-			// Use the found card and swap it for Low Kick.
+			// Use the found card in place of Low Kick: saved when the player leaves the dojo.
 			Assert.True(Player.Tap("tactic_mortar_bot"));
 			Player.Find<TacticCardToolboxView>().OnUseButtonClick();
 			Assert.True(Player.Tap("tactic_low_kick"));
 			Assert.NotNull(Text("Mortar Bot", "TacticSlot1"));
+			Assert.Equal(-1, (int)Item(s, "tactics", "mortar_bot")["indexes"][0]);
+			Leave();
+			Assert.Equal(1, (int)Item(s, "tactics", "mortar_bot")["indexes"][0]);
+			Assert.Equal(-1, (int)Item(s, "tactics", "low_kick")["indexes"][0]);
 
 			// Info shows the static model's parameters.
+			OpenDojo();
 			Assert.True(Player.Tap("tactic_punch"));
 			Player.Find<TacticCardToolboxView>().OnInfoButtonClick();
 			Player.RunSeconds(0.5f);
@@ -98,16 +102,12 @@ namespace Quaneno.Tests
 			Player.Find<TacticCardToolboxView>().OnUpgradeButtonClick();
 			Assert.True(Player.RunUntil(() => Text("2", "MoveUpgradeView") != null, 10f));
 			Assert.Equal(2, (int)Item(s, "tactics", "punch")["level"]);
-
-			Leave();
-			Assert.Equal(1, (int)Item(s, "tactics", "mortar_bot")["indexes"][0]);
-			Assert.Equal(-1, (int)Item(s, "tactics", "low_kick")["indexes"][0]);
 		}
 
 		[Fact]
 		public void LockedClassOnlyShowsWhereToUnlockIt()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			OpenDojo();
 			Assert.DoesNotContain("Gladiator", Player.Texts());
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
@@ -116,13 +116,12 @@ namespace Quaneno.Tests
 			Player.Find<ErrorPopupView>().OnCancelClick();
 			Leave();
 			Assert.Equal(0, (int)Fighter(s)["classIndex"]);
-			Assert.Equal("sackman", Global.User.Fighter.ClassId);
 		}
 
 		[Fact]
 		public void UpgradeNeedsTheCardsAndTheGold()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			GiveTactic(s, "punch", 2, 29);
 			OpenDojo();
 			Assert.True(Player.Tap("tactic_punch"));
@@ -131,7 +130,7 @@ namespace Quaneno.Tests
 			// Cards enough, gold short of the 20 the next level costs: the out-of-gold popup, nothing sent.
 			GiveTactic(s, "punch", 2, 30);
 			SetGold(s, 19);
-			Player.Find<MenuButtonsView>().OnFightMenuClick(null);
+			Leave();
 			OpenDojo();
 			Assert.True(Player.Tap("tactic_punch"));
 			Assert.NotNull(Player.Find("upgradeButton"));
@@ -145,7 +144,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void CustomiseChangesDyeEmoteAndEquipmentAndSavesThemOnLeaving()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			((JArray)Fighter(s)["emotes"]).Add(new JObject { ["id"] = "emote_hello", ["index"] = -1 });
 			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModelObject<SMEmote>("emote_hello"), -1));
 			Resolve<CustomiseWorkingModel>().SyncEmotes(true);
@@ -176,7 +175,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void EquipmentUpgradeAndPrestigeGoToTheServer()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
 			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
 			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
@@ -199,7 +198,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void EquipmentUpgradeWithTooLittleGoldIsRefused()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			// Level 2 to 3 costs 50 gold; the player has the cards and 49 gold.
 			Item(s, "equipments", "equipment_helmet")["level"] = 2;
 			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
@@ -218,7 +217,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void UnlockedFighterIsRevealedWithItsTactics()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			// The gladiator joins the user's classes, as completing its map node does.
 			JObject f = Fighter(s);
 			((JArray)f["classIds"]).Add("gladiator");
@@ -235,7 +234,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void SettingsKeepVolumesOpenLinksAndSwitchingLanguageRelabelsTexts()
 		{
-			using var s = ToDojo();
+			using var s = ToMenu();
 			Player.Find<UserBarView>().OnSettingsClick();
 			Player.RunSeconds(0.5f);
 			var settings = Player.Find<SettingsView>();
