@@ -82,6 +82,7 @@ namespace Pellabex.Quaneno
 			topLayer = Layer("TopLayer", canvas.transform);
 			Layer("TutorialLayer", canvas.transform);
 			new GameObject("TopCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
+			new GameObject("UICamera", typeof(Camera)).tag = "UICamera";
 
 			new GameObject("TimeManager", typeof(TimeManager));
 			new GameObject("IAPManager", typeof(IAP.IAPManager));
