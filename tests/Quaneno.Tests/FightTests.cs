@@ -1,38 +1,124 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Controller;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Model;
 using Pellabex.UI;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Zenject;
 
 namespace Quaneno.Tests
 {
+	// The training fight (J20) and its presentation (J21): from the dojo's Training button through FightController
+	// against TrainingAI to the result screen and back to the dojo.
 	[Collection("Game")]
-	public class FightTests
+	public class FightTests : IClassFixture<FightTests.Game>
 	{
-		readonly ITestOutputHelper output;
-		public FightTests(ITestOutputHelper output) { this.output = output; }
+		// One game for the class: a second Session in one process can't reconnect yet (the boot's statics stay).
+		public sealed class Game : IDisposable
+		{
+			public readonly Session Session = new Session();
+			public readonly DiContainer Container;
+
+			public Game()
+			{
+				// The server's first answers can take longer in real time than the game time StartToMenu waits.
+				try { Session.StartToMenu(); }
+				catch (Xunit.Sdk.TrueException) {
+					var clock = Stopwatch.StartNew();
+					while (App.Instance.activeView != ViewType.MainMenu && clock.ElapsedMilliseconds < 10000) { Player.RunFrames(1); Thread.Sleep(1); }
+				}
+				Player.RunSeconds(1);
+				Container = Player.Find<SceneCompositionRoot>().Container;
+			}
+
+			public void Dispose() => Session.Dispose();
+		}
+
+		readonly DiContainer container;
+
+		public FightTests(Game game) { container = game.Container; }
+
+		// What the dojo's Training button does: the save-before-fight sync, then LaunchTrainingFightCommand.
+		static Fight Train(DiContainer container)
+		{
+			var dojo = container.Instantiate<DojoController>();
+			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dojo, new object[] { null });
+			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), string.Join("\n", Player.Errors));
+			return App.fightController.fight;
+		}
 
 		[Fact]
-		public void Try()
+		public void TrainingFightFromTheDojoEndsOnTheResultScreenAndGoesBackToTheDojo()
 		{
-			var log = new System.IO.StringWriter();
-			Console.SetOut(log);
-			using var s = new Session();
-			try { s.StartToMenu(); } catch (Exception e) { output.WriteLine("LOGIN FAILED " + e.Message.Length); var sw = System.Diagnostics.Stopwatch.StartNew(); while (App.Instance.activeView != ViewType.MainMenu && sw.ElapsedMilliseconds < 5000) { Player.RunFrames(1); System.Threading.Thread.Sleep(1); } output.WriteLine("user after " + sw.ElapsedMilliseconds + " " + Global.User.Id); }
-			var container = Player.Find<SceneCompositionRoot>().Container;
+			Fight fight = Train(container);
+			Fighter user = App.fightController.UserFighter;
+			var game = (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
+			var shield = Player.Find<FightUIView>().shieldView;
 
-			Player.RunSeconds(1);
-			var dojo = container.Instantiate<Pellabex.Quaneno.Controller.DojoController>();
-			typeof(Pellabex.Quaneno.Controller.DojoController).GetMethod("OnTrainingSelected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(dojo, new object[] { null });
-			bool done = Player.RunUntil(() => App.fightController != null, 20f);
-			output.WriteLine("done=" + done + " fc=" + (App.fightController != null));
-			foreach (var e in Player.Errors.Take(20)) output.WriteLine("ERR " + e);
-			for (int i = 0; i < 40; i++) { Player.RunSeconds(10); output.WriteLine(i + ": " + App.fightController?.fight.State + " r" + App.fightController?.fight.Round + " view=" + App.Instance.activeView + " :: " + string.Join(" | ", Player.Texts())); }
-			foreach (var e in Player.Errors.Take(20)) output.WriteLine("ERR " + e);
-			System.IO.File.WriteAllText("/tmp/fight/log.txt", log.ToString());
+			// Held block before the round starts is not taken.
+			shield.OnBlockButtonDown();
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
+			Assert.False(user.tacticRunner.IsBlocking());
+			shield.OnBlockButtonUp();
+
+			// A tap on a charged tactic button reaches the engine.
+			string pressed = null;
+			Assert.True(Player.RunUntil(() => {
+				var button = UnityEngine.Object.FindObjectsOfType<TacticButtonView>().FirstOrDefault(b => b.Tactic != null && !b.Tactic.Special && b.gameObject.activeInHierarchy);
+				button?.PressButton();
+				if (pressed == null && user.CurrentTactic != null && button != null && user.CurrentTactic.Id == button.Tactic.Id) pressed = button.Tactic.Id;
+				return pressed != null;
+			}, 20f));
+
+			// A swipe over the swipe area, and a hold on the block button.
+			bool swiped = false;
+			user.OnSwipe += side => swiped = true;
+			Assert.True(Player.RunUntil(() => { Player.Swipe(Player.Find<SwipeAreaView>().gameObject, new Vector2(-300, 0)); Player.RunFrames(1); return swiped; }, 10f));
+			Assert.True(Player.RunUntil(() => { shield.OnBlockButtonDown(); Player.RunFrames(1); return user.tacticRunner.IsBlocking(); }, 10f));
+			shield.OnBlockButtonUp();
+			Player.RunFrames(2);
+			Assert.False(user.tacticRunner.IsBlocking());
+
+			// The AI fights on to the end: the fight's views go and the result screen opens with the training result, won by
+			// the side that took two rounds. (Its OK opens the dojo, whose deck view can't yet be filled: the menu's part.)
+			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 400f), string.Join("\n", Player.Errors));
+			Assert.Null(App.fightController);
+			Assert.Null(Player.Find<FightGameView>());
+			Assert.Equal(ResultScreenType.Training, game.Result.resultScreenType);
+			var rounds = game.Result.Result.RoundResults;
+			Assert.InRange(rounds.Count, 2, 3);
+			var wins = game.Result.WinnerIndex == 0 ? FightRoundResultType.Wins0 : FightRoundResultType.Wins1;
+			Assert.Equal(2, rounds.Count(r => r.ResultType == wins));
+		}
+
+		[Fact]
+		public void ExitMidFightReturnsToTheDojo()
+		{
+			Fight fight = Train(container);
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
+
+			Player.Find<FightUIView>().OnExitButtonClick();
+			Assert.True(Player.RunUntil(() => container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 10f), string.Join("\n", Player.Errors));
+			Assert.Null(App.fightController);
+			Assert.Null(Player.Find<FightUIView>());
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		// Every projectile the fight model fires has a pooled moving view (FightGameView looks it up by "moving_" + prefabId).
+		[Fact]
+		public void EveryFiredProjectileHasAPooledView()
+		{
+			GameData.Load();
+			var pooled = typeof(FightEffectPoolManager).GetFields().Where(f => f.IsLiteral).Select(f => (string)f.GetValue(null)).ToList();
+			var fired = TacticManager.Moves.Values.SelectMany(m => m.levels).SelectMany(l => l.Events ?? new MoveEvent[0]).OfType<MoveEventFire>().Select(e => e.prefabId).Distinct().ToList();
+			Assert.NotEmpty(fired);
+			Assert.All(fired, id => Assert.Contains("moving_" + id, pooled));
 		}
 	}
 }
