@@ -27,6 +27,12 @@ namespace Quaneno.Tests
 
 			public Game()
 			{
+				// As a fresh process (Session doesn't reset these yet): the boot makes new network clients for this server and fills
+				// an empty pool, the login binds its user again.
+				typeof(Pellabex.Quaneno.Net.NetworkManager).GetProperty("Initialised").SetValue(null, false);
+				typeof(Pellabex.Quaneno.Installers.GlobalCompositionHelper).GetField("loginCompleteProcessed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+				foreach (var pool in typeof(FightEffectPoolManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+					(pool.GetValue(null) as System.Collections.IDictionary)?.Clear();
 				// The server's first answers can take longer in real time than the game time StartToMenu waits.
 				try { Session.StartToMenu(); }
 				catch (Xunit.Sdk.TrueException) {
