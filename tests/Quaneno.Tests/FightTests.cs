@@ -77,7 +77,7 @@ namespace Quaneno.Tests
 			string pressed = null;
 			Assert.True(Player.RunUntil(() => {
 				var button = UnityEngine.Object.FindObjectsOfType<TacticButtonView>().FirstOrDefault(b => b.Tactic != null && !b.Tactic.Special && b.gameObject.activeInHierarchy);
-				button?.PressButton();
+				if (button != null) Player.Tap(button.gameObject);
 				if (pressed == null && user.CurrentTactic != null && button != null && user.CurrentTactic.Id == button.Tactic.Id) pressed = button.Tactic.Id;
 				return pressed != null;
 			}, 20f));
@@ -109,7 +109,7 @@ namespace Quaneno.Tests
 			Fight fight = Train(container);
 			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
 
-			Player.Find<FightUIView>().OnExitButtonClick();
+			Assert.True(Player.Tap(Player.Find<FightUIView>().exitButton.gameObject));
 			Assert.True(Player.RunUntil(() => container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 10f), string.Join("\n", Player.Errors));
 			Assert.Null(App.fightController);
 			Assert.Null(Player.Find<FightUIView>());
