@@ -84,6 +84,7 @@ namespace Pellabex.Quaneno
 			new GameObject("TopCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			new GameObject("UICamera", typeof(Camera)).tag = "UICamera";
 			new GameObject("UIEffectsCamera", typeof(Camera)).tag = "UIEffectsCamera";
+			new GameObject("MapCamera", typeof(Camera));
 
 			new GameObject("TimeManager", typeof(TimeManager));
 			new GameObject("IAPManager", typeof(IAP.IAPManager));

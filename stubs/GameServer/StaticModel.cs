@@ -22,7 +22,7 @@ namespace Pellabex.GameServer
 	{
 		JObject staticModel = new JObject();
 		/// <summary>server.json: the few values the static model does not hold (store packs, shop rates, feed, fight pace).</summary>
-		internal readonly JObject Config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server.json")));
+		public readonly JObject Config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server.json")));
 		internal readonly Random Random = new Random();
 
 		public void LoadStaticModel(string path)

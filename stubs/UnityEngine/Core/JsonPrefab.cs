@@ -2,6 +2,8 @@
 // plainest working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored
 // fields and children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}}, "children": {...}}}}
+// "references": {"field": "childName" or ["childName", ...]} sets an object reference (or an array of them) to the named
+// children or their components (for fields a placeholder can't fill: abstract types, arrays).
 // A child that a component's reference already placed is taken by its name; children come in the file's order; what the
 // file doesn't name stays blank.
 using System;
@@ -20,6 +22,16 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Children(go, spec);
+			if (spec["references"] is JObject references)
+				foreach (var entry in references.Properties())
+				{
+					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(go.transform.Find((string)n).gameObject, type)).ToArray();
+					var array = Array.CreateInstance(type, items.Length);
+					Array.Copy(items, array, items.Length);
+					field.SetValue(component, field.FieldType.IsArray ? array : items[0]);
+				}
 		}
 
 		static void Children(GameObject go, JObject spec)
@@ -35,6 +47,8 @@ namespace UnityEngine
 				Children(child, (JObject)entry.Value);
 			}
 		}
+
+		static object Reference(GameObject child, Type type) => type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 
 		static Type FindType(string name)
 			=> AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
