@@ -2,7 +2,7 @@ namespace Pellabex.UI
 {
 	/// <summary>
 	/// Holds the menu's main panels and shows one at a time, like a modal container; the panel
-	/// shown is told when it is in place.
+	/// shown is told when it is in place (a frame on, once it has updated while shown).
 	/// </summary>
 	public class MenuViewManager : ModalViewContainer
 	{
@@ -13,7 +13,7 @@ namespace Pellabex.UI
 			ViewBase panel = view as ViewBase;
 			if (panel != null)
 			{
-				panel.MenuTweenComplete();
+				Pellabex.Utils.CoroutineManager.Instance.DelayFrame(panel.MenuTweenComplete);
 			}
 		}
 	}
