@@ -1,0 +1,84 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pellabex.DLS;
+using Pellabex.Quaneno;
+using UnityEngine;
+using Xunit;
+
+namespace Quaneno.Tests
+{
+	// J14 inbox and news feed, J16 campaign map.
+	[Collection("Game")]
+	public class MetaTests
+	{
+		/// <summary>The sidebar's buttons are blank placeholders: their handlers are called as the prefab's buttons would.</summary>
+		static MenuButtonsView Sidebar => Player.Find<MenuButtonsView>();
+
+		static string InfoTitle => Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text;
+
+		[Fact]
+		public void InboxShowsAndClearsMessagesAndNewsItemRunsItsCall()
+		{
+			using var s = new Session();
+			s.StartToLogin();
+			// A user past the tutorial (all four chapter nodes done): the menu then asks for messages, news and tournament.
+			var user = s.Server.Users[Global.User.Id];
+			user["mapNodeIndex"] = Global.mapNodeIndex = 4;
+			((JArray)user["_messages"]).Add(new JObject { ["titleLocale"] = "msg_title", ["contentLocale"] = "msg_content", ["actionLocale"] = "msg_ok", ["dlsCall"] = "ON_MSG" });
+			s.Server.Config["feed"][0]["dLSCall"] = "{\"action\":\"Test.News\"}";
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f));
+			// Entering the main menu from the sidebar is the full (forced) entry.
+			Sidebar.OnMapClick(null);
+			Player.RunSeconds(1);
+			Sidebar.OnFightMenuClick(null);
+			Assert.True(Player.RunUntil(() => Player.Find<UserInboxPopupView>() != null, 5f));
+			Assert.Contains("msg_content", Player.Texts());
+			Assert.Empty(user["_messages"]);
+			Player.Find<UserInboxPopupView>().OnButtonClick();
+			Player.RunFrames(2);
+			Assert.Null(Player.Find<UserInboxPopupView>());
+
+			string called = null;
+			DLSManager.RegisterAction("Test.News", () => called = "news");
+			Player.Find<MainMenuView>().OnNewsFeedClick();
+			Player.RunSeconds(1);
+			Assert.Contains("feed_welcome_content", Player.Texts());
+			Player.Find<NewsItemViewLarge>().OnActionClick();
+			Assert.Equal("news", called);
+			DLSManager.Unregister("Test.News");
+		}
+
+		[Fact]
+		public void MapShowsNodesByStatusAndEntersTheCurrentNode()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			Sidebar.OnMapClick(null);
+			Player.RunSeconds(1);
+			Assert.Equal("selectedSprite", Player.Find("MapNode0").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Equal("closedSprite", Player.Find("MapNode1").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Contains("10", Player.Texts());
+			// The current node's info box opens by itself; its play button enters the node and launches the fight.
+			Assert.Equal("The Docks", InfoTitle);
+			Player.Find<MapUIView>().info.Click();
+			Assert.True(Player.RunUntil(() => Global.tryingNode, 5f));
+			Assert.Equal(0, Global.mapLastNodeIndex);
+			Assert.Equal(0, (int)s.Server.Users[Global.User.Id]["_mapNode"]["index"]);
+			Global.tryingNode = false;
+		}
+
+		[Fact]
+		public void LockedNodeCannotBeEntered()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			Sidebar.OnMapClick(null);
+			Player.RunSeconds(1);
+			Player.Find("MapNode1").GetComponent<MapNodeView>().Click();
+			Player.Find("MapNode2").GetComponent<MapRankGate>().Click();
+			Player.RunSeconds(1);
+			Assert.Equal("The Docks", InfoTitle);
+			Assert.Null(s.Server.Users[Global.User.Id]["_mapNode"]);
+		}
+	}
+}
