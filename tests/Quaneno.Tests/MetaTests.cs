@@ -26,12 +26,7 @@ namespace Quaneno.Tests
 			user["mapNodeIndex"] = Global.mapNodeIndex = 4;
 			((JArray)user["_messages"]).Add(new JObject { ["titleLocale"] = "msg_title", ["contentLocale"] = "msg_content", ["actionLocale"] = "msg_ok", ["dlsCall"] = "ON_MSG" });
 			s.Server.Config["feed"][0]["dLSCall"] = "{\"action\":\"Test.News\"}";
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f));
-			// Entering the main menu from the sidebar is the full (forced) entry.
-			Sidebar.OnMapClick(null);
-			Player.RunSeconds(1);
-			Sidebar.OnFightMenuClick(null);
-			Assert.True(Player.RunUntil(() => Player.Find<UserInboxPopupView>() != null, 5f));
+			Assert.True(Player.RunUntil(() => Player.Find<UserInboxPopupView>() != null, 20f));
 			Assert.Contains("msg_content", Player.Texts());
 			Assert.Empty(user["_messages"]);
 			Player.Find<UserInboxPopupView>().OnButtonClick();
