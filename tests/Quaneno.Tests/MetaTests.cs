@@ -48,6 +48,7 @@ namespace Quaneno.Tests
 		{
 			using var s = new Session();
 			s.StartToMenu();
+			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);
 			Assert.Equal("selectedSprite", Player.Find("MapNode0").GetComponent<MapNodeView>().icon.sprite.name);
@@ -67,6 +68,7 @@ namespace Quaneno.Tests
 		{
 			using var s = new Session();
 			s.StartToMenu();
+			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);
 			Player.Find("MapNode1").GetComponent<MapNodeView>().Click();
