@@ -6,7 +6,8 @@
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
-// An array of references among the fields is authored as the names of children of the component's object.
+// "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
+// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays).
 using System;
 using System.IO;
 using System.Linq;
@@ -25,17 +26,15 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
-			foreach (var f in SerialFields.Fields(component.GetType()))
-				if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && spec["fields"]?[f.Name] is JArray names)
+			if (spec["references"] is JObject references)
+				foreach (var entry in references.Properties())
 				{
-					var type = f.FieldType.GetElementType();
-					var refs = Array.CreateInstance(type, names.Count);
-					for (int i = 0; i < names.Count; i++)
-					{
-						var child = (go.transform.Find((string)names[i]) ?? Blank.Child(go, (string)names[i]).transform).gameObject;
-						refs.SetValue(type == typeof(GameObject) ? child : (object)child.GetComponent(type), i);
-					}
-					f.SetValue(component, refs);
+					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(go.transform.Find((string)n).gameObject, type)).ToArray();
+					var array = Array.CreateInstance(type, items.Length);
+					Array.Copy(items, array, items.Length);
+					field.SetValue(component, field.FieldType.IsArray ? array : items[0]);
 				}
 		}
 
@@ -72,6 +71,8 @@ namespace UnityEngine
 					Build(child, (JObject)entry.Value, owner);
 				}
 		}
+
+		static object Reference(GameObject child, Type type) => type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 
 		static Type FindType(string name)
 			=> AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
