@@ -15,7 +15,7 @@ using Zenject;
 namespace Quaneno.Tests
 {
 	// The training fight (J20) and its presentation (J21): from the dojo's Training button through FightController
-	// against TrainingAI to the result screen and back to the dojo.
+	// against TrainingAI to the result screen, and an exit back to the dojo.
 	[Collection("Game")]
 	public class FightTests : IClassFixture<FightTests.Game>
 	{
@@ -39,6 +39,7 @@ namespace Quaneno.Tests
 					var clock = Stopwatch.StartNew();
 					while (App.Instance.activeView != ViewType.MainMenu && clock.ElapsedMilliseconds < 10000) { Player.RunFrames(1); Thread.Sleep(1); }
 				}
+				// The menu's views start (the menu command completes) before a fight replaces them.
 				Player.RunSeconds(1);
 				Container = Player.Find<SceneCompositionRoot>().Container;
 			}
@@ -60,7 +61,7 @@ namespace Quaneno.Tests
 		}
 
 		[Fact]
-		public void TrainingFightFromTheDojoEndsOnTheResultScreenAndGoesBackToTheDojo()
+		public void TrainingFightFromTheDojoEndsOnTheResultScreen()
 		{
 			Fight fight = Train(container);
 			Fighter user = App.fightController.UserFighter;
