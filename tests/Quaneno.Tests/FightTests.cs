@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Controller;
 using Pellabex.Quaneno.Enjin;
@@ -19,7 +17,7 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class FightTests : IClassFixture<FightTests.Game>
 	{
-		// One game for the class: a second Session in one process can't reconnect yet (the boot's statics stay).
+		// One game for the class.
 		public sealed class Game : IDisposable
 		{
 			public readonly Session Session = new Session();
@@ -27,18 +25,7 @@ namespace Quaneno.Tests
 
 			public Game()
 			{
-				// As a fresh process (Session doesn't reset these yet): the boot makes new network clients for this server and fills
-				// an empty pool, the login binds its user again.
-				typeof(Pellabex.Quaneno.Net.NetworkManager).GetProperty("Initialised").SetValue(null, false);
-				typeof(Pellabex.Quaneno.Installers.GlobalCompositionHelper).GetField("loginCompleteProcessed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-				foreach (var pool in typeof(FightEffectPoolManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-					(pool.GetValue(null) as System.Collections.IDictionary)?.Clear();
-				// The server's first answers can take longer in real time than the game time StartToMenu waits.
-				try { Session.StartToMenu(); }
-				catch (Xunit.Sdk.TrueException) {
-					var clock = Stopwatch.StartNew();
-					while (App.Instance.activeView != ViewType.MainMenu && clock.ElapsedMilliseconds < 10000) { Player.RunFrames(1); Thread.Sleep(1); }
-				}
+				Session.StartToMenu();
 				// The menu's views start (the menu command completes) before a fight replaces them.
 				Player.RunSeconds(1);
 				Container = Player.Find<SceneCompositionRoot>().Container;

@@ -175,8 +175,8 @@ namespace Quaneno.Tests
 			Run();
 			Member("Bea").OnTransferButtonClick();
 			Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
 			Until("Lions", "Bea", "guild_user_role_owner");
-			Assert.Equal("OWNER", (string)s.Server.Users[bea.Id]["_guildRole"]);
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 		}
 
