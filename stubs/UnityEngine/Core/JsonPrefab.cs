@@ -6,9 +6,10 @@
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
-// A reference (or an array or list of them) is authored as the name of a child of the authored object; a
-// renderer's materials as the names of their shaders ("materials": ["shader name"]); "enabled": false leaves a behaviour
-// disabled.
+// "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
+// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays, lists);
+// inside a child's component spec it names children of the authored object. In a component spec, "enabled": false leaves
+// a behaviour disabled and "materials": ["shader name"] gives a renderer its materials.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,31 +29,22 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
-			References(component, spec["fields"], go);
+			References(component, spec["references"], go);
 		}
 
-		// Reference fields authored as the names of children of root: one name, or an array or list of them.
-		static void References(Component component, JToken fields, GameObject root)
+		static void References(Component component, JToken references, GameObject root)
 		{
-			foreach (var f in SerialFields.Fields(component.GetType()))
-			{
-				bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
-				var type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
-				if (fields?[f.Name] is JValue name && name.Type == JTokenType.String && typeof(Object).IsAssignableFrom(f.FieldType))
-					f.SetValue(component, Child(root, (string)name, f.FieldType));
-				else if (type != null && typeof(Object).IsAssignableFrom(type) && fields?[f.Name] is JArray names)
+			if (references is JObject)
+				foreach (var entry in ((JObject)references).Properties())
 				{
-					var refs = Array.CreateInstance(type, names.Count);
-					for (int i = 0; i < names.Count; i++) refs.SetValue(Child(root, (string)names[i], type), i);
-					f.SetValue(component, list ? Activator.CreateInstance(f.FieldType, new object[] { refs }) : refs);
+					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
+					bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : list ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(root.transform.Find((string)n).gameObject, type)).ToArray();
+					var array = Array.CreateInstance(type, items.Length);
+					Array.Copy(items, array, items.Length);
+					field.SetValue(component, field.FieldType.IsArray ? array : list ? Activator.CreateInstance(field.FieldType, array) : items[0]);
 				}
-			}
-		}
-
-		static object Child(GameObject root, string name, Type type)
-		{
-			var child = (root.transform.Find(name) ?? Blank.Child(root, name).transform).gameObject;
-			return type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 		}
 
 		internal static GameObject Prefab(string name, string json)
@@ -70,11 +62,11 @@ namespace UnityEngine
 				{
 					var added = go.GetComponent(FindType(component.Name));
 					JsonUtility.FromJsonOverwrite(component.Value.ToString(), added);
+					References(added, component.Value["references"], root);
 					if (added is Behaviour b && component.Value["enabled"] != null) b.enabled = (bool)component.Value["enabled"];
 					if (added is Renderer r && component.Value["materials"] is JArray shaders)
 						r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
 					owner = owner ?? added;
-					References(added, component.Value, root);
 				}
 			if (spec["events"] is JObject events)
 				foreach (var call in events.Properties())
@@ -93,6 +85,8 @@ namespace UnityEngine
 					Build(child, (JObject)entry.Value, owner, root);
 				}
 		}
+
+		static object Reference(GameObject child, Type type) => type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 
 		static Type FindType(string name)
 			=> AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Controller;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Model;
+using Pellabex.UI;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Quaneno.Tests
+{
+	// The training fight (J20) and its presentation (J21): from the dojo's Training button through FightController
+	// against TrainingAI to the result screen, and an exit back to the dojo.
+	[Collection("Game")]
+	public class FightTests : IClassFixture<FightTests.Game>
+	{
+		// One game for the class.
+		public sealed class Game : IDisposable
+		{
+			public readonly Session Session = new Session();
+			public readonly DiContainer Container;
+
+			public Game()
+			{
+				Session.StartToMenu();
+				// The menu's views start (the menu command completes) before a fight replaces them.
+				Player.RunSeconds(1);
+				Container = Player.Find<SceneCompositionRoot>().Container;
+			}
+
+			public void Dispose() => Session.Dispose();
+		}
+
+		readonly DiContainer container;
+
+		public FightTests(Game game) { container = game.Container; }
+
+		// What the dojo's Training button does: the save-before-fight sync, then LaunchTrainingFightCommand.
+		static Fight Train(DiContainer container)
+		{
+			var dojo = container.Instantiate<DojoController>();
+			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dojo, new object[] { null });
+			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), string.Join("\n", Player.Errors));
+			return App.fightController.fight;
+		}
+
+		[Fact]
+		public void TrainingFightFromTheDojoEndsOnTheResultScreen()
+		{
+			Fight fight = Train(container);
+			Fighter user = App.fightController.UserFighter;
+			var game = (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
+			var shield = Player.Find<FightUIView>().shieldView;
+
+			// Held block before the round starts is not taken.
+			shield.OnBlockButtonDown();
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
+			Assert.False(user.tacticRunner.IsBlocking());
+			shield.OnBlockButtonUp();
+
+			// A tap on a charged tactic button reaches the engine.
+			string pressed = null;
+			Assert.True(Player.RunUntil(() => {
+				var button = UnityEngine.Object.FindObjectsOfType<TacticButtonView>().FirstOrDefault(b => b.Tactic != null && !b.Tactic.Special && b.gameObject.activeInHierarchy);
+				if (button != null) Player.Tap(button.gameObject);
+				if (pressed == null && user.CurrentTactic != null && button != null && user.CurrentTactic.Id == button.Tactic.Id) pressed = button.Tactic.Id;
+				return pressed != null;
+			}, 20f));
+
+			// A swipe over the swipe area, and a hold on the block button.
+			bool swiped = false;
+			user.OnSwipe += side => swiped = true;
+			Assert.True(Player.RunUntil(() => { Player.Swipe(Player.Find<SwipeAreaView>().gameObject, new Vector2(-300, 0)); Player.RunFrames(1); return swiped; }, 10f));
+			Assert.True(Player.RunUntil(() => { shield.OnBlockButtonDown(); Player.RunFrames(1); return user.tacticRunner.IsBlocking(); }, 10f));
+			shield.OnBlockButtonUp();
+			Player.RunFrames(2);
+			Assert.False(user.tacticRunner.IsBlocking());
+
+			// The AI fights on to the end: the fight's views go and the result screen opens with the training result, won by
+			// the side that took two rounds. (Its OK opens the dojo, whose deck view can't yet be filled: the menu's part.)
+			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 400f), string.Join("\n", Player.Errors));
+			Assert.Null(App.fightController);
+			Assert.Null(Player.Find<FightGameView>());
+			Assert.Equal(ResultScreenType.Training, game.Result.resultScreenType);
+			var rounds = game.Result.Result.RoundResults;
+			Assert.InRange(rounds.Count, 2, 3);
+			var wins = game.Result.WinnerIndex == 0 ? FightRoundResultType.Wins0 : FightRoundResultType.Wins1;
+			Assert.Equal(2, rounds.Count(r => r.ResultType == wins));
+		}
+
+		[Fact]
+		public void ExitMidFightReturnsToTheDojo()
+		{
+			Fight fight = Train(container);
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
+
+			Assert.True(Player.Tap(Player.Find<FightUIView>().exitButton.gameObject));
+			Assert.True(Player.RunUntil(() => container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 10f), string.Join("\n", Player.Errors));
+			Assert.Null(App.fightController);
+			Assert.Null(Player.Find<FightUIView>());
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		// Every projectile the fight model fires has a pooled moving view (FightGameView looks it up by "moving_" + prefabId).
+		[Fact]
+		public void EveryFiredProjectileHasAPooledView()
+		{
+			GameData.Load();
+			var pooled = typeof(FightEffectPoolManager).GetFields().Where(f => f.IsLiteral).Select(f => (string)f.GetValue(null)).ToList();
+			var fired = TacticManager.Moves.Values.SelectMany(m => m.levels).SelectMany(l => l.Events ?? new MoveEvent[0]).OfType<MoveEventFire>().Select(e => e.prefabId).Distinct().ToList();
+			Assert.NotEmpty(fired);
+			Assert.All(fired, id => Assert.Contains("moving_" + id, pooled));
+		}
+	}
+}
