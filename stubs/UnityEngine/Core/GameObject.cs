@@ -130,6 +130,11 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 		public Component GetComponentInParent(Type type)
 		{
+			// A parent that holds it comes before a blank that would be given it.
+			for (var t = m_Transform; t != null; t = t.m_Parent)
+				if (t.gameObject.activeInHierarchy || isAsset)
+					foreach (var held in t.gameObject.components)
+						if (!held.destroyed && type.IsInstanceOfType(held)) return held;
 			for (var t = m_Transform; t != null; t = t.m_Parent)
 			{
 				if (!t.gameObject.activeInHierarchy && !isAsset) continue;
