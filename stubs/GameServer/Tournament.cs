@@ -1,5 +1,7 @@
-// Stand-in for the game's server: tournaments (server.json "tournament", none when its id is 0), fight replays of
-// the PvP fights this server ran, news feed (server.json "feed").
+// Stand-in for the game's server: tournaments (Config "tournament", none when absent or its id is 0), fight replays of
+// the PvP fights this server ran and of the tournament's finished fights, news feed (server.json "feed").
+// A tournament fight holds what the client's TournamentFightData reads; a finished one (resolution DEFAULT) also its
+// recording: "seed", "result" (WINS0/WINS1/DRAW) and "tactics" (per fighter, [{frame, tacticId}] by tick).
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno.Net;
@@ -10,17 +12,78 @@ namespace Pellabex.GameServer
 	{
 		void RegisterTournament()
 		{
-			handlers[ClientCommand.GetTournament] = (s, r) => Message(ServerCommand.GetTournament, new JObject {
-				["tournament"] = Config["tournament"] ?? new JObject { ["id"] = 0 },
-				["rewards"] = new JArray(Rewards(s.User).Where(x => (int)x["tournamentId"] != -1)) });
+			handlers[ClientCommand.GetTournament] = (s, r) => {
+				GrantTournamentPrize(s.User);
+				return Message(ServerCommand.GetTournament, new JObject { ["tournament"] = TournamentData(),
+					["rewards"] = new JArray(Rewards(s.User).Where(x => (int)x["tournamentId"] != -1)) });
+			};
 			handlers[ClientCommand.GetTournamentFightHost] = (s, r) => {
-				var fight = Config["tournament"]?["fights"]?.FirstOrDefault(f => (int)f["id"] == (int?)r["id"]);
-				if (fight == null) return Error(ClientCommand.GetTournamentFightHost, ServerError.Command);
+				if (TournamentFight((int?)r["id"]) == null) return Error(ClientCommand.GetTournamentFightHost, ServerError.Command);
 				return Message(ServerCommand.GetTournamentFightHost, new JObject { ["host"] = "127.0.0.1", ["port"] = Port });
 			};
 			handlers[ClientCommand.GetFight] = (s, r) => Replay(ClientCommand.GetFight, (int?)r["id"] ?? 0);
-			handlers[ClientCommand.GetTournamentFight] = (s, r) => Replay(ClientCommand.GetTournamentFight, (int?)r["id"] ?? 0);
+			handlers[ClientCommand.GetTournamentFight] = (s, r) => TournamentReplay((int?)r["id"]);
 			handlers[ClientCommand.GetFeed] = (s, r) => Message(ServerCommand.GetFeed, new JObject { ["feedItems"] = Config["feed"] });
+		}
+
+		JObject Tournament => Config["tournament"] as JObject;
+
+		JObject TournamentFight(int? id) => Tournament?["fights"]?.Children<JObject>().FirstOrDefault(f => (int)f["id"] == id);
+
+		JObject UserByFighter(int fighterId) => Users.Values.FirstOrDefault(u => (int)u["fighter"]["id"] == fighterId);
+
+		/// <summary>The tournament as the client reads it: each fight's names, ranks and levels from its fighters now.</summary>
+		JObject TournamentData()
+		{
+			if (Tournament == null) return new JObject { ["id"] = 0 };
+			var data = (JObject)Tournament.DeepClone();
+			foreach (JObject fight in data["fights"] ?? new JArray()) {
+				fight.Remove("seed"); fight.Remove("result"); fight.Remove("tactics");
+				for (int i = 0; i < 2; i++) {
+					JObject user = UserByFighter((int?)fight["fighter" + i + "Id"] ?? 0);
+					if (user == null) continue;
+					fight["userName" + i] = user["name"];
+					fight["fighterRank" + i] = user["fighter"]["rank"];
+					fight["fighterLevel" + i] = user["fighter"]["level"];
+				}
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// Once the tournament is resolved, each fighter in it gets the prize of their placing once: rewards[level + 2] for
+		/// the last fight they reached, the finals' winner rewards[0] and runner-up rewards[1] (as the client's prize shows).
+		/// </summary>
+		void GrantTournamentPrize(JObject user)
+		{
+			JObject t = Tournament;
+			if (t == null || (bool?)t["resolved"] != true) return;
+			var granted = (JArray)(user["_tournaments"] ?? (user["_tournaments"] = new JArray()));
+			int fighterId = (int)user["fighter"]["id"], id = (int)t["id"];
+			var fight = t["fights"].OrderBy(f => (int)f["index"]).FirstOrDefault(f => (int)f["fighter0Id"] == fighterId || (int)f["fighter1Id"] == fighterId);
+			if (fight == null || granted.Any(x => (int)x == id)) return;
+			int placing = (int)fight["level"] + 2;
+			if ((int)fight["level"] == 0) placing = (int?)t["winnerFighterId"] == fighterId ? 0 : 1;
+			string prize = placing < (t["rewards"]?.Count() ?? 0) ? (string)t["rewards"][placing] : null;
+			granted.Add(id);
+			if (prize != null) GrantReward(user, prize, id);
+		}
+
+		/// <summary>GetTournamentFight: a finished tournament fight's recording, with its fighters as the server holds them.</summary>
+		JObject TournamentReplay(int? id)
+		{
+			JObject fight = TournamentFight(id);
+			if (fight == null || (string)fight["resolution"] != "DEFAULT" || !(fight["tactics"] is JArray tactics)) return Error(ClientCommand.GetTournamentFight, ServerError.Command);
+			var users = new JArray();
+			for (int i = 0; i < 2; i++) {
+				JObject user = UserByFighter((int)fight["fighter" + i + "Id"]);
+				if (user == null) return Error(ClientCommand.GetTournamentFight, ServerError.Command);
+				JObject fightUser = FightUser(user);
+				fightUser["tactics"] = tactics[i].DeepClone();
+				users.Add(fightUser);
+			}
+			return Message(ServerCommand.GetFight, new JObject { ["seed"] = fight["seed"], ["staticModelVersion"] = Config["staticModelVersion"], ["enjinVersion"] = Config["enjinVersion"],
+				["frequency"] = Config["fightFrequency"], ["result"] = fight["result"], ["creationDate"] = fight["startDate"], ["users"] = users });
 		}
 
 		/// <summary>GetFight: a finished fight with each user's tactics by frame, for playback.</summary>
