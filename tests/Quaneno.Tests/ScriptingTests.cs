@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Pellabex.Assets;
 using Pellabex.DLS;
 using Pellabex.Quaneno;
@@ -17,19 +16,13 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class ScriptingTests : IDisposable
 	{
-		static readonly string Repo = RepoRoot();
-		readonly string temp = Path.Combine(Path.GetTempPath(), "quaneno-scripting-" + Guid.NewGuid().ToString("N"));
+		// A fresh game (engine, statics, temp data); its server stays unused, so the boot meets no server.
+		readonly Session session = new Session();
 		readonly int aiLevel = Global.AILevel;
 		readonly List<string> calls = new List<string>();
 
-		static string RepoRoot([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
-
 		public ScriptingTests()
 		{
-			Directory.CreateDirectory(temp);
-			Player.Reset();
-			Player.SetResourcesFolder(Path.Combine(Repo, "src", "Resources"));
-			Player.SetPersistentDataPath(Path.Combine(temp, "persistent"));
 			DLSManager.Reset();
 			DLSManager.RegisterAction<string, int, string>("Test.Record", (a, b, c) => calls.Add(a + "/" + b + "/" + c));
 		}
@@ -40,9 +33,7 @@ namespace Quaneno.Tests
 			DLSManager.Unregister("Test.Record");
 			DLSManager.Reset();
 			Global.AILevel = aiLevel;
-			Player.Reset();
-			Environment.SetEnvironmentVariable("QUANENO_WEB_ROOT", null);
-			Directory.Delete(temp, true);
+			session.Dispose();
 		}
 
 		static string Rules(string rules) => "{\"actions\":[" + rules.Replace('\'', '"') + "]}";
@@ -51,7 +42,6 @@ namespace Quaneno.Tests
 		public void BootInitialisesDlsAndAScriptRunsTutorialMessagesAndTheLoginPanel()
 		{
 			// Behind the genuineness check (audio started, then the code's Retry): the boot passes the DLS step and stops at the network.
-			Environment.SetEnvironmentVariable("QUANENO_WEB_ROOT", Path.Combine(Repo, "data"));
 			new GameObject("App").AddComponent<App>();
 			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_genuinity"), 5f));
 			Pellabex.Audio.AudioManager.Init();
