@@ -157,9 +157,9 @@ namespace Pellabex.Quaneno.Controller
                 callBackView = ViewType.MainMenu;
             }
 
-            // On the first activation no shop list is built. On later activations the list is
-            // rebuilt, and the items are fetched from the server first when the model is empty.
-            if (firstActivation)
+            // A first activation that is not a forced visit builds no shop list. Otherwise the list
+            // is rebuilt, and the items are fetched from the server first when the model is empty.
+            if (firstActivation && !force)
             {
                 firstActivation = false;
             }
