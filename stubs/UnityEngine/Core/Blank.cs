@@ -21,6 +21,8 @@ namespace UnityEngine
 			if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
 			var c = (Component)SerialFields.New(type);
 			Fill(c, go, Depth(go));
+			// A renderer's materials are serialized references too.
+			if (c is Renderer r) r.m_Shaders = new[] { "Standard" };
 			JsonPrefab.Authored(c, go);
 			Engine.Attach(go, c);
 			return c;

@@ -46,6 +46,10 @@ namespace UnityEngine
 	{
 		Material[] m_Materials = new Material[0];
 		MaterialPropertyBlock m_Block;
+		// The shaders of the materials a prefab gives the renderer (authored in Resources/Blank; a blank renderer's is "Standard").
+		[SerializeField] internal string[] m_Shaders = new string[0];
+
+		Material[] Materials => m_Materials.Length == 0 && m_Shaders.Length > 0 ? m_Materials = Array.ConvertAll(m_Shaders, s => new Material(Shader.Find(s))) : m_Materials;
 
 		public bool enabled { get; set; } = true;
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
@@ -61,15 +65,15 @@ namespace UnityEngine
 
 		public Material sharedMaterial
 		{
-			get => m_Materials.Length > 0 ? m_Materials[0] : null;
-			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+			get => Materials.Length > 0 ? m_Materials[0] : null;
+			set { if (Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
-		public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])(value ?? new Material[0]).Clone(); }
+		public Material[] sharedMaterials { get => (Material[])Materials.Clone(); set => m_Materials = (Material[])(value ?? new Material[0]).Clone(); }
 		public Material material
 		{
 			get
 			{
-				if (m_Materials.Length == 0) m_Materials = new Material[] { new Material(Shader.Find("Standard")) };
+				if (Materials.Length == 0) m_Materials = new Material[] { new Material(Shader.Find("Standard")) };
 				return m_Materials[0];
 			}
 			set => sharedMaterial = value;

@@ -93,7 +93,8 @@ namespace UnityEngine
 
 	public partial class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
+		// A blank sprite (art the project doesn't hold) is on a blank texture.
+		public Texture2D texture { get; private set; } = new Texture2D(1, 1);
 		public Rect rect { get; private set; }
 		public Rect textureRect => rect;
 		public Vector2 textureRectOffset => Vector2.zero;
