@@ -61,8 +61,13 @@ namespace Pellabex.GameServer
 			user["_platformUserId"] = (string)request["platformUserId"];
 			user["_messages"] = new JArray();
 			if (!user["fighter"]["classIds"].Any()) StartingFighter((JObject)user["fighter"]);
-			// The free crate chain starts with the account.
-			GrantReward(user, (string)Rows("SMReward").First(x => (string)x["type"] == "free")["id"]);
+			// The free crate chain starts with the account: one free crate ready now, the next unlocking after it.
+			JObject free = Rows("SMReward").First(x => (string)x["type"] == "free");
+			for (int i = 0; i < 2; i++) {
+				JObject crate = GrantReward(user, (string)free["id"]);
+				crate["unlocking"] = true;
+				crate["unlockEndDate"] = Now(i * ((int?)free["unlockTime"] ?? 0));
+			}
 			Users[id] = user;
 			return user;
 		}

@@ -29,7 +29,7 @@ namespace Pellabex.GameServer
 		static JObject UserReward(JObject user, int id) => Rewards(user).Children<JObject>().FirstOrDefault(x => (int)x["id"] == id);
 
 		/// <summary>Gives the user a crate of an SMReward; crates that take time to unlock go into the first free of the 4 slots.</summary>
-		internal JObject GrantReward(JObject user, string rewardId, int tournamentId = -1)
+		public JObject GrantReward(JObject user, string rewardId, int tournamentId = -1)
 		{
 			JObject model = Row("SMReward", rewardId);
 			int slot = -1;
