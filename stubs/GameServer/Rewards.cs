@@ -16,7 +16,8 @@ namespace Pellabex.GameServer
 			handlers[ClientCommand.UnlockReward] = (s, r) => {
 				JObject reward = UserReward(s.User, (int)r["id"]);
 				JObject model = Row("SMReward", (string)reward?["rewardId"]);
-				if (model == null || (bool)reward["unlocking"] || Rewards(s.User).Any(x => (bool)x["unlocking"] && DateTime.Parse((string)x["unlockEndDate"]).ToUniversalTime() > DateTime.UtcNow))
+				// One slot crate unlocks at a time (the free crates keep their own chain).
+				if (model == null || (bool)reward["unlocking"] || Rewards(s.User).Any(x => (int)x["slotIndex"] >= 0 && (bool)x["unlocking"] && DateTime.Parse((string)x["unlockEndDate"]).ToUniversalTime() > DateTime.UtcNow))
 					return Error(ClientCommand.UnlockReward, ServerError.Command);
 				reward["unlocking"] = true;
 				reward["unlockEndDate"] = Now((int?)model["unlockTime"] ?? 0);

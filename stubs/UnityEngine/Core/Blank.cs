@@ -47,10 +47,11 @@ namespace UnityEngine
 
 		internal static void Fill(object target, GameObject owner, int depth)
 		{
+			var inactive = JsonPrefab.Inactive(target.GetType());
 			foreach (var f in SerialFields.Fields(target.GetType()))
 			{
 				if (SerialFields.IsStub(f) || f.GetValue(target) != null) continue;
-				var v = Make(f.FieldType, f.Name, owner, depth);
+				var v = Make(f.FieldType, f.Name, owner, depth, !inactive.Contains(f.Name));
 				if (v != null) f.SetValue(target, v);
 			}
 		}
@@ -64,7 +65,7 @@ namespace UnityEngine
 			return child;
 		}
 
-		internal static object Make(Type type, string name, GameObject owner, int depth)
+		internal static object Make(Type type, string name, GameObject owner, int depth, bool active = true)
 		{
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -76,6 +77,8 @@ namespace UnityEngine
 				{
 					if (owner == null || depth >= MaxDepth) return null;
 					var child = Child(owner, name);
+					// A child the prefab authored inactive wakes when it is first shown.
+					if (!active) child.SetActive(false);
 					if (type == typeof(GameObject)) return child;
 					if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
 					return AddMissing(child, type);

@@ -1,12 +1,13 @@
 // Part of the UnityEngine stand-in: what the project's prefabs and scene authored that a job needs, in its plainest
 // working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
 // children from Resources/Blank/<T's full name>.json:
-//   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
-//     "events": {"Full.Type.Name.eventMember": "T's method"}, "children": {...}}}}
+//   {"fields": {serialized fields; a reference by its child's name}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
+//     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,8 +23,39 @@ namespace UnityEngine
 			var file = Resources.FindFile("Blank/" + component.GetType().FullName);
 			if (file == null) return;
 			var spec = JObject.Parse(File.ReadAllText(file));
-			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
+			if (spec["fields"] is JObject fields)
+			{
+				References(component, go, fields);
+				JsonUtility.FromJsonOverwrite(fields.ToString(), component);
+			}
 			Build(go, spec, component);
+		}
+
+		// The children of T's placeholder that the prefab authored inactive ("active": false).
+		internal static HashSet<string> Inactive(Type type)
+		{
+			var file = Resources.FindFile("Blank/" + type.FullName);
+			var spec = file == null ? null : JObject.Parse(File.ReadAllText(file))["children"] as JObject;
+			return new HashSet<string>(spec == null ? new string[0] : spec.Properties().Where(p => (bool?)p.Value["active"] == false).Select(p => p.Name));
+		}
+
+		// An object reference field (or an array of them) is written as the name(s) of the child(ren) it points to.
+		static void References(Component component, GameObject go, JObject fields)
+		{
+			foreach (var f in SerialFields.Fields(component.GetType()))
+			{
+				var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+				if (!typeof(Object).IsAssignableFrom(type) || fields[f.Name] == null) continue;
+				var targets = (fields[f.Name] is JArray names ? names.Values<string>() : new[] { (string)fields[f.Name] }).Select(name =>
+				{
+					var child = (go.transform.Find(name) ?? Blank.Child(go, name).transform).gameObject;
+					return type == typeof(GameObject) ? (object)child : child.GetComponent(type);
+				}).ToArray();
+				var value = Array.CreateInstance(type, targets.Length);
+				Array.Copy(targets, value, targets.Length);
+				f.SetValue(component, f.FieldType.IsArray ? value : targets[0]);
+				fields.Remove(f.Name);
+			}
 		}
 
 		internal static GameObject Prefab(string name, string json)
