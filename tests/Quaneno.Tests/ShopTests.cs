@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Net;
+using Pellabex.Signals;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+using Zenject;
+
+namespace Quaneno.Tests
+{
+	// The shop (J7) and the crates (J8), from the open menu. The sidebar's shop button is a blank placeholder: a test
+	// calls the view handler the prefab's button calls. The crate model's open animation is art the project doesn't
+	// hold: a test sends its event as the clip would.
+	[Collection("Game")]
+	public class ShopTests
+	{
+		// A fresh process: statics Session doesn't reset (the store is initialised once a process; the new-item badges).
+		static Session NewSession()
+		{
+			typeof(BootstrapManager).GetField("iAPManagerFirstInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			RoosterManager.roosters.Clear();
+			return new Session();
+		}
+
+		static void StartToMenuPastTutorial(Session s)
+		{
+			s.StartToLogin();
+			Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(0.5f);
+		}
+
+		static void Tap(Component view, string child)
+		{
+			Assert.True(Player.Tap(view.transform.Find(child).gameObject), child);
+			Player.RunSeconds(0.5f);
+		}
+
+		static ShopItemView OpenShopAt(string title)
+		{
+			Player.Find<MenuButtonsView>().OnShopClick(null);
+			Assert.True(Player.RunUntil(() => Card(title) != null, 5f), "the shop loads");
+			return Card(title);
+		}
+
+		static ShopItemView Card(string title) => UnityEngine.Object.FindObjectsOfType<ShopItemView>().FirstOrDefault(c => c.Title == title);
+
+		// The crate opens (its animation's event), then each tap reveals a card until the popup closes.
+		static List<string> OpenAndReveal()
+		{
+			var opening = Player.Find<CapsuleOpeningView>();
+			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Capsule3DView>().Any(v => v.transform.Find("crateContainer").childCount > 0), 2f));
+			var model = UnityEngine.Object.FindObjectsOfType<Capsule3DView>().Select(v => v.transform.Find("crateContainer")).First(t => t.childCount > 0).GetChild(0);
+			model.GetComponent<CrateModelAnimationEventReceiver>().Animation_OnCrateOpened();
+			var cards = new List<string>();
+			for (int i = 0; i < 40 && opening != null; i++)
+			{
+				Player.RunSeconds(1f);
+				cards.AddRange(Player.TextsByObject().Where(t => t.gameObject.name == "cardNameText").Select(t => t.text));
+				if (opening != null) Player.Tap(opening.transform.Find("tapArea").gameObject);
+			}
+			Assert.Null(Player.Find<CapsuleOpeningView>());
+			return cards.Distinct().ToList();
+		}
+
+		// A crate the server gives, applied as a fight's end applies it (NetworkGameController's FightComplete).
+		static JObject Crate(Session s, string rewardId)
+		{
+			var crate = s.Server.GrantReward(s.Server.Users[Global.User.Id], rewardId);
+			Global.User.UpdateRewards(new[] { JsonUtility.FromJson<FighterRewardData>(crate.ToString()) });
+			Player.Find<SceneCompositionRoot>().Container.Resolve<RefreshViewSignal.Trigger>().Fire();
+			Player.RunSeconds(0.5f);
+			return crate;
+		}
+
+		static int ServerGems(Session s) => (int)s.Server.Users[Global.User.Id]["hardCurrency"];
+
+		[Fact]
+		public void ShopSellsTacticsCratesAndGold()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			OpenShopAt("Wooden Crate");
+			// The day's tactics: the first card, one copy for its gold price.
+			var tactic = UnityEngine.Object.FindObjectsOfType<ShopItemView>().First(c => c.GetShopItemType() == ShopItemType.Tactic);
+			string id = ((FighterShopTacticData)tactic.Data).id;
+			int xp = Global.User.Fighter.HasTactic(id) ? Global.User.Fighter.GetTactic(id).TotalXp : 0, price = tactic.Price;
+
+			Player.Tap(tactic.gameObject);
+			Player.RunSeconds(0.5f);
+			Tap(Player.Find<BuyTacticItemPopupView>(), "buyButton");
+			Assert.Equal(1000 - price, Global.User.SoftCurrency);
+			Assert.Equal(xp + 1, Global.User.Fighter.GetTactic(id).TotalXp);
+			Assert.Equal(1, tactic.Amount);
+
+			Player.Tap(Card("Wooden Crate").gameObject);
+			Player.RunSeconds(0.5f);
+			Tap(Player.Find<BuyShopItemPopupView>(), "buyButton");
+			Assert.Equal(20, Global.User.HardCurrency);
+			Assert.NotEmpty(OpenAndReveal());
+
+			// Gems for gold: a gem pack the test has paid for, then the gold pack.
+			UnityPurchasing.PayNextPurchaseForTest("com.calreno.quaneno.iap_hard_s");
+			Player.Tap(Card("iap_gems_small").gameObject);
+			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 520, 2f));
+			int gold = Global.User.SoftCurrency;
+			Player.Tap(Card("iap_gold_small").gameObject);
+			Player.RunSeconds(0.5f);
+			Tap(Player.Find<BuyShopItemPopupView>(), "buyButton");
+			Assert.Equal((gold + 1000, 460), (Global.User.SoftCurrency, Global.User.HardCurrency));
+			Assert.Equal(460, ServerGems(s));
+		}
+
+		[Fact]
+		public void UnaffordableBuyOpensOutOfCurrencyAndUnpaidStoreBuyChangesNothing()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			var gold = OpenShopAt("iap_gold_small");
+
+			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead.
+			Player.Tap(gold.gameObject);
+			Player.RunSeconds(0.5f);
+			Assert.Null(Player.Find<BuyShopItemPopupView>());
+			Tap(Player.Find<OutOfCurrencyPopupView>(), "closeButton");
+
+			// The store declines (unpaid): an error, the balances as they were, and the next purchase can start.
+			Player.Tap(Card("iap_gems_small").gameObject);
+			Assert.True(Player.RunUntil(() => Player.Find<ErrorPopupView>() != null, 2f));
+			Assert.Equal((50, 50), (Global.User.HardCurrency, ServerGems(s)));
+			UnityEngine.Object.Destroy(Player.Find<ErrorPopupView>().gameObject);
+			UnityPurchasing.PayNextPurchaseForTest("com.calreno.quaneno.iap_hard_s");
+			Player.Tap(Card("iap_gems_small").gameObject);
+			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 550, 2f));
+		}
+
+		[Fact]
+		public void CratesUnlockAndOpenFreeAndVictoryCratesOpenWhenReady()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+
+			// The free crate of a new account is ready; opening it puts the chain on cooldown.
+			int gold = Global.User.SoftCurrency;
+			Tap(Player.Find<FreeCrateView>(), "button");
+			Assert.NotEmpty(OpenAndReveal());
+			Assert.True(Global.User.SoftCurrency > gold);
+			Assert.True(Global.User.FreeRewards.All(r => r.IsUnlocking));
+			Assert.Contains("training_complete_in", Player.Texts());
+
+			// A slot crate: unlocking starts its timer; once unlocked a tap opens it.
+			var crate = Crate(s, "crate_wood");
+			Tap(Player.Find<CapsuleView>(), "button");
+			Tap(Player.Find<CapsuleUnlockView>(), "unlockButton");
+			Assert.True((bool)crate["unlocking"]);
+			Player.RunSeconds(1f);
+			Assert.Contains(Player.TextsByObject(), t => t.gameObject.name == "unlockTimeRemainingText" && t.text.StartsWith("59super_short_minutes"));
+			string past = DateTime.UtcNow.AddSeconds(-5).ToString("o");
+			crate["unlockEndDate"] = Global.User.Rewards[0].unlockEndDate = past;
+			Player.RunSeconds(1.5f);
+			Tap(Player.Find<CapsuleView>(), "button");
+			Assert.NotEmpty(OpenAndReveal());
+			Assert.Empty(Global.User.Rewards);
+			Assert.Null(Player.Find<CapsuleView>());
+
+			// Open now with gems: a crate 30 s from unlocked costs 30 gems.
+			crate = Crate(s, "crate_wood");
+			string soon = DateTime.UtcNow.AddSeconds(30).ToString("o");
+			crate["unlocking"] = Global.User.Rewards[0].unlocking = true;
+			crate["unlockEndDate"] = Global.User.Rewards[0].unlockEndDate = soon;
+			Player.RunSeconds(1.5f);
+			Tap(Player.Find<CapsuleView>(), "button");
+			Tap(Player.Find<CapsuleUnlockView>(), "openNowButton");
+			Assert.NotEmpty(OpenAndReveal());
+			Assert.InRange(ServerGems(s), 20, 23);
+
+			// The victory crate, as a third win brings it.
+			Crate(s, "reward_victory");
+			var victory = UnityEngine.Object.FindObjectsOfType<VictoryCapsuleView>().First(v => v.User != null);
+			Tap(victory, "button");
+			Assert.NotEmpty(OpenAndReveal());
+			Assert.Empty(Global.User.VictoryRewards);
+		}
+
+		[Fact]
+		public void LockedCrateOpensOnlyForItsGems()
+		{
+			using var s = NewSession();
+			StartToMenuPastTutorial(s);
+			Crate(s, "crate_wood");
+			Tap(Player.Find<CapsuleView>(), "button");
+			Tap(Player.Find<CapsuleUnlockView>(), "unlockButton");
+			var crate = Crate(s, "crate_wood");
+			var sent = new List<ServerCommand>();
+			var refused = new List<ClientCommand>();
+			NetworkManager.OnGameClientMessage += (command, data) => sent.Add(command);
+			NetworkManager.OnGameClientErrorMessage += (error, command) => refused.Add(command);
+
+			// While another crate unlocks, a locked one only opens now, for the whole hour's gems, which 50 don't pay.
+			Tap(UnityEngine.Object.FindObjectsOfType<CapsuleView>().First(v => v.Data.Id == (int)crate["id"]), "button");
+			Assert.False(Player.Find<CapsuleUnlockView>().transform.Find("unlockButton").gameObject.activeSelf);
+			Tap(Player.Find<CapsuleUnlockView>(), "openNowButton");
+			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
+			Assert.Null(Player.Find<CapsuleOpeningView>());
+
+			// Asked anyway, the server refuses and keeps the crate and the gems.
+			NetworkManager.SendOpenRewardMessage((int)crate["id"]);
+			Assert.True(Player.RunUntil(() => refused.Contains(ClientCommand.OpenReward), 2f));
+			Assert.DoesNotContain(ServerCommand.OpenReward, sent);
+			Assert.Equal(50, ServerGems(s));
+			Assert.Equal(2, Global.User.Rewards.Length);
+		}
+	}
+}
