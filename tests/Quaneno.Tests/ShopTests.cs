@@ -17,8 +17,15 @@ namespace Quaneno.Tests
 	// calls the view handler the prefab's button calls. The crate model's open animation is art the project doesn't
 	// hold: a test sends its event as the clip would.
 	[Collection("Game")]
-	public class ShopTests
+	public class ShopTests : IDisposable
 	{
+		// Tests that start without a session find the statics as a fresh process has them (a new session resets most).
+		public void Dispose()
+		{
+			new Session().Dispose();
+			typeof(Pellabex.DLS.DLSManager).GetProperty("Model").SetValue(null, null);
+		}
+
 		// A fresh process: statics Session doesn't reset (the store is initialised once a process; the new-item badges).
 		static Session NewSession()
 		{
