@@ -6,6 +6,8 @@
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
+// "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
+// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +31,16 @@ namespace UnityEngine
 				JsonUtility.FromJsonOverwrite(fields.ToString(), component);
 			}
 			Build(go, spec, component);
+			if (spec["references"] is JObject references)
+				foreach (var entry in references.Properties())
+				{
+					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(go.transform.Find((string)n).gameObject, type)).ToArray();
+					var array = Array.CreateInstance(type, items.Length);
+					Array.Copy(items, array, items.Length);
+					field.SetValue(component, field.FieldType.IsArray ? array : items[0]);
+				}
 		}
 
 		// The children of T's placeholder that the prefab authored inactive ("active": false).
@@ -91,6 +103,8 @@ namespace UnityEngine
 					Build(child, (JObject)entry.Value, owner);
 				}
 		}
+
+		static object Reference(GameObject child, Type type) => type == typeof(GameObject) ? child : (object)child.GetComponent(type);
 
 		static Type FindType(string name)
 			=> AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
