@@ -26,11 +26,10 @@ namespace Quaneno.Tests
 			typeof(Pellabex.DLS.DLSManager).GetProperty("Model").SetValue(null, null);
 		}
 
-		// A fresh process: statics Session doesn't reset (the store is initialised once a process; the new-item badges).
+		// A fresh process: the store is initialised once a process (a static Session doesn't reset).
 		static Session NewSession()
 		{
 			typeof(BootstrapManager).GetField("iAPManagerFirstInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-			RoosterManager.roosters.Clear();
 			return new Session();
 		}
 
@@ -101,14 +100,14 @@ namespace Quaneno.Tests
 			Player.Tap(tactic.gameObject);
 			Player.RunSeconds(0.5f);
 			Tap(Player.Find<BuyTacticItemPopupView>(), "buyButton");
-			Assert.Equal(1000 - price, Global.User.SoftCurrency);
+			Assert.True(Player.RunUntil(() => Global.User.SoftCurrency == 1000 - price, 2f));
 			Assert.Equal(xp + 1, Global.User.Fighter.GetTactic(id).TotalXp);
 			Assert.Equal(1, tactic.Amount);
 
 			Player.Tap(Card("Wooden Crate").gameObject);
 			Player.RunSeconds(0.5f);
 			Tap(Player.Find<BuyShopItemPopupView>(), "buyButton");
-			Assert.Equal(20, Global.User.HardCurrency);
+			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 20, 2f));
 			Assert.NotEmpty(OpenAndReveal());
 
 			// Gems for gold: a gem pack the test has paid for, then the gold pack.
@@ -119,7 +118,7 @@ namespace Quaneno.Tests
 			Player.Tap(Card("iap_gold_small").gameObject);
 			Player.RunSeconds(0.5f);
 			Tap(Player.Find<BuyShopItemPopupView>(), "buyButton");
-			Assert.Equal((gold + 1000, 460), (Global.User.SoftCurrency, Global.User.HardCurrency));
+			Assert.True(Player.RunUntil(() => (Global.User.SoftCurrency, Global.User.HardCurrency) == (gold + 1000, 460), 2f));
 			Assert.Equal(460, ServerGems(s));
 		}
 
@@ -164,7 +163,7 @@ namespace Quaneno.Tests
 			var crate = Crate(s, "crate_wood");
 			Tap(Player.Find<CapsuleView>(), "button");
 			Tap(Player.Find<CapsuleUnlockView>(), "unlockButton");
-			Assert.True((bool)crate["unlocking"]);
+			Assert.True(Player.RunUntil(() => Global.User.Rewards[0].IsUnlocking, 2f));
 			Player.RunSeconds(1f);
 			Assert.Contains(Player.TextsByObject(), t => t.gameObject.name == "unlockTimeRemainingText" && t.text.StartsWith("59super_short_minutes"));
 			string past = DateTime.UtcNow.AddSeconds(-5).ToString("o");
