@@ -21,8 +21,8 @@ namespace UnityEngine
 			if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
 			var c = (Component)SerialFields.New(type);
 			Fill(c, go, Depth(go));
-			// A renderer's materials are serialized references too.
-			if (c is Renderer r) r.m_Shaders = new[] { "Standard" };
+			// A renderer's material is a serialized reference too.
+			if (c is Renderer r) r.sharedMaterial = new Material(Shader.Find("Standard"));
 			JsonPrefab.Authored(c, go);
 			Engine.Attach(go, c);
 			return c;

@@ -1,13 +1,15 @@
 // Part of the UnityEngine stand-in: what the project's prefabs and scene authored that a job needs, in its plainest
 // working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
 // children from Resources/Blank/<T's full name>.json:
-//   {"fields": {serialized fields; a reference by its child's name}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
+//   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
 //     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
 // "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
-// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays).
+// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays, lists);
+// inside a child's component spec it names children of the authored object. In a component spec, "enabled": false leaves
+// a behaviour disabled and "materials": ["shader name"] gives a renderer its materials.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,21 +27,23 @@ namespace UnityEngine
 			var file = Resources.FindFile("Blank/" + component.GetType().FullName);
 			if (file == null) return;
 			var spec = JObject.Parse(File.ReadAllText(file));
-			if (spec["fields"] is JObject fields)
-			{
-				References(component, go, fields);
-				JsonUtility.FromJsonOverwrite(fields.ToString(), component);
-			}
+			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
-			if (spec["references"] is JObject references)
-				foreach (var entry in references.Properties())
+			References(component, spec["references"], go);
+		}
+
+		static void References(Component component, JToken references, GameObject root)
+		{
+			if (references is JObject)
+				foreach (var entry in ((JObject)references).Properties())
 				{
 					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
-					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(go.transform.Find((string)n).gameObject, type)).ToArray();
+					bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : list ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(root.transform.Find((string)n).gameObject, type)).ToArray();
 					var array = Array.CreateInstance(type, items.Length);
 					Array.Copy(items, array, items.Length);
-					field.SetValue(component, field.FieldType.IsArray ? array : items[0]);
+					field.SetValue(component, field.FieldType.IsArray ? array : list ? Activator.CreateInstance(field.FieldType, array) : items[0]);
 				}
 		}
 
@@ -51,25 +55,6 @@ namespace UnityEngine
 			return new HashSet<string>(spec == null ? new string[0] : spec.Properties().Where(p => (bool?)p.Value["active"] == false).Select(p => p.Name));
 		}
 
-		// An object reference field (or an array of them) is written as the name(s) of the child(ren) it points to.
-		static void References(Component component, GameObject go, JObject fields)
-		{
-			foreach (var f in SerialFields.Fields(component.GetType()))
-			{
-				var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-				if (!typeof(Object).IsAssignableFrom(type) || fields[f.Name] == null) continue;
-				var targets = (fields[f.Name] is JArray names ? names.Values<string>() : new[] { (string)fields[f.Name] }).Select(name =>
-				{
-					var child = (go.transform.Find(name) ?? Blank.Child(go, name).transform).gameObject;
-					return type == typeof(GameObject) ? (object)child : child.GetComponent(type);
-				}).ToArray();
-				var value = Array.CreateInstance(type, targets.Length);
-				Array.Copy(targets, value, targets.Length);
-				f.SetValue(component, f.FieldType.IsArray ? value : targets[0]);
-				fields.Remove(f.Name);
-			}
-		}
-
 		internal static GameObject Prefab(string name, string json)
 		{
 			var prefab = Blank.Prefab(name);
@@ -77,13 +62,18 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		static void Build(GameObject go, JObject spec, Component owner)
+		static void Build(GameObject go, JObject spec, Component owner, GameObject root = null)
 		{
+			root = root ?? go;
 			if (spec["components"] is JObject components)
 				foreach (var component in components.Properties())
 				{
 					var added = go.GetComponent(FindType(component.Name));
 					JsonUtility.FromJsonOverwrite(component.Value.ToString(), added);
+					References(added, component.Value["references"], root);
+					if (added is Behaviour b && component.Value["enabled"] != null) b.enabled = (bool)component.Value["enabled"];
+					if (added is Renderer r && component.Value["materials"] is JArray shaders)
+						r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
 					owner = owner ?? added;
 				}
 			if (spec["events"] is JObject events)
@@ -100,7 +90,8 @@ namespace UnityEngine
 				{
 					var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
 					child.transform.SetAsLastSibling();
-					Build(child, (JObject)entry.Value, owner);
+					if ((bool?)entry.Value["active"] == false) child.SetActive(false);
+					Build(child, (JObject)entry.Value, owner, root);
 				}
 		}
 
