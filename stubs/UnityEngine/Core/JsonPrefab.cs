@@ -2,7 +2,7 @@
 // working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
 // children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
-//     "events": {"Full.Type.Name.eventMember": "T's method"}, "children": {...}}}}
+//     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
@@ -47,6 +47,14 @@ namespace UnityEngine
 				}
 		}
 
+		// The children of T's placeholder that the prefab authored inactive ("active": false).
+		internal static HashSet<string> Inactive(Type type)
+		{
+			var file = Resources.FindFile("Blank/" + type.FullName);
+			var spec = file == null ? null : JObject.Parse(File.ReadAllText(file))["children"] as JObject;
+			return new HashSet<string>(spec == null ? new string[0] : spec.Properties().Where(p => (bool?)p.Value["active"] == false).Select(p => p.Name));
+		}
+
 		internal static GameObject Prefab(string name, string json)
 		{
 			var prefab = Blank.Prefab(name);
@@ -82,6 +90,7 @@ namespace UnityEngine
 				{
 					var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
 					child.transform.SetAsLastSibling();
+					if ((bool?)entry.Value["active"] == false) child.SetActive(false);
 					Build(child, (JObject)entry.Value, owner, root);
 				}
 		}
