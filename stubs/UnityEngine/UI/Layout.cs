@@ -27,7 +27,8 @@ namespace UnityEngine.UI
 		public virtual float minWidth { get; set; } = -1f;
 		public virtual float minHeight { get; set; } = -1f;
 		public virtual float preferredWidth { get; set; } = -1f;
-		public virtual float preferredHeight { get; set; } = -1f;
+		[SerializeField] float m_PreferredHeight = -1f;
+		public virtual float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
 		public virtual float flexibleWidth { get; set; } = -1f;
 		public virtual float flexibleHeight { get; set; } = -1f;
 		public virtual int layoutPriority { get; set; } = 1;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's ScrollRect, Mask, GraphicRaycaster and CanvasScaler (plain: values and events kept).
+// Stand-in for UnityEngine.UI's ScrollRect (a set normalized position moves the content), Mask, GraphicRaycaster and CanvasScaler (plain: values and events kept).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -32,13 +32,31 @@ namespace UnityEngine.UI
 		public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
 		public Vector2 velocity { get; set; }
 		public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public Vector2 normalizedPosition
+		public Vector2 normalizedPosition { get => m_Normalized; set => SetNormalizedPosition(value, 0, 1); }
+		public float horizontalNormalizedPosition { get => m_Normalized.x; set => SetNormalizedPosition(new Vector2(value, m_Normalized.y), 0, 0); }
+		public float verticalNormalizedPosition { get => m_Normalized.y; set => SetNormalizedPosition(new Vector2(m_Normalized.x, value), 1, 1); }
+
+		void SetNormalizedPosition(Vector2 value, int fromAxis, int toAxis)
 		{
-			get => m_Normalized;
-			set { if (m_Normalized == value) return; m_Normalized = value; m_OnValueChanged.Invoke(value); }
+			bool changed = m_Normalized != value;
+			m_Normalized = value;
+			for (int axis = fromAxis; axis <= toAxis; axis++) PlaceContent(axis);
+			if (changed) m_OnValueChanged.Invoke(value);
 		}
-		public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
-		public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
+
+		// As the engine does: the content's start edge goes to the view's start minus the position times the hidden length.
+		void PlaceContent(int axis)
+		{
+			if (m_Content == null) return;
+			var view = m_Viewport != null ? m_Viewport : (RectTransform)transform;
+			var corners = new Vector3[4];
+			m_Content.GetWorldCorners(corners);
+			float min = view.worldToLocalMatrix.MultiplyPoint3x4(corners[0])[axis], max = view.worldToLocalMatrix.MultiplyPoint3x4(corners[2])[axis];
+			float hidden = max - min - view.rect.size[axis];
+			var p = m_Content.localPosition;
+			p[axis] += view.rect.min[axis] - m_Normalized[axis] * hidden - min;
+			m_Content.localPosition = p;
+		}
 
 		public virtual void StopMovement() => velocity = Vector2.zero;
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
