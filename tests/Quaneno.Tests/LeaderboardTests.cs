@@ -1,24 +1,24 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Interactables;
 using Pellabex.Quaneno.Net;
+using TMPro;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Quaneno.Tests
 {
+	// Leaderboards, rank progression and rank info (J12): other users put on the server through the client's protocol, the
+	// boards opened from the user bar's rank icon and switched by their tabs, as the player taps them.
 	[Collection("Game")]
 	public class LeaderboardTests
 	{
-		readonly ITestOutputHelper output;
-		public LeaderboardTests(ITestOutputHelper output) { this.output = output; }
-
-		/// <summary>Another user on the server, made through the client's protocol (first login, then the name); returns its id.</summary>
-		static int AddUser(Session s, string name, int rankPoints)
+		/// <summary>Another user on the server (first login, then its name), with the rank points it is ordered by.</summary>
+		static int AddUser(Session s, string name, int rankPoints, string region = "")
 		{
 			using var tcp = new TcpClient("127.0.0.1", s.Server.Port);
 			var stream = tcp.GetStream();
@@ -28,7 +28,7 @@ namespace Quaneno.Tests
 				stream.Write(bytes, 0, bytes.Length);
 			}
 			int id = 0, b;
-			var pending = new System.Collections.Generic.List<byte>();
+			var pending = new List<byte>();
 			while ((b = stream.ReadByte()) >= 0)
 			{
 				if (b != 0) { pending.Add((byte)b); continue; }
@@ -38,51 +38,68 @@ namespace Quaneno.Tests
 				if ((int)reply["cmd"] == (int)ServerCommand.Ack) break;
 			}
 			s.Server.Users[id]["fighter"]["rankPoints"] = rankPoints;
+			s.Server.Users[id]["worldRegion"] = region;
 			return id;
 		}
 
-		void Dump(string title, int errs)
+		static void StartToMenu(Session s)
 		{
-			output.WriteLine("== " + title);
-			output.WriteLine(string.Join("\n", Player.Errors.Skip(errs)));
-			var v = Player.Find<LeaderboardView>();
-			output.WriteLine("TEXTS: " + string.Join(" | ", Player.TextsByObject().Where(t => v == null || t.gameObject.transform.IsChildOf(v.transform)).Select(t => t.text)));
-		}
-
-		[Fact]
-		public void Try()
-		{
-			using var s = new Session();
 			s.StartToLogin();
 			Global.mapNodeIndex = Global.TutorialChapterCount;
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
 			Player.RunSeconds(0.5f);
+		}
+
+		static void Tap(string name)
+		{
+			Assert.True(Player.Tap(name), name);
+			Player.RunSeconds(0.5f);
+		}
+
+		static string Text(Component row, string child) => row.transform.Find(child).GetComponent<TMP_Text>().text;
+
+		// The shown rows of a board, top to bottom: (place, name, whether it is highlighted as the user's).
+		static List<(string, string, bool)> Rows()
+			=> Object.FindObjectsOfType<LeaderboardEntry>().Where(e => e.name == "entry(Clone)" && e.gameObject.activeInHierarchy)
+				.OrderByDescending(e => ((RectTransform)e.transform).anchoredPosition.y)
+				.Select(e => (Text(e, "positionText"), Text(e, "primaryText"), e.transform.Find("userBackground").gameObject.activeSelf)).ToList();
+
+		static GameObject Pinned => Player.Find<LeaderboardView>().transform.Find("userLeaderboardEntry").gameObject;
+
+		[Fact]
+		public void BoardsListServerUsersInOrderProgressionFromStaticModelAndRankInfoOpens()
+		{
+			using var s = new Session();
+			StartToMenu(s);
 			AddUser(s, "Ann", 30);
 			AddUser(s, "Bob", 5);
 			AddUser(s, "Cid", 60);
-			int errs = Player.Errors.Count;
-			Player.Find<UserBarView>().OnLeaderboardClick();
-			Player.RunSeconds(1f);
-			Dump("league", errs); errs = Player.Errors.Count;
-			void Tree(Transform t, string ind) { output.WriteLine(ind + t.name + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "] active=" + t.gameObject.activeSelf); foreach (Transform c in t) Tree(c, ind + "  "); }
-			var lg = Player.Find<LeaderboardView>().transform.Find("leaderboardEntryContainer").GetComponent<Pellabex.UI.VerticalPooledLayoutGroup>();
-			foreach (var n in new[]{"entryMax","entryDim","poolCount","newLowerVisibleIndex","newUpperVisibleIndex"}) output.WriteLine(n + "=" + typeof(Pellabex.UI.HorizontalOrVerticalPooledLayoutGroup).GetField(n, System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(lg));
-			var sr = lg.transform.Find("scrollRect").GetComponent<UnityEngine.UI.ScrollRect>();
-			output.WriteLine("vp " + sr.viewport.rect + " content " + sr.content.rect + " pos " + sr.content.localPosition + " norm " + sr.normalizedPosition);
-			output.WriteLine("tap players " + Player.Tap("PlayersTab"));
-			Player.RunSeconds(1f);
-			Dump("players", errs); errs = Player.Errors.Count;
-			output.WriteLine("tap global " + Player.Tap("GlobalSubTab"));
-			Player.RunSeconds(1f);
-			Dump("global", errs); errs = Player.Errors.Count;
-			output.WriteLine("tap guilds " + Player.Tap("GuildsTab"));
-			Player.RunSeconds(1f);
-			Dump("guilds", errs); errs = Player.Errors.Count;
-			output.WriteLine("tap league " + Player.Tap("LeagueTab"));
-			Player.RunSeconds(1f);
-			output.WriteLine("tap progression " + Player.Tap("ProgressionSubTab"));
-			Player.RunSeconds(1f);
-			Dump("progression", errs); errs = Player.Errors.Count;
+			Tap("userInfoPanel/rankIcon");
+			Assert.True(Player.RunUntil(() => Rows().Count == 4, 5f));
+			var league = new[] { ("1", "Cid", false), ("2", "Ann", false), ("3", "Bob", false), ("4", "You", true) };
+			Assert.Equal(league, Rows());
+			Tap("PlayersTab");
+			Assert.Equal(league, Rows());
+			Assert.False(Pinned.activeSelf);
+
+			// Rank progression: the ranks of the static model, best last; the list snaps to the user's rank (11).
+			Tap("LeagueTab");
+			Tap("ProgressionSubTab");
+			var ranks = Object.FindObjectsOfType<RankProgressionEntry>().Where(e => e.name == "entry(Clone)" && e.gameObject.activeInHierarchy)
+				.OrderByDescending(e => ((RectTransform)e.transform).anchoredPosition.y).ToList();
+			Assert.Equal(new[] { "Rank 10", "Rank 11" }, ranks.Select(e => Text(e, "rankName")));
+			Assert.Equal(new[] { "entryBackgroundSprite", "userBackgroundSprite" }, ranks.Select(e => e.transform.Find("entryBackground").GetComponent<UnityEngine.UI.Image>().sprite.name));
+			Assert.Contains("Mortar Bot", ranks[0].GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+
+			// Rank info: the plinth's rank icon hides the menu for the list of ranks; its close button brings the menu back.
+			Player.Find<LeaderboardView>().OnCloseClick();
+			Assert.True(Player.Tap(Player.Find<PlinthRankIcon>().gameObject));
+			Assert.DoesNotContain("FIGHT", Player.Texts());
+			Assert.Contains("rank 1", Player.Texts());
+			Tap("rankInfoView/closeButton");
+			Assert.Contains("FIGHT", Player.Texts());
+			Assert.DoesNotContain("rank 1", Player.Texts());
+			Assert.True(!Player.Errors.Any(e => e.Contains("Exception")), string.Join("\n", Player.Errors.Where(e => e.Contains("Exception"))));
 		}
 	}
 }
