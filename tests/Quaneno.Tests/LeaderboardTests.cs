@@ -101,5 +101,45 @@ namespace Quaneno.Tests
 			Assert.DoesNotContain("rank 1", Player.Texts());
 			Assert.True(!Player.Errors.Any(e => e.Contains("Exception")), string.Join("\n", Player.Errors.Where(e => e.Contains("Exception"))));
 		}
+
+		// The own row, when the server's board is too short to hold it, is pinned below the players' boards (region, world)
+		// but not below the league's.
+		[Fact]
+		public void OwnRowOffTheBoardIsPinnedOnPlayerBoardsOnly()
+		{
+			using var s = new Session();
+			StartToMenu(s);
+			AddUser(s, "Ann", 30);
+			AddUser(s, "Cid", 60);
+			s.Server.Config["leaderboardSize"] = 2;
+			Tap("userInfoPanel/rankIcon");
+			Assert.True(Player.RunUntil(() => Rows().Count == 2, 5f));
+			Assert.False(Pinned.activeSelf);
+			Tap("PlayersTab");
+			Assert.Equal(new[] { ("1", "Cid", false), ("2", "Ann", false) }, Rows());
+			Assert.True(Pinned.activeSelf);
+			Assert.Equal("You", Text(Pinned.transform, "primaryText"));
+			Tap("GlobalSubTab");
+			Assert.True(Pinned.activeSelf);
+			Tap("LeagueTab");
+			Assert.False(Pinned.activeSelf);
+		}
+
+		// The players' sub-tabs: the first asks for the user's region, the second for the whole world.
+		[Fact]
+		public void PlayersSubTabsListRegionThenWorld()
+		{
+			using var s = new Session();
+			StartToMenu(s);
+			AddUser(s, "Ann", 30);
+			AddUser(s, "Eve", 60, "EU");
+			Tap("userInfoPanel/rankIcon");
+			Tap("PlayersTab");
+			Assert.Equal(new[] { "Ann", "You" }, Rows().Select(r => r.Item2));
+			Tap("GlobalSubTab");
+			Assert.Equal(new[] { "Eve", "Ann", "You" }, Rows().Select(r => r.Item2));
+			Tap("RegionSubTab");
+			Assert.Equal(new[] { "Ann", "You" }, Rows().Select(r => r.Item2));
+		}
 	}
 }
