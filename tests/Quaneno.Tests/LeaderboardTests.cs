@@ -50,10 +50,12 @@ namespace Quaneno.Tests
 			Player.RunSeconds(0.5f);
 		}
 
+		// Taps and waits for the board's answer (its spinner hides and its tabs take taps again).
 		static void Tap(string name)
 		{
 			Assert.True(Player.Tap(name), name);
-			Player.RunSeconds(0.5f);
+			Player.RunSeconds(0.2f);
+			Assert.True(Player.RunUntil(() => Player.Find("loadingSpinnerView") == null, 5f));
 		}
 
 		static string Text(Component row, string child) => row.transform.Find(child).GetComponent<TMP_Text>().text;
