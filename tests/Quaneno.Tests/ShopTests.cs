@@ -17,22 +17,8 @@ namespace Quaneno.Tests
 	// calls the view handler the prefab's button calls. The crate model's open animation is art the project doesn't
 	// hold: a test sends its event as the clip would.
 	[Collection("Game")]
-	public class ShopTests : IDisposable
+	public class ShopTests
 	{
-		// Tests that start without a session find the statics as a fresh process has them (a new session resets most).
-		public void Dispose()
-		{
-			new Session().Dispose();
-			typeof(Pellabex.DLS.DLSManager).GetProperty("Model").SetValue(null, null);
-		}
-
-		// A fresh process: the store is initialised once a process (a static Session doesn't reset).
-		static Session NewSession()
-		{
-			typeof(BootstrapManager).GetField("iAPManagerFirstInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-			return new Session();
-		}
-
 		static void StartToMenuPastTutorial(Session s)
 		{
 			s.StartToLogin();
@@ -89,7 +75,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void ShopSellsTacticsCratesAndGold()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			OpenShopAt("Wooden Crate");
 			// The day's tactics: the first card, one copy for its gold price.
@@ -125,7 +111,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void UnaffordableBuyOpensOutOfCurrencyAndUnpaidStoreBuyChangesNothing()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			var gold = OpenShopAt("iap_gold_small");
 
@@ -148,7 +134,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void CratesUnlockAndOpenFreeAndVictoryCratesOpenWhenReady()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 
 			// The free crate of a new account is ready; opening it puts the chain on cooldown.
@@ -196,7 +182,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void LockedCrateOpensOnlyForItsGems()
 		{
-			using var s = NewSession();
+			using var s = new Session();
 			StartToMenuPastTutorial(s);
 			Crate(s, "crate_wood");
 			Tap(Player.Find<CapsuleView>(), "button");
