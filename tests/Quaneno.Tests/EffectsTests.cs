@@ -196,6 +196,25 @@ namespace Quaneno.Tests
 		}
 
 		[Fact]
+		public void J28_GuiToolsActOnTheirButtons()
+		{
+			using var session = new Session();
+			var character = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("CharacterTest")).GetComponent<Pellabex.Quaneno.Test.CharacterTest>();
+			Player.RunFrames(1);
+			Player.PressGUI("Death");
+			foreach (var view in new[] { character.fighterView1, character.fighterView2 })
+				Assert.True(view.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Death"));
+
+			var vfx = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("VfxTest")).GetComponent<VfxTestController>();
+			Player.RunFrames(1);
+			vfx.Threshold = 0.7f;
+			Player.PressGUI("Play");
+			Assert.Equal(0f, vfx.Threshold);
+			Player.RunSeconds(0.6f);
+			Assert.True(Field<Animator>(vfx, "animator").GetCurrentAnimatorStateInfo(0).IsName("death"));
+		}
+
+		[Fact]
 		public void CutscenePreviewStartsOneBootstrap()
 		{
 			using var session = new Session();

@@ -197,6 +197,7 @@ namespace UnityEngine
 			foreach (var c in coroutines.ToArray())
 				if (!c.done && c.Ready(false)) c.Step();
 			ForEachRunning("LateUpdate");
+			ForEachRunning("OnGUI");
 
 			inEndOfFrame = true;
 			foreach (var c in coroutines.ToArray())

@@ -64,6 +64,14 @@ namespace UnityEngine
 
 		public static bool Tap(string nameOrPath) => Tap(Find(nameOrPath));
 
+		// Presses the immediate-mode GUI button with this label for one frame.
+		public static void PressGUI(string label)
+		{
+			GUI.pressed = label;
+			RunFrames(1);
+			GUI.pressed = null;
+		}
+
 		// Drags over the object by delta (screen pixels) in the given number of steps, one frame a step.
 		public static bool Drag(GameObject target, Vector2 delta, int steps = 5)
 		{
