@@ -97,7 +97,7 @@ namespace Pellabex.Quaneno
                     Global.mapNodeIndex = message.mapNodeIndex;
                     Global.User.SetSoftCurrency(message.softCurrency);
 
-                    if (message.user.fighter != null)
+                    if (message.user.fighter != null && fightController.GetMapNode().FighterClassUnlock != null)
                     {
                         Global.mapLastResultUserFighter = new UserFighter();
                         Global.mapLastResultUserFighter.Init(message.user.fighter, message.user.name);

@@ -161,7 +161,7 @@ namespace Pellabex.Quaneno
 					Global.mapNodeIndex = completeMapNodeMessage.mapNodeIndex;
 					Global.User.SetSoftCurrency(completeMapNodeMessage.softCurrency);
 
-					if(completeMapNodeMessage.user.fighter != null)
+					if(completeMapNodeMessage.user.fighter != null && fightController.GetMapNode().FighterClassUnlock != null)
 					{
 						Global.mapLastResultUserFighter = new UserFighter();
 						Global.mapLastResultUserFighter.Init(completeMapNodeMessage.user.fighter, completeMapNodeMessage.user.name);

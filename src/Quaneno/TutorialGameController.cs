@@ -126,7 +126,7 @@ namespace Pellabex.Quaneno
 					Result.WinnerIndex = 0;
 					Global.mapNodeIndex = msg.mapNodeIndex;
 					Global.User.SetSoftCurrency(msg.softCurrency);
-					if (msg.user.fighter != null)
+					if (msg.user.fighter != null && this.fightController.GetMapNode().FighterClassUnlock != null)
 					{
 						Global.mapLastResultUserFighter = new UserFighter();
 						Global.mapLastResultUserFighter.Init(msg.user.fighter, msg.user.name);

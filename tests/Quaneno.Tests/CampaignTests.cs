@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Quaneno.Tests
+{
+	// J16 campaign map fights (1v1, scroller) and J18 the tutorial, from the map's play button through the fight to the
+	// node's completion.
+	[Collection("Game")]
+	public class CampaignTests
+	{
+		static string Errors => string.Join("\n", Player.Errors);
+
+		/// <summary>The menu for a user at map node index; the server's state agrees.</summary>
+		static void StartToMenuAt(Session s, int index)
+		{
+			s.StartToLogin();
+			s.Server.Users[Global.User.Id]["mapNodeIndex"] = Global.mapNodeIndex = index;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), Errors);
+			Player.RunSeconds(1);
+		}
+
+		/// <summary>Opens the map from the sidebar and presses the current node's play button (its info box opens by itself).</summary>
+		static Fight PlayCurrentNode()
+		{
+			Player.Find<MenuButtonsView>().OnMapClick(null);
+			Player.RunSeconds(1);
+			Player.Find<MapUIView>().info.Click();
+			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), Errors);
+			return App.fightController.fight;
+		}
+
+		/// <summary>
+		/// Fights to the result screen: the losing side's health is kept at 1 point (the engine's own state) and, for a win,
+		/// the user taps a charged tactic button as a player does.
+		/// </summary>
+		static void FightToResult(Fight fight, bool win)
+		{
+			int frames = 0;
+			Assert.True(Player.RunUntil(() => {
+				if (fight.State == FightState.Fighting)
+				{
+					foreach (Fighter f in fight.Teams[win ? 1 : 0].Fighters) f.HealthPoints = Math.Min(f.HealthPoints, 1);
+					if (win && ++frames % 5 == 0)
+						foreach (var button in UnityEngine.Object.FindObjectsOfType<TacticButtonView>().Where(b => b.Tactic != null && b.gameObject.activeInHierarchy))
+							Player.Tap(button.gameObject);
+				}
+				return Player.Find<FightResultView>() != null;
+			}, 300f), Errors);
+		}
+
+		[Fact]
+		public void WonNodeFightCompletesTheNodeWithItsReward()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, Global.TutorialChapterCount);
+			var user = s.Server.Users[Global.User.Id];
+			FightToResult(PlayCurrentNode(), true);
+			// The server completed the node: the next one opens and the node's reward crate is the user's.
+			Assert.Equal(5, (int)user["mapNodeIndex"]);
+			Assert.Equal(5, Global.mapNodeIndex);
+			Assert.Contains(user["_rewards"], r => (string)r["rewardId"] == "crate_map");
+			// The result screen's OK (once its reward steps have shown) returns to the map.
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
+			Assert.True(Player.RunUntil(() => Player.Find("MapNode5") != null, 10f), Errors);
+			Player.RunSeconds(1);
+			Assert.Equal("openSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Equal("selectedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.False(Global.tryingNode);
+		}
+	}
+}
