@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Pellabex.Assets;
 using Pellabex.Audio;
 using Pellabex.DLS;
 using Pellabex.Quaneno.Enjin;
@@ -162,7 +163,7 @@ namespace Pellabex.Quaneno
 
 			if (!string.IsNullOrEmpty(config.dls))
 			{
-				DLSManager.ProcessDLSData(config.dls);
+				DLSManager.ProcessDLSData(AssetManager.GetUnityAsset<TextAsset>(config.dls).text);
 			}
 
 			gameController.OnFightStartRequested += GameController_OnFightStartRequested;
@@ -245,6 +246,7 @@ namespace Pellabex.Quaneno
 			userData.name = user.Name;
 			userData.fighter = new FighterData();
 			userData.fighter.classId = "scarecrow";
+			userData.fighter.level = 1;
 			userData.fighter.dyes = new FighterDyeData[0];
 			userData.fighter.emotes = new FighterEmoteData[0];
 			userData.fighter.equipments = new FighterEquipmentData[0];

@@ -520,7 +520,7 @@ namespace Pellabex.Quaneno {
 
        // With a capsule reward, post dialogues wait until opening succeeds or its error popup is
        // closed; without one they play at once. Each path calls PlayDLSForGateNodes exactly once.
-       if(complete.reward != null && complete.reward.rewardId != null)
+       if(complete.reward != null && !string.IsNullOrEmpty(complete.reward.rewardId))
        {
           CapsuleData reward = new CapsuleData(complete.reward, smRewards[complete.reward.rewardId], null);
           popupFactory.CreatePopup(reward);

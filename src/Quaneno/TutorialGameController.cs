@@ -111,7 +111,7 @@ namespace Pellabex.Quaneno
 					Result.resultScreenType = ResultScreenType.Tutorial;
 					Result.PlayerIndex = 0;
 					Result.Result = result;
-					if (msg.reward != null)
+					if (msg.reward != null && !string.IsNullOrEmpty(msg.reward.rewardId))
 					{
 						Result.Rewards = new FighterRewardData[] { msg.reward };
 					}

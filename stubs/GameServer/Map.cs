@@ -50,7 +50,7 @@ namespace Pellabex.GameServer
 				if (index == (int)s.User["mapNodeIndex"]) {
 					s.User["mapNodeIndex"] = index + 1;
 					s.User["mapNodeDate"] = Now();
-					if (node["reward"] != null) reply["reward"] = GrantReward(s.User, (string)node["reward"])?.DeepClone();
+					if ((string)node["reward"] != null) reply["reward"] = GrantReward(s.User, (string)node["reward"])?.DeepClone();
 					UnlockClass(s.User, (string)node["fighterClassUnlock"]);
 				}
 				foreach (string lootId in entered["loots"].Select(l => (string)l)) {

@@ -50,7 +50,7 @@ namespace Quaneno.Tests
 						foreach (var button in UnityEngine.Object.FindObjectsOfType<TacticButtonView>().Where(b => b.Tactic != null && b.gameObject.activeInHierarchy))
 							Player.Tap(button.gameObject);
 				}
-				return Player.Find<FightResultView>() != null;
+				return App.fightController == null && Player.Find<FightResultView>() != null;
 			}, 300f), Errors);
 		}
 
@@ -65,13 +65,45 @@ namespace Quaneno.Tests
 			Assert.Equal(5, (int)user["mapNodeIndex"]);
 			Assert.Equal(5, Global.mapNodeIndex);
 			Assert.Contains(user["_rewards"], r => (string)r["rewardId"] == "crate_map");
-			// The result screen's OK (once its reward steps have shown) returns to the map.
+			// The result screen's OK returns to the map.
 			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
 			Assert.True(Player.RunUntil(() => Player.Find("MapNode5") != null, 10f), Errors);
 			Player.RunSeconds(1);
 			Assert.Equal("openSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.Equal("selectedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.False(Global.tryingNode);
+		}
+
+		[Fact]
+		public void NewUsersTutorialRunsItsChaptersToCompletion()
+		{
+			using var s = new Session();
+			// A fresh process's map index and DLS flags (Session keeps both): the boot reads the index (the fight effects
+			// pool the scarecrow's hit only in the tutorial).
+			Global.mapNodeIndex = 0;
+			Pellabex.DLS.DLSManager.ClearFlag("tutorial_complete_seen");
+			s.StartToMenu();
+			Player.RunSeconds(1);
+			Assert.False(Global.TutorialComplete);
+			var user = s.Server.Users[Global.User.Id];
+			for (int chapter = 1; chapter <= Global.TutorialChapterCount; chapter++)
+			{
+				// The chapter's fight against the training dummy: its script hands out the first hit and finishes the node.
+				Fight fight = PlayCurrentNode();
+				Assert.Equal("scarecrow", fight.Teams[1].Fighters[0].Class);
+				Assert.True(Player.RunUntil(() => Player.Texts().Contains("Tap a move to hit the scarecrow!"), 20f), Errors);
+				FightToResult(fight, true);
+				Assert.Equal(chapter, (int)user["mapNodeIndex"]);
+				// OK (through the result's steps) returns to the map, where the chapter's menu script shows its overlay:
+				// the next lesson, or the tutorial's end.
+				string overlay = chapter < Global.TutorialChapterCount ? "Well done! Your next lesson waits on the map." : "Training complete: the city is yours to fight for.";
+				Assert.True(Player.RunUntil(() => Player.Texts().Contains(overlay) || !Player.Tap("okButton") && false, 30f), "chapter " + chapter + ": " + string.Join(" | ", Player.Texts()));
+				Player.RunSeconds(1);
+				Assert.Equal(chapter, Global.mapNodeIndex);
+				ViewUtils.HideMessages();
+			}
+			Assert.True(Global.TutorialComplete);
+			Assert.Equal("The Docks", Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text);
 		}
 	}
 }

@@ -43,23 +43,31 @@ namespace Quaneno.Tests
 			DLSManager.Unregister("Test.News");
 		}
 
+		/// <summary>The menu for a user past the tutorial's four chapter nodes: the map's fights come next.</summary>
+		static void StartToMenuPastTutorial(Session s)
+		{
+			s.StartToLogin();
+			s.Server.Users[Global.User.Id]["mapNodeIndex"] = Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+		}
+
 		[Fact]
 		public void MapShowsNodesByStatusAndEntersTheCurrentNode()
 		{
 			using var s = new Session();
-			s.StartToMenu();
+			StartToMenuPastTutorial(s);
 			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);
-			Assert.Equal("selectedSprite", Player.Find("MapNode0").GetComponent<MapNodeView>().icon.sprite.name);
-			Assert.Equal("closedSprite", Player.Find("MapNode1").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Equal("selectedSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Equal("closedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.Contains("10", Player.Texts());
 			// The current node's info box opens by itself; its play button enters the node and launches the fight.
 			Assert.Equal("The Docks", InfoTitle);
 			Player.Find<MapUIView>().info.Click();
 			Assert.True(Player.RunUntil(() => Global.tryingNode, 5f));
-			Assert.Equal(0, Global.mapLastNodeIndex);
-			Assert.Equal(0, (int)s.Server.Users[Global.User.Id]["_mapNode"]["index"]);
+			Assert.Equal(4, Global.mapLastNodeIndex);
+			Assert.Equal(4, (int)s.Server.Users[Global.User.Id]["_mapNode"]["index"]);
 			Global.tryingNode = false;
 		}
 
@@ -67,12 +75,12 @@ namespace Quaneno.Tests
 		public void LockedNodeCannotBeEntered()
 		{
 			using var s = new Session();
-			s.StartToMenu();
+			StartToMenuPastTutorial(s);
 			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);
-			Player.Find("MapNode1").GetComponent<MapNodeView>().Click();
-			Player.Find("MapNode2").GetComponent<MapRankGate>().Click();
+			Player.Find("MapNode5").GetComponent<MapNodeView>().Click();
+			Player.Find("MapNode6").GetComponent<MapRankGate>().Click();
 			Player.RunSeconds(1);
 			Assert.Equal("The Docks", InfoTitle);
 			Assert.Null(s.Server.Users[Global.User.Id]["_mapNode"]);
