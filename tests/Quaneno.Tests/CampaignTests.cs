@@ -74,6 +74,22 @@ namespace Quaneno.Tests
 			Assert.False(Global.tryingNode);
 		}
 
+		// A lost node fight sends no completion: the node stays the current one and nothing is granted.
+		[Fact]
+		public void LostNodeFightDoesNotCompleteTheNode()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, Global.TutorialChapterCount);
+			var user = s.Server.Users[Global.User.Id];
+			FightToResult(PlayCurrentNode(), false);
+			Assert.Contains("you_lose", Player.Texts());
+			Assert.False(Global.mapLastNodeSuccessful);
+			Assert.Equal(4, Global.mapNodeIndex);
+			Assert.Equal(4, (int)user["mapNodeIndex"]);
+			Assert.NotNull(user["_mapNode"]);
+			Assert.DoesNotContain(user["_rewards"] ?? new JArray(), r => (string)r["rewardId"] == "crate_map");
+		}
+
 		[Fact]
 		public void NewUsersTutorialRunsItsChaptersToCompletion()
 		{
