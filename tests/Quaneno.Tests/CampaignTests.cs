@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// J16 campaign map fights (1v1, scroller) and J18 the tutorial, from the map's play button through the fight to the
+	// J16 campaign map fights (1v1) and J18 the tutorial, from the map's play button through the fight to the
 	// node's completion.
 	[Collection("Game")]
 	public class CampaignTests
@@ -37,7 +37,7 @@ namespace Quaneno.Tests
 
 		/// <summary>
 		/// Fights to the result screen: the losing side's health is kept at 1 point (the engine's own state) and, for a win,
-		/// the user taps a charged tactic button as a player does.
+		/// the user taps the tactic buttons as a player does (only charged ones act).
 		/// </summary>
 		static void FightToResult(Fight fight, bool win)
 		{
