@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Quaneno.Tests
+{
+	// J16 campaign map fights (1v1) and J18 the tutorial, from the map's play button through the fight to the
+	// node's completion.
+	[Collection("Game")]
+	public class CampaignTests
+	{
+		static string Errors => string.Join("\n", Player.Errors);
+
+		/// <summary>The menu for a user at map node index; the server's state agrees.</summary>
+		static void StartToMenuAt(Session s, int index)
+		{
+			s.StartToLogin();
+			s.Server.Users[Global.User.Id]["mapNodeIndex"] = Global.mapNodeIndex = index;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), Errors);
+			Player.RunSeconds(1);
+		}
+
+		/// <summary>Opens the map from the sidebar and presses the current node's play button (its info box opens by itself).</summary>
+		static Fight PlayCurrentNode()
+		{
+			Player.Find<MenuButtonsView>().OnMapClick(null);
+			Player.RunSeconds(1);
+			Player.Find<MapUIView>().info.Click();
+			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), Errors);
+			return App.fightController.fight;
+		}
+
+		/// <summary>
+		/// Fights to the result screen: the losing side's health is kept at 1 point (the engine's own state) and, for a win,
+		/// the user taps the tactic buttons as a player does (only charged ones act).
+		/// </summary>
+		static void FightToResult(Fight fight, bool win)
+		{
+			int frames = 0;
+			Assert.True(Player.RunUntil(() => {
+				if (fight.State == FightState.Fighting)
+				{
+					foreach (Fighter f in fight.Teams[win ? 1 : 0].Fighters) f.HealthPoints = Math.Min(f.HealthPoints, 1);
+					if (win && ++frames % 5 == 0)
+						foreach (var button in UnityEngine.Object.FindObjectsOfType<TacticButtonView>().Where(b => b.Tactic != null && b.gameObject.activeInHierarchy))
+							Player.Tap(button.gameObject);
+				}
+				return App.fightController == null && Player.Find<FightResultView>() != null;
+			}, 300f), Errors);
+		}
+
+		[Fact]
+		public void WonNodeFightCompletesTheNodeWithItsReward()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, Global.TutorialChapterCount);
+			var user = s.Server.Users[Global.User.Id];
+			FightToResult(PlayCurrentNode(), true);
+			// The server completed the node: the next one opens and the node's reward crate is the user's.
+			Assert.Equal(5, (int)user["mapNodeIndex"]);
+			Assert.Equal(5, Global.mapNodeIndex);
+			Assert.Contains(user["_rewards"], r => (string)r["rewardId"] == "crate_map");
+			// The result screen's OK returns to the map.
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
+			Assert.True(Player.RunUntil(() => Player.Find("MapNode5") != null, 10f), Errors);
+			Player.RunSeconds(1);
+			Assert.Equal("openSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.Equal("selectedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
+			Assert.False(Global.tryingNode);
+		}
+
+		// A lost node fight sends no completion: the node stays the current one and nothing is granted.
+		[Fact]
+		public void LostNodeFightDoesNotCompleteTheNode()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, Global.TutorialChapterCount);
+			var user = s.Server.Users[Global.User.Id];
+			FightToResult(PlayCurrentNode(), false);
+			Assert.Contains("you_lose", Player.Texts());
+			Assert.False(Global.mapLastNodeSuccessful);
+			Assert.Equal(4, Global.mapNodeIndex);
+			Assert.Equal(4, (int)user["mapNodeIndex"]);
+			Assert.NotNull(user["_mapNode"]);
+			Assert.DoesNotContain(user["_rewards"] ?? new JArray(), r => (string)r["rewardId"] == "crate_map");
+		}
+
+		[Fact]
+		public void NewUsersTutorialRunsItsChaptersToCompletion()
+		{
+			using var s = new Session();
+			// A fresh process's map index and DLS flags (Session keeps both): the boot reads the index (the fight effects
+			// pool the scarecrow's hit only in the tutorial).
+			Global.mapNodeIndex = 0;
+			Pellabex.DLS.DLSManager.ClearFlag("tutorial_complete_seen");
+			s.StartToMenu();
+			Player.RunSeconds(1);
+			Assert.False(Global.TutorialComplete);
+			var user = s.Server.Users[Global.User.Id];
+			for (int chapter = 1; chapter <= Global.TutorialChapterCount; chapter++)
+			{
+				// The chapter's fight against the training dummy: its script hands out the first hit and finishes the node.
+				Fight fight = PlayCurrentNode();
+				Assert.Equal("scarecrow", fight.Teams[1].Fighters[0].Class);
+				Assert.True(Player.RunUntil(() => Player.Texts().Contains("Tap a move to hit the scarecrow!"), 20f), Errors);
+				FightToResult(fight, true);
+				Assert.Equal(chapter, (int)user["mapNodeIndex"]);
+				// OK (through the result's steps) returns to the map, where the chapter's menu script shows its overlay:
+				// the next lesson, or the tutorial's end.
+				string overlay = chapter < Global.TutorialChapterCount ? "Well done! Your next lesson waits on the map." : "Training complete: the city is yours to fight for.";
+				Assert.True(Player.RunUntil(() => Player.Texts().Contains(overlay) || !Player.Tap("okButton") && false, 30f), "chapter " + chapter + ": " + string.Join(" | ", Player.Texts()));
+				Player.RunSeconds(1);
+				Assert.Equal(chapter, Global.mapNodeIndex);
+				ViewUtils.HideMessages();
+			}
+			Assert.True(Global.TutorialComplete);
+			Assert.Equal("The Docks", Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text);
+		}
+	}
+}
