@@ -94,10 +94,6 @@ namespace Quaneno.Tests
 		public void NewUsersTutorialRunsItsChaptersToCompletion()
 		{
 			using var s = new Session();
-			// A fresh process's map index and DLS flags (Session keeps both): the boot reads the index (the fight effects
-			// pool the scarecrow's hit only in the tutorial).
-			Global.mapNodeIndex = 0;
-			Pellabex.DLS.DLSManager.ClearFlag("tutorial_complete_seen");
 			s.StartToMenu();
 			Player.RunSeconds(1);
 			Assert.False(Global.TutorialComplete);
