@@ -82,10 +82,11 @@ namespace Pellabex.Quaneno
 		private void BuildScene()
 		{
 			var canvas = new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
-			Layer("MainLayer", canvas.transform);
-			Layer("PopupLayer", canvas.transform);
-			Layer("TopLayer", canvas.transform);
-			Layer("TutorialLayer", canvas.transform);
+			// The main layer shows one screen at a time (the menu, or a screen opened over it); the others stack.
+			Layer("MainLayer", canvas.transform, typeof(ModalViewContainer));
+			Layer("PopupLayer", canvas.transform, typeof(ViewContainer));
+			Layer("TopLayer", canvas.transform, typeof(ViewContainer));
+			Layer("TutorialLayer", canvas.transform, typeof(ViewContainer));
 			new GameObject("TopCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
 			new GameObject("UICamera", typeof(Camera)).tag = "UICamera";
 			new GameObject("UIEffectsCamera", typeof(Camera)).tag = "UIEffectsCamera";
@@ -120,9 +121,9 @@ namespace Pellabex.Quaneno
 			popupFactory = container.Resolve<PopupFactory>();
 		}
 
-		private static Transform Layer(string tag, Transform canvas)
+		private static Transform Layer(string tag, Transform canvas, System.Type container)
 		{
-			var layer = new GameObject(tag, typeof(ViewContainer));
+			var layer = new GameObject(tag, container);
 			layer.tag = tag;
 			layer.transform.SetParent(canvas, false);
 			return layer.transform;

@@ -8,7 +8,7 @@ namespace Pellabex.UI
 	/// <summary>
 	/// Changes the current view: builds it through the ControllerMap when it has no controller yet,
 	/// deactivates the previous view's controller, activates the new one with the passthrough data
-	/// and shows the view in its container.
+	/// and shows the view in its container and each container above it.
 	/// Views register themselves when injected; the first view of a type gets the controller.
 	/// Controllers of views never changed to (sidebar, user bar, pieces embedded in a screen) are
 	/// activated when they are on screen at a view change, or when they start inside the current
@@ -49,12 +49,17 @@ namespace Pellabex.UI
 			launchedTypes.Add(viewType);
 			controllerMap.GetControllerInstance(viewType).InternalActivate(passthroughData, force);
 
-			// Shown after activation, so the show does not activate the controller without its data.
-			IView view = views[viewType];
-			IViewContainer container = view.transform.parent != null ? view.transform.parent.GetComponent<IViewContainer>() : null;
-			if (container != null)
+			// Shown after activation, so the show does not activate the controller without its data. It is shown in
+			// every container up to its layer, so a panel inside the menu brings the menu back in front of a screen that
+			// its layer showed meanwhile.
+			for (Transform shown = views[viewType].transform; shown.parent != null; shown = shown.parent)
 			{
-				container.SetActiveView(view);
+				IViewContainer container = shown.parent.GetComponent<IViewContainer>();
+				INavigableObject navigable = shown.GetComponent<INavigableObject>();
+				if (container != null && navigable != null)
+				{
+					container.SetActiveView(navigable);
+				}
 			}
 
 			foreach (KeyValuePair<ViewType, IView> entry in new List<KeyValuePair<ViewType, IView>>(views))

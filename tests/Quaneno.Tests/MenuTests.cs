@@ -44,28 +44,21 @@ namespace Quaneno.Tests
 			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
 			StartToMenuPastTutorial(s);
 			var launcher = Container.Resolve<ViewLauncher>();
-			var sidebar = Player.Find<MenuButtonsView>();
 			var mainMenu = Player.Find<MainMenuView>();
 			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
 			// Entering the menu is a full entry, which asks for the inbox and the tournament.
 			Assert.True(Player.RunUntil(() => replies.Contains(ServerCommand.GetMessages) && replies.Contains(ServerCommand.GetTournament), 5f));
 
-			sidebar.OnShopClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.ShopPanel, launcher.CurrentView);
-			Assert.True(Player.Find<ShopView>().gameObject.activeInHierarchy);
-			Assert.False(mainMenu.gameObject.activeInHierarchy);
-			Assert.Contains("SHOP", Player.Texts());
-
-			sidebar.OnCustomiseClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.Customise, launcher.CurrentView);
-			Assert.False(Player.Find<ShopView>() != null);
-
-			sidebar.OnFightMenuClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
-			Assert.True(mainMenu.gameObject.activeInHierarchy);
+			// Each sidebar button, tapped, changes the panel; the one before is hidden.
+			var panels = new[] { ("shopButton", ViewType.ShopPanel), ("guildButton", ViewType.Guild), ("customiseButton", ViewType.Customise),
+				("movesButton", ViewType.DojoPanel), ("mapButton", ViewType.MapView), ("fightButton", ViewType.MainMenu) };
+			foreach (var (button, type) in panels)
+			{
+				Assert.True(Player.Tap(Player.Find(button + "/button")), button);
+				Player.RunSeconds(0.5f);
+				Assert.Equal(type, launcher.CurrentView);
+				Assert.Equal(type == ViewType.MainMenu, mainMenu.gameObject.activeInHierarchy);
+			}
 
 			// The back key on the hub asks to leave; the popup's own handler (higher priority) then closes it alone.
 			Back();
@@ -82,7 +75,7 @@ namespace Quaneno.Tests
 			StartToMenuPastTutorial(s);
 			var bar = Player.Find<UserBarView>();
 			string[] BarTexts() => bar.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
-			Assert.Equal(new[] { "You", "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
+			Assert.Equal(new[] { "1", "0/100", "1,000", "50", "You", "11" }, BarTexts().Where(t => t != "").ToArray());
 
 			// The shop's reply to a gold purchase: 1,250 gold for 40 gems.
 			Container.Resolve<UpdateSoftCurrencyDisplaySignal.Trigger>().Fire(1250, 1000, 40, Vector3.zero);

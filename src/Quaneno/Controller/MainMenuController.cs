@@ -84,6 +84,12 @@ namespace Pellabex.Quaneno.Controller
             BackButtonManager.Register(OnBackButton);
         }
 
+        // A menu built again (after a fight) registers its own.
+        public override void Destroyed()
+        {
+            BackButtonManager.Unregister(OnBackButton);
+        }
+
         private void OnOpenRank()
         {
             view.HideUI();

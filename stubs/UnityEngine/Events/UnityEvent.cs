@@ -35,7 +35,8 @@ namespace UnityEngine.Events
 			foreach (var call in m_PersistentCalls.ToArray())
 			{
 				var method = call.target.GetType().GetMethod(call.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-				method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args);
+				// A parameter the event doesn't pass takes the call's authored argument, which a prefab here leaves unset (null).
+				method.Invoke(call.target, method.GetParameters().Length == args.Length ? args : new object[method.GetParameters().Length]);
 			}
 			return listeners.ToArray();
 		}
