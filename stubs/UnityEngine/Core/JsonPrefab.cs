@@ -7,8 +7,11 @@
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
 // "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
-// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays).
+// them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays, lists);
+// inside a child's component spec it names children of the authored object. In a component spec, "enabled": false leaves
+// a behaviour disabled and "materials": ["shader name"] gives a renderer its materials.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -26,15 +29,21 @@ namespace UnityEngine
 			var spec = JObject.Parse(File.ReadAllText(file));
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
-			if (spec["references"] is JObject references)
-				foreach (var entry in references.Properties())
+			References(component, spec["references"], go);
+		}
+
+		static void References(Component component, JToken references, GameObject root)
+		{
+			if (references is JObject)
+				foreach (var entry in ((JObject)references).Properties())
 				{
 					var field = SerialFields.Fields(component.GetType()).First(f => f.Name == entry.Name);
-					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(go.transform.Find((string)n).gameObject, type)).ToArray();
+					bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+					var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : list ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+					var items = (entry.Value is JArray a ? a : new JArray(entry.Value)).Select(n => Reference(root.transform.Find((string)n).gameObject, type)).ToArray();
 					var array = Array.CreateInstance(type, items.Length);
 					Array.Copy(items, array, items.Length);
-					field.SetValue(component, field.FieldType.IsArray ? array : items[0]);
+					field.SetValue(component, field.FieldType.IsArray ? array : list ? Activator.CreateInstance(field.FieldType, array) : items[0]);
 				}
 		}
 
@@ -45,13 +54,18 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		static void Build(GameObject go, JObject spec, Component owner)
+		static void Build(GameObject go, JObject spec, Component owner, GameObject root = null)
 		{
+			root = root ?? go;
 			if (spec["components"] is JObject components)
 				foreach (var component in components.Properties())
 				{
 					var added = go.GetComponent(FindType(component.Name));
 					JsonUtility.FromJsonOverwrite(component.Value.ToString(), added);
+					References(added, component.Value["references"], root);
+					if (added is Behaviour b && component.Value["enabled"] != null) b.enabled = (bool)component.Value["enabled"];
+					if (added is Renderer r && component.Value["materials"] is JArray shaders)
+						r.sharedMaterials = shaders.Select(name => new Material(Shader.Find((string)name))).ToArray();
 					owner = owner ?? added;
 				}
 			if (spec["events"] is JObject events)
@@ -68,7 +82,7 @@ namespace UnityEngine
 				{
 					var child = (go.transform.Find(entry.Name) ?? Blank.Child(go, entry.Name).transform).gameObject;
 					child.transform.SetAsLastSibling();
-					Build(child, (JObject)entry.Value, owner);
+					Build(child, (JObject)entry.Value, owner, root);
 				}
 		}
 
