@@ -185,6 +185,9 @@ namespace Quaneno.Tests
 			Helmet().OnUpgradeClick();
 			Assert.True(Player.RunUntil(() => Text("2", "EquipmentUpgradeView") != null, 10f));
 			Assert.Equal(2, (int)Item(s, "equipments", "equipment_helmet")["level"]);
+			// Its OK goes back to the list, which the XP that follows fills again.
+			Assert.True(Player.RunUntil(() => { Player.Find<EquipmentUpgradeView>()?.OnClick(); return Player.Find<EquipmentUpgradeView>() == null; }, 10f));
+			Player.RunSeconds(2f);
 
 			// Level 3 is the first prestige level: it asks first.
 			Helmet().OnUpgradeClick();

@@ -82,13 +82,18 @@ namespace Quaneno.Tests
 			Assert.True(Player.RunUntil(() => BarTexts().Contains("1,250") && BarTexts().Contains("40"), 5f));
 			Assert.Equal(1250, Global.User.SoftCurrency);
 
-			// An upgrade's reply: 150 XP passes level 1's 100, the level-up opens and the bar shows level 2.
+			// An upgrade's reply: 150 XP passes level 1's 100 and the level-up screen opens alone; its OK goes back to the
+			// menu, whose bar shows level 2.
 			Container.Resolve<UpdateXPDisplaySignal.Trigger>().Fire(150, 0, Vector3.zero);
 			Assert.True(Player.RunUntil(() => Player.Find<UserLevelUpView>() != null, 10f), string.Join("\n", Player.Errors));
-			Assert.Equal(ViewType.UserLevelUpView, Container.Resolve<ViewLauncher>().CurrentView);
+			var launcher = Container.Resolve<ViewLauncher>();
+			Assert.Equal(ViewType.UserLevelUpView, launcher.CurrentView);
 			Assert.Equal(2, Global.User.Fighter.Level);
+			Assert.False(bar.gameObject.activeInHierarchy);
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton") && launcher.CurrentView == ViewType.MainMenu, 20f));
+			Player.RunSeconds(0.2f);
+			Assert.Null(Player.Find<UserLevelUpView>());
 			Assert.Contains("2", BarTexts());
-
 		}
 
 		// The known fault: a NewRooster injects itself through the global container, where the refresh trigger must
