@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Controller;
+using Pellabex.Quaneno.Enjin;
 using Pellabex.Quaneno.Net;
 using Pellabex.Signals;
 using Pellabex.UI;
@@ -11,9 +14,8 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The menu shell (J5) and the user bar with its badges and ticker (J6), from the start to the open menu. The
-	// sidebar's and bar's buttons are blank placeholders without the prefab's wiring: a test calls the view handler
-	// the prefab's button calls.
+	// The menu shell (J5) and the user bar with its profile card, badges and ticker (J6), from the start to the open
+	// menu. Buttons the prefabs wire (src/Resources/Blank) are tapped.
 	[Collection("Game")]
 	public class MenuTests
 	{
@@ -138,6 +140,70 @@ namespace Quaneno.Tests
 			Player.RunSeconds(1.1f);
 			Assert.NotNull(Player.Find("fightButtonDisabled"));
 			Assert.StartsWith("2h ", Player.Find("fightButtonDisabledText").GetComponent<TMPro.TMP_Text>().text);
+		}
+
+		// The profile card, tapped open from the user bar, shows the user and their deck (its authored card slots); the
+		// ticker shows the server's pushed events (its authored icons): a fight result scrolls, a rank change is featured.
+		[Fact]
+		public void ProfileCardShowsUserAndDeckAndTickerShowsPushedEvents()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("userInfoPanel").gameObject));
+			var card = Player.Find<UserInfoCardView>();
+			var texts = card.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToList();
+			Assert.Contains("PLAYER PROFILE", texts);
+			Assert.Contains("You", texts);
+			Assert.Contains("1000", texts);
+			Assert.Equal(new[] { "Punch", "Low Kick", "Double Punch", "Fireball", "Auto Block" }, card.GetComponentsInChildren<TacticCardInfoDisplay>()
+				.SelectMany(c => c.GetComponentsInChildren<TMPro.TMP_Text>()).Where(t => t.name == "tacticNameText" && t.text != "").Select(t => t.text));
+			Assert.True(Player.Tap(card.transform.Find("closeButton").gameObject));
+			Player.RunFrames(1);
+			Assert.Null(Player.Find<UserInfoCardView>());
+
+			s.Server.Command("push Events {\"events\":[{\"eventType\":7,\"iParam0\":1,\"sParam0\":\"Bob\",\"sParam1\":\"Ann\"},{\"eventType\":3,\"iParam0\":5,\"sParam0\":\"Bob\"}]}");
+			Assert.True(Player.RunUntil(() => Player.Find<FeaturedEvent>() != null && Player.Find<GenericEvent>() != null, 5f), string.Join("\n", Player.Errors));
+			var ticker = Player.Find<EventPanel>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
+			Assert.Contains("ANN beat BOB", ticker);
+			Assert.Contains("BOB reached rank 5", ticker);
+		}
+
+		// The known fault: a screen the main layer showed over the menu (the news feed) stayed on screen when its close
+		// changed back to the main menu.
+		[Fact]
+		public void ClosedNewsFeedLeavesTheScreenToTheMenu()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			var mainMenu = Player.Find<MainMenuView>();
+			Assert.True(Player.Tap("newsFeedButton"));
+			Player.RunSeconds(0.5f);
+			var news = Player.Find<NewsFeedView>();
+			Assert.False(mainMenu.gameObject.activeInHierarchy);
+
+			Assert.True(Player.Tap(news.transform.Find("closeButton").gameObject));
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.MainMenu, Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.False(news.gameObject.activeInHierarchy);
+			Assert.True(mainMenu.gameObject.activeInHierarchy);
+		}
+
+		// The known fault: the main menu's back handler outlived its menu, so after a fight (the menu built again) the
+		// back key asked twice to leave.
+		[Fact]
+		public void AfterAFightTheBackKeyAsksToLeaveOnce()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			Player.RunSeconds(0.5f);
+			var container = Player.Find<SceneCompositionRoot>().Container;
+			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(container.Instantiate<DojoController>(), new object[] { null });
+			Assert.True(Player.RunUntil(() => App.fightController != null && App.fightController.fight.State == FightState.Fighting, 30f), string.Join("\n", Player.Errors));
+			Assert.True(Player.Tap(Player.Find<FightUIView>().exitButton.gameObject));
+			Assert.True(Player.RunUntil(() => Container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 10f));
+
+			Back();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ErrorPopupView>());
 		}
 	}
 }
