@@ -77,7 +77,7 @@ namespace Quaneno.Tests
 			StartToMenuPastTutorial(s);
 			var bar = Player.Find<UserBarView>();
 			string[] BarTexts() => bar.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
-			Assert.Equal(new[] { "1", "0/100", "1,000", "50", "You", "11" }, BarTexts().Where(t => t != "").ToArray());
+			Assert.Equal(new[] { "You", "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
 
 			// The shop's reply to a gold purchase: 1,250 gold for 40 gems.
 			Container.Resolve<UpdateSoftCurrencyDisplaySignal.Trigger>().Fire(1250, 1000, 40, Vector3.zero);
