@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Controller;
+using Pellabex.Quaneno.Enjin;
 using Pellabex.Quaneno.Net;
 using Pellabex.Signals;
 using Pellabex.UI;
@@ -11,9 +14,8 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The menu shell (J5) and the user bar with its badges and ticker (J6), from the start to the open menu. The
-	// sidebar's and bar's buttons are blank placeholders without the prefab's wiring: a test calls the view handler
-	// the prefab's button calls.
+	// The menu shell (J5) and the user bar with its profile card, badges and ticker (J6), from the start to the open
+	// menu. Buttons the prefabs wire (src/Resources/Blank) are tapped.
 	[Collection("Game")]
 	public class MenuTests
 	{
@@ -44,28 +46,21 @@ namespace Quaneno.Tests
 			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
 			StartToMenuPastTutorial(s);
 			var launcher = Container.Resolve<ViewLauncher>();
-			var sidebar = Player.Find<MenuButtonsView>();
 			var mainMenu = Player.Find<MainMenuView>();
 			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
 			// Entering the menu is a full entry, which asks for the inbox and the tournament.
 			Assert.True(Player.RunUntil(() => replies.Contains(ServerCommand.GetMessages) && replies.Contains(ServerCommand.GetTournament), 5f));
 
-			sidebar.OnShopClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.ShopPanel, launcher.CurrentView);
-			Assert.True(Player.Find<ShopView>().gameObject.activeInHierarchy);
-			Assert.False(mainMenu.gameObject.activeInHierarchy);
-			Assert.Contains("SHOP", Player.Texts());
-
-			sidebar.OnCustomiseClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.Customise, launcher.CurrentView);
-			Assert.False(Player.Find<ShopView>() != null);
-
-			sidebar.OnFightMenuClick(null);
-			Player.RunSeconds(0.5f);
-			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
-			Assert.True(mainMenu.gameObject.activeInHierarchy);
+			// Each sidebar button, tapped, changes the panel; the one before is hidden.
+			var panels = new[] { ("shopButton", ViewType.ShopPanel), ("guildButton", ViewType.Guild), ("customiseButton", ViewType.Customise),
+				("movesButton", ViewType.DojoPanel), ("mapButton", ViewType.MapView), ("fightButton", ViewType.MainMenu) };
+			foreach (var (button, type) in panels)
+			{
+				Assert.True(Player.Tap(Player.Find(button + "/button")), button);
+				Player.RunSeconds(0.5f);
+				Assert.Equal(type, launcher.CurrentView);
+				Assert.Equal(type == ViewType.MainMenu, mainMenu.gameObject.activeInHierarchy);
+			}
 
 			// The back key on the hub asks to leave; the popup's own handler (higher priority) then closes it alone.
 			Back();
@@ -89,13 +84,18 @@ namespace Quaneno.Tests
 			Assert.True(Player.RunUntil(() => BarTexts().Contains("1,250") && BarTexts().Contains("40"), 5f));
 			Assert.Equal(1250, Global.User.SoftCurrency);
 
-			// An upgrade's reply: 150 XP passes level 1's 100, the level-up opens and the bar shows level 2.
+			// An upgrade's reply: 150 XP passes level 1's 100 and the level-up screen opens alone; its OK goes back to the
+			// menu, whose bar shows level 2.
 			Container.Resolve<UpdateXPDisplaySignal.Trigger>().Fire(150, 0, Vector3.zero);
 			Assert.True(Player.RunUntil(() => Player.Find<UserLevelUpView>() != null, 10f), string.Join("\n", Player.Errors));
-			Assert.Equal(ViewType.UserLevelUpView, Container.Resolve<ViewLauncher>().CurrentView);
+			var launcher = Container.Resolve<ViewLauncher>();
+			Assert.Equal(ViewType.UserLevelUpView, launcher.CurrentView);
 			Assert.Equal(2, Global.User.Fighter.Level);
+			Assert.False(bar.gameObject.activeInHierarchy);
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton") && launcher.CurrentView == ViewType.MainMenu, 20f));
+			Player.RunSeconds(0.2f);
+			Assert.Null(Player.Find<UserLevelUpView>());
 			Assert.Contains("2", BarTexts());
-
 		}
 
 		// The known fault: a NewRooster injects itself through the global container, where the refresh trigger must
@@ -140,6 +140,70 @@ namespace Quaneno.Tests
 			Player.RunSeconds(1.1f);
 			Assert.NotNull(Player.Find("fightButtonDisabled"));
 			Assert.StartsWith("2h ", Player.Find("fightButtonDisabledText").GetComponent<TMPro.TMP_Text>().text);
+		}
+
+		// The profile card, tapped open from the user bar, shows the user and their deck (its authored card slots); the
+		// ticker shows the server's pushed events (its authored icons): a fight result scrolls, a rank change is featured.
+		[Fact]
+		public void ProfileCardShowsUserAndDeckAndTickerShowsPushedEvents()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("userInfoPanel").gameObject));
+			var card = Player.Find<UserInfoCardView>();
+			var texts = card.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToList();
+			Assert.Contains("PLAYER PROFILE", texts);
+			Assert.Contains("You", texts);
+			Assert.Contains("1000", texts);
+			Assert.Equal(new[] { "Punch", "Low Kick", "Double Punch", "Fireball", "Auto Block" }, card.GetComponentsInChildren<TacticCardInfoDisplay>()
+				.SelectMany(c => c.GetComponentsInChildren<TMPro.TMP_Text>()).Where(t => t.name == "tacticNameText" && t.text != "").Select(t => t.text));
+			Assert.True(Player.Tap(card.transform.Find("closeButton").gameObject));
+			Player.RunFrames(1);
+			Assert.Null(Player.Find<UserInfoCardView>());
+
+			s.Server.Command("push Events {\"events\":[{\"eventType\":7,\"iParam0\":1,\"sParam0\":\"Bob\",\"sParam1\":\"Ann\"},{\"eventType\":3,\"iParam0\":5,\"sParam0\":\"Bob\"}]}");
+			Assert.True(Player.RunUntil(() => Player.Find<FeaturedEvent>() != null && Player.Find<GenericEvent>() != null, 5f), string.Join("\n", Player.Errors));
+			var ticker = Player.Find<EventPanel>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
+			Assert.Contains("ANN beat BOB", ticker);
+			Assert.Contains("BOB reached rank 5", ticker);
+		}
+
+		// The known fault: a screen the main layer showed over the menu (the news feed) stayed on screen when its close
+		// changed back to the main menu.
+		[Fact]
+		public void ClosedNewsFeedLeavesTheScreenToTheMenu()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			var mainMenu = Player.Find<MainMenuView>();
+			Assert.True(Player.Tap("newsFeedButton"));
+			Player.RunSeconds(0.5f);
+			var news = Player.Find<NewsFeedView>();
+			Assert.False(mainMenu.gameObject.activeInHierarchy);
+
+			Assert.True(Player.Tap(news.transform.Find("closeButton").gameObject));
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.MainMenu, Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.False(news.gameObject.activeInHierarchy);
+			Assert.True(mainMenu.gameObject.activeInHierarchy);
+		}
+
+		// The known fault: the main menu's back handler outlived its menu, so after a fight (the menu built again) the
+		// back key asked twice to leave.
+		[Fact]
+		public void AfterAFightTheBackKeyAsksToLeaveOnce()
+		{
+			using var s = new Session();
+			StartToMenuPastTutorial(s);
+			Player.RunSeconds(0.5f);
+			var container = Player.Find<SceneCompositionRoot>().Container;
+			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(container.Instantiate<DojoController>(), new object[] { null });
+			Assert.True(Player.RunUntil(() => App.fightController != null && App.fightController.fight.State == FightState.Fighting, 30f), string.Join("\n", Player.Errors));
+			Assert.True(Player.Tap(Player.Find<FightUIView>().exitButton.gameObject));
+			Assert.True(Player.RunUntil(() => Container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 10f));
+
+			Back();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ErrorPopupView>());
 		}
 	}
 }
