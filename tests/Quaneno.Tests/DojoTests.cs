@@ -48,12 +48,8 @@ namespace Quaneno.Tests
 
 		static Session ToMenu()
 		{
-			// A player past the tutorial's map nodes reaches the open menu.
 			var s = new Session();
-			s.StartToLogin();
-			Global.mapNodeIndex = Global.TutorialChapterCount;
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(0.5f);
+			s.StartToMenuPastTutorial();
 			return s;
 		}
 

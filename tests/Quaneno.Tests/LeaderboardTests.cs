@@ -42,14 +42,6 @@ namespace Quaneno.Tests
 			return id;
 		}
 
-		static void StartToMenu(Session s)
-		{
-			s.StartToLogin();
-			Global.mapNodeIndex = Global.TutorialChapterCount;
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(0.5f);
-		}
-
 		// Taps and waits for the board's answer (its spinner hides and its tabs take taps again).
 		static void Tap(string name)
 		{
@@ -72,7 +64,7 @@ namespace Quaneno.Tests
 		public void BoardsListServerUsersInOrderProgressionFromStaticModelAndRankInfoOpens()
 		{
 			using var s = new Session();
-			StartToMenu(s);
+			s.StartToMenuPastTutorial();
 			AddUser(s, "Ann", 30);
 			AddUser(s, "Bob", 5);
 			AddUser(s, "Cid", 60);
@@ -110,7 +102,7 @@ namespace Quaneno.Tests
 		public void OwnRowOffTheBoardIsPinnedOnPlayerBoardsOnly()
 		{
 			using var s = new Session();
-			StartToMenu(s);
+			s.StartToMenuPastTutorial();
 			AddUser(s, "Ann", 30);
 			AddUser(s, "Cid", 60);
 			s.Server.Config["leaderboardSize"] = 2;
@@ -132,7 +124,7 @@ namespace Quaneno.Tests
 		public void PlayersSubTabsListRegionThenWorld()
 		{
 			using var s = new Session();
-			StartToMenu(s);
+			s.StartToMenuPastTutorial();
 			AddUser(s, "Ann", 30);
 			AddUser(s, "Eve", 60, "EU");
 			Tap("userInfoPanel/rankIcon");

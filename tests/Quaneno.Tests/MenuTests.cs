@@ -21,15 +21,6 @@ namespace Quaneno.Tests
 	{
 		static DiContainer Container => GlobalCompositionRoot.Instance.Container;
 
-		// A player past the tutorial (its four map nodes) reaches the open menu.
-		static void StartToMenuPastTutorial(Session s)
-		{
-			s.StartToLogin();
-			Global.mapNodeIndex = Global.TutorialChapterCount;
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(0.5f);
-		}
-
 		static void Back()
 		{
 			Input.SetKey(KeyCode.Escape, true);
@@ -44,7 +35,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			var replies = new List<ServerCommand>();
 			NetworkManager.OnGameClientMessage += (command, data) => replies.Add(command);
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var launcher = Container.Resolve<ViewLauncher>();
 			var mainMenu = Player.Find<MainMenuView>();
 			Assert.Equal(ViewType.MainMenu, launcher.CurrentView);
@@ -74,7 +65,7 @@ namespace Quaneno.Tests
 		public void UserBarShowsGameInitFollowsChangesAndOpensLevelUp()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var bar = Player.Find<UserBarView>();
 			string[] BarTexts() => bar.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
 			Assert.Equal(new[] { "You", "11", "1", "0/100", "1,000", "50" }, BarTexts().Where(t => t != "").ToArray());
@@ -105,7 +96,7 @@ namespace Quaneno.Tests
 		public void SeenNewItemClearsItsSavedBadgeAndTheSidebarBadge()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var badge = Player.Find("movesButton/redRooster/roosterImage").GetComponent<UnityEngine.UI.Image>();
 			RoosterManager.AddNewRooster(RoosterMenuType.MovesMenu, "tactic_fireball");
 			Container.Resolve<RefreshRoostersSignal.Trigger>().Fire();
@@ -126,7 +117,7 @@ namespace Quaneno.Tests
 		public void MatchmakingCountdownHiddenInSessionElseCountsToNextStart()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var view = Player.Find<MainMenuView>();
 			var now = DateTime.UtcNow.TimeOfDay;
 			ConfigManager.SetConfig("matchmaking_start_times", "00:00");
@@ -148,7 +139,7 @@ namespace Quaneno.Tests
 		public void ProfileCardShowsUserAndDeckAndTickerShowsPushedEvents()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("userInfoPanel").gameObject));
 			var card = Player.Find<UserInfoCardView>();
 			var texts = card.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToList();
@@ -174,7 +165,7 @@ namespace Quaneno.Tests
 		public void ClosedNewsFeedLeavesTheScreenToTheMenu()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var mainMenu = Player.Find<MainMenuView>();
 			Assert.True(Player.Tap("newsFeedButton"));
 			Player.RunSeconds(0.5f);
@@ -194,7 +185,7 @@ namespace Quaneno.Tests
 		public void AfterAFightTheBackKeyAsksToLeaveOnce()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			Player.RunSeconds(0.5f);
 			var container = Player.Find<SceneCompositionRoot>().Container;
 			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(container.Instantiate<DojoController>(), new object[] { null });

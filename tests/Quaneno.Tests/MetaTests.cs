@@ -43,19 +43,11 @@ namespace Quaneno.Tests
 			DLSManager.Unregister("Test.News");
 		}
 
-		/// <summary>The menu for a user past the tutorial's four chapter nodes: the map's fights come next.</summary>
-		static void StartToMenuPastTutorial(Session s)
-		{
-			s.StartToLogin();
-			s.Server.Users[Global.User.Id]["mapNodeIndex"] = Global.mapNodeIndex = Global.TutorialChapterCount;
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-		}
-
 		[Fact]
 		public void MapShowsNodesByStatusAndEntersTheCurrentNode()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);
@@ -75,7 +67,7 @@ namespace Quaneno.Tests
 		public void LockedNodeCannotBeEntered()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			Player.RunSeconds(1);
 			Sidebar.OnMapClick(null);
 			Player.RunSeconds(1);

@@ -18,14 +18,6 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class ShopTests
 	{
-		static void StartToMenuPastTutorial(Session s)
-		{
-			s.StartToLogin();
-			Global.mapNodeIndex = Global.TutorialChapterCount;
-			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(0.5f);
-		}
-
 		static void Tap(Component view, string child)
 		{
 			Assert.True(Player.Tap(view.transform.Find(child).gameObject), child);
@@ -75,7 +67,7 @@ namespace Quaneno.Tests
 		public void ShopSellsTacticsCratesAndGold()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			OpenShopAt("Wooden Crate");
 			// The day's tactics: the first card, one copy for its gold price.
 			var tactic = UnityEngine.Object.FindObjectsOfType<ShopItemView>().First(c => c.GetShopItemType() == ShopItemType.Tactic);
@@ -111,7 +103,7 @@ namespace Quaneno.Tests
 		public void UnaffordableBuyOpensOutOfCurrencyAndUnpaidStoreBuyChangesNothing()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			var gold = OpenShopAt("iap_gold_small");
 
 			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead.
@@ -134,7 +126,7 @@ namespace Quaneno.Tests
 		public void CratesUnlockAndOpenFreeAndVictoryCratesOpenWhenReady()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 
 			// The free crate of a new account is ready; opening it puts the chain on cooldown.
 			int gold = Global.User.SoftCurrency;
@@ -182,7 +174,7 @@ namespace Quaneno.Tests
 		public void LockedCrateOpensOnlyForItsGems()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
+			s.StartToMenuPastTutorial();
 			Crate(s, "crate_wood");
 			Tap(Player.Find<CapsuleView>(), "button");
 			Tap(Player.Find<CapsuleUnlockView>(), "unlockButton");
