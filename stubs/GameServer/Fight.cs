@@ -38,6 +38,9 @@ namespace Pellabex.GameServer
 		readonly Dictionary<int, Fight> fights = new Dictionary<int, Fight>();
 		int nextFightId = 1;
 
+		/// <summary>Milliseconds between FightUpdate ticks; 0 keeps real time (1000 / frequency). Tests set it lower.</summary>
+		public int FightTickInterval;
+
 		void RegisterFight()
 		{
 			handlers[ClientCommand.StartMatchmaking] = (s, r) => {
@@ -81,7 +84,7 @@ namespace Pellabex.GameServer
 				fight.Ready[fight.IndexOf(s)] = true;
 				if (fight.Ready.All(x => x) && fight.Timer == null) {
 					Broadcast(fight, Message(ServerCommand.FightStart));
-					fight.Timer = new Timer(_ => SendTick(fight), null, 0, 1000 / fight.Frequency);
+					fight.Timer = new Timer(_ => SendTick(fight), null, 0, FightTickInterval > 0 ? FightTickInterval : 1000 / fight.Frequency);
 				}
 				return null;
 			};
@@ -107,8 +110,6 @@ namespace Pellabex.GameServer
 				if (fight == null || !(r["results"] is JArray results)) return Error(ClientCommand.FightComplete, ServerError.Command);
 				if (fight.Outcome == null) fight.Outcome = Settle(fight, results);
 				var mine = (JObject)fight.Outcome["user" + Array.IndexOf(fight.Users, s.User)];
-				LeftFight(s);
-				s.Fight = null;
 				return Message(ServerCommand.FightComplete, new JObject { ["validated"] = true, ["saved"] = true, ["results"] = fight.Outcome["results"],
 					["users"] = fight.FightUsers, ["user"] = Public(s.User), ["rewards"] = mine["rewards"],
 					["victoryRewardPoints"] = s.User["fighter"]["victoryRewardPoints"], ["victoryRewardDate"] = mine["victoryRewardDate"] });
@@ -139,7 +140,7 @@ namespace Pellabex.GameServer
 				for (int i = 0; i < 2; i++) {
 					if (fight.Pending[i].Count == 0) continue;
 					data.Add(new JObject { ["id"] = fight.Users[i]["id"], ["tactics"] = new JArray(fight.Pending[i]) });
-					fight.History[i].Add(new JObject { ["frame"] = fight.Tick * (60 / fight.Frequency), ["tactics"] = new JArray(fight.Pending[i]) });
+					fight.History[i].Add(new JObject { ["frame"] = fight.Tick, ["tactics"] = new JArray(fight.Pending[i]) });
 					fight.Pending[i].Clear();
 				}
 				fight.Tick++;
