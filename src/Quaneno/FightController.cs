@@ -56,6 +56,9 @@ namespace Pellabex.Quaneno
 		[Inject]
 		private PopupFactory popupFactory;
 
+		[Inject]
+		private ChangeToReconnectLobbyCommand changeToReconnectLobbyCommand;
+
 		public Fight fight;
 
 		private readonly GameController gameController;
@@ -265,13 +268,14 @@ namespace Pellabex.Quaneno
 
 		/// <summary>
 		/// One frame: a null list from the game controller means no input has arrived yet (network),
-		/// so only the prediction moves on; otherwise each update is one fight tick.
+		/// so only the prediction moves on; otherwise each update is one fight tick. No tick is
+		/// taken before FightReady, so a rejoined fight's history is staged from its first tick.
 		/// </summary>
 		private IEnumerator Loop()
 		{
 			while (!exiting)
 			{
-				List<FightUpdateMessage> updates = gameController.GetUpdates();
+				List<FightUpdateMessage> updates = ready ? gameController.GetUpdates() : null;
 				if (updates == null)
 				{
 					if (fight.State == FightState.Fighting)
@@ -585,11 +589,17 @@ namespace Pellabex.Quaneno
 		}
 
 		/// <summary>
-		/// The connection is gone: no result can come, so the fight is left at once.
+		/// The fight connection is gone: the fight is left at once for the reconnect lobby, which
+		/// rejoins it with this config.
 		/// </summary>
 		public void UngracefulExit()
 		{
-			ExitFight();
+			if (exiting)
+			{
+				return;
+			}
+			exiting = true;
+			changeToReconnectLobbyCommand.Execute(config);
 		}
 
 		private ViewType GetExitView()

@@ -1,8 +1,9 @@
 // Stand-in for the game's server: PvP matchmaking and the fight server on the same program. Two clients that
 // StartMatchmaking are paired; MatchFound{token,host,port} points back here. On the fight connection:
 // FightInit -> FightInit, and FightReady{seed,frequency,users} once both are in; both FightReady -> FightStart, then
-// FightUpdate at `frequency` Hz relaying the FightTactic ids; FightChat and FightEmote go to both; FightComplete
-// settles the result once (the first report counts) and answers each fighter.
+// FightUpdate at `frequency` Hz relaying the FightTactic ids, until both have left; FightChat and FightEmote go to both;
+// FightComplete settles the result once (the first report counts) and answers each fighter. A fighter whose connection
+// dropped comes back with the same FightInit and gets FightInitSync{seed,frequency,frame,users with their tactics by tick}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,7 +73,11 @@ namespace Pellabex.GameServer
 				s.Fight = fight;
 				fight.Sessions[i] = s;
 				s.Send(Message(ServerCommand.FightInit));
-				if (fight.Sessions.All(x => x != null) && fight.FightUsers == null) {
+				if (fight.Timer != null) {
+					// A fighter back in a running fight: the tactics of every tick so far, to replay up to this tick.
+					var users = new JArray(fight.FightUsers.Select((u, n) => { var c = (JObject)u.DeepClone(); c["tactics"] = fight.History[n].DeepClone(); return c; }));
+					s.Send(Message(ServerCommand.FightInitSync, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["frame"] = fight.Tick, ["users"] = users }));
+				} else if (fight.Sessions.All(x => x != null) && fight.FightUsers == null) {
 					fight.FightUsers = new JArray(fight.Users.Select(FightUser));
 					Broadcast(fight, Message(ServerCommand.FightReady, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["users"] = fight.FightUsers }));
 				}
@@ -134,7 +139,6 @@ namespace Pellabex.GameServer
 
 		void SendTick(Fight fight)
 		{
-			JObject update;
 			lock (sync) {
 				var data = new JArray();
 				for (int i = 0; i < 2; i++) {
@@ -144,9 +148,8 @@ namespace Pellabex.GameServer
 					fight.Pending[i].Clear();
 				}
 				fight.Tick++;
-				update = Message(ServerCommand.FightUpdate, new JObject { ["data"] = data });
+				Broadcast(fight, Message(ServerCommand.FightUpdate, new JObject { ["data"] = data }));
 			}
-			Broadcast(fight, update);
 		}
 
 		/// <summary>FightUserData: the fighter as BasicFighterData with the deck and equipment of its class.</summary>

@@ -2,15 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Enjin;
 using Pellabex.Quaneno.Net;
 using Pellabex.UI;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Quaneno.Tests
 {
@@ -19,9 +20,6 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class PvpTests
 	{
-		readonly ITestOutputHelper output;
-		public PvpTests(ITestOutputHelper output) { this.output = output; }
-
 		/// <summary>One connection speaking the client's protocol (JSON objects ended by a NUL byte).</summary>
 		sealed class Connection : IDisposable
 		{
@@ -52,10 +50,10 @@ namespace Quaneno.Tests
 				lock (tcp) tcp.GetStream().Write(bytes, 0, bytes.Length);
 			}
 
-			public JObject Wait(ServerCommand reply, int seconds = 10)
+			public JObject Wait(ServerCommand reply, Func<JObject, bool> match = null, int seconds = 10)
 			{
 				for (int t = 0; t < seconds * 100; t++, Thread.Sleep(10))
-					lock (Received) { var m = Received.FirstOrDefault(x => (int)x["cmd"] == (int)reply); if (m != null) return m; }
+					lock (Received) { var m = Received.FirstOrDefault(x => (int)x["cmd"] == (int)reply && (match == null || match(x))); if (m != null) return m; }
 				throw new TimeoutException(reply.ToString());
 			}
 
@@ -83,12 +81,12 @@ namespace Quaneno.Tests
 			/// <summary>Waits for MatchFound, joins the fight server with its token and readies; then tactics until stopped.</summary>
 			public void Join()
 			{
-				JObject match = Game.Wait(ServerCommand.MatchFound, 20);
+				JObject match = Game.Wait(ServerCommand.MatchFound, null, 20);
 				Fight = new Connection((int)match["port"]);
 				Fight.Send(ClientCommand.FightInit, new JObject { ["id"] = User["id"], ["uid"] = User["uid"], ["token"] = match["token"] });
-				Fight.Wait(ServerCommand.FightReady, 20);
+				Fight.Wait(ServerCommand.FightReady, null, 20);
 				Fight.Send(ClientCommand.FightReady);
-				Fight.Wait(ServerCommand.FightStart, 30);
+				Fight.Wait(ServerCommand.FightStart, null, 30);
 				int c = (int)User["fighter"]["classIndex"];
 				string[] deck = User["fighter"]["tactics"].Where(t => (int)t["indexes"][c] >= 0).Select(t => (string)t["id"]).ToArray();
 				// A tactic every second tick the server sends.
@@ -110,35 +108,69 @@ namespace Quaneno.Tests
 			}
 		}
 
-		static void StartToMenuPastTutorial(Session s)
+		/// <summary>
+		/// The game's user, past the tutorial and with an emote in slot 0, taps FIGHT; Bea is already queued, so the server
+		/// pairs them (Bea left, the user right) and both join the fight server. Ticks run 10 times real time.
+		/// </summary>
+		static Rival Matched(Session s)
 		{
+			s.Server.FightTickInterval = 10;
 			s.StartToLogin();
 			Global.mapNodeIndex = Global.TutorialChapterCount;
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
 			Player.RunSeconds(1f);
+			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModel<SMEmote>()["emote_hello"], 0));
+			var bea = new Rival(s.Server.Port, "Bea");
+			new Thread(bea.Join) { IsBackground = true }.Start();
+			Assert.True(Player.Tap(Player.Find<MainMenuView>().transform.Find("fightButton").gameObject));
+			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
+			return bea;
 		}
 
+		static bool Shows(string text) => Player.Texts().Contains(text);
+
+		// Real seconds: the fight moves on the server's ticks, not on the game's frames.
+		static bool Until(Func<bool> condition, double seconds = 30)
+		{
+			var end = DateTime.Now.AddSeconds(seconds);
+			return Player.RunUntil(() => condition() || DateTime.Now > end, 100000f) && condition();
+		}
+
+		static GameController Game() => (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
+
 		[Fact]
-		public void TwoUsersMatchmakeAndFightToTheResultTheServerReports()
+		public void TwoUsersMatchmakeChatEmoteAndFightToTheResultTheServerReports()
 		{
 			using var s = new Session();
-			StartToMenuPastTutorial(s);
-			s.Server.FightTickInterval = 10;
-			using var bea = new Rival(s.Server.Port, "Bea");
-			Player.Find<MainMenuView>().OnMultiplayerClick();
-			var join = new Thread(bea.Join);
-			join.Start();
-			var start = DateTime.Now;
-			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
-			output.WriteLine("fight launched " + (DateTime.Now - start));
-			var fight = App.fightController.fight;
-			var last = DateTime.Now;
-			bool done = Player.RunUntil(() => {
-				if ((DateTime.Now - last).TotalSeconds > 1 && App.fightController != null) { last = DateTime.Now; output.WriteLine((DateTime.Now - start) + " " + fight.State + " r" + fight.Round + " t" + fight.CurrentTime + " hp " + fight.Teams[0].Fighters[0].HealthPoints + "/" + fight.Teams[1].Fighters[0].HealthPoints); }
-				return Player.Find<FightResultView>() != null || (DateTime.Now - start).TotalSeconds > 75; }, 100000f);
-			Assert.True(Player.Find<FightResultView>() != null, string.Join("\n", Player.Errors));
-			output.WriteLine("result " + (DateTime.Now - start));
-			output.WriteLine(string.Join(" | ", Player.Texts()));
+			using var bea = Matched(s);
+			var game = Game();
+			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
+
+			// Chat both ways through the fight server.
+			bea.Fight.Send(ClientCommand.FightChat, new JObject { ["message"] = "gl hf" });
+			Assert.True(Until(() => Shows("gl hf") && Shows("Bea")));
+			var chat = Player.Find<ChatView>();
+			Player.Type(chat.transform.Find("inputText").gameObject, "you too");
+			Assert.True(Player.Tap(chat.transform.Find("chatButton").gameObject));
+			Assert.Equal("you too", (string)bea.Fight.Wait(ServerCommand.FightChat, m => (int)m["userId"] == Global.User.Id)["message"]);
+
+			// The user's emote goes out and comes back to its own bubble; Bea's shows over her fighter.
+			Assert.True(Player.Tap(Player.Find<EmoteView>().transform.Find("Emote0").gameObject));
+			Assert.Equal("emote_hello", (string)bea.Fight.Wait(ServerCommand.FightEmote, m => (int)m["userId"] == Global.User.Id)["emoteId"]);
+			bea.Fight.Send(ClientCommand.FightEmote, new JObject { ["id"] = "emote_gg" });
+			Assert.True(Until(() => Shows("Hello!") && Shows(LocalisationManager.GetLocale("emote_gg_text"))));
+
+			// Bea fights on to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			var reported = game.Result.Result.RoundResults.Select(r => (int)r.ResultType).ToArray();
+			bea.Fight.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray() });
+			JObject outcome = bea.Fight.Wait(ServerCommand.FightComplete);
+			Assert.Equal(reported, outcome["results"].Select(r => (int)r["result"]));
+			int winner = game.Result.WinnerIndex;
+			Assert.Equal(2, reported.Count(r => r == winner));
+			var users = new[] { s.Server.Users[(int)bea.User["id"]], s.Server.Users[Global.User.Id] };
+			Assert.Equal(1, (int)users[winner]["fighter"]["victories"]);
+			Assert.Equal(1, (int)users[1 - winner]["fighter"]["loses"]);
 		}
 	}
 }
