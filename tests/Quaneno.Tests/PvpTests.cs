@@ -172,5 +172,41 @@ namespace Quaneno.Tests
 			Assert.Equal(1, (int)users[winner]["fighter"]["victories"]);
 			Assert.Equal(1, (int)users[1 - winner]["fighter"]["loses"]);
 		}
+
+		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
+		// replays every tick so far, and the fight goes on to the result.
+		[Fact]
+		public void DroppedFightRejoinsThroughTheReconnectLobby()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			FightController first = App.fightController;
+			Assert.True(Until(() => first.fight.State == FightState.Fighting));
+			var sessions = (System.Collections.IList)s.Server.GetType().GetField("sessions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Server);
+			dynamic fightSession;
+			lock (sessions) fightSession = sessions.Cast<dynamic>().First(x => x.Fight != null && (int)x.User["id"] == Global.User.Id);
+			var commands = new List<ServerCommand>();
+			NetworkManager.OnFightClientMessage += (command, data) => commands.Add(command);
+			fightSession.Close();
+
+			Assert.True(Until(() => Player.Find<ReconnectLobbyView>() != null));
+			Assert.True(Until(() => App.fightController != null && App.fightController != first));
+			Assert.Contains(ServerCommand.FightInitSync, commands);
+			var game = Game();
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			Assert.NotNull(game.Result);
+		}
+
+		// The server's Maintenance push on the fight connection ends a network fight for the main menu, without a result.
+		[Fact]
+		public void MaintenancePushEndsTheFightForTheMenu()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
+			s.Server.Command("push Maintenance {}");
+			Assert.True(Until(() => App.fightController == null && Player.Find<MainMenuView>() != null, 10), string.Join("\n", Player.Errors));
+			Assert.Null(Player.Find<FightResultView>());
+		}
 	}
 }
