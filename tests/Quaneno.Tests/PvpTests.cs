@@ -68,6 +68,7 @@ namespace Quaneno.Tests
 			public readonly JObject User;
 			Thread fighter;
 			volatile bool stop;
+			public volatile bool Attacking = true;
 
 			public Rival(int port, string name)
 			{
@@ -94,7 +95,8 @@ namespace Quaneno.Tests
 					for (int i = 0; !stop; Thread.Sleep(1)) {
 						int ticks;
 						lock (Fight.Received) ticks = Fight.Received.Count(m => (int)m["cmd"] == (int)ServerCommand.FightUpdate);
-						if (ticks >= 2 * i) Fight.Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i++ % deck.Length] });
+						if (ticks >= 2 * i && Attacking) Fight.Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i % deck.Length] });
+						if (ticks >= 2 * i) i++;
 					}
 				}) { IsBackground = true };
 				fighter.Start();
@@ -144,6 +146,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			using var bea = Matched(s);
 			var game = Game();
+			bea.Attacking = false;
 			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
 
 			// Chat both ways through the fight server.
@@ -159,8 +162,9 @@ namespace Quaneno.Tests
 			Assert.Equal("emote_hello", (string)bea.Fight.Wait(ServerCommand.FightEmote, m => (int)m["userId"] == Global.User.Id)["emoteId"]);
 			bea.Fight.Send(ClientCommand.FightEmote, new JObject { ["id"] = "emote_gg" });
 			Assert.True(Until(() => Shows("Hello!") && Shows(LocalisationManager.GetLocale("emote_gg_text"))));
+			bea.Attacking = true;
 
-			// Bea fights on to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
+			// Bea fights to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
 			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
 			var reported = game.Result.Result.RoundResults.Select(r => (int)r.ResultType).ToArray();
 			bea.Fight.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray() });
