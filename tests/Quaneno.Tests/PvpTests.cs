@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Pellabex.Quaneno;
+using Pellabex.Quaneno.Enjin;
+using Pellabex.Quaneno.Net;
+using Pellabex.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Quaneno.Tests
+{
+	// PvP (J17) and the fight-time pushes (J4): the game's user against a second user, a small protocol client that
+	// matchmakes, joins the fight server and sends its deck's tactics through the server's FightUpdate ticks.
+	[Collection("Game")]
+	public class PvpTests
+	{
+		/// <summary>One connection speaking the client's protocol (JSON objects ended by a NUL byte).</summary>
+		sealed class Connection : IDisposable
+		{
+			readonly TcpClient tcp;
+			public readonly List<JObject> Received = new List<JObject>();
+
+			public Connection(int port)
+			{
+				tcp = new TcpClient("127.0.0.1", port);
+				new Thread(() => {
+					var pending = new List<byte>();
+					var buffer = new byte[4096];
+					int n;
+					try {
+						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+							for (int i = 0; i < n; i++)
+								if (buffer[i] != 0) pending.Add(buffer[i]);
+								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (Received) Received.Add(m); }
+					} catch (Exception) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			public void Send(ClientCommand command, JObject data = null)
+			{
+				data = data ?? new JObject();
+				data["cmd"] = (int)command;
+				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
+				lock (tcp) tcp.GetStream().Write(bytes, 0, bytes.Length);
+			}
+
+			public JObject Wait(ServerCommand reply, Func<JObject, bool> match = null, int seconds = 10)
+			{
+				for (int t = 0; t < seconds * 100; t++, Thread.Sleep(10))
+					lock (Received) { var m = Received.FirstOrDefault(x => (int)x["cmd"] == (int)reply && (match == null || match(x))); if (m != null) return m; }
+				throw new TimeoutException(reply.ToString());
+			}
+
+			public void Dispose() => tcp.Close();
+		}
+
+		/// <summary>The second user: logs in, matchmakes, and once paired fights by sending its deck's tactics in turn.</summary>
+		sealed class Rival : IDisposable
+		{
+			public readonly Connection Game;
+			public Connection Fight;
+			public readonly JObject User;
+			Thread fighter;
+			volatile bool stop;
+			public volatile bool Attacking = true;
+
+			public Rival(int port, string name)
+			{
+				Game = new Connection(port);
+				Game.Send(ClientCommand.GameFirstInit);
+				User = (JObject)Game.Wait(ServerCommand.GameInit)["user"];
+				Game.Send(ClientCommand.SetUserName, new JObject { ["name"] = name });
+				Game.Send(ClientCommand.StartMatchmaking);
+			}
+
+			/// <summary>Waits for MatchFound, joins the fight server with its token and readies; then tactics until stopped.</summary>
+			public void Join()
+			{
+				JObject match = Game.Wait(ServerCommand.MatchFound, null, 20);
+				Fight = new Connection((int)match["port"]);
+				Fight.Send(ClientCommand.FightInit, new JObject { ["id"] = User["id"], ["uid"] = User["uid"], ["token"] = match["token"] });
+				Fight.Wait(ServerCommand.FightReady, null, 20);
+				Fight.Send(ClientCommand.FightReady);
+				Fight.Wait(ServerCommand.FightStart, null, 30);
+				int c = (int)User["fighter"]["classIndex"];
+				string[] deck = User["fighter"]["tactics"].Where(t => (int)t["indexes"][c] >= 0).Select(t => (string)t["id"]).ToArray();
+				// A tactic every second tick the server sends.
+				fighter = new Thread(() => {
+					for (int i = 0; !stop; Thread.Sleep(1)) {
+						int ticks;
+						lock (Fight.Received) ticks = Fight.Received.Count(m => (int)m["cmd"] == (int)ServerCommand.FightUpdate);
+						if (ticks >= 2 * i && Attacking) Fight.Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i % deck.Length] });
+						if (ticks >= 2 * i) i++;
+					}
+				}) { IsBackground = true };
+				fighter.Start();
+			}
+
+			public void Dispose()
+			{
+				stop = true;
+				Fight?.Dispose();
+				Game.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// The game's user, past the tutorial and with an emote in slot 0, taps FIGHT; Bea is already queued, so the server
+		/// pairs them (Bea left, the user right) and both join the fight server. Ticks run 10 times real time.
+		/// </summary>
+		static Rival Matched(Session s)
+		{
+			s.Server.FightTickInterval = 10;
+			s.StartToLogin();
+			Global.mapNodeIndex = Global.TutorialChapterCount;
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModel<SMEmote>()["emote_hello"], 0));
+			var bea = new Rival(s.Server.Port, "Bea");
+			new Thread(bea.Join) { IsBackground = true }.Start();
+			Assert.True(Player.Tap(Player.Find<MainMenuView>().transform.Find("fightButton").gameObject));
+			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
+			return bea;
+		}
+
+		static bool Shows(string text) => Player.Texts().Contains(text);
+
+		// Real seconds: the fight moves on the server's ticks, not on the game's frames.
+		static bool Until(Func<bool> condition, double seconds = 30)
+		{
+			var end = DateTime.Now.AddSeconds(seconds);
+			return Player.RunUntil(() => condition() || DateTime.Now > end, 100000f) && condition();
+		}
+
+		static GameController Game() => (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
+
+		[Fact]
+		public void TwoUsersMatchmakeChatEmoteAndFightToTheResultTheServerReports()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			var game = Game();
+			bea.Attacking = false;
+			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
+
+			// Chat both ways through the fight server.
+			bea.Fight.Send(ClientCommand.FightChat, new JObject { ["message"] = "gl hf" });
+			Assert.True(Until(() => Shows("gl hf") && Shows("Bea")));
+			var chat = Player.Find<ChatView>();
+			Player.Type(chat.transform.Find("inputText").gameObject, "you too");
+			Assert.True(Player.Tap(chat.transform.Find("chatButton").gameObject));
+			Assert.Equal("you too", (string)bea.Fight.Wait(ServerCommand.FightChat, m => (int)m["userId"] == Global.User.Id)["message"]);
+
+			// The user's emote goes out and comes back to its own bubble; Bea's shows over her fighter.
+			Assert.True(Player.Tap(Player.Find<EmoteView>().transform.Find("Emote0").gameObject));
+			Assert.Equal("emote_hello", (string)bea.Fight.Wait(ServerCommand.FightEmote, m => (int)m["userId"] == Global.User.Id)["emoteId"]);
+			bea.Fight.Send(ClientCommand.FightEmote, new JObject { ["id"] = "emote_gg" });
+			Assert.True(Until(() => Shows("Hello!") && Shows(LocalisationManager.GetLocale("emote_gg_text"))));
+			bea.Attacking = true;
+
+			// Bea fights to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			var reported = game.Result.Result.RoundResults.Select(r => (int)r.ResultType).ToArray();
+			bea.Fight.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray() });
+			JObject outcome = bea.Fight.Wait(ServerCommand.FightComplete);
+			Assert.Equal(reported, outcome["results"].Select(r => (int)r["result"]));
+			int winner = game.Result.WinnerIndex;
+			Assert.Equal(2, reported.Count(r => r == winner));
+			var users = new[] { s.Server.Users[(int)bea.User["id"]], s.Server.Users[Global.User.Id] };
+			Assert.Equal(1, (int)users[winner]["fighter"]["victories"]);
+			Assert.Equal(1, (int)users[1 - winner]["fighter"]["loses"]);
+		}
+
+		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
+		// replays every tick so far, and the fight goes on to the result.
+		[Fact]
+		public void DroppedFightRejoinsThroughTheReconnectLobby()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			FightController first = App.fightController;
+			Assert.True(Until(() => first.fight.State == FightState.Fighting));
+			var sessions = (System.Collections.IList)s.Server.GetType().GetField("sessions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Server);
+			dynamic fightSession;
+			lock (sessions) fightSession = sessions.Cast<dynamic>().First(x => x.Fight != null && (int)x.User["id"] == Global.User.Id);
+			var commands = new List<ServerCommand>();
+			NetworkManager.OnFightClientMessage += (command, data) => commands.Add(command);
+			fightSession.Close();
+
+			Assert.True(Until(() => Player.Find<ReconnectLobbyView>() != null));
+			Assert.True(Until(() => App.fightController != null && App.fightController != first));
+			Assert.Contains(ServerCommand.FightInitSync, commands);
+			var game = Game();
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			Assert.NotNull(game.Result);
+		}
+
+		// The server's Maintenance push on the fight connection ends a network fight for the main menu, without a result.
+		[Fact]
+		public void MaintenancePushEndsTheFightForTheMenu()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
+			s.Server.Command("push Maintenance {}");
+			Assert.True(Until(() => App.fightController == null && Player.Find<MainMenuView>() != null, 10), string.Join("\n", Player.Errors));
+			Assert.Null(Player.Find<FightResultView>());
+		}
+	}
+}
