@@ -2,7 +2,8 @@
 // working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
 // children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
-//     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "children": {...}}}}
+//     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "tag": "MainCamera",
+//     "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
 // reference already placed is taken by its name; children come in the file's order; what the file doesn't name stays blank.
@@ -65,6 +66,7 @@ namespace UnityEngine
 		static void Build(GameObject go, JObject spec, Component owner, GameObject root = null)
 		{
 			root = root ?? go;
+			if (spec["tag"] != null) go.tag = (string)spec["tag"];
 			if (spec["components"] is JObject components)
 				foreach (var component in components.Properties())
 				{
