@@ -55,9 +55,9 @@ namespace Pellabex.GameServer
 				}
 				foreach (string lootId in entered["loots"].Select(l => (string)l)) {
 					JObject loot = Row("SMMapNodeLoot", lootId);
-					if (loot["tactic"] != null) ((JArray)reply["lootTactics"]).Add(GiveTactic(s.User, (string)loot["tactic"], (int?)loot["tacticXp"] ?? 1));
-					if (loot["equipment"] != null) ((JArray)reply["lootEquipments"]).Add(GiveEquipment(s.User, (string)loot["equipment"], (int?)loot["equipmentXp"] ?? 0));
-					if (loot["dye"] != null) ((JArray)reply["lootDyes"]).Add(GiveItem(s.User, "dyes", (string)loot["dye"], new JObject { ["id"] = loot["dye"] }));
+					if ((string)loot["tactic"] != null) ((JArray)reply["lootTactics"]).Add(GiveTactic(s.User, (string)loot["tactic"], (int?)loot["tacticXp"] ?? 1));
+					if ((string)loot["equipment"] != null) ((JArray)reply["lootEquipments"]).Add(GiveEquipment(s.User, (string)loot["equipment"], (int?)loot["equipmentXp"] ?? 0));
+					if ((string)loot["dye"] != null) ((JArray)reply["lootDyes"]).Add(GiveItem(s.User, "dyes", (string)loot["dye"], new JObject { ["id"] = loot["dye"] }));
 				}
 				reply["mapNodeIndex"] = s.User["mapNodeIndex"];
 				reply["mapNodeDate"] = s.User["mapNodeDate"];

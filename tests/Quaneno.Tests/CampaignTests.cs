@@ -117,5 +117,35 @@ namespace Quaneno.Tests
 			Assert.True(Global.TutorialComplete);
 			Assert.Equal("The Docks", Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text);
 		}
-	}
+	
+		// The scroller (raid) node: its stage's two opponents each drop loot as they die (the stage's chances are 1), and
+		// the last death completes the node with the loot gathered.
+		[Fact]
+		public void ScrollerNodeLootsEachDeathAndCompletesTheNode()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, 5);
+			var user = s.Server.Users[Global.User.Id];
+			Fight fight = PlayCurrentNode();
+			Assert.True(fight.scrollerMode);
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f), Errors);
+			int loots = 0;
+			Pellabex.Quaneno.Net.NetworkManager.OnGameClientMessage += (command, data) => loots += command == Pellabex.Quaneno.Net.ServerCommand.GetMapNodeLoot ? 1 : 0;
+			var opponents = fight.Teams[1].Fighters;
+			Assert.Equal(new[] { "rogue", "fisherman" }, opponents.Select(f => f.Class));
+			for (int i = 0; i < opponents.Length; i++)
+			{
+				opponents[i].HealthPoints = 0;
+				// The death's loot comes and its card shows where the opponent burned away.
+				Assert.True(Player.RunUntil(() => loots == i + 1 && UnityEngine.Object.FindObjectsOfType<FightLootView>().Length > 0, 10f), Errors);
+			}
+			System.Console.WriteLine(string.Join(" | ", Player.Texts()));
+			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 30f), Errors);
+			System.Console.WriteLine(string.Join(" | ", Player.Texts()));
+			Assert.Equal(6, (int)user["mapNodeIndex"]);
+			Assert.Equal(6, Global.mapNodeIndex);
+			var loot = (Pellabex.Quaneno.Net.CompleteMapNodeMessage)Global.mapLastNodeLoot;
+			Assert.Equal(2, loot.lootEquipments.Length + loot.lootDyes.Length);
+		}
+}
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement: no scene files exist; loading gives a completed AsyncOperation and an empty Scene (single mode clears objects not kept by DontDestroyOnLoad).
+// Stand-in for UnityEngine.SceneManagement: no scene files exist; loading gives a completed AsyncOperation and an empty Scene (single mode clears objects not kept by DontDestroyOnLoad),
+// holding only what Resources/Scenes/<name>.json authors (a JSON prefab, made on load and destroyed on unload).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,7 @@ namespace UnityEngine.SceneManagement
 		{
 			public string name;
 			public int buildIndex;
+			public GameObject root;
 		}
 
 		static readonly Dictionary<int, SceneInfo> scenes = new Dictionary<int, SceneInfo> { { 1, new SceneInfo { name = "Main", buildIndex = 0 } } };
@@ -85,6 +87,11 @@ namespace UnityEngine.SceneManagement
 			}
 			int newId = nextId++;
 			scenes[newId] = new SceneInfo { name = sceneName, buildIndex = scenes.Count };
+			if (Resources.FindFile("Scenes/" + sceneName) != null)
+			{
+				scenes[newId].root = Object.Instantiate(Resources.Load<GameObject>("Scenes/" + sceneName));
+				scenes[newId].root.name = sceneName;
+			}
 			var scene = new Scene { id = newId };
 			if (mode == LoadSceneMode.Single) activeId = newId;
 			sceneLoaded?.Invoke(scene, mode);
@@ -95,6 +102,7 @@ namespace UnityEngine.SceneManagement
 			if (!scenes.ContainsKey(id)) return;
 			var s = new Scene { id = id };
 			sceneUnloaded?.Invoke(s);
+			if (scenes[id].root != null) Object.Destroy(scenes[id].root);
 			scenes.Remove(id);
 		}
 
