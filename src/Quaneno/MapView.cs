@@ -510,10 +510,12 @@ namespace Pellabex.Quaneno
 
         public override void Deactivate()
         {
-            // The view objects are destroyed here, but the handlers registered in Initialize stay
-            // registered.
-            DLSManager.Unregister("MapView.EnterNode");
-            DLSManager.Unregister("MapView.BackToMap");
+            // The view objects are destroyed here, and so are the handlers registered in Initialize
+            // that reach them.
+            DLSManager.Unregister("MapView.EnableInstantOpen");
+            DLSManager.Unregister("MapView.ShowCurrentNodeInfo");
+            DLSManager.Unregister("MapView.EnableCurrentNodePulse");
+            DLSManager.Unregister("MapView.AddTutorialProgressBlock");
 
             if (nodeObjects != null)
             {

@@ -139,13 +139,51 @@ namespace Quaneno.Tests
 				// The death's loot comes and its card shows where the opponent burned away.
 				Assert.True(Player.RunUntil(() => loots == i + 1 && UnityEngine.Object.FindObjectsOfType<FightLootView>().Length > 0, 10f), Errors);
 			}
-			System.Console.WriteLine(string.Join(" | ", Player.Texts()));
 			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 30f), Errors);
-			System.Console.WriteLine(string.Join(" | ", Player.Texts()));
 			Assert.Equal(6, (int)user["mapNodeIndex"]);
 			Assert.Equal(6, Global.mapNodeIndex);
 			var loot = (Pellabex.Quaneno.Net.CompleteMapNodeMessage)Global.mapLastNodeLoot;
 			Assert.Equal(2, loot.lootEquipments.Length + loot.lootDyes.Length);
+		}
+
+		// The tutorial's "next lesson" overlay left open while the player plays the next chapter: it closes in that fight,
+		// where its script's call to the map (MapView.EnableCurrentNodePulse) must not reach the map that has gone.
+		[Fact]
+		public void TutorialOverlayClosedAfterTheMapHasGoneCallsNothingOnIt()
+		{
+			using var s = new Session();
+			s.StartToMenu();
+			Player.RunSeconds(1);
+			FightToResult(PlayCurrentNode(), true);
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Well done! Your next lesson waits on the map.") || !Player.Tap("okButton") && false, 30f), Errors);
+			Player.RunSeconds(1);
+			FightToResult(PlayCurrentNode(), true);
+			Assert.Null(Player.Find<MessagePanelView>());
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("MapView"));
+		}
+
+		// The result screen's reward step for each map-side result type: a won fight's server reward shows as its crate
+		// (CrateAssetBuilder puts the crate's model in the capsule) and then its name; OK then opens the map.
+		[Fact]
+		public void ResultScreenShowsTheRewardCrateForEachMapResultType()
+		{
+			using var s = new Session();
+			StartToMenuAt(s, Global.TutorialChapterCount);
+			var launcher = Player.Find<Zenject.SceneCompositionRoot>().Container.Resolve<Pellabex.UI.ViewLauncher>();
+			foreach (var type in new[] { ResultScreenType.MapVS, ResultScreenType.MapScroller, ResultScreenType.Tutorial })
+			{
+				var rounds = new FightResult();
+				rounds.AddRoundResult(new FightRoundResult(1, FightRoundResultType.Wins0, ResultIconViewType.Victory, 600));
+				launcher.ChangeView(Pellabex.UI.ViewType.FightResults, new FightResultData {
+					resultScreenType = type, Result = rounds, fighter = Global.User.Fighter, UserFighters = new[] { Global.User.Fighter },
+					Rewards = new[] { new Pellabex.Quaneno.Net.FighterRewardData { rewardId = "crate_map", rank = 11 } } });
+				Assert.True(Player.RunUntil(() => Player.Find("okButton") != null, 20f), type + ": " + Errors);
+				Assert.Contains("you_win", Player.Texts());
+				Assert.Contains("Map Crate", Player.Texts());
+				Assert.Contains(UnityEngine.Object.FindObjectsOfType<FightResultCapsuleView>(), c => c.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("crate_model")));
+				Assert.True(Player.Tap("okButton"));
+				Assert.True(Player.RunUntil(() => launcher.CurrentView == Pellabex.UI.ViewType.MapView, 10f), type + ": " + Errors);
+			}
 		}
 }
 }
