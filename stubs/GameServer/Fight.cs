@@ -29,6 +29,9 @@ namespace Pellabex.GameServer
 		public Timer Timer;
 		public JObject Outcome;
 		public string CreationDate;
+		/// <summary>The tournament fight this fight plays (null for PvP) and who watches it.</summary>
+		public JObject Tournament;
+		public List<Session> Observers = new List<Session>();
 
 		public int IndexOf(Session s) => Array.IndexOf(Sessions, s);
 	}
@@ -69,18 +72,7 @@ namespace Pellabex.GameServer
 				Fight fight = fights.Values.FirstOrDefault(f => f.Tokens.Contains((string)r["token"]));
 				int i = fight == null ? -1 : Array.IndexOf(fight.Tokens, (string)r["token"]);
 				if (i < 0 || (int)fight.Users[i]["id"] != (int?)r["id"] || (string)fight.Users[i]["uid"] != (string)r["uid"]) return Error(ClientCommand.FightInit, ServerError.Command);
-				s.User = fight.Users[i];
-				s.Fight = fight;
-				fight.Sessions[i] = s;
-				s.Send(Message(ServerCommand.FightInit));
-				if (fight.Timer != null) {
-					// A fighter back in a running fight: the tactics of every tick so far, to replay up to this tick.
-					var users = new JArray(fight.FightUsers.Select((u, n) => { var c = (JObject)u.DeepClone(); c["tactics"] = fight.History[n].DeepClone(); return c; }));
-					s.Send(Message(ServerCommand.FightInitSync, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["frame"] = fight.Tick, ["users"] = users }));
-				} else if (fight.Sessions.All(x => x != null) && fight.FightUsers == null) {
-					fight.FightUsers = new JArray(fight.Users.Select(FightUser));
-					Broadcast(fight, Message(ServerCommand.FightReady, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["users"] = fight.FightUsers }));
-				}
+				Join(s, fight, i);
 				return null;
 			};
 			handlers[ClientCommand.FightReady] = (s, r) => {
@@ -113,12 +105,44 @@ namespace Pellabex.GameServer
 			handlers[ClientCommand.FightComplete] = (s, r) => {
 				Fight fight = s.Fight;
 				if (fight == null || !(r["results"] is JArray results)) return Error(ClientCommand.FightComplete, ServerError.Command);
-				if (fight.Outcome == null) fight.Outcome = Settle(fight, results);
-				var mine = (JObject)fight.Outcome["user" + Array.IndexOf(fight.Users, s.User)];
-				return Message(ServerCommand.FightComplete, new JObject { ["validated"] = true, ["saved"] = true, ["results"] = fight.Outcome["results"],
-					["users"] = fight.FightUsers, ["user"] = Public(s.User), ["rewards"] = mine["rewards"],
-					["victoryRewardPoints"] = s.User["fighter"]["victoryRewardPoints"], ["victoryRewardDate"] = mine["victoryRewardDate"] });
+				if (fight.Outcome == null) {
+					fight.Outcome = Settle(fight, results);
+					if (fight.Tournament != null) Record(fight);
+					foreach (Session o in fight.Observers) o.Send(Completed(fight, o.User));
+				}
+				return Completed(fight, s.User);
 			};
+		}
+
+		/// <summary>
+		/// A fighter joins (or rejoins) the fight on this connection: FightInit; back in a running fight, FightInitSync;
+		/// the second in, FightReady to all.
+		/// </summary>
+		void Join(Session s, Fight fight, int i)
+		{
+			s.User = fight.Users[i];
+			s.Fight = fight;
+			fight.Sessions[i] = s;
+			s.Send(Message(ServerCommand.FightInit));
+			if (fight.Timer != null) {
+				// A fighter back in a running fight: the tactics of every tick so far, to replay up to this tick.
+				var users = new JArray(fight.FightUsers.Select((u, n) => { var c = (JObject)u.DeepClone(); c["tactics"] = fight.History[n].DeepClone(); return c; }));
+				s.Send(Message(ServerCommand.FightInitSync, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["frame"] = fight.Tick, ["users"] = users }));
+			} else if (fight.Sessions.All(x => x != null) && fight.FightUsers == null) {
+				fight.FightUsers = new JArray(fight.Users.Select(FightUser));
+				Broadcast(fight, Ready(fight));
+			}
+		}
+
+		JObject Ready(Fight fight) => Message(ServerCommand.FightReady, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["users"] = fight.FightUsers });
+
+		/// <summary>FightComplete for a fighter (its rewards) or an observer (none): the settled rounds and the user as it is now.</summary>
+		JObject Completed(Fight fight, JObject user)
+		{
+			var mine = (JObject)fight.Outcome["user" + Array.IndexOf(fight.Users, user)];
+			return Message(ServerCommand.FightComplete, new JObject { ["validated"] = true, ["saved"] = true, ["results"] = fight.Outcome["results"],
+				["users"] = fight.FightUsers, ["user"] = Public(user), ["rewards"] = mine?["rewards"] ?? new JArray(),
+				["victoryRewardPoints"] = user["fighter"]["victoryRewardPoints"], ["victoryRewardDate"] = mine?["victoryRewardDate"] });
 		}
 
 		/// <summary>A matchmaking client that leaves is taken out of the queue; a fighter that leaves stops the ticks once both are gone.</summary>
@@ -129,12 +153,14 @@ namespace Pellabex.GameServer
 			if (fight == null) return;
 			int i = fight.IndexOf(s);
 			if (i >= 0) fight.Sessions[i] = null;
+			fight.Observers.Remove(s);
+			if (fight.Tournament != null) Broadcast(fight, UserInOut(ServerCommand.FightUserOut, s.User, i < 0));
 			if (fight.Sessions.All(x => x == null)) fight.Timer?.Dispose();
 		}
 
 		void Broadcast(Fight fight, JObject message)
 		{
-			foreach (Session s in fight.Sessions) s?.Send(message);
+			foreach (Session s in fight.Sessions.Concat(fight.Observers)) s?.Send(message);
 		}
 
 		void SendTick(Fight fight)

@@ -19,7 +19,7 @@ namespace Pellabex.GameServer
 
 		/// <summary>Commands answered before a login (or a fight's FightInit).</summary>
 		static readonly ClientCommand[] open = { ClientCommand.GameFirstInit, ClientCommand.GameInit, ClientCommand.GamePlatformInit,
-			ClientCommand.CheckUserPlatformCredentials, ClientCommand.Ping, ClientCommand.FightInit };
+			ClientCommand.CheckUserPlatformCredentials, ClientCommand.Ping, ClientCommand.FightInit, ClientCommand.TournamentFightInit };
 
 		public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 

@@ -2,6 +2,10 @@
 // the PvP fights this server ran and of the tournament's finished fights, news feed (server.json "feed").
 // A tournament fight holds what the client's TournamentFightData reads; a finished one (resolution DEFAULT) also its
 // recording: "seed", "result" (WINS0/WINS1/DRAW) and "tactics" (per fighter, [{frame, tacticId}] by tick).
+// A live one (UNDEFINED) is played on the fight server: TournamentFightInit{id,uid,fightId} joins its two fighters as a
+// PvP fight joins them (the fight server's fight is named by the tournament fight's token); anyone else watches it.
+// Everyone in it hears FightUserIn/FightUserOut of who comes and goes; when it is settled it gets the recording above.
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno.Net;
@@ -20,6 +24,33 @@ namespace Pellabex.GameServer
 			handlers[ClientCommand.GetTournamentFightHost] = (s, r) => {
 				if (TournamentFight((int?)r["id"]) == null) return Error(ClientCommand.GetTournamentFightHost, ServerError.Command);
 				return Message(ServerCommand.GetTournamentFightHost, new JObject { ["host"] = "127.0.0.1", ["port"] = Port });
+			};
+			handlers[ClientCommand.TournamentFightInit] = (s, r) => {
+				JObject tf = TournamentFight((int?)r["fightId"]), user;
+				if (tf == null || (string)tf["resolution"] != "UNDEFINED" || !Users.TryGetValue((int?)r["id"] ?? 0, out user) || (string)user["uid"] != (string)r["uid"])
+					return Error(ClientCommand.TournamentFightInit, ServerError.Command);
+				Fight fight = fights.Values.FirstOrDefault(f => f.Tournament == tf);
+				if (fight == null) {
+					fight = new Fight { Id = nextFightId++, Seed = Random.Next(), Frequency = (int)Config["fightFrequency"], CreationDate = Now(), Tournament = tf };
+					for (int n = 0; n < 2; n++) {
+						fight.Users[n] = UserByFighter((int)tf["fighter" + n + "Id"]);
+						fight.Tokens[n] = (string)tf["token"];
+					}
+					fights[fight.Id] = fight;
+				}
+				int i = Array.IndexOf(fight.Users, user);
+				if (i >= 0) Join(s, fight, i);
+				else {
+					s.User = user;
+					s.Fight = fight;
+					fight.Observers.Add(s);
+					s.Send(Message(ServerCommand.FightInit));
+					if (fight.FightUsers != null) s.Send(Ready(fight));
+					if (fight.Timer != null) s.Send(Message(ServerCommand.FightStart));
+				}
+				Broadcast(fight, UserInOut(ServerCommand.FightUserIn, user, i < 0));
+				foreach (Session other in fight.Sessions.Where(x => x != null && x != s)) s.Send(UserInOut(ServerCommand.FightUserIn, other.User, false));
+				return null;
 			};
 			handlers[ClientCommand.GetFight] = (s, r) => Replay(ClientCommand.GetFight, (int?)r["id"] ?? 0);
 			handlers[ClientCommand.GetTournamentFight] = (s, r) => TournamentReplay((int?)r["id"]);
@@ -86,6 +117,27 @@ namespace Pellabex.GameServer
 				["frequency"] = Config["fightFrequency"], ["result"] = fight["result"], ["creationDate"] = fight["startDate"], ["users"] = users });
 		}
 
+		/// <summary>FightUserIn/FightUserOut: a user of a tournament fight as the lobby shows it.</summary>
+		JObject UserInOut(ServerCommand command, JObject user, bool observer)
+		{
+			var f = FightUser(user)["fighter"];
+			return Message(command, new JObject { ["userId"] = user["id"], ["name"] = user["name"], ["fighterId"] = f["id"], ["classId"] = f["classId"],
+				["equipments"] = f["equipments"], ["dye0Id"] = f["dye0Id"], ["dye1Id"] = f["dye1Id"], ["isObserver"] = observer });
+		}
+
+		/// <summary>A settled tournament fight is resolved with its recording, for its replay.</summary>
+		void Record(Fight fight)
+		{
+			int winner = (int)fight.Outcome["winner"];
+			fight.Tournament["resolution"] = "DEFAULT";
+			fight.Tournament["seed"] = fight.Seed;
+			fight.Tournament["result"] = winner < 0 ? "DRAW" : "WINS" + winner;
+			fight.Tournament["tactics"] = new JArray(fight.Outcome["history"].Select(Recording));
+		}
+
+		/// <summary>One fighter's tactics by tick as a recording: [{frame, tacticId}].</summary>
+		static JArray Recording(JToken history) => new JArray(history.SelectMany(h => h["tactics"].Select(t => new JObject { ["frame"] = h["frame"], ["tacticId"] = t })));
+
 		/// <summary>GetFight: a finished fight with each user's tactics by frame, for playback.</summary>
 		JObject Replay(ClientCommand command, int id)
 		{
@@ -95,7 +147,7 @@ namespace Pellabex.GameServer
 			var users = new JArray();
 			for (int i = 0; i < 2; i++) {
 				var user = (JObject)fight.FightUsers[i].DeepClone();
-				user["tactics"] = new JArray(fight.Outcome["history"][i].SelectMany(h => h["tactics"].Select(t => new JObject { ["frame"] = h["frame"], ["tacticId"] = t })));
+				user["tactics"] = Recording(fight.Outcome["history"][i]);
 				users.Add(user);
 			}
 			return Message(ServerCommand.GetFight, new JObject { ["seed"] = fight.Seed, ["staticModelVersion"] = Config["staticModelVersion"], ["enjinVersion"] = Config["enjinVersion"],

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
+using Pellabex.Quaneno.Enjin;
 using Pellabex.Quaneno.Model;
 using Pellabex.Quaneno.Net;
 using Pellabex.UI;
@@ -34,6 +39,62 @@ namespace Quaneno.Tests
 			other["name"] = "Rival";
 			s.Server.Users[rival] = other;
 			return me;
+		}
+
+		/// <summary>
+		/// A fighter of a live tournament fight as a protocol client on the fight server: joins it with TournamentFightInit,
+		/// readies on FightReady and then sends its deck's tactics every second tick.
+		/// </summary>
+		sealed class Rival : IDisposable
+		{
+			readonly TcpClient tcp;
+			readonly List<JObject> received = new List<JObject>();
+			volatile bool stop;
+
+			public Rival(Session s, int id, int fightId)
+			{
+				JObject user = s.Server.Users[id];
+				tcp = new TcpClient("127.0.0.1", s.Server.Port);
+				new Thread(() => {
+					var pending = new List<byte>();
+					var buffer = new byte[4096];
+					int n;
+					try {
+						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+							for (int i = 0; i < n; i++)
+								if (buffer[i] != 0) pending.Add(buffer[i]);
+								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (received) received.Add(m); }
+					} catch (Exception) { }
+				}) { IsBackground = true }.Start();
+				Send(ClientCommand.TournamentFightInit, new JObject { ["id"] = id, ["uid"] = user["uid"], ["fightId"] = fightId });
+				int c = (int)user["fighter"]["classIndex"];
+				string[] deck = user["fighter"]["tactics"].Where(t => (int)t["indexes"][c] >= 0).Select(t => (string)t["id"]).ToArray();
+				new Thread(() => {
+					while (!stop && Count(ServerCommand.FightReady) == 0) Thread.Sleep(1);
+					Send(ClientCommand.FightReady);
+					for (int i = 0; !stop; Thread.Sleep(1))
+						if (Count(ServerCommand.FightUpdate) >= 2 * i) Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i++ % deck.Length] });
+				}) { IsBackground = true }.Start();
+			}
+
+			public int Count(ServerCommand command)
+			{
+				lock (received) return received.Count(m => (int)m["cmd"] == (int)command);
+			}
+
+			public void Send(ClientCommand command, JObject data = null)
+			{
+				data = data ?? new JObject();
+				data["cmd"] = (int)command;
+				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
+				lock (tcp) tcp.GetStream().Write(bytes, 0, bytes.Length);
+			}
+
+			public void Dispose()
+			{
+				stop = true;
+				tcp.Close();
+			}
 		}
 
 		static TournamentFightView FightView(int id) => UnityEngine.Object.FindObjectsOfType<TournamentFightView>().FirstOrDefault(v => v.FightData?.id == id);
@@ -99,6 +160,78 @@ namespace Quaneno.Tests
 			NetworkManager.SendGetTournamentFightMessage(2);
 			Assert.True(Player.RunUntil(() => errors.Contains(ClientCommand.GetTournamentFight), 5f));
 			Assert.Null(App.fightController);
+		}
+
+		// Running semis: the player's own semi (started, the match not yet over) is joined from its Fight button through the
+		// tournament lobby, which shows the rival once they are in; the fight runs on the server's ticks to the player's
+		// result, and the server resolves the tournament fight with its recording for the replay.
+		[Fact]
+		public void ThePlayersLiveSemiIsJoinedThroughTheLobbyAndFoughtToItsResult()
+		{
+			using var s = new Session();
+			s.Server.FightTickInterval = 10;
+			int me = Login(s, 99);
+			var semi = Fight(2, "SEMIFINALS", 1, 1, 1, me, 99, "UNDEFINED", -0.1);
+			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false,
+				["startDate"] = Date(-1), ["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2), semi) };
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Assert.True(Player.RunUntil(() => FightView(2) != null, 5f), string.Join("\n", Player.Errors));
+			Assert.True(Player.Tap(FightView(2).transform.Find("fightButton").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentLobbyView>() != null && Player.Texts().Contains("You"), 10f), string.Join("\n", Player.Errors));
+
+			using var rival = new Rival(s, 99, 2);
+			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
+			var game = (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
+			Assert.IsType<NetworkGameController>(game);
+			Assert.True(App.fightController.IsTournamentFight && !App.fightController.IsObserver);
+			var end = DateTime.Now.AddSeconds(60);
+			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null || DateTime.Now > end, 100000f) && game.Result != null, string.Join("\n", Player.Errors));
+			Assert.Equal(ResultScreenType.TournamentVS, game.Result.resultScreenType);
+			Assert.Equal(0, game.Result.PlayerIndex);
+			int winner = game.Result.WinnerIndex;
+			Assert.Equal("DEFAULT", (string)semi["resolution"]);
+			Assert.Equal(winner < 0 ? "DRAW" : "WINS" + winner, (string)semi["result"]);
+			Assert.NotEmpty(semi["tactics"][1]);
+		}
+	
+		// The final between two others (the player lost their semi), watched live from its Live Watch button: the lobby joins as an observer, the fight runs
+		// on the fighters' ticks without the observer's input, and the observer is shown the result the fighters report.
+		[Fact]
+		public void ALiveFinalOfOthersIsWatchedToTheResultTheFightersReport()
+		{
+			using var s = new Session();
+			s.Server.FightTickInterval = 10;
+			int me = Login(s, 99);
+			var bea = (JObject)s.Server.Users[99].DeepClone();
+			bea["id"] = bea["fighter"]["id"] = 98;
+			bea["name"] = "Bea";
+			s.Server.Users[98] = bea;
+			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false, ["startDate"] = Date(-1),
+				["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 98, 99, "UNDEFINED", -0.1), Fight(2, "SEMIFINALS", 1, 1, 1, me, 99, "DEFAULT", -2),
+				Fight(3, "SEMIFINALS", 1, 2, 1, 98, 97, "DEFAULT", -2)) };
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Assert.True(Player.RunUntil(() => FightView(1) != null, 5f), string.Join("\n", Player.Errors));
+			Assert.False(FightView(1).transform.Find("fightButton").gameObject.activeInHierarchy);
+			Assert.True(Player.Tap(FightView(1).transform.Find("liveWatchButton").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentLobbyView>() != null, 10f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+
+			using var first = new Rival(s, 98, 1);
+			using var second = new Rival(s, 99, 1);
+			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
+			Assert.True(App.fightController.IsObserver);
+			var fight = App.fightController.fight;
+			var end = DateTime.Now.AddSeconds(60);
+			Assert.True(Player.RunUntil(() => fight.State == FightState.Finished || DateTime.Now > end, 100000f), string.Join("\n", Player.Errors));
+			first.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray(new JObject { ["result"] = 1 }, new JObject { ["result"] = 1 }) });
+			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(3f);
+			Assert.Contains(LocalisationManager.GetFormattedLocale("fighter_wins", "Rival"), Player.Texts());
+			Assert.Equal(1000, Global.User.Fighter.Elo);
 		}
 	}
 }
