@@ -54,8 +54,8 @@ namespace Pellabex.Quaneno
         #region Controller Handlers
 
         /// <summary>
-        /// stateData is optional, but CheckForQualifiers reads newsItem, so it must have been set
-        /// when the server reports no tournament.
+        /// stateData is optional: the qualifiers page needs the tournament's news item, and without
+        /// one an empty bracket is shown when the server reports no tournament.
         /// </summary>
         public override void Activate(object stateData, bool force)
         {
@@ -256,7 +256,7 @@ namespace Pellabex.Quaneno
         {
             // Qualifiers are shown only while the start date is still ahead of server-adjusted UTC
             // now.
-            if ((newsItem.TournamentStartDate - DateUtils.GetUTCNowWithServerOffset()).TotalSeconds > 0)
+            if (newsItem != null && (newsItem.TournamentStartDate - DateUtils.GetUTCNowWithServerOffset()).TotalSeconds > 0)
             {
                 view.InitializeQualifiers(newsItem);
                 view.SetQualifiersMessageVisibility(true);

@@ -233,5 +233,23 @@ namespace Quaneno.Tests
 			Assert.Contains(LocalisationManager.GetFormattedLocale("fighter_wins", "Rival"), Player.Texts());
 			Assert.Equal(1000, Global.User.Fighter.Elo);
 		}
+	
+		// The known fault: the menu's tournament button outlives its tournament; once the server has none, the screen it
+		// opens (with no news item of qualifiers) threw on the empty answer instead of showing an empty bracket.
+		[Fact]
+		public void TheButtonOfAnEndedTournamentOpensAnEmptyScreen()
+		{
+			using var s = new Session();
+			int me = Login(s, 99);
+			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false, ["startDate"] = Date(-1),
+				["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2), Fight(2, "SEMIFINALS", 1, 1, 1, me, 99, "UNDEFINED", 1)) };
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			s.Server.Config.Remove("tournament");
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Player.RunSeconds(2f);
+			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("NullReferenceException"));
+		}
 	}
 }
