@@ -223,7 +223,7 @@ namespace Pellabex.GameServer
 					f["rankPoints"] = Math.Max(0, (int)f["rankPoints"] - (int)Config["loseRankPoints"]);
 				}
 				f["rank"] = RankForPoints((int)f["rankPoints"]);
-				f["maxRank"] = Math.Max((int)f["maxRank"], (int)f["rank"]);
+				f["maxRank"] = Math.Min((int)f["maxRank"], (int)f["rank"]);
 				outcome["user" + i] = new JObject { ["rewards"] = rewards, ["victoryRewardDate"] = string.IsNullOrEmpty((string)f["victoryRewardDate"]) ? fight.CreationDate : f["victoryRewardDate"] };
 			}
 			return outcome;

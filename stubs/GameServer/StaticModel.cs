@@ -67,10 +67,10 @@ namespace Pellabex.GameServer
 			return Rows("SMLevel").Where(l => (int)l["xp"] <= xp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
 		}
 
-		/// <summary>Rank for total rank points (SMRank.points thresholds).</summary>
+		/// <summary>Rank for total rank points: the best (lowest-numbered) rank whose SMRank.points threshold is reached.</summary>
 		internal int RankForPoints(int points)
 		{
-			return Rows("SMRank").Where(r => (int)r["points"] <= points).Select(r => (int)r["rank"]).DefaultIfEmpty(1).Max();
+			return Rows("SMRank").Where(r => (int)r["points"] <= points).Select(r => (int)r["rank"]).Min();
 		}
 
 		internal static void AddFighterXp(JObject user, Server server, int xp)
