@@ -77,6 +77,9 @@ namespace Quaneno.Tests
 				User = (JObject)Game.Wait(ServerCommand.GameInit)["user"];
 				Game.Send(ClientCommand.SetUserName, new JObject { ["name"] = name });
 				Game.Send(ClientCommand.StartMatchmaking);
+				// The server answers a connection's requests in turn: the Pong says Bea is queued, so she is paired first (left).
+				Game.Send(ClientCommand.Ping);
+				Game.Wait(ServerCommand.Pong);
 			}
 
 			/// <summary>Waits for MatchFound, joins the fight server with its token and readies; then tactics until stopped.</summary>
@@ -105,6 +108,8 @@ namespace Quaneno.Tests
 			public void Dispose()
 			{
 				stop = true;
+				// The fighter's last tactic goes out before its connection closes.
+				fighter?.Join();
 				Fight?.Dispose();
 				Game.Dispose();
 			}
@@ -125,7 +130,9 @@ namespace Quaneno.Tests
 			var bea = new Rival(s.Server.Port, "Bea");
 			new Thread(bea.Join) { IsBackground = true }.Start();
 			Assert.True(Player.Tap(Player.Find<MainMenuView>().transform.Find("fightButton").gameObject));
-			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), string.Join("\n", Player.Errors));
+			Assert.True(Player.RunUntil(() => App.fightController != null, 20f), Seen("matched"));
+			int left = App.fightController.fight.Teams[0].Fighters[0].User.Id;
+			Assert.True(left == (int)bea.User["id"], $"Bea ({bea.User["id"]}) is paired at the left, not user {left}");
 			return bea;
 		}
 
@@ -138,6 +145,10 @@ namespace Quaneno.Tests
 			return Player.RunUntil(() => condition() || DateTime.Now > end, 100000f) && condition();
 		}
 
+		// What the test saw when a wait ran out: the step, the fight's state and ticks, the screen and the errors.
+		static string Seen(string step) => $"{step}: frame {Time.frameCount}, fight {App.fightController?.fight?.State}, tick {App.fightController?.GetTickCount()}\n"
+			+ "screen: " + string.Join("|", Player.Texts()) + "\nerrors: " + string.Join("\n", Player.Errors);
+
 		static GameController Game() => (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
 
 		[Fact]
@@ -147,11 +158,13 @@ namespace Quaneno.Tests
 			using var bea = Matched(s);
 			var game = Game();
 			bea.Attacking = false;
-			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting));
+			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting), Seen("fighting"));
+			// The known fault: the matchmaking screen stayed on in the main layer under the fight and its result.
+			Assert.Null(Player.Find<MatchmakingView>());
 
 			// Chat both ways through the fight server.
 			bea.Fight.Send(ClientCommand.FightChat, new JObject { ["message"] = "gl hf" });
-			Assert.True(Until(() => Shows("gl hf") && Shows("Bea")));
+			Assert.True(Until(() => Shows("gl hf") && Shows("Bea")), Seen("chat"));
 			var chat = Player.Find<ChatView>();
 			Player.Type(chat.transform.Find("inputText").gameObject, "you too");
 			Assert.True(Player.Tap(chat.transform.Find("chatButton").gameObject));
@@ -161,11 +174,12 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap(Player.Find<EmoteView>().transform.Find("Emote0").gameObject));
 			Assert.Equal("emote_hello", (string)bea.Fight.Wait(ServerCommand.FightEmote, m => (int)m["userId"] == Global.User.Id)["emoteId"]);
 			bea.Fight.Send(ClientCommand.FightEmote, new JObject { ["id"] = "emote_gg" });
-			Assert.True(Until(() => Shows("Hello!") && Shows(LocalisationManager.GetLocale("emote_gg_text"))));
+			Assert.True(Until(() => Shows("Hello!") && Shows(LocalisationManager.GetLocale("emote_gg_text"))), Seen("emotes"));
 			bea.Attacking = true;
 
 			// Bea fights to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
-			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), Seen("result"));
+			Assert.DoesNotContain("searching_header", Player.Texts());
 			var reported = game.Result.Result.RoundResults.Select(r => (int)r.ResultType).ToArray();
 			bea.Fight.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray() });
 			JObject outcome = bea.Fight.Wait(ServerCommand.FightComplete);
@@ -178,7 +192,7 @@ namespace Quaneno.Tests
 		}
 
 		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
-		// replays every tick so far, and the fight goes on to the result.
+		// replays every tick so far, and the fight goes on to the result; the lobby goes with the rejoined fight.
 		[Fact]
 		public void DroppedFightRejoinsThroughTheReconnectLobby()
 		{
@@ -196,8 +210,12 @@ namespace Quaneno.Tests
 			Assert.True(Until(() => Player.Find<ReconnectLobbyView>() != null));
 			Assert.True(Until(() => App.fightController != null && App.fightController != first));
 			Assert.Contains(ServerCommand.FightInitSync, commands);
+			// The known fault: the lobby stayed on under the rejoined fight, still listening, so a game error (here one no
+			// screen shows) ran its Cancel and left the fight for the menu.
+			Assert.Null(Player.Find<ReconnectLobbyView>());
+			s.Server.Command($"push Error {{\"error\":{(int)ServerError.Command},\"command\":{(int)ClientCommand.GetTournamentFight}}}");
 			var game = Game();
-			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), Seen("result"));
 			Assert.NotNull(game.Result);
 		}
 
