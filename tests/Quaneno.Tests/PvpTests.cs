@@ -213,7 +213,7 @@ namespace Quaneno.Tests
 			// The known fault: the lobby stayed on under the rejoined fight, still listening, so a game error (here one no
 			// screen shows) ran its Cancel and left the fight for the menu.
 			Assert.Null(Player.Find<ReconnectLobbyView>());
-			s.Server.Command($"push Error {{\"error\":{(int)ServerError.Command},\"command\":{(int)ClientCommand.GetTournamentFight}}}");
+			s.Server.Command($"push Error {{\"error\":{(int)ServerError.Command},\"command\":{(int)ClientCommand.GetFeed}}}");
 			var game = Game();
 			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), Seen("result"));
 			Assert.NotNull(game.Result);
