@@ -136,12 +136,12 @@ namespace Pellabex.GameServer
 
 		JObject Ready(Fight fight) => Message(ServerCommand.FightReady, new JObject { ["seed"] = fight.Seed, ["frequency"] = fight.Frequency, ["users"] = fight.FightUsers });
 
-		/// <summary>FightComplete for a fighter (its rewards) or an observer (none): the settled rounds and the user as it is now.</summary>
+		/// <summary>FightComplete for a fighter (its rewards) or an observer (none): the settled rounds, and the fighters and the user as they are now.</summary>
 		JObject Completed(Fight fight, JObject user)
 		{
 			var mine = (JObject)fight.Outcome["user" + Array.IndexOf(fight.Users, user)];
 			return Message(ServerCommand.FightComplete, new JObject { ["validated"] = true, ["saved"] = true, ["results"] = fight.Outcome["results"],
-				["users"] = fight.FightUsers, ["user"] = Public(user), ["rewards"] = mine?["rewards"] ?? new JArray(),
+				["users"] = new JArray(fight.Users.Select(FightUser)), ["user"] = Public(user), ["rewards"] = mine?["rewards"] ?? new JArray(),
 				["victoryRewardPoints"] = user["fighter"]["victoryRewardPoints"], ["victoryRewardDate"] = mine?["victoryRewardDate"] });
 		}
 

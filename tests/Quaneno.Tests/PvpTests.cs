@@ -177,6 +177,55 @@ namespace Quaneno.Tests
 			Assert.Equal(1, (int)users[1 - winner]["fighter"]["loses"]);
 		}
 
+		static bool RankShows(string rank) => Player.TextsByObject().Any(t => t.gameObject.name == "rankNumber" && t.text == rank);
+
+		/// <summary>Sets the user's rank and points on the client and the server; Bea holds back (the user wins with its tactic buttons) or not.</summary>
+		static void Fight(Session s, Rival bea, int rank, int rankPoints, bool userWins)
+		{
+			Global.User.Fighter.SetRankPoints(rankPoints);
+			Global.User.Fighter.SetRank(rank);
+			s.Server.Users[Global.User.Id]["fighter"]["rankPoints"] = rankPoints;
+			bea.Attacking = !userWins;
+			Assert.True(Until(() => {
+				var button = userWins ? UnityEngine.Object.FindObjectsOfType<TacticButtonView>().FirstOrDefault(b => b.Tactic != null && b.gameObject.activeInHierarchy) : null;
+				if (button != null) Player.Tap(button.gameObject);
+				return Player.Find<FightResultView>() != null; }, 90), string.Join("\n", Player.Errors));
+		}
+
+		// A won PvP fight's result screen goes on through its stages: the win, the rank stage (rank 11's last star fills and
+		// promotes the user to rank 10), the rank's victory gold; its OK then opens the main menu.
+		[Fact]
+		public void TheResultScreenShowsTheRankStarAndGoldThenOKOpensTheMenu()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			Fight(s, bea, 11, 2, true);
+			Assert.True(Until(() => Shows("you_win") && RankShows("11")), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => RankShows("10") && Shows("+10")), string.Join("\n", Player.Errors));
+			var ok = Player.Find<FightResultView>().transform.Find("okButton").gameObject;
+			Assert.True(Until(() => ok.activeInHierarchy, 10));
+			Assert.True(Player.Tap(ok));
+			Assert.True(Until(() => Player.Find<MainMenuView>() != null && Player.Find<FightResultView>() == null, 10), string.Join("\n", Player.Errors));
+			Assert.Equal(10, Global.User.Fighter.Rank);
+			Assert.Equal(3, Global.User.Fighter.RankPoints);
+		}
+
+		// A loss at rank 10's base demotes to rank 11 on the rank stage, with two of its three stars left, and the screen still
+		// comes to its OK.
+		[Fact]
+		public void ALossAtARanksBaseDemotesOnTheResultScreen()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			Fight(s, bea, 10, 3, false);
+			Assert.True(Until(() => Shows("you_lose") && RankShows("10")), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Player.Find<FightResultView>().transform.Find("okButton").gameObject.activeInHierarchy), string.Join("\n", Player.Errors));
+			Assert.True(RankShows("11"));
+			Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())
+				.Select(v => ((UnityEngine.UI.Image)typeof(RankStarIconView).GetField("starFill", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).color.a == 1));
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
+		}
+
 		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
 		// replays every tick so far, and the fight goes on to the result.
 		[Fact]
