@@ -134,6 +134,38 @@ namespace Quaneno.Tests
 			Assert.Equal(ResultScreenType.TournamentReplay, game.Result.resultScreenType);
 		}
 
+		// The prize of a finished cup the player won is opened by the tournament screen: its reward popup shows the crate's
+		// model, opens it on the server (OpenReward) and reveals its cards tap by tap.
+		[Fact]
+		public void TheTournamentScreenOpensThePendingPrizeAndShowsItsCards()
+		{
+			using var s = new Session();
+			int me = Login(s, 99);
+			s.Server.Config["tournament"] = new JObject { ["id"] = 5, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = true, ["winnerFighterId"] = me,
+				["startDate"] = Date(-4), ["endDate"] = Date(-1), ["rewards"] = new JArray("crate_tournament"),
+				["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, me, 99, "DEFAULT", -2), Fight(2, "SEMIFINALS", 1, 1, 1, me, 98, "DEFAULT", -3)) };
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<CapsuleOpeningView>() != null, 5f), string.Join("\n", Player.Errors));
+			var opening = Player.Find<CapsuleOpeningView>();
+			Transform crate = null;
+			Assert.True(Player.RunUntil(() => (crate = UnityEngine.Object.FindObjectsOfType<Capsule3DView>().Select(v => v.transform.Find("crateContainer")).FirstOrDefault(t => t.childCount > 0)) != null, 2f));
+			crate.GetChild(0).GetComponent<CrateModelAnimationEventReceiver>().Animation_OnCrateOpened();
+			var cards = new List<string>();
+			for (int i = 0; i < 20 && opening != null; i++)
+			{
+				Player.RunSeconds(1f);
+				cards.AddRange(Player.TextsByObject().Where(t => t.gameObject.name == "cardNameText" || t.gameObject.name == "currentStatusText").Select(t => t.text));
+				if (opening != null) Player.Tap(opening.transform.Find("tapArea").gameObject);
+			}
+			Assert.Null(Player.Find<CapsuleOpeningView>());
+			Assert.DoesNotContain((JArray)s.Server.Users[me]["_rewards"], r => (int)r["tournamentId"] == 5);
+			Assert.Contains("Gold", cards);
+			Assert.DoesNotContain("Not enough Gold", cards);
+			Assert.Contains(cards, c => c.EndsWith(" unlocked"));
+		}
+
 		// A running tournament: the button counts the semis live; the player's own semi, under way, offers Fight and not
 		// Watch; a fight not yet resolved has no recording, so the server refuses its replay.
 		[Fact]
