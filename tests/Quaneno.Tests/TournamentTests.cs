@@ -226,6 +226,15 @@ namespace Quaneno.Tests
 			Assert.Equal("DEFAULT", (string)semi["resolution"]);
 			Assert.Equal(winner < 0 ? "DRAW" : "WINS" + winner, (string)semi["result"]);
 			Assert.NotEmpty(semi["tactics"][1]);
+
+			// The result screen comes to its OK, which opens the tournament screen again: the bracket is built anew.
+			var ok = Player.Find<FightResultView>().transform.Find("okButton").gameObject;
+			Assert.True(Player.RunUntil(() => ok.activeInHierarchy, 20f));
+			Assert.True(Player.Tap(ok));
+			Player.RunSeconds(2f);
+			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.NotNull(FightView(2));
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("ArgumentException"));
 		}
 	
 		// The final between two others (the player lost their semi), watched live from its Live Watch button: the lobby joins as an observer, the fight runs
