@@ -15,34 +15,25 @@ namespace Quaneno.Tests
 	// The training fight (J20) and its presentation (J21): from the dojo's Training button through FightController
 	// against TrainingAI to the result screen, and an exit back to the dojo.
 	[Collection("Game")]
-	public class FightTests : IClassFixture<FightTests.Game>
+	public class FightTests : IDisposable
 	{
-		// One game for the class.
-		public sealed class Game : IDisposable
-		{
-			public readonly Session Session = new Session();
-			public readonly DiContainer Container;
-
-			public Game()
-			{
-				Session.StartToMenu();
-				// The menu's views start (the menu command completes) before a fight replaces them.
-				Player.RunSeconds(1);
-				Container = Player.Find<SceneCompositionRoot>().Container;
-			}
-
-			public void Dispose() => Session.Dispose();
-		}
-
+		readonly Session session = new Session();
 		readonly DiContainer container;
 
-		public FightTests(Game game) { container = game.Container; }
+		public FightTests()
+		{
+			session.StartToMenuPastTutorial();
+			container = Player.Find<SceneCompositionRoot>().Container;
+		}
 
-		// What the dojo's Training button does: the save-before-fight sync, then LaunchTrainingFightCommand.
+		public void Dispose() => session.Dispose();
+
+		// The dojo from the sidebar, then its Training button: the save-before-fight sync, then LaunchTrainingFightCommand.
 		static Fight Train(DiContainer container)
 		{
-			var dojo = container.Instantiate<DojoController>();
-			typeof(DojoController).GetMethod("OnTrainingSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dojo, new object[] { null });
+			Assert.True(Player.Tap(Player.Find("movesButton/button")));
+			Assert.True(Player.RunUntil(() => Player.Find<DojoView>() != null, 5f));
+			Assert.True(Player.Tap(Player.Find<DojoView>().transform.Find("trainingButton").gameObject));
 			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), string.Join("\n", Player.Errors));
 			return App.fightController.fight;
 		}
@@ -80,7 +71,7 @@ namespace Quaneno.Tests
 			Assert.False(user.tacticRunner.IsBlocking());
 
 			// The AI fights on to the end: the fight's views go and the result screen opens with the training result, won by
-			// the side that took two rounds. (Its OK opens the dojo, whose deck view can't yet be filled: the menu's part.)
+			// the side that took two rounds.
 			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 400f), string.Join("\n", Player.Errors));
 			Assert.Null(App.fightController);
 			Assert.Null(Player.Find<FightGameView>());
@@ -89,6 +80,10 @@ namespace Quaneno.Tests
 			Assert.InRange(rounds.Count, 2, 3);
 			var wins = game.Result.WinnerIndex == 0 ? FightRoundResultType.Wins0 : FightRoundResultType.Wins1;
 			Assert.Equal(2, rounds.Count(r => r.ResultType == wins));
+
+			// Its OK brings the dojo back.
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton") && container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 20f));
+			Assert.True(Player.RunUntil(() => Player.Find<DojoView>() != null, 5f));
 		}
 
 		[Fact]
