@@ -28,7 +28,7 @@ namespace Quaneno.Tests
 		/// <summary>Opens the map from the sidebar and presses the current node's play button (its info box opens by itself).</summary>
 		static Fight PlayCurrentNode()
 		{
-			Player.Find<MenuButtonsView>().OnMapClick(null);
+			Assert.True(Player.Tap("mapButton/button"));
 			Player.RunSeconds(1);
 			Player.Find<MapUIView>().info.Click();
 			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), Errors);

@@ -55,13 +55,13 @@ namespace Quaneno.Tests
 
 		static void OpenDojo()
 		{
-			Player.Find<MenuButtonsView>().OnDojoClick(null);
+			Assert.True(Player.Tap("movesButton/button"));
 			Player.RunSeconds(0.5f);
 		}
 
 		static void Leave()
 		{
-			Player.Find<MenuButtonsView>().OnFightMenuClick(null);
+			Assert.True(Player.Tap("fightButton/button"));
 			Player.RunSeconds(0.5f);
 		}
 
@@ -144,7 +144,7 @@ namespace Quaneno.Tests
 			((JArray)Fighter(s)["emotes"]).Add(new JObject { ["id"] = "emote_hello", ["index"] = -1 });
 			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModelObject<SMEmote>("emote_hello"), -1));
 			Resolve<CustomiseWorkingModel>().SyncEmotes(true);
-			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Assert.True(Player.Tap("customiseButton/button"));
 			Player.RunSeconds(0.5f);
 
 			Assert.True(Player.Tap("DyeTab"));
@@ -174,7 +174,7 @@ namespace Quaneno.Tests
 			using var s = ToMenu();
 			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
 			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
-			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Assert.True(Player.Tap("customiseButton/button"));
 			Player.RunSeconds(0.5f);
 			CustomiseEquipmentItem Helmet() => Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>();
 
@@ -204,7 +204,7 @@ namespace Quaneno.Tests
 			Global.User.Fighter.GetEquipment("equipment_helmet").IncLevel();
 			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
 			SetGold(s, 49);
-			Player.Find<MenuButtonsView>().OnCustomiseClick(null);
+			Assert.True(Player.Tap("customiseButton/button"));
 			Player.RunSeconds(0.5f);
 			Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>().OnUpgradeClick();
 			Player.RunSeconds(1f);

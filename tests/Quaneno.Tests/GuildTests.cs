@@ -80,7 +80,7 @@ namespace Quaneno.Tests
 		static void OpenGuild()
 		{
 			Run();
-			Find<MenuButtonsView>().OnGuildClick(null);
+			Assert.True(Player.Tap("guildButton/button"));
 			Run();
 		}
 
@@ -123,7 +123,7 @@ namespace Quaneno.Tests
 			string tactic = (string)s.Server.Users[Global.User.Id]["_request"]["tacticId"];
 			s.Server.Users[bea.Id]["fighter"]["tactics"].First(t => (string)t["id"] == tactic)["xp"] = 5;
 			bea.Send(ClientCommand.DonateGuildTactic, new JObject { ["userId"] = Global.User.Id, ["tacticId"] = tactic, ["tacticXp"] = 3 }, ServerCommand.DonateGuildTactic);
-			Find<MenuButtonsView>().OnFightMenuClick(null);
+			Assert.True(Player.Tap("fightButton/button"));
 			OpenGuild();
 			Assert.Equal(3, Global.User.Fighter.GetTactic(tactic).XpRelativeToLevel);
 			Assert.Contains(Player.Texts(), t => t.StartsWith("Received 3") && t.EndsWith("from Bea"));

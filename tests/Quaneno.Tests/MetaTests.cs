@@ -11,9 +11,6 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class MetaTests
 	{
-		/// <summary>The sidebar's buttons are blank placeholders: their handlers are called as the prefab's buttons would.</summary>
-		static MenuButtonsView Sidebar => Player.Find<MenuButtonsView>();
-
 		static string InfoTitle => Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text;
 
 		[Fact]
@@ -49,7 +46,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			s.StartToMenuPastTutorial();
 			Player.RunSeconds(1);
-			Sidebar.OnMapClick(null);
+			Assert.True(Player.Tap("mapButton/button"));
 			Player.RunSeconds(1);
 			Assert.Equal("selectedSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.Equal("closedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
@@ -69,7 +66,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			s.StartToMenuPastTutorial();
 			Player.RunSeconds(1);
-			Sidebar.OnMapClick(null);
+			Assert.True(Player.Tap("mapButton/button"));
 			Player.RunSeconds(1);
 			Player.Find("MapNode5").GetComponent<MapNodeView>().Click();
 			Player.Find("MapNode6").GetComponent<MapRankGate>().Click();

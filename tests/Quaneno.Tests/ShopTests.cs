@@ -12,8 +12,7 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The shop (J7) and the crates (J8), from the open menu. The sidebar's shop button is a blank placeholder: a test
-	// calls the view handler the prefab's button calls. The crate model's open animation is art the project doesn't
+	// The shop (J7) and the crates (J8), from the open menu. The crate model's open animation is art the project doesn't
 	// hold: a test sends its event as the clip would.
 	[Collection("Game")]
 	public class ShopTests
@@ -26,7 +25,7 @@ namespace Quaneno.Tests
 
 		static ShopItemView OpenShopAt(string title)
 		{
-			Player.Find<MenuButtonsView>().OnShopClick(null);
+			Assert.True(Player.Tap("shopButton/button"));
 			Assert.True(Player.RunUntil(() => Card(title) != null, 5f), "the shop loads");
 			return Card(title);
 		}
