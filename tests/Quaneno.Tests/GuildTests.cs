@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Net;
@@ -22,24 +18,12 @@ namespace Quaneno.Tests
 		/// <summary>A second user on the server, speaking the client's protocol (JSON objects ended by a NUL byte).</summary>
 		sealed class Other : IDisposable
 		{
-			readonly TcpClient tcp;
-			readonly List<JObject> received = new List<JObject>();
+			readonly ProtocolClient client;
 			public readonly int Id;
 
 			public Other(int port, string name)
 			{
-				tcp = new TcpClient("127.0.0.1", port);
-				new Thread(() => {
-					var pending = new List<byte>();
-					var buffer = new byte[4096];
-					int n;
-					try {
-						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
-							for (int i = 0; i < n; i++)
-								if (buffer[i] != 0) pending.Add(buffer[i]);
-								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (received) received.Add(m); }
-					} catch (Exception) { }
-				}) { IsBackground = true }.Start();
+				client = new ProtocolClient(port);
 				Id = (int)Send(ClientCommand.GameFirstInit, new JObject(), ServerCommand.GameInit)["user"]["id"];
 				Send(ClientCommand.SetUserName, new JObject { ["name"] = name }, ServerCommand.Ack);
 			}
@@ -48,25 +32,18 @@ namespace Quaneno.Tests
 			public JObject Send(ClientCommand command, JObject data, ServerCommand reply)
 			{
 				int from;
-				lock (received) from = received.Count;
-				data["cmd"] = (int)command;
-				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
-				tcp.GetStream().Write(bytes, 0, bytes.Length);
-				return Wait(reply, from);
+				lock (client.Received) from = client.Received.Count;
+				client.Send(command, data);
+				return client.Wait(reply, null, 5, from);
 			}
 
-			public JObject Wait(ServerCommand reply, int from = 0)
-			{
-				for (int t = 0; t < 500; t++, Thread.Sleep(10))
-					lock (received) { var m = received.Skip(from).FirstOrDefault(x => (int)x["cmd"] == (int)reply); if (m != null) return m; }
-				throw new TimeoutException(reply.ToString());
-			}
+			public JObject Wait(ServerCommand reply) => client.Wait(reply, null, 5);
 
 			public JObject CreateGuild(string name, bool open = true) => Send(ClientCommand.CreateGuild, new JObject { ["name"] = name, ["description"] = "We fight",
 				["open"] = open, ["minimumRank"] = 11, ["badgeBackground"] = 1, ["badgeForeground"] = 1, ["badgeBackgroundDye0"] = 1, ["badgeBackgroundDye1"] = 0,
 				["badgeForegroundDye"] = 1 }, ServerCommand.CreateGuild);
 
-			public void Dispose() => tcp.Close();
+			public void Dispose() => client.Dispose();
 		}
 
 		static T Find<T>() where T : UnityEngine.Object => Player.Find<T>();

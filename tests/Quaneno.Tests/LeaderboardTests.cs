@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Interactables;
@@ -20,23 +18,11 @@ namespace Quaneno.Tests
 		/// <summary>Another user on the server (first login, then its name), with the rank points it is ordered by.</summary>
 		static int AddUser(Session s, string name, int rankPoints, string region = "")
 		{
-			using var tcp = new TcpClient("127.0.0.1", s.Server.Port);
-			var stream = tcp.GetStream();
-			foreach (var m in new[] { new JObject { ["cmd"] = (int)ClientCommand.GameFirstInit }, new JObject { ["cmd"] = (int)ClientCommand.SetUserName, ["name"] = name } })
-			{
-				var bytes = Encoding.UTF8.GetBytes(m.ToString(Newtonsoft.Json.Formatting.None) + "\0");
-				stream.Write(bytes, 0, bytes.Length);
-			}
-			int id = 0, b;
-			var pending = new List<byte>();
-			while ((b = stream.ReadByte()) >= 0)
-			{
-				if (b != 0) { pending.Add((byte)b); continue; }
-				var reply = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray()));
-				pending.Clear();
-				if ((int)reply["cmd"] == (int)ServerCommand.GameInit) id = (int)reply["user"]["id"];
-				if ((int)reply["cmd"] == (int)ServerCommand.Ack) break;
-			}
+			using var client = new ProtocolClient(s.Server.Port);
+			client.Send(ClientCommand.GameFirstInit);
+			int id = (int)client.Wait(ServerCommand.GameInit)["user"]["id"];
+			client.Send(ClientCommand.SetUserName, new JObject { ["name"] = name });
+			client.Wait(ServerCommand.Ack);
 			s.Server.Users[id]["fighter"]["rankPoints"] = rankPoints;
 			s.Server.Users[id]["worldRegion"] = region;
 			return id;

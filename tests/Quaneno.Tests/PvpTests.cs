@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
@@ -20,51 +18,11 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class PvpTests
 	{
-		/// <summary>One connection speaking the client's protocol (JSON objects ended by a NUL byte).</summary>
-		sealed class Connection : IDisposable
-		{
-			readonly TcpClient tcp;
-			public readonly List<JObject> Received = new List<JObject>();
-
-			public Connection(int port)
-			{
-				tcp = new TcpClient("127.0.0.1", port);
-				new Thread(() => {
-					var pending = new List<byte>();
-					var buffer = new byte[4096];
-					int n;
-					try {
-						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
-							for (int i = 0; i < n; i++)
-								if (buffer[i] != 0) pending.Add(buffer[i]);
-								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (Received) Received.Add(m); }
-					} catch (Exception) { }
-				}) { IsBackground = true }.Start();
-			}
-
-			public void Send(ClientCommand command, JObject data = null)
-			{
-				data = data ?? new JObject();
-				data["cmd"] = (int)command;
-				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
-				lock (tcp) tcp.GetStream().Write(bytes, 0, bytes.Length);
-			}
-
-			public JObject Wait(ServerCommand reply, Func<JObject, bool> match = null, int seconds = 10)
-			{
-				for (int t = 0; t < seconds * 100; t++, Thread.Sleep(10))
-					lock (Received) { var m = Received.FirstOrDefault(x => (int)x["cmd"] == (int)reply && (match == null || match(x))); if (m != null) return m; }
-				throw new TimeoutException(reply.ToString());
-			}
-
-			public void Dispose() => tcp.Close();
-		}
-
 		/// <summary>The second user: logs in, matchmakes, and once paired fights by sending its deck's tactics in turn.</summary>
 		sealed class Rival : IDisposable
 		{
-			public readonly Connection Game;
-			public Connection Fight;
+			public readonly ProtocolClient Game;
+			public ProtocolClient Fight;
 			public readonly JObject User;
 			Thread fighter;
 			volatile bool stop;
@@ -72,7 +30,7 @@ namespace Quaneno.Tests
 
 			public Rival(int port, string name)
 			{
-				Game = new Connection(port);
+				Game = new ProtocolClient(port);
 				Game.Send(ClientCommand.GameFirstInit);
 				User = (JObject)Game.Wait(ServerCommand.GameInit)["user"];
 				Game.Send(ClientCommand.SetUserName, new JObject { ["name"] = name });
@@ -86,18 +44,16 @@ namespace Quaneno.Tests
 			public void Join()
 			{
 				JObject match = Game.Wait(ServerCommand.MatchFound, null, 20);
-				Fight = new Connection((int)match["port"]);
+				Fight = new ProtocolClient((int)match["port"]);
 				Fight.Send(ClientCommand.FightInit, new JObject { ["id"] = User["id"], ["uid"] = User["uid"], ["token"] = match["token"] });
 				Fight.Wait(ServerCommand.FightReady, null, 20);
 				Fight.Send(ClientCommand.FightReady);
 				Fight.Wait(ServerCommand.FightStart, null, 30);
-				int c = (int)User["fighter"]["classIndex"];
-				string[] deck = User["fighter"]["tactics"].Where(t => (int)t["indexes"][c] >= 0).Select(t => (string)t["id"]).ToArray();
+				string[] deck = ProtocolClient.Deck(User);
 				// A tactic every second tick the server sends.
 				fighter = new Thread(() => {
 					for (int i = 0; !stop; Thread.Sleep(1)) {
-						int ticks;
-						lock (Fight.Received) ticks = Fight.Received.Count(m => (int)m["cmd"] == (int)ServerCommand.FightUpdate);
+						int ticks = Fight.Count(ServerCommand.FightUpdate);
 						if (ticks >= 2 * i && Attacking) Fight.Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i % deck.Length] });
 						if (ticks >= 2 * i) i++;
 					}

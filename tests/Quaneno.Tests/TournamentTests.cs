@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
@@ -47,53 +45,29 @@ namespace Quaneno.Tests
 		/// </summary>
 		sealed class Rival : IDisposable
 		{
-			readonly TcpClient tcp;
-			readonly List<JObject> received = new List<JObject>();
+			readonly ProtocolClient client;
 			volatile bool stop;
 
 			public Rival(Session s, int id, int fightId)
 			{
 				JObject user = s.Server.Users[id];
-				tcp = new TcpClient("127.0.0.1", s.Server.Port);
+				client = new ProtocolClient(s.Server.Port);
+				client.Send(ClientCommand.TournamentFightInit, new JObject { ["id"] = id, ["uid"] = user["uid"], ["fightId"] = fightId });
+				string[] deck = ProtocolClient.Deck(user);
 				new Thread(() => {
-					var pending = new List<byte>();
-					var buffer = new byte[4096];
-					int n;
-					try {
-						while ((n = tcp.GetStream().Read(buffer, 0, buffer.Length)) > 0)
-							for (int i = 0; i < n; i++)
-								if (buffer[i] != 0) pending.Add(buffer[i]);
-								else { var m = JObject.Parse(Encoding.UTF8.GetString(pending.ToArray())); pending.Clear(); lock (received) received.Add(m); }
-					} catch (Exception) { }
-				}) { IsBackground = true }.Start();
-				Send(ClientCommand.TournamentFightInit, new JObject { ["id"] = id, ["uid"] = user["uid"], ["fightId"] = fightId });
-				int c = (int)user["fighter"]["classIndex"];
-				string[] deck = user["fighter"]["tactics"].Where(t => (int)t["indexes"][c] >= 0).Select(t => (string)t["id"]).ToArray();
-				new Thread(() => {
-					while (!stop && Count(ServerCommand.FightReady) == 0) Thread.Sleep(1);
-					Send(ClientCommand.FightReady);
+					while (!stop && client.Count(ServerCommand.FightReady) == 0) Thread.Sleep(1);
+					client.Send(ClientCommand.FightReady);
 					for (int i = 0; !stop; Thread.Sleep(1))
-						if (Count(ServerCommand.FightUpdate) >= 2 * i) Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i++ % deck.Length] });
+						if (client.Count(ServerCommand.FightUpdate) >= 2 * i) client.Send(ClientCommand.FightTactic, new JObject { ["id"] = deck[i++ % deck.Length] });
 				}) { IsBackground = true }.Start();
 			}
 
-			public int Count(ServerCommand command)
-			{
-				lock (received) return received.Count(m => (int)m["cmd"] == (int)command);
-			}
-
-			public void Send(ClientCommand command, JObject data = null)
-			{
-				data = data ?? new JObject();
-				data["cmd"] = (int)command;
-				byte[] bytes = Encoding.UTF8.GetBytes(data.ToString(Newtonsoft.Json.Formatting.None) + "\0");
-				lock (tcp) tcp.GetStream().Write(bytes, 0, bytes.Length);
-			}
+			public void Send(ClientCommand command, JObject data = null) => client.Send(command, data);
 
 			public void Dispose()
 			{
 				stop = true;
-				tcp.Close();
+				client.Dispose();
 			}
 		}
 
