@@ -23,11 +23,24 @@ namespace UnityEngine
 {
 	internal static class JsonPrefab
 	{
+		static readonly Dictionary<(string, Type), JObject> specs = new Dictionary<(string, Type), JObject>();
+
+		// T's authored file, read once (null where it has none).
+		static JObject Spec(Type type)
+		{
+			var key = (Resources.Root, type);
+			if (!specs.TryGetValue(key, out var spec))
+			{
+				var file = Resources.FindFile("Blank/" + type.FullName);
+				specs[key] = spec = file == null ? null : JObject.Parse(File.ReadAllText(file));
+			}
+			return spec;
+		}
+
 		internal static void Authored(Component component, GameObject go)
 		{
-			var file = Resources.FindFile("Blank/" + component.GetType().FullName);
-			if (file == null) return;
-			var spec = JObject.Parse(File.ReadAllText(file));
+			var spec = Spec(component.GetType());
+			if (spec == null) return;
 			if (spec["fields"] != null) JsonUtility.FromJsonOverwrite(spec["fields"].ToString(), component);
 			Build(go, spec, component);
 			References(component, spec["references"], go);
@@ -51,8 +64,7 @@ namespace UnityEngine
 		// The children of T's placeholder that the prefab authored inactive ("active": false).
 		internal static HashSet<string> Inactive(Type type)
 		{
-			var file = Resources.FindFile("Blank/" + type.FullName);
-			var spec = file == null ? null : JObject.Parse(File.ReadAllText(file))["children"] as JObject;
+			var spec = Spec(type)?["children"] as JObject;
 			return new HashSet<string>(spec == null ? new string[0] : spec.Properties().Where(p => (bool?)p.Value["active"] == false).Select(p => p.Name));
 		}
 
