@@ -2,7 +2,8 @@
 // working form. Scenes and prefabs aren't written, so a placeholder that gets component T takes T's authored fields and
 // children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
-//     "events": {"Full.Type.Name.eventMember": "T's method"}, "active": false (authored inactive), "tag": "MainCamera",
+//     "events": {"Full.Type.Name.eventMember": "T's method" or ["T's method", "authored argument"]}
+//     (an EventTrigger's member is the trigger type: "UnityEngine.EventSystems.EventTrigger.PointerDown"), "active": false (authored inactive), "tag": "MainCamera",
 //     "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
 // "events": ..., "children": ...} (its events call a method of its first component). A child that a component's
@@ -95,9 +96,21 @@ namespace UnityEngine
 				{
 					int dot = call.Name.LastIndexOf('.');
 					var component = go.GetComponent(FindType(call.Name.Substring(0, dot)));
-					var member = component.GetType().GetProperty(call.Name.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public);
-					var unityEvent = (UnityEventBase)(member != null ? member.GetValue(component) : component.GetType().GetField(call.Name.Substring(dot + 1)).GetValue(component));
-					unityEvent.m_PersistentCalls.Add(new PersistentCall { target = owner, method = (string)call.Value });
+					string name = call.Name.Substring(dot + 1);
+					UnityEventBase unityEvent;
+					if (component is EventSystems.EventTrigger trigger)
+					{
+						var entry = new EventSystems.EventTrigger.Entry { eventID = (EventSystems.EventTriggerType)Enum.Parse(typeof(EventSystems.EventTriggerType), name) };
+						trigger.triggers.Add(entry);
+						unityEvent = entry.callback;
+					}
+					else
+					{
+						var member = component.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+						unityEvent = (UnityEventBase)(member != null ? member.GetValue(component) : component.GetType().GetField(name).GetValue(component));
+					}
+					var authored = call.Value as JArray;
+					unityEvent.m_PersistentCalls.Add(new PersistentCall { target = owner, method = (string)(authored?[0] ?? call.Value), argument = (string)authored?[1] });
 				}
 			if (spec["children"] is JObject children)
 				foreach (var entry in children.Properties())

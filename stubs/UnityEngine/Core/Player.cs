@@ -64,6 +64,13 @@ namespace UnityEngine
 
 		public static bool Tap(string nameOrPath) => Tap(Find(nameOrPath));
 
+		// A hold: puts a finger down on the object (pointer down) and, later, lifts it (pointer up); no click.
+		public static bool Press(GameObject target)
+			=> target != null && target.activeInHierarchy && ExecuteEvents.ExecuteHierarchy(target, Pointer(target, Vector2.zero), ExecuteEvents.pointerDownHandler) != null;
+
+		public static bool Release(GameObject target)
+			=> target != null && ExecuteEvents.ExecuteHierarchy(target, Pointer(target, Vector2.zero), ExecuteEvents.pointerUpHandler) != null;
+
 		// Presses the immediate-mode GUI button with this label for one frame.
 		public static void PressGUI(string label)
 		{

@@ -16,6 +16,7 @@ namespace UnityEngine.Events
 	{
 		public Object target;
 		public string method;
+		public string argument; // the authored argument (Unity's string/int/float/bool argument), for a method the event passes none
 	}
 
 	[Serializable]
@@ -35,8 +36,11 @@ namespace UnityEngine.Events
 			foreach (var call in m_PersistentCalls.ToArray())
 			{
 				var method = call.target.GetType().GetMethod(call.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-				// A parameter the event doesn't pass takes the call's authored argument, which a prefab here leaves unset (null).
-				method.Invoke(call.target, method.GetParameters().Length == args.Length ? args : new object[method.GetParameters().Length]);
+				// A parameter the event doesn't pass takes the call's authored argument (unset: null).
+				var parameters = method.GetParameters();
+				method.Invoke(call.target, parameters.Length == args.Length ? args
+					: parameters.Length == 1 && call.argument != null ? new[] { Convert.ChangeType(call.argument, parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) }
+					: new object[parameters.Length]);
 			}
 			return listeners.ToArray();
 		}
