@@ -10,8 +10,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// Leaderboards, rank and guilds (J12, J13): the game's user against a second user on the same server. Buttons whose
-	// prefab wiring is not written are pressed by calling the handler the prefab's button calls.
+	// Leaderboards, rank and guilds (J12, J13): the game's user against a second user on the same server.
 	[Collection("Game")]
 	public class GuildTests
 	{
@@ -74,28 +73,28 @@ namespace Quaneno.Tests
 			OpenGuild();
 
 			Player.Type(Player.Find("searchInputField"), "zzz");
-			Find<GuildExplorerView>().OnSearchButtonClick();
+			Assert.True(Player.Tap("searchButton"));
 			Run();
 			Assert.True(Player.Find("noResultsGroup") != null && !Shows("Dragons"));
 			Player.Type(Player.Find("searchInputField"), "drag");
-			Find<GuildExplorerView>().OnSearchButtonClick();
+			Assert.True(Player.Tap("searchButton"));
 			Run();
-			Find<GuildEntryView>().OnClick();
-			Until("Dragons", "We fight", "Bea", "guild_user_role_owner");
-			Find<GuildView>().OnJoinButtonClick();
+			Assert.True(Player.Tap("GuildEntry(Clone)/button"));
+			Until("Dragons", "We fight", "Bea", "guild_user_role_owner".ToLocale());
+			Assert.True(Player.Tap("joinButton"));
 			Run();
 			Assert.Equal((int?)s.Server.Users[bea.Id]["_guildId"], (int?)s.Server.Users[Global.User.Id]["_guildId"]);
 
 			// Chat both ways: the own line goes to Bea, hers arrives on the open chat.
 			Player.Type(Player.Find("inputField"), "hello Bea");
-			Find<GuildChatView>().OnMessageButtonClick();
+			Assert.True(Player.Tap("messageButton"));
 			Assert.EndsWith("~hello Bea", (string)bea.Wait(ServerCommand.GuildChat)["message"]);
 			bea.Send(ClientCommand.GuildChat, new JObject { ["message"] = "hi there" }, ServerCommand.GuildChat);
 			Until("hello Bea", "hi there");
 
 			// A tactic request from the panel; Bea donates 3 XP, which arrives when the chat opens again.
-			Find<GuildChatView>().OnRequestTacticButtonClick();
-			Find<GuildRequestTacticView>().OnClick();
+			Assert.True(Player.Tap("requestTacticButton"));
+			Assert.True(Player.Tap(Find<GuildRequestTacticView>().gameObject));
 			Run();
 			string tactic = (string)s.Server.Users[Global.User.Id]["_request"]["tacticId"];
 			s.Server.Users[bea.Id]["fighter"]["tactics"].First(t => (string)t["id"] == tactic)["xp"] = 5;
@@ -105,10 +104,22 @@ namespace Quaneno.Tests
 			Assert.Equal(3, Global.User.Fighter.GetTactic(tactic).XpRelativeToLevel);
 			Assert.Contains(Player.Texts(), t => t.StartsWith("Received 3") && t.EndsWith("from Bea"));
 
-			Find<GuildChatView>().OnGuildInfoButtonClick();
+			// Bea asks for the same tactic; two taps on Donate on her request give her 2 of the user's 3 XP.
+			bea.Send(ClientCommand.RequestGuildTactic, new JObject { ["id"] = tactic }, ServerCommand.Ack);
+			Assert.True(Player.Tap("fightButton/button"));
+			OpenGuild();
+			var donate = UnityEngine.Object.FindObjectsOfType<GuildChatTacticRequestView>()
+				.First(r => r.transform.Find("textName").GetComponent<TextMeshProUGUI>().text == "Bea").transform.Find("donateButton").gameObject;
+			int requested = (int)s.Server.Users[bea.Id]["_request"]["xp"];
+			Assert.True(Player.Tap(donate) && Player.Tap(donate));
 			Run();
-			Find<GuildView>().OnLeaveButtonClick();
-			Find<ErrorPopupView>().OnAcceptClick();
+			Assert.Equal(requested - 2, (int)s.Server.Users[bea.Id]["_request"]["xp"]);
+			Assert.Equal(1, Global.User.Fighter.GetTactic(tactic).XpRelativeToLevel);
+
+			Assert.True(Player.Tap("guildInfoButton"));
+			Run();
+			Assert.True(Player.Tap("leaveButton"));
+			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Run();
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 			Assert.NotNull(Find<GuildExplorerView>());
@@ -122,16 +133,14 @@ namespace Quaneno.Tests
 			using var bea = new Other(s.Server.Port, "Bea");
 			OpenGuild();
 			Assert.True(Player.Tap("CreateTab"));
-			var create = Find<CreateGuildView>();
-			create.OnEditBadgeButtonClick();
-			Find<EditGuildBadgeView>().OnNextBackgroundButtonClick();
-			Find<EditGuildBadgeView>().OnNextForegroundColorButtonClick();
+			Assert.True(Player.Tap("editBadgeButton"));
+			Assert.True(Player.Tap("nextBackgroundButton"));
+			Assert.True(Player.Tap("nextForegroundColorButton"));
 			Assert.True(Shows("Shield 2", "Red"));
-			Find<EditGuildBadgeView>().OnDoneButtonClick();
+			Assert.True(Player.Tap("doneButton"));
 			Player.Type(Player.Find("nameInputField"), "Lions");
 			Player.Type(Player.Find("descriptionInputField"), "Only the brave");
-			create.OnDescriptionInputFieldValueChanged("Only the brave");
-			create.OnCreateButtonClick();
+			Assert.True(Player.Tap("createButton"));
 			Until("Lions");
 			int id = (int)s.Server.Users[Global.User.Id]["_guildId"];
 			JObject Guild() => bea.Send(ClientCommand.GetGuild, new JObject { ["id"] = id }, ServerCommand.GetGuild);
@@ -139,21 +148,21 @@ namespace Quaneno.Tests
 			Assert.Equal(0, Global.User.SoftCurrency);
 
 			bea.Send(ClientCommand.JoinGuild, new JObject { ["id"] = id }, ServerCommand.JoinGuild);
-			Find<GuildChatView>().OnGuildInfoButtonClick();
+			Assert.True(Player.Tap("guildInfoButton"));
 			Run();
-			Member("Bea").OnKickButtonClick();
+			Assert.True(Player.Tap(Member("Bea").transform.Find("kickButton").gameObject));
 			Run();
 			Assert.False(Shows("Bea"));
 			Assert.Single(Guild()["users"]);
 
 			bea.Send(ClientCommand.JoinGuild, new JObject { ["id"] = id }, ServerCommand.JoinGuild);
-			Find<GuildView>().OnCloseButtonClick();
-			Find<GuildChatView>().OnGuildInfoButtonClick();
+			Assert.True(Player.Tap("guild/closeButton"));
+			Assert.True(Player.Tap("guildInfoButton"));
 			Run();
-			Member("Bea").OnTransferButtonClick();
-			Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Player.Tap(Member("Bea").transform.Find("transferButton").gameObject));
+			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
-			Until("Lions", "Bea", "guild_user_role_owner");
+			Until("Lions", "Bea", "guild_user_role_owner".ToLocale());
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 		}
 
@@ -166,13 +175,10 @@ namespace Quaneno.Tests
 			Player.Tap("CreateTab");
 			var button = Player.Find("createButton").GetComponent<Button>();
 			Player.Type(Player.Find("descriptionInputField"), "Only the brave");
-			Find<CreateGuildView>().OnDescriptionInputFieldValueChanged("Only the brave");
 			Assert.False(button.interactable);
 			Player.Type(Player.Find("nameInputField"), "ab");
-			Find<CreateGuildView>().OnNameInputFieldValueChanged("ab");
 			Assert.False(button.interactable);
 			Player.Type(Player.Find("nameInputField"), "abc");
-			Find<CreateGuildView>().OnNameInputFieldValueChanged("abc");
 			Assert.True(button.interactable);
 		}
 
@@ -182,15 +188,18 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			s.StartToMenu();
 			using var bea = new Other(s.Server.Port, "Bea");
-			bea.CreateGuild("Closed", open: false);
+			bea.CreateGuild("Dragons");
 			OpenGuild();
-			Find<GuildEntryView>().OnClick();
+			Assert.True(Player.Tap("GuildEntry(Clone)/button"));
+			Until("Dragons", "We fight");
+			// Bea leaves before the tap on Join, so the guild is gone when the join reaches the server.
+			bea.Send(ClientCommand.LeaveGuild, new JObject(), ServerCommand.Ack);
+			Assert.True(Player.Tap("joinButton"));
+			Assert.True(Player.RunUntil(() => Find<ErrorPopupView>() != null, 5f));
+			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Run();
-			Assert.False(Player.Find("joinButton") != null);
-			Find<GuildView>().OnJoinButtonClick();
-			Until("guild_flow_command_error_title");
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
-			Assert.True(Shows("Closed"));
+			Assert.True(Find<GuildExplorerView>() != null && Player.Find("GuildEntry(Clone)") == null);
 		}
 	}
 }
