@@ -48,7 +48,7 @@ namespace Pellabex.GameServer
 			handlers[ClientCommand.JoinGuild] = (s, r) => {
 				JObject guild;
 				if (UserGuild(s.User) != null || !guilds.TryGetValue((int)r["id"], out guild) || !(bool)guild["open"]
-					|| (int)s.User["fighter"]["rank"] < (int)guild["minimumRank"] || ((JArray)guild["_members"]).Count >= (int)Config["guildMaxUsers"])
+					|| (int)s.User["fighter"]["rank"] > (int)guild["minimumRank"] || ((JArray)guild["_members"]).Count >= (int)Config["guildMaxUsers"])
 					return Error(ClientCommand.JoinGuild, ServerError.Flow);
 				Join(s.User, guild, "MEMBER");
 				return GuildReply(ServerCommand.JoinGuild, guild);
