@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Pellabex.Quaneno;
@@ -97,6 +98,20 @@ namespace Quaneno.Tests
 			Assert.Null(App.fightController);
 			Assert.Null(Player.Find<FightUIView>());
 			Assert.Equal(1f, Time.timeScale);
+		}
+
+		// The pooled effects (Prefabs/Fight/*) carry what returns them: a hit's effect goes back once played, and neither
+		// the boot nor the fight's end finds one without its IVfxPooledObject.
+		[Fact]
+		public void EffectsReturnToThePoolDuringAndAfterATrainingFight()
+		{
+			var leased = (List<GameObject>)typeof(FightEffectPoolManager).GetField("leasedObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Train(container);
+			int hitsOut = 0;
+			Assert.True(Player.RunUntil(() => { hitsOut = Math.Max(hitsOut, leased.Count(g => g.name == "combathit")); return Player.Find<FightResultView>() != null; }, 400f));
+			Assert.InRange(hitsOut, 1, 2);
+			Assert.Empty(leased);
+			Assert.DoesNotContain(Player.Errors, e => e.Contains("does not implement IVfxPooledObject"));
 		}
 
 		// Every projectile the fight model fires has a pooled moving view (FightGameView looks it up by "moving_" + prefabId).

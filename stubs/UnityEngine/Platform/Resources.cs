@@ -62,6 +62,10 @@ namespace UnityEngine
 			if (file == null) return null;
 			var name = Path.GetFileName(path);
 			var bytes = File.ReadAllBytes(file);
+			// Untyped, a prefab's file ({"components": ...}) loads as the prefab, as Unity's Resources.Load(path) does.
+			if (type == typeof(Object) && file.EndsWith(".json")
+				&& Newtonsoft.Json.Linq.JToken.Parse(System.Text.Encoding.UTF8.GetString(bytes)) is Newtonsoft.Json.Linq.JObject o && o["components"] != null)
+				type = typeof(GameObject);
 			if (type == typeof(TextAsset) || type == typeof(Object))
 				return new TextAsset(name, bytes);
 			if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && file.EndsWith(".json"))
