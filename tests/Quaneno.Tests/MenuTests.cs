@@ -112,6 +112,22 @@ namespace Quaneno.Tests
 			Assert.DoesNotContain(Player.Errors, e => e.Contains("NewRooster"));
 		}
 
+		// A new item saved on the device shows its sidebar badge at the next start (the badge's authored menu types).
+		[Fact]
+		public void SavedNewItemShowsItsSidebarBadgeAfterARestart()
+		{
+			using var first = new Session();
+			first.StartToMenuPastTutorial();
+			RoosterManager.AddNewRooster(RoosterMenuType.MovesMenu, "tactic_fireball");
+			string data = Application.persistentDataPath;
+
+			using var second = new Session();
+			Player.SetPersistentDataPath(data);
+			foreach (var user in first.Server.Users) second.Server.Users[user.Key] = user.Value;
+			second.StartToMenuPastTutorial();
+			Assert.True(Player.Find("movesButton/redRooster/roosterImage").GetComponent<UnityEngine.UI.Image>().enabled);
+		}
+
 		// The fight button's countdown: hidden inside a session window, else the time to the next window's start.
 		[Fact]
 		public void MatchmakingCountdownHiddenInSessionElseCountsToNextStart()
@@ -130,7 +146,7 @@ namespace Quaneno.Tests
 			ConfigManager.SetConfig("matchmaking_end_times", $"{start.Hours % 24:00}:{start.Minutes:00}");
 			Player.RunSeconds(1.1f);
 			Assert.NotNull(Player.Find("fightButtonDisabled"));
-			Assert.StartsWith("2h ", Player.Find("fightButtonDisabledText").GetComponent<TMPro.TMP_Text>().text);
+			Assert.StartsWith("2h ", Player.Find("fightButtonDisabled/fightButtonDisabledText").GetComponent<TMPro.TMP_Text>().text);
 		}
 
 		// The profile card, tapped open from the user bar, shows the user and their deck (its authored card slots); the
