@@ -30,7 +30,7 @@ namespace Quaneno.Tests
 		{
 			Assert.True(Player.Tap("mapButton/button"));
 			Player.RunSeconds(1);
-			Player.Find<MapUIView>().info.Click();
+			Assert.True(Player.Tap("info/playButton"));
 			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), Errors);
 			return App.fightController.fight;
 		}
@@ -112,7 +112,8 @@ namespace Quaneno.Tests
 				Assert.True(Player.RunUntil(() => Player.Texts().Contains(overlay) || !Player.Tap("okButton") && false, 30f), "chapter " + chapter + ": " + string.Join(" | ", Player.Texts()));
 				Player.RunSeconds(1);
 				Assert.Equal(chapter, Global.mapNodeIndex);
-				ViewUtils.HideMessages();
+				// A tap on the overlay dismisses it.
+				Assert.True(Player.RunUntil(() => { Player.Tap("AppMessagePanel"); return Player.Find<MessagePanelView>() == null; }, 5f), Errors);
 			}
 			Assert.True(Global.TutorialComplete);
 			Assert.Equal("The Docks", Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text);

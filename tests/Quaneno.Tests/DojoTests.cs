@@ -11,7 +11,6 @@ using Zenject;
 namespace Quaneno.Tests
 {
 	// Dojo, decks, tactics (J9), customise and fighter unlock (J10), settings and language (J11), from the open menu.
-	// Blank buttons without their wiring are pressed by calling the handler the prefab's button calls.
 	[Collection("Game")]
 	public class DojoTests
 	{
@@ -76,7 +75,7 @@ namespace Quaneno.Tests
 
 			// Use the found card in place of Low Kick: saved when the player leaves the dojo.
 			Assert.True(Player.Tap("tactic_mortar_bot"));
-			Player.Find<TacticCardToolboxView>().OnUseButtonClick();
+			Assert.True(Player.Tap("useButton"));
 			Assert.True(Player.Tap("tactic_low_kick"));
 			Assert.NotNull(Text("Mortar Bot", "TacticSlot1"));
 			Assert.Equal(-1, (int)Item(s, "tactics", "mortar_bot")["indexes"][0]);
@@ -87,17 +86,19 @@ namespace Quaneno.Tests
 			// Info shows the static model's parameters.
 			OpenDojo();
 			Assert.True(Player.Tap("tactic_punch"));
-			Player.Find<TacticCardToolboxView>().OnInfoButtonClick();
+			Assert.True(Player.Tap("infoButton"));
 			Player.RunSeconds(0.5f);
 			int energy = TacticManager.GetTacticParameters("punch", 1).EnergyCost;
 			Assert.NotNull(Text(energy + LocalisationManager.GetLocale("short_seconds"), "TacticInfoView"));
-			Player.Find<TacticInfoView>().OnCloseClick();
+			Assert.True(Player.Tap("TacticInfoView(Clone)/closeButton"));
 
-			// Ten cards fill level 1: the upgrade goes to the server and the view counts to level 2.
+			// Ten cards fill level 1: the upgrade goes to the server and the view counts to level 2; its OK returns to the dojo.
 			Assert.True(Player.Tap("tactic_punch"));
-			Player.Find<TacticCardToolboxView>().OnUpgradeButtonClick();
+			Assert.True(Player.Tap("upgradeButton"));
 			Assert.True(Player.RunUntil(() => Text("2", "MoveUpgradeView") != null, 10f));
 			Assert.Equal(2, (int)Item(s, "tactics", "punch")["level"]);
+			Assert.True(Player.RunUntil(() => Player.Tap("MoveUpgradeView(Clone)/okButton"), 10f));
+			Assert.True(Player.RunUntil(() => Player.Find<MoveUpgradeView>() == null && Player.Find<DojoView>() != null, 10f));
 		}
 
 		[Fact]
@@ -109,9 +110,15 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
 			Player.RunSeconds(0.5f);
 			Assert.Contains("fighter_locked_popup_title", Player.Texts());
-			Player.Find<ErrorPopupView>().OnCancelClick();
+			Assert.True(Player.Tap("cancelButtonLabelText"));
 			Leave();
 			Assert.Equal(0, (int)Fighter(s)["classIndex"]);
+
+			// An open class's button switches the deck to it, saved on leaving.
+			OpenDojo();
+			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
+			Leave();
+			Assert.Equal(1, (int)Fighter(s)["classIndex"]);
 		}
 
 		[Fact]
@@ -129,8 +136,7 @@ namespace Quaneno.Tests
 			Leave();
 			OpenDojo();
 			Assert.True(Player.Tap("tactic_punch"));
-			Assert.NotNull(Player.Find("upgradeButton"));
-			Player.Find<TacticCardToolboxView>().OnUpgradeButtonClick();
+			Assert.True(Player.Tap("upgradeButton"));
 			Player.RunSeconds(1f);
 			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
 			Assert.Null(Player.Find<MoveUpgradeView>());
@@ -176,20 +182,20 @@ namespace Quaneno.Tests
 			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
 			Assert.True(Player.Tap("customiseButton/button"));
 			Player.RunSeconds(0.5f);
-			CustomiseEquipmentItem Helmet() => Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>();
+			GameObject Helmet(string button) => Text("Helmet", "equipmentItemContainer").transform.parent.Find(button).gameObject;
 
-			Helmet().OnUpgradeClick();
+			Assert.True(Player.Tap(Helmet("upgradeButton")));
 			Assert.True(Player.RunUntil(() => Text("2", "EquipmentUpgradeView") != null, 10f));
 			Assert.Equal(2, (int)Item(s, "equipments", "equipment_helmet")["level"]);
 			// Its OK goes back to the list, which the XP that follows fills again.
-			Assert.True(Player.RunUntil(() => { Player.Find<EquipmentUpgradeView>()?.OnClick(); return Player.Find<EquipmentUpgradeView>() == null; }, 10f));
+			Assert.True(Player.RunUntil(() => { Player.Tap("EquipmentUpgradeView(Clone)/okButton"); return Player.Find<EquipmentUpgradeView>() == null; }, 10f));
 			Player.RunSeconds(2f);
 
 			// Level 3 is the first prestige level: it asks first.
-			Helmet().OnUpgradeClick();
+			Assert.True(Player.Tap(Helmet("prestigeButton")));
 			Player.RunSeconds(0.5f);
 			Assert.Contains(LocalisationManager.GetFormattedLocale("prestige_popup_title", "Helmet"), Player.Texts());
-			Player.Find<ErrorPopupView>().OnAcceptClick();
+			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => (int)Item(s, "equipments", "equipment_helmet")["level"] == 3, 10f));
 			Assert.Equal(1000 - 50, (int)s.Server.Users[Global.User.Id]["softCurrency"]);
 		}
@@ -198,7 +204,7 @@ namespace Quaneno.Tests
 		public void EquipmentUpgradeWithTooLittleGoldIsRefused()
 		{
 			using var s = ToMenu();
-			// Level 2 to 3 costs 50 gold; the player has the cards and 49 gold.
+			// Level 2 to 3 (the first prestige level) costs 50 gold; the player has the cards and 49 gold.
 			Item(s, "equipments", "equipment_helmet")["level"] = 2;
 			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
 			Global.User.Fighter.GetEquipment("equipment_helmet").IncLevel();
@@ -206,7 +212,7 @@ namespace Quaneno.Tests
 			SetGold(s, 49);
 			Assert.True(Player.Tap("customiseButton/button"));
 			Player.RunSeconds(0.5f);
-			Text("Helmet", "equipmentItemContainer").transform.parent.GetComponent<CustomiseEquipmentItem>().OnUpgradeClick();
+			Assert.True(Player.Tap(Text("Helmet", "equipmentItemContainer").transform.parent.Find("prestigeButton").gameObject));
 			Player.RunSeconds(1f);
 			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
 			Assert.Null(Player.Find<EquipmentUpgradeView>());

@@ -44,13 +44,13 @@ namespace Quaneno.Tests
 			Fight fight = Train(container);
 			Fighter user = App.fightController.UserFighter;
 			var game = (GameController)typeof(FightController).GetField("gameController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.fightController);
-			var shield = Player.Find<FightUIView>().shieldView;
+			var block = Player.Find<FightUIView>().shieldView.transform.Find("shieldButtonImage").gameObject;
 
 			// Held block before the round starts is not taken.
-			shield.OnBlockButtonDown();
+			Player.Press(block);
 			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
 			Assert.False(user.tacticRunner.IsBlocking());
-			shield.OnBlockButtonUp();
+			Player.Release(block);
 
 			// A tap on a charged tactic button reaches the engine.
 			string pressed = null;
@@ -65,8 +65,8 @@ namespace Quaneno.Tests
 			bool swiped = false;
 			user.OnSwipe += side => swiped = true;
 			Assert.True(Player.RunUntil(() => { Player.Swipe(Player.Find<SwipeAreaView>().gameObject, new Vector2(-300, 0)); Player.RunFrames(1); return swiped; }, 10f));
-			Assert.True(Player.RunUntil(() => { shield.OnBlockButtonDown(); Player.RunFrames(1); return user.tacticRunner.IsBlocking(); }, 10f));
-			shield.OnBlockButtonUp();
+			Assert.True(Player.RunUntil(() => { Player.Press(block); Player.RunFrames(1); return user.tacticRunner.IsBlocking(); }, 10f));
+			Assert.True(Player.Release(block));
 			Player.RunFrames(2);
 			Assert.False(user.tacticRunner.IsBlocking());
 

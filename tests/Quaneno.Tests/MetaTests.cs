@@ -53,7 +53,7 @@ namespace Quaneno.Tests
 			Assert.Contains("10", Player.Texts());
 			// The current node's info box opens by itself; its play button enters the node and launches the fight.
 			Assert.Equal("The Docks", InfoTitle);
-			Player.Find<MapUIView>().info.Click();
+			Assert.True(Player.Tap("info/playButton"));
 			Assert.True(Player.RunUntil(() => Global.tryingNode, 5f));
 			Assert.Equal(4, Global.mapLastNodeIndex);
 			Assert.Equal(4, (int)s.Server.Users[Global.User.Id]["_mapNode"]["index"]);
@@ -68,8 +68,8 @@ namespace Quaneno.Tests
 			Player.RunSeconds(1);
 			Assert.True(Player.Tap("mapButton/button"));
 			Player.RunSeconds(1);
-			Player.Find("MapNode5").GetComponent<MapNodeView>().Click();
-			Player.Find("MapNode6").GetComponent<MapRankGate>().Click();
+			Player.Tap("MapNode5/mapNodeClicker");
+			Player.Tap("MapNode6/mapNodeClicker");
 			Player.RunSeconds(1);
 			Assert.Equal("The Docks", InfoTitle);
 			Assert.Null(s.Server.Users[Global.User.Id]["_mapNode"]);
