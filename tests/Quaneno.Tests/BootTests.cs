@@ -62,7 +62,7 @@ namespace Quaneno.Tests
 			InitType? init = null;
 			BootstrapManager.OnComplete += type => init = type;
 			var sent = Boot(port);
-			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_network"), 20f));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Could not reach the server. Check your connection."), 20f));
 			Assert.Null(init);
 
 			var again = Restart(s, port);
@@ -72,7 +72,7 @@ namespace Quaneno.Tests
 				Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));
 				Assert.Equal(InitType.Default, init);
 				Assert.Equal(ClientCommand.GameFirstInit, sent.First());
-				Assert.DoesNotContain("bootstrap_error_network", Player.Texts());
+				Assert.DoesNotContain("Could not reach the server. Check your connection.", Player.Texts());
 			}
 			finally { again.Stop(); }
 		}
@@ -89,7 +89,7 @@ namespace Quaneno.Tests
 			using var second = new Session();
 			Player.SetPersistentDataPath(data);
 			var sent = Boot(second.Server.Port);
-			Assert.True(Player.RunUntil(() => Player.Texts().Contains("login_error_content"), 20f));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Could not log in. Try again."), 20f));
 			foreach (var user in first.Server.Users) second.Server.Users[user.Key] = user.Value;
 			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => Global.User.Id != 0, 20f), string.Join("\n", Player.Errors));

@@ -82,7 +82,7 @@ namespace Quaneno.Tests
 			StartToMenuAt(s, Global.TutorialChapterCount);
 			var user = s.Server.Users[Global.User.Id];
 			FightToResult(PlayCurrentNode(), false);
-			Assert.Contains("you_lose", Player.Texts());
+			Assert.Contains("You lose", Player.Texts());
 			Assert.False(Global.mapLastNodeSuccessful);
 			Assert.Equal(4, Global.mapNodeIndex);
 			Assert.Equal(4, (int)user["mapNodeIndex"]);
@@ -178,7 +178,7 @@ namespace Quaneno.Tests
 					resultScreenType = type, Result = rounds, fighter = Global.User.Fighter, UserFighters = new[] { Global.User.Fighter },
 					Rewards = new[] { new Pellabex.Quaneno.Net.FighterRewardData { rewardId = "crate_map", rank = 11 } } });
 				Assert.True(Player.RunUntil(() => Player.Find("okButton") != null, 20f), type + ": " + Errors);
-				Assert.Contains("you_win", Player.Texts());
+				Assert.Contains("You win!", Player.Texts());
 				Assert.Contains("Map Crate", Player.Texts());
 				Assert.Contains(UnityEngine.Object.FindObjectsOfType<FightResultCapsuleView>(), c => c.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("crate_model")));
 				Assert.True(Player.Tap("okButton"));

@@ -108,7 +108,7 @@ namespace Quaneno.Tests
 			Assert.DoesNotContain("Gladiator", Player.Texts());
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
 			Player.RunSeconds(0.5f);
-			Assert.Contains("fighter_locked_popup_title", Player.Texts());
+			Assert.Contains("Fighter locked", Player.Texts());
 			Player.Find<ErrorPopupView>().OnCancelClick();
 			Leave();
 			Assert.Equal(0, (int)Fighter(s)["classIndex"]);

@@ -81,7 +81,7 @@ namespace Quaneno.Tests
 			Find<GuildExplorerView>().OnSearchButtonClick();
 			Run();
 			Find<GuildEntryView>().OnClick();
-			Until("Dragons", "We fight", "Bea", "guild_user_role_owner");
+			Until("Dragons", "We fight", "Bea", "Leader");
 			Find<GuildView>().OnJoinButtonClick();
 			Run();
 			Assert.Equal((int?)s.Server.Users[bea.Id]["_guildId"], (int?)s.Server.Users[Global.User.Id]["_guildId"]);
@@ -153,7 +153,7 @@ namespace Quaneno.Tests
 			Member("Bea").OnTransferButtonClick();
 			Find<ErrorPopupView>().OnAcceptClick();
 			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
-			Until("Lions", "Bea", "guild_user_role_owner");
+			Until("Lions", "Bea", "Leader");
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 		}
 
@@ -188,7 +188,7 @@ namespace Quaneno.Tests
 			Run();
 			Assert.False(Player.Find("joinButton") != null);
 			Find<GuildView>().OnJoinButtonClick();
-			Until("guild_flow_command_error_title");
+			Until("Guild error");
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 			Assert.True(Shows("Closed"));
 		}

@@ -75,10 +75,10 @@ namespace Quaneno.Tests
 			Player.Find<LeaderboardView>().OnCloseClick();
 			Assert.True(Player.Tap(Player.Find<PlinthRankIcon>().gameObject));
 			Assert.DoesNotContain("FIGHT", Player.Texts());
-			Assert.Contains("rank 1", Player.Texts());
+			Assert.Contains(Player.TextsByObject(), t => t.text == "Rank 1" && t.gameObject.GetComponentInParent<RankInfoViewItem>() != null);
 			Tap("rankInfoView/closeButton");
 			Assert.Contains("FIGHT", Player.Texts());
-			Assert.DoesNotContain("rank 1", Player.Texts());
+			Assert.DoesNotContain(Player.TextsByObject(), t => t.text == "Rank 1" && t.gameObject.GetComponentInParent<RankInfoViewItem>() != null);
 			Assert.True(!Player.Errors.Any(e => e.Contains("Exception")), string.Join("\n", Player.Errors.Where(e => e.Contains("Exception"))));
 		}
 

@@ -135,7 +135,7 @@ namespace Quaneno.Tests
 
 			// Bea fights to the end; the user's report settles the fight, and Bea's own report gets the same rounds.
 			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), Seen("result"));
-			Assert.DoesNotContain("searching_header", Player.Texts());
+			Assert.DoesNotContain("Searching for an opponent", Player.Texts());
 			var reported = game.Result.Result.RoundResults.Select(r => (int)r.ResultType).ToArray();
 			bea.Fight.Send(ClientCommand.FightComplete, new JObject { ["results"] = new JArray() });
 			JObject outcome = bea.Fight.Wait(ServerCommand.FightComplete);
@@ -170,7 +170,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			using var bea = Matched(s);
 			Fight(s, bea, 11, 2, true);
-			Assert.True(Until(() => Shows("you_win") && RankShows("11")), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Shows("You win!") && RankShows("11")), string.Join("\n", Player.Errors));
 			Assert.True(Until(() => RankShows("10") && Shows("+10")), string.Join("\n", Player.Errors));
 			var ok = Player.Find<FightResultView>().transform.Find("okButton").gameObject;
 			Assert.True(Until(() => ok.activeInHierarchy, 10));
@@ -188,7 +188,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			using var bea = Matched(s);
 			Fight(s, bea, 10, 3, false);
-			Assert.True(Until(() => Shows("you_lose") && RankShows("10")), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Shows("You lose") && RankShows("10")), string.Join("\n", Player.Errors));
 			Assert.True(Until(() => Player.Find<FightResultView>().transform.Find("okButton").gameObject.activeInHierarchy), string.Join("\n", Player.Errors));
 			Assert.True(RankShows("11"));
 			Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())

@@ -47,7 +47,7 @@ namespace Quaneno.Tests
 			Pellabex.Audio.AudioManager.Init();
 			UnityEngine.Object.Destroy(Player.Find<ErrorPopupView>().gameObject);
 			BootstrapManager.Retry(BootstrapError.StaticModel);
-			Assert.True(Player.RunUntil(() => Player.Texts().Contains("bootstrap_error_network"), 10f));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Could not reach the server. Check your connection."), 10f));
 			Assert.Same(Global.User, DLSManager.Model);
 
 			DLSManager.SetFlag("Victories", 0);

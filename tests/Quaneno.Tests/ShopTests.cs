@@ -88,10 +88,10 @@ namespace Quaneno.Tests
 
 			// Gems for gold: a gem pack the test has paid for, then the gold pack.
 			UnityPurchasing.PayNextPurchaseForTest("com.calreno.quaneno.iap_hard_s");
-			Player.Tap(Card("iap_gems_small").gameObject);
+			Player.Tap(Card("Pouch of Gems").gameObject);
 			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 520, 2f));
 			int gold = Global.User.SoftCurrency;
-			Player.Tap(Card("iap_gold_small").gameObject);
+			Player.Tap(Card("Pile of Gold").gameObject);
 			Player.RunSeconds(0.5f);
 			Tap(Player.Find<BuyShopItemPopupView>(), "buyButton");
 			Assert.True(Player.RunUntil(() => (Global.User.SoftCurrency, Global.User.HardCurrency) == (gold + 1000, 460), 2f));
@@ -103,7 +103,7 @@ namespace Quaneno.Tests
 		{
 			using var s = new Session();
 			s.StartToMenuPastTutorial();
-			var gold = OpenShopAt("iap_gold_small");
+			var gold = OpenShopAt("Pile of Gold");
 
 			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead.
 			Player.Tap(gold.gameObject);
@@ -112,12 +112,12 @@ namespace Quaneno.Tests
 			Tap(Player.Find<OutOfCurrencyPopupView>(), "closeButton");
 
 			// The store declines (unpaid): an error, the balances as they were, and the next purchase can start.
-			Player.Tap(Card("iap_gems_small").gameObject);
+			Player.Tap(Card("Pouch of Gems").gameObject);
 			Assert.True(Player.RunUntil(() => Player.Find<ErrorPopupView>() != null, 2f));
 			Assert.Equal((50, 50), (Global.User.HardCurrency, ServerGems(s)));
 			UnityEngine.Object.Destroy(Player.Find<ErrorPopupView>().gameObject);
 			UnityPurchasing.PayNextPurchaseForTest("com.calreno.quaneno.iap_hard_s");
-			Player.Tap(Card("iap_gems_small").gameObject);
+			Player.Tap(Card("Pouch of Gems").gameObject);
 			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 550, 2f));
 		}
 
@@ -133,7 +133,7 @@ namespace Quaneno.Tests
 			Assert.NotEmpty(OpenAndReveal());
 			Assert.True(Global.User.SoftCurrency > gold);
 			Assert.True(Global.User.FreeRewards.All(r => r.IsUnlocking));
-			Assert.Contains("training_complete_in", Player.Texts());
+			Assert.Contains("Ready in", Player.Texts());
 
 			// A slot crate: unlocking starts its timer; once unlocked a tap opens it.
 			var crate = Crate(s, "crate_wood");
@@ -141,7 +141,7 @@ namespace Quaneno.Tests
 			Tap(Player.Find<CapsuleUnlockView>(), "unlockButton");
 			Assert.True(Player.RunUntil(() => Global.User.Rewards[0].IsUnlocking, 2f));
 			Player.RunSeconds(1f);
-			Assert.Contains(Player.TextsByObject(), t => t.gameObject.name == "unlockTimeRemainingText" && t.text.StartsWith("59super_short_minutes"));
+			Assert.Contains(Player.TextsByObject(), t => t.gameObject.name == "unlockTimeRemainingText" && t.text.StartsWith("59m"));
 			string past = DateTime.UtcNow.AddSeconds(-5).ToString("o");
 			crate["unlockEndDate"] = Global.User.Rewards[0].unlockEndDate = past;
 			Player.RunSeconds(1.5f);

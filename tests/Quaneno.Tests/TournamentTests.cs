@@ -90,7 +90,7 @@ namespace Quaneno.Tests
 			Player.RunSeconds(1f);
 
 			// The menu's button shows the finals, finished; it opens the screen with the bracket and the winner's prize.
-			Assert.Contains("tournament_finished", Player.Texts());
+			Assert.Contains("Finished", Player.Texts());
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => FightView(1) != null, 5f), string.Join("\n", Player.Errors));
 			Assert.Contains("Rival", Player.Texts());
@@ -154,8 +154,8 @@ namespace Quaneno.Tests
 			NetworkManager.OnGameClientErrorMessage += (error, command) => errors.Add(command);
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
 			Player.RunSeconds(1f);
-			Assert.Contains("tournament_live", Player.Texts());
-			Assert.Contains("tournament_semis", Player.Texts());
+			Assert.Contains("Live!", Player.Texts());
+			Assert.Contains("Semifinals", Player.Texts());
 
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => FightView(2) != null, 5f), string.Join("\n", Player.Errors));
