@@ -34,7 +34,7 @@ namespace Quaneno.Tests
 			DLSManager.RegisterAction("Test.News", () => called = "news");
 			Player.Find<MainMenuView>().OnNewsFeedClick();
 			Player.RunSeconds(1);
-			Assert.Contains("feed_welcome_content", Player.Texts());
+			Assert.Contains("Welcome to the arena.", Player.Texts());
 			Player.Find<NewsItemViewLarge>().OnActionClick();
 			Assert.Equal("news", called);
 			DLSManager.Unregister("Test.News");
