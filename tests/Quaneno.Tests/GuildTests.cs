@@ -80,7 +80,7 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("searchButton"));
 			Run();
 			Assert.True(Player.Tap("GuildEntry(Clone)/button"));
-			Until("Dragons", "We fight", "Bea", "guild_user_role_owner".ToLocale());
+			Until("Dragons", "We fight", "Bea", "Leader");
 			Assert.True(Player.Tap("joinButton"));
 			Run();
 			Assert.Equal((int?)s.Server.Users[bea.Id]["_guildId"], (int?)s.Server.Users[Global.User.Id]["_guildId"]);
@@ -162,7 +162,7 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap(Member("Bea").transform.Find("transferButton").gameObject));
 			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
-			Until("Lions", "Bea", "guild_user_role_owner".ToLocale());
+			Until("Lions", "Bea", "Leader");
 			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
 		}
 
