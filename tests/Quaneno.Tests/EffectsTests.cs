@@ -170,7 +170,6 @@ namespace Quaneno.Tests
 			var tool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MovePreview"));
 			tool.GetComponent<DebugManager>();
 			var preview = tool.GetComponent<MovePreviewController>();
-			preview.fighterView = preview.fisherman;
 			BootstrapError? stop = null;
 			BootstrapManager.OnError += e => stop = e;
 			// The tool's start stops at the genuineness check; the test goes on behind it as the config step would.
@@ -188,10 +187,15 @@ namespace Quaneno.Tests
 			Assert.Equal("1/30", preview.frameIndicator.text);
 			Transform frames = GameObject.Find("DebugContainer").transform;
 			Assert.Equal(1, frames.childCount);
-			for (int i = 0; i < 10; i++) preview.DoStep();
+			for (int i = 0; i < 10; i++) Assert.True(Player.Tap("stepButton"));
 			// The punch's impact (frame 8) gets a debug frame beside the fighter's.
 			Assert.Equal("10/30", preview.frameIndicator.text);
 			Assert.Equal(2, frames.childCount);
+			// Rewind puts the fighter back at the start; a class's button shows that class's view alone (and rewinds).
+			Assert.True(Player.Tap("rewindButton"));
+			Assert.True(Player.Tap("gladiatorButton"));
+			Assert.Same(preview.gladiator, preview.fighterView);
+			Assert.False(preview.fisherman.gameObject.activeSelf);
 			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject")));
 		}
 

@@ -1919,7 +1919,7 @@ namespace Pellabex.Quaneno.Enjin
         public void TranslateTo(Point3D position)
         {
             Position = position;
-            CheckArenaBounds(fight.Width, fight.Depth);
+            if (fight != null) CheckArenaBounds(fight.Width, fight.Depth);
         }
 
         public void ResetForces()
