@@ -26,11 +26,11 @@ namespace Pellabex.Quaneno
             leftFighter.ResetForLobby(classId, new Vector3(-1f, 0f, 0f), Side.Left, dyeA, dyeB, equipmentItems);
 
             // The model is kept hidden for one frame and shown next frame, after ResetForLobby has
-            // placed and dressed it.
+            // placed and dressed it, unless it was hidden meanwhile (the fight may start next frame).
             leftFighter.Hide();
             CoroutineManager.Instance.DelayFrame(() =>
             {
-                leftFighter.Show();
+                if (leftFighter != null) leftFighter.Show();
             });
         }
 
@@ -57,7 +57,7 @@ namespace Pellabex.Quaneno
             rightFighter.Hide();
             CoroutineManager.Instance.DelayFrame(() =>
             {
-                rightFighter.Show();
+                if (rightFighter != null) rightFighter.Show();
             });
         }
 

@@ -84,6 +84,7 @@ namespace Quaneno.Tests
 			// Its OK brings the dojo back.
 			Assert.True(Player.RunUntil(() => Player.Tap("okButton") && container.Resolve<ViewLauncher>().CurrentView == ViewType.DojoPanel, 20f));
 			Assert.True(Player.RunUntil(() => Player.Find<DojoView>() != null, 5f));
+			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject") && !e.Contains("'gumPulse' is inactive")));
 		}
 
 		[Fact]

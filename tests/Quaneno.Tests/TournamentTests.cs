@@ -208,7 +208,8 @@ namespace Quaneno.Tests
 			Player.RunSeconds(2f);
 			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
 			Assert.NotNull(FightView(2));
-			Assert.DoesNotContain(Player.Errors, e => e.Contains("ArgumentException"));
+			// Nothing logs an error on the way (the lobby's fighters, shown a frame late, were gone once the fight started).
+			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject") && !e.Contains("'gumPulse' is inactive")));
 		}
 	
 		// The final between two others (the player lost their semi), watched live from its Live Watch button: the lobby joins as an observer, the fight runs
