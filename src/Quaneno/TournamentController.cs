@@ -247,6 +247,10 @@ namespace Pellabex.Quaneno
                     launchPlaybackFightCommand.Execute(OnLaunchPlaybackFightComplete, null, config);
                     break;
 
+                case ServerCommand.GetTopRegionLeaderboard:
+                    view.FillQualifiersTable(data as GetTopRegionLeaderboardMessage);
+                    break;
+
                 default:
                     break;
             }
@@ -260,6 +264,7 @@ namespace Pellabex.Quaneno
             {
                 view.InitializeQualifiers(newsItem);
                 view.SetQualifiersMessageVisibility(true);
+                NetworkManager.SendGetTopRegionLeaderboardMessage();
             }
             else
             {

@@ -250,6 +250,31 @@ namespace Quaneno.Tests
 			Assert.Equal(1000, Global.User.Fighter.Elo);
 		}
 	
+		// Qualifying: no tournament yet, a news item names its start; the button opens the qualifiers, which list the players
+		// of the player's region.
+		[Fact]
+		public void QualifyingListsTheRegionsPlayers()
+		{
+			using var s = new Session();
+			Login(s, 99);
+			var eve = (JObject)s.Server.Users[99].DeepClone();
+			eve["id"] = eve["fighter"]["id"] = 98;
+			eve["name"] = "Eve";
+			eve["worldRegion"] = "elsewhere";
+			s.Server.Users[98] = eve;
+			var item = (JObject)s.Server.Config["feed"][0].DeepClone();
+			item["id"] = "cup";
+			item["tournamentStartDate"] = Date(24);
+			item["qualifiersTitle"] = "Cup qualifiers";
+			((JArray)s.Server.Config["feed"]).Add(item);
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Player.RunSeconds(1f);
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Rival"), 5f), string.Join("\n", Player.Errors));
+			Assert.Contains("Cup qualifiers", Player.Texts());
+			Assert.DoesNotContain("Eve", Player.Texts());
+		}
+
 		// The known fault: the menu's tournament button outlives its tournament; once the server has none, the screen it
 		// opens (with no news item of qualifiers) threw on the empty answer instead of showing an empty bracket.
 		[Fact]
