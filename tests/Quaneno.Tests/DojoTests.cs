@@ -234,9 +234,9 @@ namespace Quaneno.Tests
 		public void SettingsKeepVolumesOpenLinksAndSwitchingLanguageRelabelsTexts()
 		{
 			using var s = ToMenu();
-			Player.Find<UserBarView>().OnSettingsClick();
-			Player.RunSeconds(0.5f);
-			var settings = Player.Find<SettingsView>();
+			static void Tap(string path) { Assert.True(Player.Tap(path), path); Player.RunSeconds(0.5f); }
+			static void Back() { Input.SetKey(KeyCode.Escape, true); Player.RunFrames(1); Input.SetKey(KeyCode.Escape, false); Player.RunSeconds(0.5f); }
+			Tap("settingsButton");
 			Player.Find("musicSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.25f;
 			Player.Find("sfxSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
 			AudioManager.Init();
@@ -249,22 +249,31 @@ namespace Quaneno.Tests
 			System.Console.SetOut(printed);
 			try
 			{
-				settings.OnCommunityClick();
-				settings.OnDiscordClick();
-				settings.OnFeedbackClick();
+				Tap("communityButton");
+				Tap("discordButton");
+				Tap("feedbackButton");
 			}
 			finally { System.Console.SetOut(console); }
 			Assert.Contains("Application.OpenURL: " + LocalisationManager.GetLocale("community_url"), printed.ToString());
 			Assert.Contains("Application.OpenURL: " + LocalisationManager.GetLocale("discord_url"), printed.ToString());
 			Assert.Contains("Application.OpenURL: mailto:" + LocalisationManager.GetLocale("feedback_email_address"), printed.ToString());
 
-			settings.OnSwitchLanguageClick();
-			Player.RunSeconds(0.5f);
-			Player.Find<SwitchLanguageView>().OnLanguageClick("es");
-			Player.RunSeconds(0.5f);
+			Tap("switchLanguageButton");
+			Tap("esButton");
 			Assert.Contains("LUCHAR", Player.Texts());
 			Assert.DoesNotContain("FIGHT", Player.Texts());
 			Assert.Equal(1, PlayerPrefManager.Language);
+
+			// Settings close after the picker: by their close button, and (the picker left by the back key) by the back key.
+			Tap("SettingsView(Clone)/closeButton");
+			Assert.Null(Player.Find<SettingsView>());
+			Tap("settingsButton");
+			Tap("switchLanguageButton");
+			Back();
+			Assert.Null(Player.Find<SwitchLanguageView>());
+			Assert.NotNull(Player.Find<SettingsView>());
+			Back();
+			Assert.Null(Player.Find<SettingsView>());
 		}
 	}
 }
