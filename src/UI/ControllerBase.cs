@@ -86,6 +86,7 @@ namespace Pellabex.UI
         private void OnViewDeactivated(IView source)
         {
             InternalDeactivate(false);
+            viewLauncher.OnViewClosed(source);
         }
 
         private void OnViewActivated(IView source)

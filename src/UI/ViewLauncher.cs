@@ -23,6 +23,7 @@ namespace Pellabex.UI
 
 		private readonly Dictionary<ViewType, IView> views = new Dictionary<ViewType, IView>();
 		private readonly HashSet<ViewType> launchedTypes = new HashSet<ViewType>();
+		private readonly Dictionary<ViewType, ViewType> openedOver = new Dictionary<ViewType, ViewType>();
 
 		public ViewType CurrentView { get; private set; }
 
@@ -43,6 +44,11 @@ namespace Pellabex.UI
 			if (previousView != viewType && controllerMap.HasControllerInstance(previousView))
 			{
 				controllerMap.GetControllerInstance(previousView).InternalDeactivate(false);
+			}
+
+			if (previousView != viewType)
+			{
+				openedOver[viewType] = previousView;
 			}
 
 			CurrentView = viewType;
@@ -113,6 +119,21 @@ namespace Pellabex.UI
 					controllerMap.GetControllerInstance(view.ViewType).InternalActivate(null, false);
 					return;
 				}
+			}
+		}
+
+		/// <summary>
+		/// The current view, closed (a popup hidden or destroyed), gives the current view back to the one it was
+		/// opened over, which stays on screen beneath it: that view's controller is activated again.
+		/// </summary>
+		public void OnViewClosed(IView view)
+		{
+			ViewType beneath;
+			if (view.ViewType == CurrentView && views.GetValueOrDefault(CurrentView) == view && openedOver.TryGetValue(CurrentView, out beneath)
+				&& controllerMap.HasControllerInstance(beneath) && views[beneath].gameObject.activeInHierarchy)
+			{
+				CurrentView = beneath;
+				controllerMap.GetControllerInstance(beneath).InternalActivate(null, false);
 			}
 		}
 

@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Interactables;
 using Pellabex.Quaneno.Net;
+using Pellabex.UI;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -65,14 +66,22 @@ namespace Quaneno.Tests
 			// Rank progression: the ranks of the static model, best last; the list snaps to the user's rank (11).
 			Tap("LeagueTab");
 			Tap("ProgressionSubTab");
-			var ranks = Object.FindObjectsOfType<RankProgressionEntry>().Where(e => e.name == "entry(Clone)" && e.gameObject.activeInHierarchy)
+			List<RankProgressionEntry> Ranks() => Object.FindObjectsOfType<RankProgressionEntry>().Where(e => e.name == "entry(Clone)" && e.gameObject.activeInHierarchy)
 				.OrderByDescending(e => ((RectTransform)e.transform).anchoredPosition.y).ToList();
+			var ranks = Ranks();
 			Assert.Equal(new[] { "Rank 10", "Rank 11" }, ranks.Select(e => Text(e, "rankName")));
 			Assert.Equal(new[] { "entryBackgroundSprite", "userBackgroundSprite" }, ranks.Select(e => e.transform.Find("entryBackground").GetComponent<UnityEngine.UI.Image>().sprite.name));
 			Assert.Contains("Mortar Bot", ranks[0].GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+			// The league board's next-rank panel opens the progression as well; the close button hides the boards.
+			Tap("LeagueSubTab");
+			Assert.Empty(Ranks());
+			Tap("nextRankPanel");
+			Assert.Equal(new[] { "Rank 10", "Rank 11" }, Ranks().Select(e => Text(e, "rankName")));
+			Tap("LeaderboardPanel(Clone)/closeButton");
+			Assert.Null(Player.Find<LeaderboardView>());
+			Assert.Equal(ViewType.MainMenu, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
 
 			// Rank info: the plinth's rank icon hides the menu for the list of ranks; its close button brings the menu back.
-			Player.Find<LeaderboardView>().OnCloseClick();
 			Assert.True(Player.Tap(Player.Find<PlinthRankIcon>().gameObject));
 			Assert.DoesNotContain("FIGHT", Player.Texts());
 			Assert.Contains("rank 1", Player.Texts());

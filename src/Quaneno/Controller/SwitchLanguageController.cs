@@ -32,19 +32,16 @@ namespace Pellabex.Quaneno.Controller
 			LocalisationManager.SwitchLanguage( LocalisationManager.GetLocaleIndex( languageKey ), false );
 			PlayerPrefManager.Language = ( int )LocalisationManager.GetLocaleIndex( languageKey );
 			view.Close();
-			changeViewCommand.Execute( ViewType.Settings );
 		}
 
 		public void OnCloseRequest()
 		{
 			view.Close();
-			changeViewCommand.Execute( ViewType.Settings );
 		}
 
 		public void OnBackButton()
 		{
 			view.Close();
-			changeViewCommand.Execute( ViewType.Settings );
 		}
 
 		public override void Deactivate( bool force )
