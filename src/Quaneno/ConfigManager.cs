@@ -122,8 +122,8 @@ namespace Pellabex.Quaneno
         {
             Dictionary<string, object> configDictionary = Json.Deserialize(configData) as Dictionary<string, object>;
             // Both keys are required: "structure" maps each variable name to its type name and
-            // "items" holds the values.
-            if (!configDictionary.ContainsKey("structure") || !configDictionary.ContainsKey("items"))
+            // "items" holds the values. Data that is not JSON (cut short) deserializes to null.
+            if (configDictionary == null || !configDictionary.ContainsKey("structure") || !configDictionary.ContainsKey("items"))
             {
                 Debug.LogError("ConfigManager.LoadConfig wrong config data format");
                 return false;

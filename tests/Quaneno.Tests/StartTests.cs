@@ -53,6 +53,7 @@ namespace Quaneno.Tests
 		[Theory]
 		[InlineData(null)]
 		[InlineData("{\"items\":{\"check_genuinity\":false}}")]
+		[InlineData("{\"structure\":{\"check_genuinity\":\"bool\"},\"items\":{\"check_genui")]
 		public void MissingOrMalformedConfigGivesConfigError(string config)
 		{
 			string web = Path.Combine(temp, "web");
@@ -67,6 +68,11 @@ namespace Quaneno.Tests
 			new GameObject("App").AddComponent<App>();
 
 			Assert.True(StopsAtError("config"));
+			// Retry loads the config again and stops at a new popup.
+			ErrorPopupView first = Player.Find<ErrorPopupView>();
+			Assert.True(Player.Tap("acceptButtonLabelText"));
+			Assert.True(Player.RunUntil(() => first == null && Player.Find<ErrorPopupView>() != null, 5f));
+			Assert.Contains("bootstrap_error_config", Player.Texts());
 		}
 	}
 }
