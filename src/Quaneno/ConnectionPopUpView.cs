@@ -8,7 +8,8 @@ namespace Pellabex.Quaneno
 {
     /// <summary>
     /// Listens to the static NetworkManager events. It shows a bad-connection icon for a configured
-    /// time, the disconnect popups and command error popups.
+    /// time, the disconnect popups, command error popups, and the maintenance popup and web view
+    /// that the server pushes.
     /// </summary>
     public class ConnectionPopUpView : MonoBehaviour
     {
@@ -175,6 +176,17 @@ namespace Pellabex.Quaneno
             {
                 HideGameClientDisconnectPopUp();
                 ViewUtils.Instance.HideDisableOverlay();
+            }
+            else if (command == ServerCommand.Maintenance)
+            {
+                popupFactory.CreatePopup(new MaintenancePopupView.Data());
+            }
+            else if (command == ServerCommand.WebView)
+            {
+                // A page to load by its url, or else the content to show as it is.
+                WebViewMessage message = (WebViewMessage)data;
+                if (string.IsNullOrEmpty(message.url)) ViewUtils.ShowWebViewWithContent(message.content, message.offset);
+                else ViewUtils.ShowWebViewWithUrl(message.url, message.offset);
             }
         }
 

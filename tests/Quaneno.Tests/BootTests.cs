@@ -155,6 +155,20 @@ namespace Quaneno.Tests
 			finally { again.Stop(); }
 		}
 
+		// Outside a fight, a web view push loads its page and a maintenance push raises the maintenance popup.
+		[Fact]
+		public void WebViewAndMaintenancePushesInTheMenuShowThePageAndThePopup()
+		{
+			using var s = new Session();
+			s.StartToMenuPastTutorial();
+			s.Server.Command("push WebView {\"url\": \"https://www.example.com\"}");
+			Assert.True(Player.RunUntil(() => Player.Find<UniWebView>()?.url == "https://www.example.com", 5f));
+			s.Server.Command("push Maintenance {}");
+			Assert.True(Player.RunUntil(() => Player.Find<MaintenancePopupView>() != null, 5f));
+			Assert.Contains(LocalisationManager.GetLocale("maintenance_popup_title"), Player.Texts());
+			Assert.Contains(LocalisationManager.GetLocale("maintenance_popup_content"), Player.Texts());
+		}
+
 		[Fact]
 		public void NetworkCommandsRunOneAtATimeAndFailOnTimeout()
 		{
