@@ -77,6 +77,14 @@ namespace Quaneno.Tests
 			Assert.Empty(Ranks());
 			Tap("nextRankPanel");
 			Assert.Equal(new[] { "Rank 10", "Rank 11" }, Ranks().Select(e => Text(e, "rankName")));
+			// A card's info opens over the boards; once the back key closes it, the boards answer again.
+			Assert.True(Player.Tap(Object.FindObjectsOfType<TacticCardInfoDisplay>().First(c => c.name == "Mortar Bot").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TacticInfoView>() != null, 2f));
+			Input.SetKey(KeyCode.Escape, true);
+			Player.RunFrames(1);
+			Input.SetKey(KeyCode.Escape, false);
+			Tap("LeagueSubTab");
+			Assert.Null(Player.Find<TacticInfoView>());
 			Tap("LeaderboardPanel(Clone)/closeButton");
 			Assert.Null(Player.Find<LeaderboardView>());
 			Assert.Equal(ViewType.MainMenu, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);

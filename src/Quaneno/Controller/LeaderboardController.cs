@@ -154,11 +154,11 @@ namespace Pellabex.Quaneno.Controller
             ViewType tmpType;
             // passthroughData is either a ViewType or an int rank. A ViewType means a normal open,
             // and the user's current rank is used. Any other value is cast to int and treated as
-            // the rank held before a battle, and closing then returns to MainMenu. A null value
-            // throws at GetType.
-            if (passthroughData.GetType() == Type.GetType("Pellabex.UI.ViewType"))
+            // the rank held before a battle, and closing then returns to MainMenu. Null (activated
+            // again when a popup opened over it closes) is taken as the panel itself.
+            if (passthroughData == null || passthroughData.GetType() == Type.GetType("Pellabex.UI.ViewType"))
             {
-                tmpType = (ViewType)passthroughData;
+                tmpType = (ViewType)(passthroughData ?? ViewType.LeaderboardPanel);
                 this.userRank = Global.User.Fighter.Rank;
             }
             else
