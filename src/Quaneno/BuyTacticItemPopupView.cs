@@ -11,8 +11,8 @@ using Zenject;
 namespace Pellabex.Quaneno
 {
 	/// <summary>
-	/// Buys copies of a shop tactic for gold, up to the day's limit left. Confirming fires
-	/// BuyShopItemSignal with the count; the popup stays open and refreshes from the card when the
+	/// Buys a copy of a shop tactic for gold, up to the day's limit. Confirming fires
+	/// BuyShopItemSignal for one; the popup stays open and refreshes from the card when the
 	/// shop reports success (BuyTacticSuccessSignal), and closes once the limit is reached.
 	/// </summary>
 	public class BuyTacticItemPopupView : PopupViewBase<BuyTacticItemPopupView.Data>
@@ -43,7 +43,6 @@ namespace Pellabex.Quaneno
 		[SerializeField] private TextMeshProUGUI titleText;
 		[SerializeField] private Image itemImage;
 		[SerializeField] private TextMeshProUGUI amountText;
-		[SerializeField] private TextMeshProUGUI countText;
 		[SerializeField] private TextMeshProUGUI priceText;
 		[SerializeField] private TextMeshProUGUI levelProgressText;
 
@@ -52,7 +51,6 @@ namespace Pellabex.Quaneno
 
 		private Data data;
 		private SMTacticRarity rarity;
-		private int count;
 
 		private int PurchasesLeft
 		{
@@ -65,18 +63,16 @@ namespace Pellabex.Quaneno
 			rarity = StaticModelManager.GetStaticModelObject<SMTactic>(((FighterShopTacticData)data.Item.Data).id).Rarity;
 			titleText.text = data.Item.Title;
 			itemImage.sprite = data.Item.GetImage().sprite;
-			count = 1;
 			Refresh();
 		}
 
 		private void Refresh()
 		{
 			int amount = data.Item.Amount;
-			// The same cost as ShopController.GetTotalCost for buying count more today.
-			int price = rarity.BaseSoftCurrencyCost + rarity.SoftCurrencyCostIncrement * MathUtils.ArithmeticProgressionSummatory(amount, amount + count);
+			// The same cost as ShopController.GetTotalCost for buying one more today.
+			int price = rarity.BaseSoftCurrencyCost + rarity.SoftCurrencyCostIncrement * MathUtils.ArithmeticProgressionSummatory(amount, amount + 1);
 
 			amountText.text = amount + "/" + data.Item.MaxPurchases;
-			countText.text = count.ToString();
 			priceText.text = LocalisationManager.GetFormattedLocale("price_label", price.ToString("n0"), 1);
 			levelProgressText.text = data.Item.CurrentLevelXP + "/" + data.Item.CurrentLevelMaxXP;
 		}
@@ -116,31 +112,12 @@ namespace Pellabex.Quaneno
 				return;
 			}
 
-			count = 1;
 			Refresh();
-		}
-
-		public void OnIncreaseClick()
-		{
-			if (count < PurchasesLeft)
-			{
-				count++;
-				Refresh();
-			}
-		}
-
-		public void OnDecreaseClick()
-		{
-			if (count > 1)
-			{
-				count--;
-				Refresh();
-			}
 		}
 
 		public void OnBuyClick()
 		{
-			buyShopItemTrigger.Fire(data.Item, count);
+			buyShopItemTrigger.Fire(data.Item, 1);
 		}
 
 		public void OnCloseClick()

@@ -151,12 +151,24 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap(card.transform.Find("closeButton").gameObject));
 			Player.RunFrames(1);
 			Assert.Null(Player.Find<UserInfoCardView>());
+			// The level bar and the gold bar tell of themselves in an info popup, which a tap closes.
+			foreach (var bar in new[] { "fighterLevelBar", "softCurrencyPanel" })
+			{
+				Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find(bar).gameObject));
+				Assert.True(Player.Tap(Player.Find<InfoTextPopup>().gameObject));
+				Player.RunFrames(1);
+				Assert.Null(Player.Find<InfoTextPopup>());
+			}
 
 			s.Server.Command("push Events {\"events\":[{\"eventType\":7,\"iParam0\":1,\"sParam0\":\"Bob\",\"sParam1\":\"Ann\"},{\"eventType\":3,\"iParam0\":5,\"sParam0\":\"Bob\"}]}");
 			Assert.True(Player.RunUntil(() => Player.Find<FeaturedEvent>() != null && Player.Find<GenericEvent>() != null, 5f), string.Join("\n", Player.Errors));
 			var ticker = Player.Find<EventPanel>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
 			Assert.Contains("ANN beat BOB", ticker);
 			Assert.Contains("BOB reached rank 5", ticker);
+			// The featured rank change's action opens the leaderboards.
+			Assert.True(Player.Tap(Player.Find<FeaturedEvent>().transform.Find("actionButton").gameObject));
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.LeaderboardPanel, Container.Resolve<ViewLauncher>().CurrentView);
 		}
 
 		// The known fault: a screen the main layer showed over the menu (the news feed) stayed on screen when its close

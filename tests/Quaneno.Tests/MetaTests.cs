@@ -22,22 +22,31 @@ namespace Quaneno.Tests
 			var user = s.Server.Users[Global.User.Id];
 			user["mapNodeIndex"] = Global.mapNodeIndex = 4;
 			((JArray)user["_messages"]).Add(new JObject { ["titleLocale"] = "msg_title", ["contentLocale"] = "msg_content", ["actionLocale"] = "msg_ok", ["dlsCall"] = "ON_MSG" });
-			s.Server.Config["feed"][0]["dLSCall"] = "{\"action\":\"Test.News\"}";
+			var feed = (JArray)s.Server.Config["feed"];
+			feed[0]["dLSCall"] = "{\"action\":\"Test.News\"}";
+			var second = (JObject)feed[0].DeepClone();
+			second["id"] = "second";
+			second["order"] = 1;
+			second["content"] = "Second news";
+			feed.Add(second);
 			Assert.True(Player.RunUntil(() => Player.Find<UserInboxPopupView>() != null, 20f));
 			Assert.Contains("msg_content", Player.Texts());
 			Assert.Empty(user["_messages"]);
-			Player.Find<UserInboxPopupView>().OnButtonClick();
+			Assert.True(Player.Tap(Player.Find<UserInboxPopupView>().transform.Find("button").gameObject));
 			Player.RunFrames(2);
 			Assert.Null(Player.Find<UserInboxPopupView>());
 
 			string called = null;
 			DLSManager.RegisterAction("Test.News", () => called = "news");
-			Player.Find<MainMenuView>().OnNewsFeedClick();
+			Assert.True(Player.Tap("newsFeedButton"));
 			Player.RunSeconds(1);
 			Assert.Contains("feed_welcome_content", Player.Texts());
-			Player.Find<NewsItemViewLarge>().OnActionClick();
+			Assert.True(Player.Tap(Player.Find<NewsItemViewLarge>().transform.Find("actionButton").gameObject));
 			Assert.Equal("news", called);
 			DLSManager.Unregister("Test.News");
+			// A small entry tapped shows its item large.
+			Assert.True(Player.Tap(UnityEngine.Object.FindObjectsOfType<NewsItemViewSmall>().First(v => v.NewsItem.Id == "second").gameObject));
+			Assert.Contains("Second news", Player.Texts());
 		}
 
 		[Fact]

@@ -73,9 +73,10 @@ namespace Quaneno.Tests
 
 		/// <summary>
 		/// The game's user, past the tutorial and with an emote in slot 0, taps FIGHT; Bea is already queued, so the server
-		/// pairs them (Bea left, the user right) and both join the fight server. Ticks run 10 times real time.
+		/// pairs them (Bea left, the user right) and both join the fight server. Ticks run 10 times real time. With cancelFirst
+		/// the user, alone in the queue, first cancels a search: back at the menu and out of the server's queue.
 		/// </summary>
-		static Rival Matched(Session s)
+		static Rival Matched(Session s, bool cancelFirst = false)
 		{
 			s.Server.FightTickInterval = 10;
 			s.StartToLogin();
@@ -83,6 +84,16 @@ namespace Quaneno.Tests
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
 			Player.RunSeconds(1f);
 			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModel<SMEmote>()["emote_hello"], 0));
+			if (cancelFirst)
+			{
+				Assert.True(Player.Tap(Player.Find<MainMenuView>().transform.Find("fightButton").gameObject));
+				Assert.True(Player.RunUntil(() => Player.Find<MatchmakingView>() != null, 5f));
+				Player.RunSeconds(0.5f);
+				Assert.True(Player.Tap(Player.Find<MatchmakingView>().transform.Find("cancelButton").gameObject));
+				Assert.True(Player.RunUntil(() => Player.Find<MatchmakingView>() == null && Player.Find<MainMenuView>() != null, 10f), Seen("cancelled"));
+				Player.RunSeconds(0.5f);
+				Assert.Null(Player.Find<ErrorPopupView>());
+			}
 			var bea = new Rival(s.Server.Port, "Bea");
 			new Thread(bea.Join) { IsBackground = true }.Start();
 			Assert.True(Player.Tap(Player.Find<MainMenuView>().transform.Find("fightButton").gameObject));
@@ -111,7 +122,7 @@ namespace Quaneno.Tests
 		public void TwoUsersMatchmakeChatEmoteAndFightToTheResultTheServerReports()
 		{
 			using var s = new Session();
-			using var bea = Matched(s);
+			using var bea = Matched(s, true);
 			var game = Game();
 			bea.Attacking = false;
 			Assert.True(Until(() => App.fightController.fight.State == FightState.Fighting), Seen("fighting"));
@@ -122,9 +133,20 @@ namespace Quaneno.Tests
 			bea.Fight.Send(ClientCommand.FightChat, new JObject { ["message"] = "gl hf" });
 			Assert.True(Until(() => Shows("gl hf") && Shows("Bea")), Seen("chat"));
 			var chat = Player.Find<ChatView>();
+			// A tap on the input opens the device keyboard (the chat's buttons wait for it); what is typed there fills the input.
+			var send = chat.transform.Find("chatButton").gameObject;
+			Assert.True(Player.Tap(chat.transform.Find("inputText").gameObject));
+			Assert.False(send.GetComponent<UnityEngine.UI.Button>().interactable);
 			Player.Type(chat.transform.Find("inputText").gameObject, "you too");
-			Assert.True(Player.Tap(chat.transform.Find("chatButton").gameObject));
+			Player.RunFrames(1);
+			Assert.True(Player.Tap(send));
 			Assert.Equal("you too", (string)bea.Fight.Wait(ServerCommand.FightChat, m => (int)m["userId"] == Global.User.Id)["message"]);
+			// Collapse slides the chat away, leaving its expand button, which brings it back.
+			var expand = chat.transform.Find("expandButton").gameObject;
+			Assert.True(Player.Tap(chat.transform.Find("collapseButton").gameObject));
+			Assert.True(expand.activeSelf);
+			Assert.True(Player.Tap(expand));
+			Assert.False(expand.activeSelf);
 
 			// The user's emote goes out and comes back to its own bubble; Bea's shows over her fighter.
 			Assert.True(Player.Tap(Player.Find<EmoteView>().transform.Find("Emote0").gameObject));

@@ -103,7 +103,10 @@ namespace Quaneno.Tests
 		{
 			using var s = new Session();
 			s.StartToMenuPastTutorial();
-			var gold = OpenShopAt("iap_gold_small");
+			// The user bar's gems "+" opens the shop.
+			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("hardCurrencyPanel/addButton").gameObject));
+			Assert.True(Player.RunUntil(() => Card("iap_gold_small") != null, 5f), "the shop loads");
+			var gold = Card("iap_gold_small");
 
 			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead.
 			Player.Tap(gold.gameObject);
@@ -119,6 +122,19 @@ namespace Quaneno.Tests
 			UnityPurchasing.PayNextPurchaseForTest("com.calreno.quaneno.iap_hard_s");
 			Player.Tap(Card("iap_gems_small").gameObject);
 			Assert.True(Player.RunUntil(() => Global.User.HardCurrency == 550, 2f));
+
+			// A tactic of 20 gold with 10 held: the not-enough-gold popup buys the missing 10 for a gem, then the tactic is bought.
+			Global.User.SetSoftCurrency(10);
+			s.Server.Users[Global.User.Id]["softCurrency"] = 10;
+			var tactic = UnityEngine.Object.FindObjectsOfType<ShopItemView>().First(c => c.GetShopItemType() == ShopItemType.Tactic && c.Price == 20);
+			Player.Tap(tactic.gameObject);
+			Player.RunSeconds(0.5f);
+			Tap(Player.Find<BuyTacticItemPopupView>(), "buyButton");
+			Tap(Player.Find<NotEnoughGoldPopupView>(), "buyButton");
+			Assert.True(Player.RunUntil(() => (Global.User.SoftCurrency, Global.User.HardCurrency) == (20, 549), 2f));
+			Assert.Equal(549, ServerGems(s));
+			Tap(Player.Find<BuyTacticItemPopupView>(), "buyButton");
+			Assert.True(Player.RunUntil(() => Global.User.SoftCurrency == 0 && tactic.Amount == 1, 2f));
 		}
 
 		[Fact]
@@ -184,8 +200,13 @@ namespace Quaneno.Tests
 			NetworkManager.OnGameClientErrorMessage += (error, command) => refused.Add(command);
 
 			// While another crate unlocks, a locked one only opens now, for the whole hour's gems, which 50 don't pay.
-			Tap(UnityEngine.Object.FindObjectsOfType<CapsuleView>().First(v => v.Data.Id == (int)crate["id"]), "button");
+			var locked = UnityEngine.Object.FindObjectsOfType<CapsuleView>().First(v => v.Data.Id == (int)crate["id"]);
+			Tap(locked, "button");
 			Assert.False(Player.Find<CapsuleUnlockView>().transform.Find("unlockButton").gameObject.activeSelf);
+			// A tap beside the popup closes it; the crate opens it again.
+			Tap(Player.Find<CapsuleUnlockView>(), "background");
+			Assert.Null(Player.Find<CapsuleUnlockView>());
+			Tap(locked, "button");
 			Tap(Player.Find<CapsuleUnlockView>(), "openNowButton");
 			Assert.NotNull(Player.Find<OutOfCurrencyPopupView>());
 			Assert.Null(Player.Find<CapsuleOpeningView>());

@@ -162,6 +162,12 @@ namespace Quaneno.Tests
 			Assert.True(FightView(2).transform.Find("fightButton").gameObject.activeInHierarchy);
 			Assert.False(FightView(2).transform.Find("watchButton").gameObject.activeInHierarchy);
 			Assert.DoesNotContain((JArray)s.Server.Users[me]["_rewards"], r => (int)r["tournamentId"] == 6);
+			// Fight enters the lobby; its cancel goes back to the tournament screen.
+			Assert.True(Player.Tap(FightView(2).transform.Find("fightButton").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentLobbyView>() != null, 10f), string.Join("\n", Player.Errors));
+			Assert.True(Player.Tap(Player.Find<TournamentLobbyView>().transform.Find("cancelButton").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentLobbyView>() == null && FightView(2) != null, 10f), string.Join("\n", Player.Errors));
+			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
 
 			NetworkManager.SendGetTournamentFightMessage(2);
 			Assert.True(Player.RunUntil(() => errors.Contains(ClientCommand.GetTournamentFight), 5f));

@@ -3,6 +3,7 @@
 // children from Resources/Blank/<T's full name>.json:
 //   {"fields": {serialized fields}, "children": {"name": {"components": {"Full.Type.Name": {fields}},
 //     "events": {"Full.Type.Name.eventMember": "T's method" or ["T's method", "authored argument"]}
+//     (for a method taking an engine object, the argument is the path of an object of the prefab, "" the authored object)
 //     (an EventTrigger's member is the trigger type: "UnityEngine.EventSystems.EventTrigger.PointerDown"), "active": false (authored inactive), "tag": "MainCamera",
 //     "children": {...}}}}
 // and a prefab that only its path names (no one asks for its component) is Resources/<path>.json: {"components": ...,
@@ -110,7 +111,11 @@ namespace UnityEngine
 						unityEvent = (UnityEventBase)(member != null ? member.GetValue(component) : component.GetType().GetField(name).GetValue(component));
 					}
 					var authored = call.Value as JArray;
-					unityEvent.m_PersistentCalls.Add(new PersistentCall { target = owner, method = (string)(authored?[0] ?? call.Value), argument = (string)authored?[1] });
+					string method = (string)(authored?[0] ?? call.Value), argument = (string)authored?[1];
+					// A method taking an engine object: its argument names an object of the prefab by path ("" the authored object).
+					var parameter = argument == null ? null : owner.GetType().GetMethod(method)?.GetParameters().FirstOrDefault()?.ParameterType;
+					var objectArgument = typeof(Object).IsAssignableFrom(parameter) ? (Object)Reference(argument == "" ? root : root.transform.Find(argument).gameObject, parameter) : null;
+					unityEvent.m_PersistentCalls.Add(new PersistentCall { target = owner, method = method, argument = objectArgument == null ? argument : null, objectArgument = objectArgument });
 				}
 			if (spec["children"] is JObject children)
 				foreach (var entry in children.Properties())

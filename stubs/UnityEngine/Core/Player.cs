@@ -106,9 +106,12 @@ namespace UnityEngine
 
 		public static bool Swipe(GameObject target, Vector2 delta) => Drag(target, delta, 3);
 
-		// Types into an InputField or TMP_InputField on (or under) the object and confirms it (onValueChanged, onEndEdit).
+		// Types into an InputField or TMP_InputField on (or under) the object and confirms it (onValueChanged, onEndEdit);
+		// while the game holds the device keyboard open (TouchScreenKeyboard.Open), on that keyboard, which closes (done).
 		public static bool Type(GameObject target, string text)
 		{
+			var keyboard = TouchScreenKeyboard.last;
+			if (keyboard != null && keyboard.active) { keyboard.text = text; keyboard.active = false; keyboard.done = true; return true; }
 			if (target == null) return false;
 			var tmp = target.GetComponentInChildren<TMPro.TMP_InputField>();
 			if (tmp != null) { tmp.Type(text); return true; }
@@ -157,6 +160,7 @@ namespace UnityEngine
 			Input.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
+			TouchScreenKeyboard.last = null;
 			Debug.errors.Clear();
 		}
 

@@ -17,6 +17,7 @@ namespace UnityEngine.Events
 		public Object target;
 		public string method;
 		public string argument; // the authored argument (Unity's string/int/float/bool argument), for a method the event passes none
+		public Object objectArgument; // an authored object argument (an object of the prefab)
 	}
 
 	[Serializable]
@@ -38,7 +39,7 @@ namespace UnityEngine.Events
 				var method = call.target.GetType().GetMethod(call.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 				// A parameter the event doesn't pass takes the call's authored argument (unset: null).
 				var parameters = method.GetParameters();
-				method.Invoke(call.target, parameters.Length == args.Length ? args
+				method.Invoke(call.target, parameters.Length == args.Length ? args : call.objectArgument != null ? new object[] { call.objectArgument }
 					: parameters.Length == 1 && call.argument != null ? new[] { Convert.ChangeType(call.argument, parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) }
 					: new object[parameters.Length]);
 			}
