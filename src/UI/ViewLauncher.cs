@@ -21,6 +21,9 @@ namespace Pellabex.UI
 		[Inject]
 		private ControllerMap controllerMap;
 
+		[Inject]
+		private Signals.ViewChangedSignal.Trigger viewChangedTrigger;
+
 		private readonly Dictionary<ViewType, IView> views = new Dictionary<ViewType, IView>();
 		private readonly HashSet<ViewType> launchedTypes = new HashSet<ViewType>();
 		private readonly Dictionary<ViewType, ViewType> openedOver = new Dictionary<ViewType, ViewType>();
@@ -124,7 +127,8 @@ namespace Pellabex.UI
 
 		/// <summary>
 		/// The current view, closed (a popup hidden or destroyed), gives the current view back to the one it was
-		/// opened over, which stays on screen beneath it: that view's controller is activated again.
+		/// opened over, which stays on screen beneath it: that view's controller is activated again, and the change is
+		/// told as a view change (the sidebar keeps its active view).
 		/// </summary>
 		public void OnViewClosed(IView view)
 		{
@@ -134,6 +138,7 @@ namespace Pellabex.UI
 			{
 				CurrentView = beneath;
 				controllerMap.GetControllerInstance(beneath).InternalActivate(null, false);
+				viewChangedTrigger.Fire(beneath);
 			}
 		}
 

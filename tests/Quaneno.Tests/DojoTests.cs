@@ -114,8 +114,13 @@ namespace Quaneno.Tests
 			Leave();
 			Assert.Equal(0, (int)Fighter(s)["classIndex"]);
 
-			// An open class's button switches the deck to it, saved on leaving.
+			// An open class's button switches the deck to it, saved on leaving (after a tactic's info was opened and closed).
 			OpenDojo();
+			Assert.True(Player.Tap("tactic_punch"));
+			Assert.True(Player.Tap("infoButton"));
+			Player.RunSeconds(0.2f);
+			Assert.True(Player.Tap("TacticInfoView(Clone)/closeButton"));
+			Player.RunSeconds(0.2f);
 			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
 			Leave();
 			Assert.Equal(1, (int)Fighter(s)["classIndex"]);
