@@ -87,7 +87,7 @@ namespace Quaneno.Tests
 				["startDate"] = Date(-4), ["endDate"] = Date(-1), ["rewards"] = new JArray("crate_tournament"),
 				["fights"] = new JArray(final, Fight(2, "SEMIFINALS", 1, 1, 1, me, 98, "DEFAULT", -3)) };
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 
 			// The menu's button shows the finals, finished; it opens the screen with the bracket and the winner's prize.
 			Assert.Contains("Finished", Player.Texts());
@@ -119,7 +119,7 @@ namespace Quaneno.Tests
 				["startDate"] = Date(-4), ["endDate"] = Date(-1), ["rewards"] = new JArray("crate_tournament"),
 				["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, me, 99, "DEFAULT", -2), Fight(2, "SEMIFINALS", 1, 1, 1, me, 98, "DEFAULT", -3)) };
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => Player.Find<CapsuleOpeningView>() != null, 5f), string.Join("\n", Player.Errors));
 			var opening = Player.Find<CapsuleOpeningView>();
@@ -153,7 +153,7 @@ namespace Quaneno.Tests
 			var errors = new System.Collections.Generic.List<ClientCommand>();
 			NetworkManager.OnGameClientErrorMessage += (error, command) => errors.Add(command);
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			Assert.Contains("Live!", Player.Texts());
 			Assert.Contains("Semifinals", Player.Texts());
 
@@ -187,7 +187,7 @@ namespace Quaneno.Tests
 			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false,
 				["startDate"] = Date(-1), ["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2), semi) };
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => FightView(2) != null, 5f), string.Join("\n", Player.Errors));
 			Assert.True(Player.Tap(FightView(2).transform.Find("fightButton").gameObject));
@@ -234,7 +234,7 @@ namespace Quaneno.Tests
 				["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 98, 99, "UNDEFINED", -0.1), Fight(2, "SEMIFINALS", 1, 1, 1, me, 99, "DEFAULT", -2),
 				Fight(3, "SEMIFINALS", 1, 2, 1, 98, 97, "DEFAULT", -2)) };
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => FightView(1) != null, 5f), string.Join("\n", Player.Errors));
 			Assert.False(FightView(1).transform.Find("fightButton").gameObject.activeInHierarchy);
@@ -274,7 +274,7 @@ namespace Quaneno.Tests
 			item["qualifiersTitle"] = "Cup qualifiers";
 			((JArray)s.Server.Config["feed"]).Add(item);
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Assert.True(Player.RunUntil(() => Player.Texts().Contains("Rival"), 5f), string.Join("\n", Player.Errors));
 			Assert.Contains("Cup qualifiers", Player.Texts());
@@ -291,7 +291,7 @@ namespace Quaneno.Tests
 			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false, ["startDate"] = Date(-1),
 				["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2), Fight(2, "SEMIFINALS", 1, 1, 1, me, 99, "UNDEFINED", 1)) };
 			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
-			Player.RunSeconds(1f);
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
 			s.Server.Config.Remove("tournament");
 			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
 			Player.RunSeconds(2f);
