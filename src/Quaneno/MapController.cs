@@ -159,7 +159,7 @@ namespace Pellabex.Quaneno {
 
     void MapView_OnCloseSelected(MapView source)
     {
-      viewLauncher.ChangeView(ViewType.MainMenu);
+      changeViewCommand.Execute(ViewType.MainMenu, null, false);
     }
 
     /// <summary>

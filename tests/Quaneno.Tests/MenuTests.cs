@@ -44,10 +44,12 @@ namespace Quaneno.Tests
 
 			// Each sidebar button, tapped, changes the panel; the one before is hidden.
 			var panels = new[] { ("shopButton", ViewType.ShopPanel), ("guildButton", ViewType.Guild), ("customiseButton", ViewType.Customise),
-				("movesButton", ViewType.DojoPanel), ("mapButton", ViewType.MapView), ("fightButton", ViewType.MainMenu) };
+				("movesButton", ViewType.DojoPanel), ("fightButton", ViewType.MainMenu), ("mapButton", ViewType.MapView),
+				("closeButton", ViewType.MainMenu), ("mapButton", ViewType.MapView), ("closeButton", ViewType.MainMenu) };
 			foreach (var (button, type) in panels)
 			{
-				Assert.True(Player.Tap(Player.Find(button + "/button")), button);
+				// The map's own close button goes back to the menu, from where the sidebar opens the map again.
+				Assert.True(Player.Tap(button == "closeButton" ? Player.Find<MapUIView>().transform.Find(button).gameObject : Player.Find(button + "/button")), button);
 				Player.RunSeconds(0.5f);
 				Assert.Equal(type, launcher.CurrentView);
 				Assert.Equal(type == ViewType.MainMenu, mainMenu.gameObject.activeInHierarchy);
