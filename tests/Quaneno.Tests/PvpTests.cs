@@ -242,6 +242,13 @@ namespace Quaneno.Tests
 			Assert.Null(Player.Find<ReconnectLobbyView>());
 			s.Server.Command($"push Error {{\"error\":{(int)ServerError.Command},\"command\":{(int)ClientCommand.GetFeed}}}");
 			var game = Game();
+			// The rejoined fight's chat: a tap on its input opens the keyboard, and the line typed there reaches Bea.
+			var chat = Player.Find<ChatView>().transform;
+			Assert.True(Player.Tap(chat.Find("inputText").gameObject));
+			Player.Type(chat.Find("inputText").gameObject, "back again");
+			Player.RunFrames(1);
+			Assert.True(Player.Tap(chat.Find("chatButton").gameObject), Seen("chat"));
+			Assert.Equal("back again", (string)bea.Fight.Wait(ServerCommand.FightChat, m => (int)m["userId"] == Global.User.Id)["message"]);
 			Assert.True(Until(() => Player.Find<FightResultView>() != null, 60), Seen("result"));
 			Assert.NotNull(game.Result);
 		}

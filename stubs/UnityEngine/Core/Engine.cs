@@ -186,13 +186,10 @@ namespace UnityEngine
 				ForEachRunning("FixedUpdate");
 			}
 
-			foreach (var mb in behaviours.ToArray())
-			{
-				if (mb.destroyed || !mb.enabledState || mb.started) continue;
-				mb.started = true;
-				Messages.Send(mb, "Start", null);
-			}
+			StartPending();
 			ForEachRunning("Update");
+			// As Unity's delayed Start after the Update pass: a component enabled during Update starts in the same frame.
+			StartPending();
 			RunInvokes();
 			foreach (var c in coroutines.ToArray())
 				if (!c.done && c.Ready(false)) c.Step();
@@ -207,6 +204,16 @@ namespace UnityEngine
 			FlushDestroyed(true);
 			behaviours.RemoveAll(b => b.destroyed);
 			Input.EndFrame();
+		}
+
+		static void StartPending()
+		{
+			foreach (var mb in behaviours.ToArray())
+			{
+				if (mb.destroyed || !mb.enabledState || mb.started) continue;
+				mb.started = true;
+				Messages.Send(mb, "Start", null);
+			}
 		}
 
 		static void ForEachRunning(string message)
