@@ -150,7 +150,7 @@ namespace Quaneno.Tests
 		}
 
 		// The profile card, tapped open from the user bar, shows the user and their deck (its authored card slots); the
-		// ticker shows the server's pushed events (its authored icons): a fight result scrolls, a rank change is featured.
+		// ticker shows the server's pushed events (its authored icons): a fight result scrolls, a tactic, a crate and a rank change are featured.
 		[Fact]
 		public void ProfileCardShowsUserAndDeckAndTickerShowsPushedEvents()
 		{
@@ -176,13 +176,18 @@ namespace Quaneno.Tests
 				Assert.Null(Player.Find<InfoTextPopup>());
 			}
 
+			// A raised tactic and an opened crate are featured one after the other, by their names.
+			List<string> Ticker() => Player.Find<EventPanel>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).Where(t => t != "").ToList();
+			var seen = new HashSet<string>();
+			s.Server.Command("push Events {\"events\":[{\"eventType\":2,\"iParam0\":4,\"sParam0\":\"Ivo\",\"sParam1\":\"low_kick\"},{\"eventType\":1,\"sParam0\":\"Ola\",\"sParam1\":\"crate_wood\"}]}");
+			Assert.True(Player.RunUntil(() => { seen.UnionWith(Ticker()); return seen.Count == 2; }, 10f), string.Join("\n", seen.Concat(Player.Errors)));
+			Assert.Equal(new[] { "IVO raised LOW KICK to level 4", "OLA opened WOODEN CRATE" }, seen.OrderBy(t => t));
+
 			s.Server.Command("push Events {\"events\":[{\"eventType\":7,\"iParam0\":1,\"sParam0\":\"Bob\",\"sParam1\":\"Ann\"},{\"eventType\":3,\"iParam0\":5,\"sParam0\":\"Bob\"}]}");
-			Assert.True(Player.RunUntil(() => Player.Find<FeaturedEvent>() != null && Player.Find<GenericEvent>() != null, 5f), string.Join("\n", Player.Errors));
-			var ticker = Player.Find<EventPanel>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
-			Assert.Contains("ANN beat BOB", ticker);
-			Assert.Contains("BOB reached rank 5", ticker);
+			Assert.True(Player.RunUntil(() => Ticker().Contains("ANN beat BOB") && Ticker().Contains("BOB reached rank 5"), 5f), string.Join("\n", Player.Errors));
 			// The featured rank change's action opens the leaderboards.
-			Assert.True(Player.Tap(Player.Find<FeaturedEvent>().transform.Find("actionButton").gameObject));
+			var rank = UnityEngine.Object.FindObjectsOfType<FeaturedEvent>().First(f => f.data.eventType == Pellabex.Quaneno.EventType.RankChange);
+			Assert.True(Player.Tap(rank.transform.Find("actionButton").gameObject));
 			Player.RunSeconds(0.5f);
 			Assert.Equal(ViewType.LeaderboardPanel, Container.Resolve<ViewLauncher>().CurrentView);
 		}
