@@ -1,6 +1,5 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Pellabex.DLS;
 using Pellabex.Quaneno;
 using UnityEngine;
 using Xunit;
@@ -23,7 +22,6 @@ namespace Quaneno.Tests
 			user["mapNodeIndex"] = Global.mapNodeIndex = 4;
 			((JArray)user["_messages"]).Add(new JObject { ["titleLocale"] = "msg_title", ["contentLocale"] = "msg_content", ["actionLocale"] = "msg_ok", ["dlsCall"] = "ON_MSG" });
 			var feed = (JArray)s.Server.Config["feed"];
-			feed[0]["dLSCall"] = "{\"action\":\"Test.News\"}";
 			var second = (JObject)feed[0].DeepClone();
 			second["id"] = "second";
 			second["order"] = 1;
@@ -36,17 +34,23 @@ namespace Quaneno.Tests
 			Player.RunFrames(2);
 			Assert.Null(Player.Find<UserInboxPopupView>());
 
-			string called = null;
-			DLSManager.RegisterAction("Test.News", () => called = "news");
 			Assert.True(Player.Tap("newsFeedButton"));
 			Player.RunSeconds(1);
 			Assert.Contains("Welcome to the arena.", Player.Texts());
-			Assert.True(Player.Tap(Player.Find<NewsItemViewLarge>().transform.Find("actionButton").gameObject));
-			Assert.Equal("news", called);
-			DLSManager.Unregister("Test.News");
 			// A small entry tapped shows its item large.
 			Assert.True(Player.Tap(UnityEngine.Object.FindObjectsOfType<NewsItemViewSmall>().First(v => v.NewsItem.Id == "second").gameObject));
 			Assert.Contains("Second news", Player.Texts());
+			// The shipped item's action does what it says: it closes the feed back to the menu, and logs no error.
+			Assert.True(Player.Tap(UnityEngine.Object.FindObjectsOfType<NewsItemViewSmall>().First(v => v.NewsItem.Id == "welcome").gameObject));
+			var large = Player.Find<NewsItemViewLarge>();
+			Assert.Equal("welcome", large.NewsItem.Id);
+			Assert.Contains("Close", large.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text));
+			Assert.True(Player.Tap(large.transform.Find("actionButton").gameObject));
+			Player.RunSeconds(1);
+			Assert.Equal(Pellabex.UI.ViewType.MainMenu, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<Pellabex.UI.ViewLauncher>().CurrentView);
+			Assert.Null(Player.Find<NewsFeedView>());
+			Assert.NotNull(Player.Find<MainMenuView>());
+			Assert.Empty(Player.Errors);
 		}
 
 		[Fact]
