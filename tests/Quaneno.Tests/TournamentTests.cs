@@ -282,7 +282,8 @@ namespace Quaneno.Tests
 		}
 
 		// The known fault: the menu's tournament button outlives its tournament; once the server has none, the screen it
-		// opens (with no news item of qualifiers) threw on the empty answer instead of showing an empty bracket.
+		// opens (with no news item of qualifiers) threw on the empty answer instead of showing an empty bracket. Its close
+		// button leaves it.
 		[Fact]
 		public void TheButtonOfAnEndedTournamentOpensAnEmptyScreen()
 		{
@@ -297,6 +298,12 @@ namespace Quaneno.Tests
 			Player.RunSeconds(2f);
 			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
 			Assert.DoesNotContain(Player.Errors, e => e.Contains("NullReferenceException"));
+			// The screen's close button goes back to the menu.
+			Assert.True(Player.Tap(Player.Find<TournamentView>().transform.Find("closeButton").gameObject));
+			Player.RunSeconds(0.5f);
+			Assert.Equal(ViewType.MainMenu, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
+			Assert.Null(Player.Find<TournamentView>());
+			Assert.NotNull(Player.Find<MainMenuView>());
 		}
 	}
 }
