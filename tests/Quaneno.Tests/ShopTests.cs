@@ -62,6 +62,17 @@ namespace Quaneno.Tests
 
 		static int ServerGems(Session s) => (int)s.Server.Users[Global.User.Id]["hardCurrency"];
 
+		// Whether the shop's section lies inside its scroll window, once the scroll has settled.
+		static bool InView(string section)
+		{
+			Player.RunSeconds(1.5f);
+			var window = new Vector3[4];
+			var panel = new Vector3[4];
+			Player.Find<ShopItemsContainerView>().transform.Find("scrollRect").GetComponent<RectTransform>().GetWorldCorners(window);
+			Player.Find(section).GetComponent<RectTransform>().GetWorldCorners(panel);
+			return panel[0].x > window[0].x - 1 && panel[2].x < window[2].x + 1;
+		}
+
 		[Fact]
 		public void ShopSellsTacticsCratesAndGold()
 		{
@@ -103,16 +114,21 @@ namespace Quaneno.Tests
 		{
 			using var s = new Session();
 			s.StartToMenuPastTutorial();
-			// The user bar's gems "+" opens the shop.
+			// The user bar's gems "+" opens the shop scrolled to the gems, its gold "+" scrolls to the gold.
 			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("hardCurrencyPanel/addButton").gameObject));
 			Assert.True(Player.RunUntil(() => Card("Pile of Gold") != null, 5f), "the shop loads");
+			Assert.True(InView("GemsPanel") && !InView("GoldPanel"));
+			Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find("softCurrencyPanel/addButton").gameObject));
+			Assert.True(InView("GoldPanel") && !InView("GemsPanel"));
 			var gold = Card("Pile of Gold");
 
-			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead.
+			// 60 gems for the gold pack, 50 held: no buy popup, the out-of-gems popup instead, whose GO TO SHOP scrolls to the gems.
 			Player.Tap(gold.gameObject);
 			Player.RunSeconds(0.5f);
 			Assert.Null(Player.Find<BuyShopItemPopupView>());
-			Tap(Player.Find<OutOfCurrencyPopupView>(), "closeButton");
+			Tap(Player.Find<OutOfCurrencyPopupView>(), "shopButton");
+			Assert.Null(Player.Find<OutOfCurrencyPopupView>());
+			Assert.True(InView("GemsPanel") && !InView("GoldPanel"));
 
 			// The store declines (unpaid): an error, the balances as they were, and the next purchase can start.
 			Player.Tap(Card("Pouch of Gems").gameObject);

@@ -12,7 +12,8 @@
 // "references": {"field": "childName" or ["childName", ...]} (beside "fields") sets an object reference (or an array of
 // them) to the named children or their components (for fields a placeholder can't fill: abstract types, arrays, lists);
 // inside a child's component spec it names children of the authored object. In a component spec, "enabled": false leaves
-// a behaviour disabled and "materials": ["shader name"] gives a renderer its materials.
+// a behaviour disabled and "materials": ["shader name"] gives a renderer its materials. "rect": {"size": [w, h],
+// "position": [x, y]} (beside "children") gives an object's RectTransform its size and anchored position.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,6 +82,12 @@ namespace UnityEngine
 		{
 			root = root ?? go;
 			if (spec["tag"] != null) go.tag = (string)spec["tag"];
+			if (spec["rect"] is JObject rect)
+			{
+				var rt = (RectTransform)go.transform;
+				if (rect["size"] is JArray size) rt.sizeDelta = new Vector2((float)size[0], (float)size[1]);
+				if (rect["position"] is JArray position) rt.anchoredPosition = new Vector2((float)position[0], (float)position[1]);
+			}
 			if (spec["components"] is JObject components)
 				foreach (var component in components.Properties())
 				{
