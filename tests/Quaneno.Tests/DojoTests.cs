@@ -248,8 +248,9 @@ namespace Quaneno.Tests
 			static void Tap(string path) { Assert.True(Player.Tap(path), path); Player.RunSeconds(0.5f); }
 			static void Back() { Input.SetKey(KeyCode.Escape, true); Player.RunFrames(1); Input.SetKey(KeyCode.Escape, false); Player.RunSeconds(0.5f); }
 			Tap("settingsButton");
-			Player.Find("musicSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.25f;
-			Player.Find("sfxSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.5f;
+			// A drag from the music slider's middle a quarter of its 100-wide fill area to the left, a tap on the sound slider's middle.
+			Assert.True(Player.Drag(Player.Find("musicSlider"), new Vector2(-25, 0)));
+			Player.Tap(Player.Find("sfxSlider"));
 			AudioManager.Init();
 			Assert.Equal(0.25f, AudioManager.GetAudioChannelVolume(AudioChannelType.Background1));
 			Assert.Equal(0.5f, AudioManager.GetAudioChannelVolume(AudioChannelType.Effects));

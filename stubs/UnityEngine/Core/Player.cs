@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static bool Tap(GameObject target)
 		{
 			if (target == null || !target.activeInHierarchy) return false;
-			var data = Pointer(target, Vector2.zero);
+			var data = Pointer(target);
 			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
 			return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
@@ -66,10 +66,10 @@ namespace UnityEngine
 
 		// A hold: puts a finger down on the object (pointer down) and, later, lifts it (pointer up); no click.
 		public static bool Press(GameObject target)
-			=> target != null && target.activeInHierarchy && ExecuteEvents.ExecuteHierarchy(target, Pointer(target, Vector2.zero), ExecuteEvents.pointerDownHandler) != null;
+			=> target != null && target.activeInHierarchy && ExecuteEvents.ExecuteHierarchy(target, Pointer(target), ExecuteEvents.pointerDownHandler) != null;
 
 		public static bool Release(GameObject target)
-			=> target != null && ExecuteEvents.ExecuteHierarchy(target, Pointer(target, Vector2.zero), ExecuteEvents.pointerUpHandler) != null;
+			=> target != null && ExecuteEvents.ExecuteHierarchy(target, Pointer(target), ExecuteEvents.pointerUpHandler) != null;
 
 		// Presses the immediate-mode GUI button with this label for one frame.
 		public static void PressGUI(string label)
@@ -84,9 +84,7 @@ namespace UnityEngine
 		{
 			if (target == null || !target.activeInHierarchy) return false;
 			steps = Math.Max(1, steps);
-			var cam = Camera.main;
-			var pos = cam != null ? (Vector2)cam.WorldToScreenPoint(target.transform.position) : Vector2.zero;
-			var data = Pointer(target, pos);
+			var data = Pointer(target);
 			data.dragging = true;
 			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			var handler = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler) ?? target;
@@ -164,12 +162,17 @@ namespace UnityEngine
 			Debug.errors.Clear();
 		}
 
-		static PointerEventData Pointer(GameObject target, Vector2 position)
-			=> new PointerEventData(EventSystem.current)
+		// A finger on the object, at its screen point: an overlay canvas's object where it lies, another where the main camera sees it.
+		static PointerEventData Pointer(GameObject target)
+		{
+			var cam = target.GetComponentsInParent<Canvas>().LastOrDefault()?.renderMode == RenderMode.ScreenSpaceOverlay ? null : Camera.main;
+			var position = cam != null ? (Vector2)cam.WorldToScreenPoint(target.transform.position) : (Vector2)target.transform.position;
+			return new PointerEventData(EventSystem.current)
 			{
 				button = PointerEventData.InputButton.Left, position = position, pressPosition = position,
 				pointerPress = target, rawPointerPress = target, pointerEnter = target, clickCount = 1, eligibleForClick = true,
 				clickTime = Time.unscaledTime
 			};
+		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): state and events real, nothing drawn.
+// Stand-in for UnityEngine.UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): state and events real (a slider follows the pointer), nothing drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -237,11 +237,15 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
+		[SerializeField] RectTransform m_FillRect;
+		[SerializeField] RectTransform m_HandleRect;
+		[SerializeField] Direction m_Direction;
 		public SliderEvent onValueChanged = new SliderEvent();
+		Vector2 m_Offset;
 
-		public RectTransform fillRect { get; set; }
-		public RectTransform handleRect { get; set; }
-		public Direction direction { get; set; }
+		public RectTransform fillRect { get => m_FillRect; set => m_FillRect = value; }
+		public RectTransform handleRect { get => m_HandleRect; set => m_HandleRect = value; }
+		public Direction direction { get => m_Direction; set => m_Direction = value; }
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
 		public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
@@ -262,7 +266,34 @@ namespace UnityEngine.UI
 			if (sendCallback) onValueChanged.Invoke(v);
 		}
 
-		public virtual void OnDrag(PointerEventData eventData) { }
+		bool MayDrag(PointerEventData eventData) => IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+
+		// As the engine does: a press on the handle keeps its offset, elsewhere the value jumps to the pointer.
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (!MayDrag(eventData)) return;
+			m_Offset = Vector2.zero;
+			if (m_HandleRect != null && RectTransformUtility.RectangleContainsScreenPoint(m_HandleRect, eventData.position, eventData.enterEventCamera))
+				RectTransformUtility.ScreenPointToLocalPointInRectangle(m_HandleRect, eventData.position, eventData.pressEventCamera, out m_Offset);
+			else UpdateDrag(eventData);
+		}
+
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (MayDrag(eventData)) UpdateDrag(eventData);
+		}
+
+		// The pointer's place along the handle's area (else the fill's), in the slider's direction, gives the value.
+		void UpdateDrag(PointerEventData eventData)
+		{
+			var area = (m_HandleRect != null ? m_HandleRect.parent : m_FillRect?.parent) as RectTransform;
+			int axis = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft ? 0 : 1;
+			if (area == null || area.rect.size[axis] <= 0f) return;
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, eventData.pressEventCamera, out var local);
+			float t = Mathf.Clamp01((local - area.rect.position - m_Offset)[axis] / area.rect.size[axis]);
+			normalizedValue = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? 1f - t : t;
+		}
+
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
 	}
 
