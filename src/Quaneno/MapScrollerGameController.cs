@@ -24,6 +24,7 @@ namespace Pellabex.Quaneno
 		private SMMapNode mapNode;
 		private ScrollerNode scrollerNode;
 		private Dictionary<Enjin.Fighter, SMMapNodeOpponent> smOpponents;
+		private List<TrainingAI> sparrings = new List<TrainingAI>();
 
 		private FightResult result;
 
@@ -123,6 +124,7 @@ namespace Pellabex.Quaneno
 		public void ClearOpponents()
 		{
 			smOpponents = new Dictionary<Enjin.Fighter, SMMapNodeOpponent>();
+			sparrings = new List<TrainingAI>();
 		}
 
 		/// <summary>
@@ -132,6 +134,10 @@ namespace Pellabex.Quaneno
 		public void AddOpponents(Enjin.Fighter fighter, SMMapNodeOpponent opponent)
 		{
 			smOpponents.Add(fighter, opponent);
+			// Each opponent fights as its static model sets out, as the 1vs1 node's opponent does.
+			TrainingAI sparring = new TrainingAI(fighter, opponent.Block, opponent.MinBlockFrames, opponent.BlockChance, opponent.ProjectileBlockDistance, opponent.ThreatBlockDistance, opponent.ReactionTime, opponent.TacticDelay);
+			sparring.OnTriggerTactic += (source, tacticId) => fighter.AddTactic(tacticId, fighter.GetLevelForTactic(tacticId));
+			sparrings.Add(sparring);
 		}
 
 		public SMMapNodeLoot[] GetLoots()
@@ -278,6 +284,10 @@ namespace Pellabex.Quaneno
 		{
 			if(fightController.fight.State == Enjin.FightState.Fighting && !fightController.fight.CutsceneActive)
 			{
+				foreach(TrainingAI sparring in sparrings)
+				{
+					sparring.Update();
+				}
 			}
 		}
 
