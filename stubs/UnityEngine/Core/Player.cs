@@ -52,14 +52,21 @@ namespace UnityEngine
 
 		public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-		// Taps the object as a finger would: pointer down/up, then click on the nearest click handler (Button, Toggle, IPointerClickHandler) up its parents.
+		// Taps the object as a finger would: pointer down/up, then click on the nearest click handler (Button, Toggle, IPointerClickHandler) up its parents;
+		// with none, on a world object's collider: the mouse is pressed over it and a raycast hits it, for the next frame.
 		public static bool Tap(GameObject target)
 		{
 			if (target == null || !target.activeInHierarchy) return false;
 			var data = Pointer(target, Vector2.zero);
 			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-			return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
+			if (ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null) return true;
+			Collider.tapped = target.GetComponents<Collider>().FirstOrDefault();
+			if (Collider.tapped == null) return false;
+			if (Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+			Input.SetMouseButton(0, true);
+			Input.SetMouseButton(0, false);
+			return true;
 		}
 
 		public static bool Tap(string nameOrPath) => Tap(Find(nameOrPath));

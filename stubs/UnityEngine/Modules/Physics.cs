@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics values (Ray, RaycastHit, Plane, LayerMask, Collider, Rigidbody; there is no geometry, so nothing is hit).
+// Stand-in for UnityEngine's physics values (Ray, RaycastHit, Plane, LayerMask, Collider, Rigidbody; there is no geometry: a ray hits only the collider that a host's tap is on, this frame).
 using System;
 
 namespace UnityEngine
@@ -65,10 +65,11 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+		internal static Collider tapped;
 		public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
-			hitInfo = default;
-			return false;
+			hitInfo = tapped == this ? new RaycastHit { point = transform.position, collider = this, distance = Vector3.Distance(ray.origin, transform.position) } : default;
+			return tapped == this;
 		}
 		public Vector3 ClosestPoint(Vector3 position) => transform.position;
 	}

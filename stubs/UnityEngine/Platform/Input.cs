@@ -86,6 +86,7 @@ namespace UnityEngine
 			keysDown.Clear();
 			keysUp.Clear();
 			for (int i = 0; i < 3; i++) { buttonsDown[i] = false; buttonsUp[i] = false; }
+			Collider.tapped = null;
 		}
 
 		internal static void Reset()
