@@ -119,10 +119,11 @@ namespace Quaneno.Tests
 			Assert.Equal("The Docks", Player.Find<MapUIView>().info.GetComponentsInChildren<TMPro.TMP_Text>().First(t => t.name == "nodeTitle").text);
 		}
 	
-		// The scroller (raid) node: its stage's two opponents each drop loot as they die (the stage's chances are 1), and
-		// the last death completes the node with the loot gathered.
+		// The scroller (raid) node played: the user taps the nearest living opponent to fight it and a charged card while no
+		// move is under way; both opponents fight back, each drops its loot card as it dies (the stage's chances are 1), and
+		// the last death wins the node with the loot gathered.
 		[Fact]
-		public void ScrollerNodeLootsEachDeathAndCompletesTheNode()
+		public void ScrollerNodeIsWonByPlayWithLootOnEachDeath()
 		{
 			using var s = new Session();
 			StartToMenuAt(s, 5);
@@ -130,21 +131,32 @@ namespace Quaneno.Tests
 			Fight fight = PlayCurrentNode();
 			Assert.True(fight.scrollerMode);
 			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f), Errors);
-			int loots = 0;
-			Pellabex.Quaneno.Net.NetworkManager.OnGameClientMessage += (command, data) => loots += command == Pellabex.Quaneno.Net.ServerCommand.GetMapNodeLoot ? 1 : 0;
+			Fighter me = App.fightController.UserFighter;
 			var opponents = fight.Teams[1].Fighters;
 			Assert.Equal(new[] { "rogue", "fisherman" }, opponents.Select(f => f.Class));
-			for (int i = 0; i < opponents.Length; i++)
-			{
-				opponents[i].HealthPoints = 0;
-				// The death's loot comes and its card shows where the opponent burned away.
-				Assert.True(Player.RunUntil(() => loots == i + 1 && UnityEngine.Object.FindObjectsOfType<FightLootView>().Length > 0, 10f), Errors);
-			}
-			Assert.True(Player.RunUntil(() => Player.Find<FightResultView>() != null, 30f), Errors);
+			int loots = 0, cards = 0, opponentTactics = 0;
+			Pellabex.Quaneno.Net.NetworkManager.OnGameClientMessage += (command, data) => loots += command == Pellabex.Quaneno.Net.ServerCommand.GetMapNodeLoot ? 1 : 0;
+			foreach (Fighter f in opponents) f.OnTacticAdded += (o, t) => opponentTactics++;
+			Assert.True(Player.RunUntil(() => {
+				if (fight.State == FightState.Fighting)
+				{
+					var near = UnityEngine.Object.FindObjectsOfType<FighterView>().Where(v => opponents.Contains(v.fighter) && !v.fighter.DeadCertified).OrderBy(v => Math.Abs(v.fighter.Position.x - me.Position.x)).FirstOrDefault();
+					if (near != null && near.fighter != me.Opponent) Assert.True(Player.Tap(near.gameObject));
+					var card = UnityEngine.Object.FindObjectsOfType<TacticButtonView>().FirstOrDefault(b => me.Deck.Hand.Contains(b.Tactic) && b.Tactic.CanTrigger());
+					if (card != null && me.tacticRunner.DefaultTacticRunning()) Player.Tap(card.gameObject);
+				}
+				if (cards < loots && UnityEngine.Object.FindObjectsOfType<FightLootView>().Length > 0) cards++;
+				return Player.Find<FightResultView>() != null;
+			}, 120f), Errors);
+			Assert.Contains("You win!", Player.Texts());
+			Assert.True(opponentTactics > 0);
+			Assert.Equal(2, loots);
+			Assert.Equal(2, cards);
 			Assert.Equal(6, (int)user["mapNodeIndex"]);
 			Assert.Equal(6, Global.mapNodeIndex);
 			var loot = (Pellabex.Quaneno.Net.CompleteMapNodeMessage)Global.mapLastNodeLoot;
 			Assert.Equal(2, loot.lootEquipments.Length + loot.lootDyes.Length);
+			Assert.DoesNotContain(Player.Errors, e => !e.Contains("'gumPulse' is inactive"));
 		}
 
 		// The tutorial's "next lesson" overlay left open while the player plays the next chapter: it closes in that fight,
