@@ -152,6 +152,8 @@ namespace Quaneno.Tests
 		public void CustomiseChangesDyeEmoteAndEquipmentAndSavesThemOnLeaving()
 		{
 			using var s = ToMenu();
+			Item(s, "equipments", "equipment_helmet")["xp"] = 15;
+			Global.User.Fighter.GetEquipment("equipment_helmet").SetXp(15);
 			((JArray)Fighter(s)["emotes"]).Add(new JObject { ["id"] = "emote_hello", ["index"] = -1 });
 			Global.User.Fighter.Emotes.Add(new FighterEmote(StaticModelManager.GetStaticModelObject<SMEmote>("emote_hello"), -1));
 			Resolve<CustomiseWorkingModel>().SyncEmotes(true);
@@ -171,6 +173,15 @@ namespace Quaneno.Tests
 
 			Assert.True(Player.Tap("EquipTab"));
 			Assert.True(Player.Tap(Text("Helmet", "equipmentItemContainer")));
+
+			// The helmet's info, its upgrade (the info closes under it) and the upgrade's OK: back on customise, the
+			// changes above are still saved on leaving.
+			Assert.True(Player.Tap(Text("Helmet", "equipmentItemContainer").transform.parent.Find("infoButton").gameObject));
+			Player.RunSeconds(0.5f);
+			Assert.True(Player.Tap("EquipmentInfoView(Clone)/upgradeButton"));
+			Assert.True(Player.RunUntil(() => { Player.Tap("EquipmentUpgradeView(Clone)/okButton"); return Player.Find<EquipmentUpgradeView>() == null; }, 10f));
+			Assert.Null(Player.Find<EquipmentInfoView>());
+			Assert.Equal(2, (int)Item(s, "equipments", "equipment_helmet")["level"]);
 
 			Leave();
 			Assert.Equal("dye_blue", (string)Fighter(s)["dye0Id"]);

@@ -53,6 +53,8 @@ namespace Pellabex.Quaneno.Controller
 
         public void OnEquipmentUpgraded(CustomiseEquipmentItem equipmentItemView)
         {
+            // Closed before the upgrade opens over it, so the current view goes back to the one it was opened over.
+            view.gameObject.SetActive(false);
             upgradeEquipmentTrigger.Fire(equipmentItemView);
             view.Hide();
         }
