@@ -101,6 +101,18 @@ namespace Pellabex.Quaneno {
               ApplyLootToUser(Global.mapLastNodeLoot as CompleteMapNodeMessage);
               Global.mapLastNodeLoot = null;
             }
+            // A fighter the node unlocked: the server's fighter brings its class with the dyes, tactics and
+            // equipment held per class, and the dojo's working model follows (its old snapshot has a slot less).
+            if(Global.mapLastResultUserFighter != null)
+            {
+              Global.User.Fighter.ClassIds = Global.mapLastResultUserFighter.ClassIds;
+              Global.User.Fighter.UpdateDyeIds(Global.mapLastResultUserFighter);
+              Global.User.Fighter.UpdateTactics(Global.mapLastResultUserFighter.tactics);
+              Global.User.Fighter.UpdateEquipment(Global.mapLastResultUserFighter.EquipmentItems);
+              classTacticsWorkingModel.ClearSnapshot();
+              classTacticsWorkingModel.SyncDataToUser(true);
+              Global.mapLastResultUserFighter = null;
+            }
 
             if(NodeHasPostDialog(Global.mapLastNodeIndex))
             {

@@ -36,8 +36,9 @@ namespace Quaneno.Tests
 		}
 
 		/// <summary>
-		/// Fights to the result screen: the losing side's health is kept at 1 point (the engine's own state) and, for a win,
-		/// the user taps the tactic buttons as a player does (only charged ones act).
+		/// Fights to the result screen. For a win the user plays as a player does: holds the shield while the opponent's
+		/// attack or projectile comes (as the screen shows it) and otherwise taps the tactic buttons (only charged ones act);
+		/// for a loss the user's health is kept at 1 point (the engine's own state).
 		/// </summary>
 		static void FightToResult(Fight fight, bool win)
 		{
@@ -45,8 +46,13 @@ namespace Quaneno.Tests
 			Assert.True(Player.RunUntil(() => {
 				if (fight.State == FightState.Fighting)
 				{
-					foreach (Fighter f in fight.Teams[win ? 1 : 0].Fighters) f.HealthPoints = Math.Min(f.HealthPoints, 1);
-					if (win && ++frames % 5 == 0)
+					if (!win) foreach (Fighter f in fight.Teams[0].Fighters) f.HealthPoints = Math.Min(f.HealthPoints, 1);
+					Fighter foe = fight.Teams[1].Fighters[0];
+					var move = foe.GetCurrentMoveInfo();
+					bool threat = win && (move != null && move.IsAttack && foe.CurrentMoveFrame < move.LastImpactFrame || fight.ProjectileWillImpact(foe.Opponent, 150));
+					var shield = Player.Find<FightUIView>().shieldView.transform.Find("shieldButtonImage").gameObject;
+					if (threat) Player.Press(shield); else Player.Release(shield);
+					if (win && !threat && ++frames % 5 == 0)
 						foreach (var button in UnityEngine.Object.FindObjectsOfType<TacticButtonView>().Where(b => b.Tactic != null && b.gameObject.activeInHierarchy))
 							Player.Tap(button.gameObject);
 				}
@@ -54,17 +60,27 @@ namespace Quaneno.Tests
 			}, 300f), Errors);
 		}
 
+		// The docks node unlocks the gladiator: the map shows its portrait on the node and in the node's box; the node won by
+		// play completes and the result reveals the fighter; its OK returns to the map, and the dojo lists the gladiator,
+		// whose class button selects it, saved on leaving.
 		[Fact]
-		public void WonNodeFightCompletesTheNodeWithItsReward()
+		public void WonNodeFightUnlocksItsFighterWhoseClassIsSavedFromTheDojo()
 		{
 			using var s = new Session();
 			StartToMenuAt(s, Global.TutorialChapterCount);
 			var user = s.Server.Users[Global.User.Id];
-			FightToResult(PlayCurrentNode(), true);
-			// The server completed the node: the next one opens and the node's reward crate is the user's.
+			Assert.True(Player.Tap("mapButton/button"));
+			Player.RunSeconds(1);
+			Assert.Equal("gladiator_portrait", Player.Find("MapNode4/fighterUnlockPortrait").GetComponent<UnityEngine.UI.Image>().sprite.name);
+			Assert.Equal("gladiator_portrait", Player.Find("info/fighterUnlockPortrait").GetComponent<UnityEngine.UI.Image>().sprite.name);
+			Assert.True(Player.Tap("info/playButton"));
+			Assert.True(Player.RunUntil(() => App.fightController != null, 10f), Errors);
+			FightToResult(App.fightController.fight, true);
+			// The server completed the node: the next one opens and the gladiator is the user's.
 			Assert.Equal(5, (int)user["mapNodeIndex"]);
 			Assert.Equal(5, Global.mapNodeIndex);
-			Assert.Contains(user["_rewards"], r => (string)r["rewardId"] == "crate_map");
+			Assert.Contains("gladiator", user["fighter"]["classIds"].Select(c => (string)c));
+			Assert.True(Player.RunUntil(() => Player.Texts().Contains("GLADIATOR UNLOCKED!"), 30f), Errors);
 			// The result screen's OK returns to the map.
 			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
 			Assert.True(Player.RunUntil(() => Player.Find("MapNode5") != null, 10f), Errors);
@@ -72,6 +88,13 @@ namespace Quaneno.Tests
 			Assert.Equal("openSprite", Player.Find("MapNode4").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.Equal("selectedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.False(Global.tryingNode);
+
+			Assert.True(Player.Tap("movesButton/button"));
+			Player.RunSeconds(0.5f);
+			Assert.True(Player.Tap("DeckSelectionButton_gladiator"));
+			Assert.True(Player.Tap("fightButton/button"));
+			Player.RunSeconds(0.5f);
+			Assert.Equal(3, (int)user["fighter"]["classIndex"]);
 		}
 
 		// A lost node fight sends no completion: the node stays the current one and nothing is granted.

@@ -110,6 +110,8 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
 			Player.RunSeconds(0.5f);
 			Assert.Contains("Fighter locked", Player.Texts());
+			// The docks (node index 4) unlock the gladiator: map level 5.
+			Assert.Contains("Reach level 5 to unlock this fighter.", Player.Texts());
 			Assert.True(Player.Tap("cancelButtonLabelText"));
 			Leave();
 			Assert.Equal(0, (int)Fighter(s)["classIndex"]);

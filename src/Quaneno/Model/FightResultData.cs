@@ -142,7 +142,7 @@ namespace Pellabex.Quaneno.Model
 					return false;
 				}
 
-				if(Rewards[0].rewardId == null)
+				if(string.IsNullOrEmpty(Rewards[0].rewardId))
 				{
 					return false;
 				}
