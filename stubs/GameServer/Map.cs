@@ -67,7 +67,7 @@ namespace Pellabex.GameServer
 			};
 		}
 
-		/// <summary>Adds a fighter class with its SMFighterClass.initialDyes; its tactics and equipment get a -1 index for it.</summary>
+		/// <summary>Adds a fighter class with its SMFighterClass.initialDyes and unlockTactics; its startDeck's tactics are its deck, other tactics and equipment get a -1 index for it.</summary>
 		void UnlockClass(JObject user, string classId)
 		{
 			JObject model = Row("SMFighterClass", classId);
@@ -78,6 +78,9 @@ namespace Pellabex.GameServer
 			((JArray)f["dye0Ids"]).Add(dyes.ElementAtOrDefault(0) ?? (string)f["dye0Id"]);
 			((JArray)f["dye1Ids"]).Add(dyes.ElementAtOrDefault(1) ?? (string)f["dye1Id"]);
 			foreach (var item in f["tactics"].Concat(f["equipments"])) ((JArray)item["indexes"]).Add(-1);
+			foreach (var id in model["unlockTactics"]?.Select(t => (string)t) ?? Enumerable.Empty<string>()) GiveTactic(user, id, 0);
+			var deck = model["startDeck"]?.Select(t => (string)t).ToList() ?? new System.Collections.Generic.List<string>();
+			foreach (var tactic in f["tactics"]) tactic["indexes"].Last.Replace(deck.IndexOf((string)tactic["id"]));
 		}
 	}
 }

@@ -95,6 +95,9 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("fightButton/button"));
 			Player.RunSeconds(0.5f);
 			Assert.Equal(3, (int)user["fighter"]["classIndex"]);
+			// The unlock brought its revealed tactic, and the class fights with its start deck.
+			Assert.Contains(Global.User.Fighter.tactics, t => t.Id == "mortar_bot");
+			Assert.Equal(5, user["fighter"]["tactics"].Count(t => (int)t["indexes"][3] >= 0));
 		}
 
 		// A lost node fight sends no completion: the node stays the current one and nothing is granted.
