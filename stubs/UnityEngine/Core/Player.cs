@@ -63,7 +63,7 @@ namespace UnityEngine
 			if (ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null) return true;
 			Collider.tapped = target.GetComponents<Collider>().FirstOrDefault();
 			if (Collider.tapped == null) return false;
-			if (Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+			Input.mousePosition = data.position;
 			Input.SetMouseButton(0, true);
 			Input.SetMouseButton(0, false);
 			return true;
