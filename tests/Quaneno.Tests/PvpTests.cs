@@ -185,11 +185,15 @@ namespace Quaneno.Tests
 		}
 
 		// A won PvP fight's result screen goes on through its stages: the win, the rank stage (rank 11's last star fills and
-		// promotes the user to rank 10), the rank's victory gold; its OK then opens the main menu.
+		// promotes the user to rank 10), the rank's victory gold; its OK then opens the main menu, built anew after the fight,
+		// which shows the running tournament's button again.
 		[Fact]
 		public void TheResultScreenShowsTheRankStarAndGoldThenOKOpensTheMenu()
 		{
 			using var s = new Session();
+			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false,
+				["startDate"] = TournamentTests.Date(-1), ["endDate"] = TournamentTests.Date(3), ["rewards"] = new JArray(),
+				["fights"] = new JArray(TournamentTests.Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2), TournamentTests.Fight(2, "SEMIFINALS", 1, 1, 1, 98, 99, "UNDEFINED", -0.1)) };
 			using var bea = Matched(s);
 			Fight(s, bea, 11, 2, true);
 			Assert.True(Until(() => Shows("You win!") && RankShows("11")), string.Join("\n", Player.Errors));
@@ -198,6 +202,7 @@ namespace Quaneno.Tests
 			Assert.True(Until(() => ok.activeInHierarchy, 10));
 			Assert.True(Player.Tap(ok));
 			Assert.True(Until(() => Player.Find<MainMenuView>() != null && Player.Find<FightResultView>() == null, 10), string.Join("\n", Player.Errors));
+			Assert.True(Until(() => Player.Find<TournamentButtonView>() != null && Shows("Live!") && Shows("Semifinals"), 5), "the tournament shows on the menu again");
 			Assert.Equal(10, Global.User.Fighter.Rank);
 			Assert.Equal(3, Global.User.Fighter.RankPoints);
 		}

@@ -19,9 +19,9 @@ namespace Quaneno.Tests
 	[Collection("Game")]
 	public class TournamentTests
 	{
-		static string Date(double hours) => DateTime.UtcNow.AddHours(hours).ToString("yyyy-MM-ddTHH:mm:ssZ");
+		internal static string Date(double hours) => DateTime.UtcNow.AddHours(hours).ToString("yyyy-MM-ddTHH:mm:ssZ");
 
-		static JObject Fight(int id, string stage, int level, int index, int parentId, int f0, int f1, string resolution, double startHours)
+		internal static JObject Fight(int id, string stage, int level, int index, int parentId, int f0, int f1, string resolution, double startHours)
 			=> new JObject { ["id"] = id, ["stage"] = stage, ["level"] = level, ["index"] = index, ["parentId"] = parentId, ["fighter0Id"] = f0,
 				["fighter1Id"] = f1, ["resolution"] = resolution, ["startDate"] = Date(startHours), ["matchEndDate"] = Date(startHours + 0.5),
 				["endDate"] = Date(startHours + 1), ["token"] = "t" + id, ["observerToken"] = "o" + id };
@@ -214,6 +214,9 @@ namespace Quaneno.Tests
 			Player.RunSeconds(2f);
 			Assert.Equal(ViewType.TournamentView, Zenject.GlobalCompositionRoot.Instance.Container.Resolve<ViewLauncher>().CurrentView);
 			Assert.NotNull(FightView(2));
+			// Its close returns to the menu built anew after the fight, which asks for the tournament again.
+			Assert.True(Player.Tap(Player.Find<TournamentView>().transform.Find("closeButton").gameObject));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu again");
 			// Nothing logs an error on the way (the lobby's fighters, shown a frame late, were gone once the fight started).
 			Assert.Empty(Player.Errors.Where(e => !e.Contains("IVfxPooledObject") && !e.Contains("'gumPulse' is inactive")));
 		}

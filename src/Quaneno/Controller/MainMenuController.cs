@@ -43,8 +43,8 @@ namespace Pellabex.Quaneno.Controller
         [Inject] private UpdateSoftCurrencyDisplaySignal.Trigger updateSoftCurrencyTrigger;
 
         /// <summary>
-        /// Set to false on the first activation after the tutorial is complete; nothing else in
-        /// this class reads it.
+        /// True until the first activation, which is a full entry even without force: a menu built
+        /// again after a fight is first shown by the result's OK or a screen's close.
         /// </summary>
         private bool firstActivation = true;
         private string unlockedFighterId = string.Empty;
@@ -153,6 +153,9 @@ namespace Pellabex.Quaneno.Controller
         /// </summary>
         public override void Activate(object passthroughData, bool force)
         {
+            force |= firstActivation;
+            firstActivation = false;
+
             view.ProcessMatchmakingSessionTime();
 
             UnityEngine.Object.FindObjectOfType<MenuFighterView>().Cycle();
@@ -176,11 +179,6 @@ namespace Pellabex.Quaneno.Controller
 
             if (Global.TutorialComplete)
             {
-                if (firstActivation)
-                {
-                    firstActivation = false;
-                }
-
                 // Each handler is removed before it is added again so repeated forced activations
                 // never leave duplicate subscriptions.
                 if(!processingDLS && force)
