@@ -105,6 +105,7 @@ namespace Pellabex.Commands
 		protected void AddTimeoutCheck(){
 			// This class is not a MonoBehaviour, so the coroutine runs on the persistent
 			// CoroutineManager.
+			RemoveTimeoutCheck();
 			timeoutCoroutine = PersistentSingleton<CoroutineManager>.Instance.StartCoroutine(CheckTimeout());
 		}
 		
