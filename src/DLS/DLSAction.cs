@@ -37,8 +37,8 @@ namespace Pellabex.DLS{
         }
 
         /// <summary>
-        /// eventData is kept in a field because delayed calls read it later. A later Process
-        /// replaces it before a pending delayed call runs.
+        /// eventData is kept in a field because delayed calls read it later. A pending delayed
+        /// call keeps the data of the Process that started it.
         /// </summary>
         public bool Process(Dictionary<string, object> eventData){
             this.eventData = eventData;
@@ -117,7 +117,9 @@ namespace Pellabex.DLS{
         }
 
 		private IEnumerator DelayedCall(float delay){
+            Dictionary<string, object> data = eventData;
             yield return WaitForRealTime(delay);
+            eventData = data;
             InternalCall();
 		}
 
