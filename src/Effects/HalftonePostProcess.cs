@@ -55,6 +55,10 @@ namespace Pellabex.Effects
         private void Start()
         {
             shader = Shader.Find("Pellabex/HalftoneShader");
+            if(!shader) {
+                enabled = false;
+                return;
+            }
             material = new Material(shader);
 
             if(!SystemInfo.supportsImageEffects) {
