@@ -36,13 +36,19 @@ namespace Evtavan.Protocols.AMF3
 			encoder = new AMF3Encoder();
 			decoder = new AMF3Decoder();
 
-			new Thread(new ThreadStart(DecodingThread)).Start();
+			Thread decodingThread = new Thread(new ThreadStart(DecodingThread));
+			decodingThread.IsBackground = true;
+			decodingThread.Start();
+			connection.OnConnectionClosed += c => decodingThread.Interrupt();
 		}
 
 		private void DecodingThread() {
-			// keep on reading and decoding from the connection forever, this save waiting for each decode operation
-			while (true) {
-				TaskManager.AddTask(new Task(this, TASK_OBJECT, decoder.Decode()));
+			// keep on reading and decoding from the connection until it closes, this save waiting for each decode operation
+			try {
+				while (true) {
+					TaskManager.AddTask(new Task(this, TASK_OBJECT, decoder.Decode()));
+				}
+			} catch (ThreadInterruptedException) {
 			}
 		}
 
