@@ -41,8 +41,8 @@ public class InfoTextPopup : MonoBehaviour
 
     private void DetermineCarat(PopupOrientation popupOrientation)
     {
-        upCarat.gameObject.SetActive(popupOrientation == PopupOrientation.Up);
-        downCarat.gameObject.SetActive(popupOrientation == PopupOrientation.Down);
+        upCarat.gameObject.SetActive(popupOrientation == PopupOrientation.Down);
+        downCarat.gameObject.SetActive(popupOrientation == PopupOrientation.Up);
         // The caret is on the side opposite the orientation: a popup to the right of the source
         // points back with its left caret.
         leftCarat.gameObject.SetActive(popupOrientation == PopupOrientation.Right);
