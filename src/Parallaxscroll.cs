@@ -40,7 +40,7 @@ public class ParallaxScroll : MonoBehaviour {
 		}
 
 		//if this scroll object has children we'll need to manually move them, what fun
-		if (childContainer != null) {
+		if (childContainer != null && segment == segment1) {
 
 			//move the childContainer along with the objects
 			childContainer.transform.Translate(scrollSpeed, 0, 0, Space.Self);  
