@@ -78,6 +78,7 @@ namespace Pellabex.Quaneno
 			bot = null;
 			position = Vector3.zero;
 			initialised = false;
+			item = null;
 		}
 		
 		public void AddItem(GameObject go)
