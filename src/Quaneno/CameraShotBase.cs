@@ -156,12 +156,13 @@ namespace Pellabex.Quaneno{
 			halfWidth = Screen.width*0.5f - shotSettings.paddingWidth;
 			halfHeight = Screen.height*0.5f - shotSettings.paddingHeight;
 
-			Vector2 bottomLeft = screenBoundsTotal.min - new Vector2(halfWidth, halfHeight);
-			Vector2 topRight = screenBoundsTotal.max - new Vector2(halfWidth, halfHeight);
+			Vector2 screenCentre = new Vector2(Screen.width*0.5f, Screen.height*0.5f);
+			Vector2 bottomLeft = screenBoundsTotal.min - screenCentre;
+			Vector2 topRight = screenBoundsTotal.max - screenCentre;
 
 			// Each value is how far the combined bounds reach past the padded half-screen, scaled
 			// by that half-size, so 1 means an edge sits on the padding. With width 1920 and
-			// padding 60, halfWidth is 900, and bounds from x 300 to 1500 give 0.667 on both
+			// padding 60, halfWidth is 900, and bounds from x 360 to 1560 give 0.667 on both
 			// sides.
 			Vector2 clipMin = new Vector2(bottomLeft.x / -halfWidth, bottomLeft.y / -halfHeight);
 			Vector2 clipMax = new Vector2(topRight.x / halfWidth, topRight.y / halfHeight);
