@@ -282,6 +282,10 @@ namespace Pellabex.Quaneno
 			tacticBarXPIcon.enabled = false;
 			tacticBarFill.GetComponent<Image>().enabled = false;
 			tacticBarCompleteFill.SetActive(false);
+			tacticBarMaxFill.SetActive(false);
+			currencyBar.SetActive(false);
+			tacticBar.SetActive(false);
+			statusBar.SetActive(true);
 
 			dynamicNumber = 0;
 		}
@@ -361,8 +365,8 @@ namespace Pellabex.Quaneno
 			compositeFlow.insert(0, activeCardFlow);
 			compositeFlow.insert(0, shuffleFlow);
 			compositeFlow.play();
-			// Set after play; any tap until OnRevealAnimComplete skips ahead rather than
-			// advancing.
+			// Set after play; until OnRevealAnimComplete a tap skips the move ahead (or, once
+			// the move is done, does nothing) rather than advancing.
 			cardTransitioning = true;
 		}
 
@@ -373,8 +377,8 @@ namespace Pellabex.Quaneno
 		    switchCardChain.setOnCompleteHandler(OnDuplicateAnimComplete);
 
 		    switchCardChain.play();
-		    // The interrupt path only jumps compositeFlow, so a tap during this chain advances
-		    // compositeFlow, not this chain.
+		    // The interrupt path only jumps compositeFlow, which has finished by now, so a tap
+		    // during this chain does nothing.
 		    cardTransitioning = true;
 		}
 
@@ -419,6 +423,7 @@ namespace Pellabex.Quaneno
 
 		private void OnActiveAnimComplete(AbstractGoTween tween)
 		{
+			compositeFlow = null;
 			CapsuleRewardCardInfo.CardType eCardType = currentCard.RewardCardInfo.RewardCardType;
 			// Cosmetic types use the reveal that leaves room for the duplicate switch.
 			bool revealDuplicateCard = (eCardType == CapsuleRewardCardInfo.CardType.Dye || eCardType == CapsuleRewardCardInfo.CardType.Emote || eCardType == CapsuleRewardCardInfo.CardType.EmoteText);
@@ -574,7 +579,8 @@ namespace Pellabex.Quaneno
 
 		private void InterruptCardTransition()
 		{
-			compositeFlow.goToAndPlay(compositeFlow.duration, true);
+			if (compositeFlow != null)
+				compositeFlow.goToAndPlay(compositeFlow.duration, true);
 		}
 
 		public bool LastCardRevealed()
