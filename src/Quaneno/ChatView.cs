@@ -242,6 +242,11 @@ namespace Pellabex.Quaneno
                 Enable();
                 keyboard = null;
             }
+            else if(keyboard != null)
+            {
+                // The keyboard opens over several frames, so its height is read again each frame.
+                rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x, positionY + GetKeyboardHeight());
+            }
         }
 
         /// <summary>
