@@ -64,9 +64,9 @@ namespace Pellabex.GameServer
 				JObject other;
 				if (guild == null || (string)s.User["_guildRole"] != "OWNER" || !Users.TryGetValue((int)r["id"], out other) || UserGuild(other) != guild)
 					return Error(ClientCommand.TransferGuild, ServerError.Flow);
-				// The owner hands the guild over and leaves it (the client clears its guild on the reply).
+				// The owner hands the guild over and stays in it as a member.
 				other["_guildRole"] = "OWNER";
-				Leave(s.User, guild);
+				s.User["_guildRole"] = "MEMBER";
 				return GuildReply(ServerCommand.TransferGuild, guild);
 			};
 			handlers[ClientCommand.KickFromGuild] = (s, r) => {

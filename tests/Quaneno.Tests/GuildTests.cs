@@ -163,7 +163,9 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
 			Until("Lions", "Bea", "Leader");
-			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
+			Assert.Equal(id, (int)s.Server.Users[Global.User.Id]["_guildId"]);
+			Run();
+			Assert.True(Player.Find("ChatTab") != null && Player.Find("CreateTab") == null);
 		}
 
 		[Fact]

@@ -328,13 +328,13 @@ namespace Pellabex.Quaneno.Controller {
         }
 
         /// <summary>
-        /// After handing over leadership the local guild state is cleared and only the guild page
-        /// is shown from the reply.
+        /// After handing over leadership the local guild state is taken from the reply and the
+        /// guild page is shown.
         /// </summary>
         private void ProcessTransferGuild(TransferGuildMessage message) {
-            UserHasGuild = false;
-            UserGuildData = null;
-            UserGuildUserData = null;
+            UserHasGuild = true;
+            UserGuildData = message.guild;
+            UserGuildUserData = message.users;
             ShowGuild(message.guild, message.users);
             view.Enable();
             UpdateRadioButtons();
