@@ -234,10 +234,12 @@ namespace Pellabex.Quaneno.Controller
                     break;
                 case ServerCommand.GetGuild:
                     ShowGuildInfoPopup(data as GetGuildMessage);
-                    break;
+                    return;
+                default:
+                    return;
             }
 
-            // This runs for every server command handled above, including GetGuild. The spinner is
+            // This runs only for the leaderboard commands handled above. The spinner is
             // hidden and the view re-enabled in each case.
             userEntryIndex = GetUserEntryIndex(entries, this.currentCategoryIndex);
             view.AddEntries(entries, this.currentCategoryIndex);
