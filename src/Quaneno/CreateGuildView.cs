@@ -66,6 +66,7 @@ namespace Pellabex.Quaneno
         public void Init()
         {
             this.open = true;
+            this.textOpen.SetLocale("guild_open");
             this.minimumRank = StaticModelUtils.GetBaseRank();
             this.badgeBackground = 0;
             this.badgeForeground = 0;
