@@ -685,12 +685,14 @@ namespace Pellabex.Quaneno
         {
             foreach (var tacticCardView in availableCards)
             {
-                // Only a found card with a GumPressable goes back to the pool; it stays in
-                // availableCards, and only the first match is taken.
+                // Only a found card with a GumPressable goes back to the pool; it is hidden and
+                // removed from availableCards, and only the first match is taken.
                 if (tacticCardView.Card.Id == tacticId && tacticCardView.Card.IsFound && tacticCardView.GetComponent<GumPressable>() != null)
                 {
                     tacticCardView.TacticCardSelect -= OnTacticCardSelect;
                     cardPool.Return(tacticCardView.gameObject);
+                    tacticCardView.gameObject.SetActive(false);
+                    availableCards.Remove(tacticCardView);
                     break;
                 }
             }
