@@ -232,8 +232,11 @@ namespace Pellabex.Quaneno.Director
             {
                 AudioManager.SetAudioChannelPitch(AudioChannelType.Background0, 1);
                 AudioManager.SetAudioChannelPitch(AudioChannelType.Background1, 1);
-                AudioManager.SetAudioChannelVolume(AudioChannelType.Background0, startBGVolume);
-                AudioManager.SetAudioChannelVolume(AudioChannelType.Background1, startStressVolume);
+                if (startBGVolume >= 0 && startStressVolume >= 0)
+                {
+                    AudioManager.SetAudioChannelVolume(AudioChannelType.Background0, startBGVolume);
+                    AudioManager.SetAudioChannelVolume(AudioChannelType.Background1, startStressVolume);
+                }
             }
         }
 
@@ -293,10 +296,10 @@ namespace Pellabex.Quaneno.Director
             activeCutscene.CutsceneFinished += OnCutsceneFinished;
             activeCutscene.CutsceneFirstUpdate += OnCutsceneFirstUpdate;
 
-            // The user copy always gets the defender controller and the opponent copy the attacker
+            // The copy that ends up as LeftView gets the attacker controller and the other the defender
             // one; LeftView plays "Attacker", so the roles follow which view is on the left.
-            UserFighterView.Setup(activeCutsceneRoot.defenderAnimationController);
-            OpponentFighterView.Setup(activeCutsceneRoot.attackerAnimationController);
+            UserFighterView.Setup(isUserFighter != flipFighters ? activeCutsceneRoot.attackerAnimationController : activeCutsceneRoot.defenderAnimationController);
+            OpponentFighterView.Setup(isUserFighter != flipFighters ? activeCutsceneRoot.defenderAnimationController : activeCutsceneRoot.attackerAnimationController);
 
             if( flipFighters)
             {
