@@ -8,6 +8,7 @@ namespace Pellabex.Quaneno.Enjin
 	{
 		private MoveTacticInfo[] moveInfo;
         private int moveIndex;
+        private bool followUpSelected;
 		
 		public DoMovesConditional(string id, string label, string[] moveIds, int requiredEnergy, bool selectable, bool special, int specialCost) :
 			base(id, label, requiredEnergy, selectable, special, specialCost)
@@ -24,6 +25,7 @@ namespace Pellabex.Quaneno.Enjin
 			base.Initialize(fighter, fight);
             
             moveIndex = 0;
+            followUpSelected = false;
 
             // Handlers are tied to the current opponent; if that changes, FinalizeAll detaches
             // from the new one.
@@ -38,6 +40,7 @@ namespace Pellabex.Quaneno.Enjin
             {
                 // A reflect picks the second-last move, like a blocked hit.
                 moveIndex = moveInfo.Length - 2;
+                followUpSelected = true;
 				if (this.fighter.tacticRunner != null)
 					this.fighter.tacticRunner.StopBlocking();
                 this.fighter.CancelMove();
@@ -59,6 +62,7 @@ namespace Pellabex.Quaneno.Enjin
 			{
 				moveIndex = moveInfo.Length - 1;
 			}
+			followUpSelected = true;
 
 			if (this.fighter.tacticRunner != null)
 				this.fighter.tacticRunner.StopBlocking();
@@ -71,6 +75,12 @@ namespace Pellabex.Quaneno.Enjin
 		{
            if (finished)
               return "stand";
+
+           if (moveIndex >= moveInfo.Length - 2 && !followUpSelected)
+           {
+              Finish(true);
+              return "stand";
+           }
                         
            Move move = moveInfo[moveIndex].move;
             
@@ -82,9 +92,9 @@ namespace Pellabex.Quaneno.Enjin
 
 			moveIndex++;
 
-			// Finishes before reaching the last two moves, which only the impact and reflect
-			// handlers select.
-			if (moveIndex >= moveInfo.Length - 2)
+			// Finishes as the follow-up move, which only the impact and reflect handlers
+			// select, is returned.
+			if (followUpSelected)
 			   Finish(true);
            
 			return move.id;
