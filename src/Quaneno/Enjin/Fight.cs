@@ -1291,7 +1291,6 @@ namespace Pellabex.Quaneno.Enjin
 			if (!scrollerMode) {
 				virtualPaused = false;
 				virtualPauseTimer = 0;
-				Time.timeScale = 1f;	
 			}
 		}
 
