@@ -162,7 +162,7 @@ namespace Pellabex.Quaneno.Enjin
                 {
                     return userFighter;
                 }
-                return User.Fighter;
+                return User != null ? User.Fighter : null;
             }
         }
         
@@ -473,7 +473,7 @@ namespace Pellabex.Quaneno.Enjin
 		public Fighter(User user, Point3D position, Point3D size, bool knockable, string fighterClass, Team team, Fight fight, int setHealth) : this (position, size, knockable, fighterClass, team, fight, user != null && user.Fighter != null ? user.Fighter.Level : 1, setHealth)
         {
             User = user;
-            ApplyEquipmentModifiers(user.Fighter);
+            ApplyEquipmentModifiers(user != null ? user.Fighter : null);
             
         }
         
@@ -772,7 +772,7 @@ namespace Pellabex.Quaneno.Enjin
                 OnSoundEvent(this, "SFX_Doppelganger_Move");
             }
             Move move = TacticManager.GetMove(moveId);
-            MoveLevel moveLevel = move.GetLevel(level);
+            MoveLevel moveLevel = move != null ? move.GetLevel(level) : null;
             // Unforced moves must list the current state in fromStates. Forced moves skip this
             // check.
             if (move == null || (!force && ((moveLevel.fromStates & State) == 0)))
@@ -1031,7 +1031,7 @@ namespace Pellabex.Quaneno.Enjin
                         FindNewAngle();
                         return;
                     }
-                    if (!moveLevel.loop)
+                    if (!moveLevel.loop && tacticRunner != null)
                     {
                         // The runner is reset only when leaving a non-looping move.
                         tacticRunner.Reset();
@@ -1981,7 +1981,7 @@ namespace Pellabex.Quaneno.Enjin
                     }
                     // blockCounter resets only when the block is accepted, which restarts the
                     // parry window.
-                    if (CanBlock())
+                    if (CanBlock() && tacticRunner != null)
                     {
                         tacticRunner.StartBlocking(true);
                         blockCounter = 0;
@@ -1994,7 +1994,10 @@ namespace Pellabex.Quaneno.Enjin
                     {
                         OnBlockCommandReceived();
                     }
-                    tacticRunner.StopBlocking();
+                    if (tacticRunner != null)
+                    {
+                        tacticRunner.StopBlocking();
+                    }
                     return null;
                 }
                 if (tacticId == "swipe_right")
