@@ -117,13 +117,13 @@ namespace Pellabex.Quaneno.Enjin
 				if (currentAttackInfo.MinImpactHeight <= (fighterVolume.origin.y + fighterVolume.height) && this.fighter.Opponent.State != FighterState.Wakeup) {
 					this.forceAttack = false;
 					this.attackIndex ++;
-					// attackIndex was just incremented and cannot pass the length here, so this
-					// branch always returns the move.
-					if (this.attackIndex <= this.attacks.Length) {
+					// attackIndex was just incremented; once it reaches the length the move is
+					// still returned and the finish is deferred to the next call.
+					if (this.attackIndex < this.attacks.Length) {
 						return currentAttackInfo.move.id;
 					} else {
 						this.will_finish = true;
-						return "stand";
+						return currentAttackInfo.move.id;
 					}
 				}
 			}
