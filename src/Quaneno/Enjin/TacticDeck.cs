@@ -102,9 +102,10 @@ namespace Pellabex.Quaneno.Enjin
 				List<FighterTactic> fighterTactics = user.Fighter.tactics;
 				for (int i = 0; i < fighterTactics.Count; i ++) {
 					Tactic tactic = TacticManager.GetTactic(fighterTactics[i].Id, fighterTactics[i].Level);
-					// tactic.Id is read before the null check, and Dictionary.Add throws if a
-					// fighter lists the same id twice.
-					this.tacticLevels.Add(tactic.Id, tactic.Level);
+					// Unknown ids are skipped, and a repeated id keeps the last level listed.
+					if (tactic != null) {
+						this.tacticLevels[tactic.Id] = tactic.Level;
+					}
 					if (tactic != null && !tactic.Selectable) {
 						this.StoreTactic(tactic);
 					}
@@ -178,10 +179,10 @@ namespace Pellabex.Quaneno.Enjin
 		{
 			if (deck.Count > 1) {
 				for (int i = 0; i < deck.Count; i ++) {
-					// Random.Next excludes its upper bound, so the last card is never picked by a
-					// swap.
-					int rnd1 = SeededRandom.R.Next(0, deck.Count - 1);
-					int rnd2 = SeededRandom.R.Next(0, deck.Count - 1);
+					// Random.Next excludes its upper bound, so deck.Count lets every card be
+					// picked by a swap.
+					int rnd1 = SeededRandom.R.Next(0, deck.Count);
+					int rnd2 = SeededRandom.R.Next(0, deck.Count);
 					Tactic t = deck[rnd1];
 					deck[rnd1] = deck[rnd2];
 					deck[rnd2] = t;
@@ -323,7 +324,7 @@ namespace Pellabex.Quaneno.Enjin
 			if (this.hand[index].Id != tactic) {
 				bool found = false;
 				for (int i = 0; i < this.hand.Count; i ++) {
-					if (i != index && this.hand[i].Id == tactic) {
+					if (i != index && this.hand[i] != null && this.hand[i].Id == tactic) {
 						Tactic t = this.hand[i];
 						this.hand[i] = TacticManager.GetTactic(this.hand[index].Id, this.hand[index].Level);
 						this.hand[index] = TacticManager.GetTactic(t.Id, t.Level);
