@@ -105,6 +105,7 @@ namespace Pellabex.Quaneno.Enjin
                     }
                 }
             }
+            this.forceAttack = false;
             return stand;
         }
         
