@@ -52,12 +52,14 @@ namespace Pellabex.Quaneno.Enjin
 				speed.y += gravity;
 				// Speed is held in hundredths of a unit per step.
 				position += speed / 100;
+				volume.origin += speed / 100;
 				
 				// Bounce on the ground: the vertical speed flips and drops to 20%, horizontal
 				// speed drops to 40%.
 				if (volume.origin.y < volume.height / 2f)
 				{
 					volume.origin.y = volume.height / 2f;
+					position.y = volume.origin.y;
 					speed.y = -(speed.y * 20) / 100;
 					speed.x = (speed.x * 40) / 100;
 					speed.z = (speed.z * 40) / 100;
