@@ -80,8 +80,8 @@ namespace Pellabex.Quaneno
                 return;
             }
 
-            // The flag is acted on as written: false mirrors and true restores the authored pose.
-            if (!mirror)
+            // The flag is acted on as written: true mirrors and false restores the authored pose.
+            if (mirror)
             {
                 Mirror();
             }

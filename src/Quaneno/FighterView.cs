@@ -275,7 +275,7 @@ namespace Pellabex.Quaneno
 
 			for (int i = 0; i < equipmentLocators.Length; i++)
 			{
-				equipmentLocators[i].UpdateTransform(isLeft);
+				equipmentLocators[i].UpdateTransform(!isLeft);
 			}
 		}
 
