@@ -39,6 +39,7 @@ namespace Pellabex.Quaneno
         public override void Activate(object passthroughData, bool force)
         {
             view.OnClose += OnClose;
+            data = null;
 
             NetworkManager.OnGameClientMessage += NetworkManagerOnGameClientMessage;
             NetworkManager.OnGameClientErrorMessage += NetworkManagerOnGameClientErrorMessage;
