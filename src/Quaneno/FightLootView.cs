@@ -74,6 +74,7 @@ namespace Pellabex.Quaneno {
         }
 
         private void SetDyeImage(float[] dyeColor0, float[] dyeColor1) {
+            dyeImage.SetActive(true);
             // Alpha is forced to 1, so the dye swatches are always opaque.
             dyeAImage.color = ColorUtils.FromArray(dyeColor0, 1f);
             dyeBImage.color = ColorUtils.FromArray(dyeColor1, 1f);
