@@ -68,9 +68,9 @@ namespace Pellabex.Quaneno
             maxXpAtLevel = equipmentItem.MaxXpAtLevel;
 
             this.rewardedXp = rewardedXp;
-            // Goes negative when the reward crossed a level boundary, because currentXpAtLevel has
+            // Held at zero when the reward crossed a level boundary, because currentXpAtLevel has
             // already been reset for the new level.
-            oldQuantity = currentXpAtLevel - rewardedXp;
+            oldQuantity = Mathf.Max(0, currentXpAtLevel - rewardedXp);
 
             SetRarityBackground(smEquipment.Rarity.RarityColor);
             SetNewText();
@@ -94,9 +94,8 @@ namespace Pellabex.Quaneno
             tacticImage.gameObject.SetActive(false);
             equipmentImage.gameObject.SetActive(true);
             isMaxLevel = fighterEquipmentItem.IsMaxLevel;
-            // rewardedXp here is still the field left over from an earlier Init, since it is only
-            // reassigned below.
-            currentXpAtLevel = fighterEquipmentItem.CurrentXpAtLevel + rewardedXp;
+            // The item is built from the reward data, so it already holds the XP after the gain.
+            currentXpAtLevel = fighterEquipmentItem.CurrentXpAtLevel;
             maxXpAtLevel = fighterEquipmentItem.MaxXpAtLevel;
 
             if (Global.User.Fighter.HasEquipment(itemId))
@@ -264,8 +263,8 @@ namespace Pellabex.Quaneno
 
             dynamicNumber = oldQuantity;
             // Pulses at most 10 times; a gain of 3 gives 3 pulses of 0.5/3 s each. A gain of 0 or
-            // less makes iterations zero or negative, so the pulse duration divides by that.
-            var iterations = Mathf.Min(rewardedXp, 10);
+            // less still pulses once.
+            var iterations = Mathf.Max(1, Mathf.Min(rewardedXp, 10));
 
             var mainTweenDuration = TWEEN_DURATION;
             countUpTweenFlow = new GoTweenFlow();
