@@ -256,6 +256,7 @@ namespace Pellabex.Quaneno
         public void Populate(FightResultData fightResultViewData)
         {
             this.fightResultViewData = fightResultViewData;
+            rankResultsPanel.OnFighterUnlock -= RankResultsPanel_OnFighterUnlock;
             rankResultsPanel.OnFighterUnlock += RankResultsPanel_OnFighterUnlock;
             SetTournamentStatus(fightResultViewData);
 
