@@ -118,6 +118,7 @@ namespace Pellabex.Quaneno
 		public void AnimateResults()
 		{
 			// The round-result completion is likewise taken from the player panel only.
+			playerResultsPanel.RoundResultAnimationComplete -= PlayerResultsPanelOnRoundResultAnimationComplete;
 			playerResultsPanel.RoundResultAnimationComplete += PlayerResultsPanelOnRoundResultAnimationComplete;
 			playerResultsPanel.AnimateRoundResultPanel();
 
