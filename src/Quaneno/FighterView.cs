@@ -1546,7 +1546,7 @@ namespace Pellabex.Quaneno
 			{
 				Transform secondaryItem;
 				Transform secondaryTransform;
-				CreateEquipmentItemOnLocator (equipmentInstance, secondaryBoneId, true, out secondaryItem, out secondaryTransform);
+				CreateEquipmentItemOnLocator (equipmentInstance, secondaryBoneId, false, out secondaryItem, out secondaryTransform);
 
 				equippedItem = new EquippedItem (equipmentInstance, primaryItem, primaryTransform, secondaryItem, secondaryTransform);
 			}
@@ -1741,13 +1741,14 @@ namespace Pellabex.Quaneno
 			
 		private void RemoveEquippedItemFromLocator(Transform locator)
 		{
-			// Only the first renderer under the locator is dropped from the list before its
+			// Every renderer under the locator is dropped from the list before its
 			// children are removed.
-			Renderer renderer = locator.GetComponentInChildren<Renderer> ();
-
-			if(renderer != null && equipmentRenderers.Contains(renderer))
+			foreach (Renderer renderer in locator.GetComponentsInChildren<Renderer> ())
 			{
-				equipmentRenderers.Remove (renderer);
+				if(renderer != null && equipmentRenderers.Contains(renderer))
+				{
+					equipmentRenderers.Remove (renderer);
+				}
 			}
 
 			locator.RemoveAllChildren ();
