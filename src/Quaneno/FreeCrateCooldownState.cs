@@ -35,8 +35,9 @@ namespace Pellabex.Quaneno
             freeCrateTitleText.SetLocale("training_complete_in", false);
             timeUntilAvailableText.text = crate0Data.UnlockingTimeRemaining.ToShortFormat(2).ToString();
 
-            // Subscribed on every activation and removed only in OnDestroy, so each activation
-            // adds another per-second handler.
+            // Subscribed on every activation after removing any earlier subscription, so only
+            // one per-second handler is active.
+            TimeManager.Instance.OnOneSecondTick -= SetCooldownTime;
             TimeManager.Instance.OnOneSecondTick += SetCooldownTime;
         }
 
