@@ -134,6 +134,7 @@ namespace Pellabex.Quaneno
 
         private enum State
         {
+            None,
             FreeCrateCooldown,
             FreeCrateAvailable
         }
