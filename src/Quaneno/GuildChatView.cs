@@ -283,6 +283,19 @@ namespace Pellabex.Quaneno
 			}
 		}
 
+		private void RemoveTacticRequestView(GuildChatTacticRequestView view)
+		{
+			foreach (var pair in chatTacticRequestViews)
+			{
+				if (pair.Value == view)
+				{
+					view.OnDonate -= ChatTacticRequestViewOnDonate;
+					chatTacticRequestViews.Remove(pair.Key);
+					return;
+				}
+			}
+		}
+
 		private void ChatTacticRequestViewOnDonate(int userId, string tacticId, int tacticXp, Transform sourceTransform)
 		{
 			if (OnTacticDonate != null)
@@ -311,6 +324,11 @@ namespace Pellabex.Quaneno
 			// end of the frame, so childCount does not drop immediately.
 			if (messageContainer.childCount > 50)
 			{
+				var oldestRequestView = messageContainer.GetChild(0).GetComponent<GuildChatTacticRequestView>();
+				if (oldestRequestView != null)
+				{
+					RemoveTacticRequestView(oldestRequestView);
+				}
 				Destroy(messageContainer.GetChild(0).gameObject);
 			}
 
