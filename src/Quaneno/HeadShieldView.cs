@@ -47,9 +47,10 @@ namespace Pellabex.Quaneno
                     blink = !blink;
                 }
 
-                SetFill(1);
+                transform.localScale = new Vector3(1, 1, 1);
             } else {
                 //Otherwise, its color will match the current health
+                icon.enabled = true;
                 if (fill < 0.35f) {
                     icon.color = Color.red;
                 } else if (fill < 0.65f) {
