@@ -146,7 +146,7 @@ namespace Pellabex.Quaneno
                 // Check that the index is within range, in the case of an error we don't have correct placeholders set up in the scene
                 if (i < nodePositions.Count)
                 {
-                    float dragPosition = nodePositions[i].transform.position.x;
+                    float dragPosition = nodePositions[i].transform.position.x - nodeContainer.transform.parent.TransformVector(nodeContainer.transform.localPosition).x;
                     float index = i;
 
                     SMMapNode node = nodeList[i];
