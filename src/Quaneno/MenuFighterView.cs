@@ -46,6 +46,7 @@ namespace Pellabex.Quaneno
 			//remove the previous fighter
 			if (fighterView != null)
 			{
+				fighterViewCache.Remove(fighterView.FighterClass);
 				Destroy(fighterView.gameObject);
 			}
 			
