@@ -352,7 +352,7 @@ namespace Pellabex.Quaneno
                         {
                             var healthDrainedView = Instantiate(upgradedStatViewPrefab, this.statsContainer.transform);
                             healthDrainedView.Init("damage_icon", LocalisationManager.GetLocale("health_drained_label"), 
-                                                   healthDrainedCount, baseDamageIncreasedAmount);
+                                                   healthDrainedCount, healthDrainedCount - oldTactic.HealthDrained);
                             upgradeTweenChain.append(healthDrainedView.StatCountTweenFlow);
                         }
                     }
@@ -368,9 +368,9 @@ namespace Pellabex.Quaneno
                 newStunTimeCount = newTactic.StunDuration / 60f;
             }
 
-            if (stunTimeIncreasedAmount == 0)
+            if (stunTimeIncreasedAmount == 0 && TacticManager.GetTacticStunTime(tacticCard.Id, tacticCard.fighterTactic.Level) == 0)
             {
-                stunTimeIncreasedAmount /= 60;
+                stunTimeIncreasedAmount = (newTactic.StunDuration - oldTactic.StunDuration) / 60f;
             }
 
             if (newStunTimeCount != 0 && stunTimeIncreasedAmount != 0)
