@@ -85,14 +85,17 @@ namespace Pellabex.Quaneno {
 			}
 			if (config.scrollerNode.state == ScrollerNodeState.Fighting) {
 				
-				// The Bounds starts at the origin with zero size, so the origin is always inside
-				// it and pulls the centre toward it.
+				// The Bounds is reset here and then starts at the first framed fighter with zero
+				// size.
 				bounds = new Bounds();
 				int aliveFighterCount = 0;
 				for (int i = 0; i < cameraData.fighterViews.Count; i++) {
 					var fighterView = cameraData.fighterViews[i];
 					// The user's fighter stays in frame even when dead.
 					if (fighterView.fighter == cameraData.userFighter || !fighterView.fighter.IsDead) {
+						if (aliveFighterCount == 0) {
+							bounds = new Bounds(fighterView.cameraTarget.position, Vector3.zero);
+						}
 						aliveFighterCount++;
 						bounds.Encapsulate(fighterView.cameraTarget.position);
 					}
