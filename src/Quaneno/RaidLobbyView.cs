@@ -92,7 +92,7 @@ namespace Pellabex.Quaneno
             fighter = GameObject.Find("Fisherman");
             fighter.transform.localRotation = new Quaternion();
             fighter.transform.localScale = new Vector3(1, 1, 1);
-            fighter.transform.localPosition = fighterPosition;
+            fighter.transform.position = fighterPosition;
         }
 
         void OnGUI()
@@ -104,10 +104,10 @@ namespace Pellabex.Quaneno
                 
                 GUI.Label(new Rect(Screen.width / 2 - 250, Screen.height / 2 - 150, 500, 100), forfeitTimeText);
 
-                // Duration() is the absolute value, so this fires only when the remaining time is
-                // within a second either side of zero. The forfeited flag keeps it from firing
+                // This fires once the remaining time reaches zero or the deadline has passed.
+                // The forfeited flag keeps it from firing
                 // more than once per SetForfeitTime.
-                if (timeSpan.Duration().TotalSeconds <= 0 && !forfeited)
+                if (timeSpan.TotalSeconds <= 0 && !forfeited)
                 {
                     HandleForfeit();
                 }
