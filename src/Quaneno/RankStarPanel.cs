@@ -63,8 +63,13 @@ namespace Pellabex.Quaneno
 					rankStars = fiveRankStars;
 					break;
 				// Any other count, including 0 at top rank, hides every layout and keeps the last
-				// star array. ShowStars then runs on that array with every star inactive.
+				// star array, or an empty one if none was set yet. ShowStars then runs on that array
+				// with every star inactive.
 				default:
+					if (rankStars == null)
+					{
+						rankStars = new RankStarIconView[0];
+					}
 					return;
 			}
 		}
