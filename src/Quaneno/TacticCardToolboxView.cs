@@ -121,7 +121,10 @@ namespace Pellabex.Quaneno
 
         private void SetData()
         {
-            UpdatePosition();
+            if (data.SourceTransform != null)
+            {
+                UpdatePosition();
+            }
             tacticCardView.SetCard(data.TacticCard, false);
 
             // Use is offered only for found cards that are not already in the deck. Info needs the
