@@ -223,7 +223,7 @@ namespace Pellabex.Quaneno
         /// </summary>
         public void Refresh ()
         {
-            burnTimeIcon.gameObject.SetActive(Card.IsFound && !Card.IsSpecial);
+            burnTimeIcon.gameObject.SetActive((Card.IsFound || showInfoOnly) && !Card.IsSpecial);
             LockCard(!Card.IsUnlocked);
 
             if (showInfoOnly)
