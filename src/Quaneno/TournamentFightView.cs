@@ -147,7 +147,7 @@ namespace Pellabex.Quaneno
                 }
 
                 // Any resolved fight marks fighter0 as loser only on an exact id match; otherwise
-                // fighter1 is crossed, including when loserId is -1.
+                // fighter1 is crossed, unless loserId is -1.
                 if (fight.resolution != "UNDEFINED")
                 {
                     if (fight.fighter0Id == loserId)
@@ -156,7 +156,7 @@ namespace Pellabex.Quaneno
                         fighter1Box.ShowWinnerBox();
                         fighter0Box.HideRank();
                     }
-                    else
+                    else if (loserId != -1)
                     {
                         fighter0Box.ShowWinnerBox();
                         fighter1Box.SetCrossVisibility(true);
