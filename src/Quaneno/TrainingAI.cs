@@ -389,12 +389,18 @@ namespace Pellabex.Quaneno
 				if (this.nextTactic == null)
 				{
 					bool foundTactic = false;
+					bool hasCandidate = false;
+					for (int i = 0; i < hand.Count; i++)
+						if (hand[i].Id != "stand_counter_attack" && hand[i].Id != "mega_counter")
+							hasCandidate = true;
+					// With no card other than counter moves, searching stays on and another
+					// pick is made after the next delay.
+					if (!hasCandidate)
+						return;
 					while (!foundTactic)
 					{
-						// Next's upper bound is exclusive, so the last card in the hand is never
-						// picked. A hand made only of counter moves loops forever, and an empty
-						// hand throws.
-						this.nextTactic = hand[this.rnd.Next(0, hand.Count - 1)];
+						// Any card in the hand may be picked; counter moves are skipped.
+						this.nextTactic = hand[this.rnd.Next(0, hand.Count)];
 						if (this.nextTactic.Id != "stand_counter_attack" && this.nextTactic.Id != "mega_counter")
 							foundTactic = true;
 					}
