@@ -42,8 +42,9 @@ namespace Pellabex.Quaneno
 			// time remaining.
 			trainingCompleteTimeText.text = capsuleData.UnlockingDuration.ToShortFormat(2, true).ToString();
 
-			// Each Activate adds another subscription, and only OnDestroy removes one, so several
-			// activations can leave several handlers running.
+			// Any earlier subscription is removed first, so repeated activations leave a single
+			// handler running until OnDestroy removes it.
+			TimeManager.Instance.OnOneSecondTick -= SetCooldownTime;
 			TimeManager.Instance.OnOneSecondTick += SetCooldownTime;
 		}
 		
