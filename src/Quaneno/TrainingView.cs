@@ -73,8 +73,9 @@ namespace Pellabex.Quaneno
                 ChangeState(State.TrainingComplete);
             }
 
-            // Subscribes on every Initialize, including each controller refresh, and only
-            // OnDestroy removes one, so repeated calls add extra handlers.
+            // Removes any earlier handler before subscribing, so repeated calls (such as each
+            // controller refresh) keep a single handler, which OnDestroy removes.
+            TimeManager.Instance.OnOneSecondTick -= CheckForStateChange;
             TimeManager.Instance.OnOneSecondTick += CheckForStateChange;
         }
 
