@@ -41,7 +41,8 @@ namespace Pellabex.Quaneno
             // Index must lie within meterGroup. The block starts fully transparent and fades in
             // over one second, ignoring time scale.
             meterGroup[index].enabled = true;
-            meterGroup[index].color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+            meterGroup[index].color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+            meterGroup[index].canvasRenderer.SetAlpha(0f);
             meterGroup[index].CrossFadeAlpha (1f, 1f, true);
 
             // The index is zero-based, so block 0 shows "1/total".
