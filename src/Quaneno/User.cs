@@ -35,7 +35,7 @@ namespace Pellabex.Quaneno
             Id = data.id;
             Name = data.name;
 
-            if (data != null)
+            if (data.fighter != null)
             {
                 Fighter = new UserFighter();
                 Fighter.Init(data.fighter, data.name);
