@@ -113,6 +113,8 @@ namespace Pellabex.Quaneno
                 // Without a tail, the texture scrolls by real time instead of by distance.
                 material.SetTextureOffset(ShaderPropertyNames._MainTex, new Vector2(0, -Time.realtimeSinceStartup));
                 material.SetTextureOffset(ShaderPropertyNames._DistortionMap, new Vector2(-Time.realtimeSinceStartup, 0));
+
+                if (destroyProjectile) FightEffectPoolManager.Release(gameObject);
             }
 
             // save last position
