@@ -18,8 +18,9 @@ namespace Pellabex.Quaneno
             base.Activate(user);
             victoryCapsuleImage.transform.SetParent(transform);
             victoryCapsuleImage.transform.SetAsFirstSibling();
-            // Refreshes once per second; the handler is removed only in OnDestroy, so each
-            // Activate adds one more subscription.
+            // Refreshes once per second; any earlier subscription is removed first, so each
+            // Activate leaves exactly one subscription.
+            TimeManager.Instance.OnOneSecondTick -= SetCooldownTime;
             TimeManager.Instance.OnOneSecondTick += SetCooldownTime;
         }
 
