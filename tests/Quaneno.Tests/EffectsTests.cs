@@ -74,9 +74,9 @@ namespace Quaneno.Tests
 			Assert.Equal(12, character.maxVisibleCharacters);
 			Assert.Equal(12, word.maxVisibleCharacters);
 			Assert.Equal(2, limit.maxVisibleCharacters);
-			// Scaled about the letter's middle: the top-left corner of "S" moves in from (0, 28.8).
+			// Scaled about the letter's middle, above 1 at this time: the top-left corner of "S" moves out from (0, 28.8).
 			Vector3 corner = scale.textInfo.meshInfo[0].vertices[1];
-			Assert.True(corner.x > 0.1f && corner.y < 28.7f, corner.ToString());
+			Assert.True(corner.x < -0.1f && corner.y > 28.9f, corner.ToString());
 			Assert.Empty(Player.Errors);
 		}
 

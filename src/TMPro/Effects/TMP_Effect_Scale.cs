@@ -118,12 +118,12 @@ namespace TMPro.Effects
             // Generate scale offset per character
             float rangeScale = (scaleRangeX.y - scaleRangeX.x) / 2f;
             // Time.time is shared, so every character gets the same scale in a frame, and X and Y
-            // pulse in step. The sine moves the scale by half the range around scaleRangeX.x; with
-            // 0.8 to 1.2 that is 0.6 to 1.0.
-            float scaleX = scaleRangeX.x + Mathf.Sin(Time.time * speedFactor) * rangeScale;
+            // pulse in step. The sine moves the scale by half the range around the range centre;
+            // with 0.8 to 1.2 that is 0.8 to 1.2.
+            float scaleX = (scaleRangeX.x + scaleRangeX.y) / 2f + Mathf.Sin(Time.time * speedFactor) * rangeScale;
 
             rangeScale = (scaleRangeY.y - scaleRangeY.x) / 2f;
-            float scaleY = scaleRangeY.x + Mathf.Sin(Time.time * speedFactor) * rangeScale;
+            float scaleY = (scaleRangeY.x + scaleRangeY.y) / 2f + Mathf.Sin(Time.time * speedFactor) * rangeScale;
 
             // A Z scale of 0 flattens every vertex's z to zero, since the pivot added back has z
             // 0.
