@@ -27,6 +27,7 @@ namespace TMPro.Examples
                 yield return new WaitForSeconds(6f);
 
                 targetTextField.text = "a <fx=flash1>flash</fx> text";
+                targetTextField.ForceMeshUpdate();
 
                 // A TMP_Writer must sit on the same GameObject as the text field, or writer is
                 // null and Write throws.
