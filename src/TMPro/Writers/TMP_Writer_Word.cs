@@ -86,7 +86,7 @@ namespace TMPro.Writers
                     }
                 }
                 // the last word has no characters, meaning the end of the line so we can just show all the text.
-                else if (wordCounter > 0)
+                else
                 {
                     textComponent.maxVisibleCharacters = textComponent.textInfo.characterCount;
                     break;
