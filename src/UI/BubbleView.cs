@@ -130,6 +130,11 @@ namespace Pellabex.UI
 
         private void Update()
         {
+            if (rectTransform == null || canvas == null || targetWorldTransform == null)
+            {
+                return;
+            }
+
             Vector2 screenTargetPositionLocal;
             // The world position is turned into screen space by the main camera, then into this
             // rect's local space through the canvas camera.
@@ -138,8 +143,8 @@ namespace Pellabex.UI
 
             screenTargetPositionLocal += bubbleOffset;
             Vector2 currentBubblePosition = bubble.anchoredPosition;
-            // The bubble is placed at the raw target first, so its bounds can be measured there
-            // before the offset, spring and clamp passes.
+            // The bubble is placed at the raw target first; the clamp and the final pass measure
+            // it again where the offset and spring passes leave it.
             bubble.anchoredPosition = screenTargetPositionLocal;
 
             Bounds bubbleBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(rectTransform, innerBubble);
@@ -261,10 +266,12 @@ namespace Pellabex.UI
                 }
             }
 
-            // The clamp offsets use the bounds measured at the raw target position, not at the
-            // position after the offset and spring passes.
+            // The clamp offsets use the bounds measured at the position after the offset and
+            // spring passes.
             if (useAxisClamp)
             {
+                bubble.anchoredPosition = screenTargetPositionLocal;
+                bubbleBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(rectTransform, innerBubble);
                 Vector2 clampPosition = screenTargetPositionLocal;
 
                 if (axisClampSettings.axis.HasFlag(BubbleEdge.Left))
