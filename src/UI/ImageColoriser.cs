@@ -62,6 +62,18 @@ namespace Pellabex.UI
 		/// </summary>
 		public Material GetModifiedMaterial(Material baseMaterial)
 		{
+			if (this.modifiedMaterial != null)
+			{
+				if (Application.isPlaying)
+				{
+					Destroy(this.modifiedMaterial);
+				}
+				else
+				{
+					DestroyImmediate(this.modifiedMaterial);
+				}
+			}
+
 			this.modifiedMaterial = new Material(baseMaterial);
 
 			if (this.useSecondMap)
