@@ -92,6 +92,9 @@ public class Tween
                 case "Single":
                     value = Mathf.Lerp((float)this.start, (float)this.target, t);
                     break;
+                default:
+                    value = this.currentFrame >= this.frames ? this.target : this.start;
+                    break;
             }
             this.obj.GetType().GetProperty(this.property).SetValue(this.obj, value, null);
 
