@@ -128,6 +128,7 @@ namespace Pellabex.Quaneno.Enjin
 				}
 			}
 
+			this.forceAttack = false;
 			return "stand";
 		}
 

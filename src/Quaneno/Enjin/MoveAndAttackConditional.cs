@@ -121,6 +121,7 @@ namespace Pellabex.Quaneno.Enjin
 				}
 			}
 
+			this.forceAttack = false;
 			return "stand";
 		}
 
