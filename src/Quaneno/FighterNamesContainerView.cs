@@ -87,6 +87,7 @@ namespace Pellabex.Quaneno
 			// sliding in.
 			vsImage.CrossFadeAlpha(0.0f, 0.0f, false);
 			// Only the player panel's completion drives the VS animation.
+			playerResultsPanel.UserInfoAnimationComplete -= PlayerResultsPanelOnUserInfoAnimationComplete;
 			playerResultsPanel.UserInfoAnimationComplete += PlayerResultsPanelOnUserInfoAnimationComplete;
 			playerResultsPanel.AnimateUserInfoPanel(-620);
 			opponentResultsPanel.AnimateUserInfoPanel(620);
