@@ -44,7 +44,8 @@ namespace Pellabex.Quaneno
             }
 
             // The per-second check lets the panel move from cooldown to available with no outside
-            // call; it is removed in OnDestroy.
+            // call; an earlier subscription is removed first, and the last in OnDestroy.
+            TimeManager.Instance.OnOneSecondTick -= CheckForStateChange;
             TimeManager.Instance.OnOneSecondTick += CheckForStateChange;
         }
 

@@ -84,7 +84,9 @@ namespace Pellabex.Quaneno
                 }
             }
 
-            // Polls once per second for the cooldown to expire or start; removed in OnDestroy.
+            // Polls once per second for the cooldown to expire or start; an earlier subscription is
+            // removed first, and the last in OnDestroy.
+            TimeManager.Instance.OnOneSecondTick -= CheckForStateChange;
             TimeManager.Instance.OnOneSecondTick += CheckForStateChange;
         }
 
