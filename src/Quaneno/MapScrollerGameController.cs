@@ -276,6 +276,12 @@ namespace Pellabex.Quaneno
 				else
 				{
 					SetFightResult(null, 1);
+
+					// Puts the user's class back if the stage switched it.
+					if(Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
+					{
+						Global.User.Fighter.SetClass(Global.mapOldClassIndex);
+					}
 				}
 			}
 		}
