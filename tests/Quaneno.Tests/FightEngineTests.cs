@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Enjin;
@@ -19,7 +20,7 @@ namespace Quaneno.Tests
 			public Input Mode;
 			public int Seed, RoundDuration = 99 * 60, Rounds = 3, Winner = -2, ProjectileHits;
 			public bool Finished;
-			public List<string> Results = new List<string>();
+			public List<string> Results = new List<string>(), Opening = new List<string>();
 			public List<int> BlockedDamage = new List<int>();
 			public StringBuilder Trace = new StringBuilder();
 			public Team[] Teams;
@@ -55,6 +56,7 @@ namespace Quaneno.Tests
 				int frames = 0;
 				while (!Finished && frames < 36000) {
 					fight.PrepareRound();
+					if (frames == 0) foreach (Tactic card in Teams[0].Fighters[0].Deck.Hand) Opening.Add(card.Id);
 					fight.StartRound();
 					roundOver = pauseOver = false;
 					while (!roundOver && frames < 36000) {
@@ -122,6 +124,8 @@ namespace Quaneno.Tests
 			var b = new Run { Seed = 1234, Mode = Input.Both }.Play();
 			Assert.Equal(a.Trace.ToString(), b.Trace.ToString());
 			Assert.NotEqual(a.Trace.ToString(), new Run { Seed = 98765, Mode = Input.Both }.Play().Trace.ToString());
+			// Over a few fights the deck's last card, double_punch, opens a round in the player's hand too.
+			Assert.Contains("double_punch", new[] { 1, 2, 3, 4, 5 }.SelectMany(seed => new Run { Seed = seed, Rounds = 1, RoundDuration = 1 }.Play().Opening));
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Pellabex.Audio;
 using Pellabex.Quaneno;
 using Pellabex.Quaneno.Controller;
 using Pellabex.Quaneno.Enjin;
@@ -91,6 +92,7 @@ namespace Quaneno.Tests
 		[Fact]
 		public void ExitMidFightReturnsToTheDojo()
 		{
+			float music = AudioManager.GetAudioChannelVolume(AudioChannelType.Background0);
 			Fight fight = Train(container);
 			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f));
 
@@ -99,6 +101,8 @@ namespace Quaneno.Tests
 			Assert.Null(App.fightController);
 			Assert.Null(Player.Find<FightUIView>());
 			Assert.Equal(1f, Time.timeScale);
+			// The dojo's music plays on at the volume it had before the fight.
+			Assert.Equal(music, AudioManager.GetAudioChannelVolume(AudioChannelType.Background0));
 		}
 
 		// The pooled effects (Prefabs/Fight/*) carry what returns them: a hit's effect goes back once played, and neither
