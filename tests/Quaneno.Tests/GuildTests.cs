@@ -182,6 +182,13 @@ namespace Quaneno.Tests
 			Assert.False(button.interactable);
 			Player.Type(Player.Find("nameInputField"), "abc");
 			Assert.True(button.interactable);
+			// A guild switched to closed is open again when the Create tab is opened anew.
+			Player.Tap("switchOpenButton0");
+			Assert.Contains("Closed", Player.Texts());
+			Player.Tap("GuildsTab");
+			Run();
+			Player.Tap("CreateTab");
+			Assert.DoesNotContain("Closed", Player.Texts());
 		}
 
 		[Fact]

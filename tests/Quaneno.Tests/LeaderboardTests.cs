@@ -59,6 +59,10 @@ namespace Quaneno.Tests
 			Assert.True(Player.RunUntil(() => Rows().Count == 4, 5f));
 			var league = new[] { ("1", "Cid", false), ("2", "Ann", false), ("3", "Bob", false), ("4", "You", true) };
 			Assert.Equal(league, Rows());
+			// Another server message while the board is shown leaves its rows.
+			s.Server.Command("push Events {\"events\":[{\"eventType\":1,\"sParam0\":\"Ola\",\"sParam1\":\"crate_wood\"}]}");
+			Player.RunSeconds(1f);
+			Assert.Equal(league, Rows());
 			Tap("PlayersTab");
 			Assert.Equal(league, Rows());
 			Assert.False(Pinned.activeSelf);
@@ -72,6 +76,8 @@ namespace Quaneno.Tests
 			Assert.Equal(new[] { "Rank 10", "Rank 11" }, ranks.Select(e => Text(e, "rankName")));
 			Assert.Equal(new[] { "entryBackgroundSprite", "userBackgroundSprite" }, ranks.Select(e => e.transform.Find("entryBackground").GetComponent<UnityEngine.UI.Image>().sprite.name));
 			Assert.Contains("Mortar Bot", ranks[0].GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+			// The locked card shown for its information shows its energy cost.
+			Assert.NotNull(Player.Find("Mortar Bot/tacticCardView/burnTimeIcon"));
 			// The league board's next-rank panel opens the progression as well; the close button hides the boards.
 			Tap("LeagueSubTab");
 			Assert.Empty(Ranks());

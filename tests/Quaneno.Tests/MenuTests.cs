@@ -173,6 +173,8 @@ namespace Quaneno.Tests
 			foreach (var bar in new[] { "fighterLevelBar", "softCurrencyPanel" })
 			{
 				Assert.True(Player.Tap(Player.Find<UserBarView>().transform.Find(bar).gameObject));
+				// The popup opens below the bar, its caret pointing up at it.
+				Assert.True(Player.Find("upCarat") != null && Player.Find("downCarat") == null);
 				Assert.True(Player.Tap(Player.Find<InfoTextPopup>().gameObject));
 				Player.RunFrames(1);
 				Assert.Null(Player.Find<InfoTextPopup>());
