@@ -107,8 +107,15 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			StartToMenuAt(s, Global.TutorialChapterCount);
 			var user = s.Server.Users[Global.User.Id];
+			Assert.True(Player.Tap("movesButton/button"));
+			Player.RunSeconds(0.5f);
+			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
+			Assert.True(Player.Tap("fightButton/button"));
+			Player.RunSeconds(0.5f);
 			FightToResult(PlayCurrentNode(), false);
 			Assert.Contains("You lose", Player.Texts());
+			// The node fought as the sackman; after the loss the user is the fisherman chosen in the dojo again.
+			Assert.Equal(1, Global.User.Fighter.ClassIndex);
 			Assert.False(Global.mapLastNodeSuccessful);
 			Assert.Equal(4, Global.mapNodeIndex);
 			Assert.Equal(4, (int)user["mapNodeIndex"]);
@@ -154,6 +161,16 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			StartToMenuAt(s, 5);
 			var user = s.Server.Users[Global.User.Id];
+			// The fisherman chosen in the dojo, the stage lost as the sackman it forces: OK returns to the map, the user the fisherman.
+			Assert.True(Player.Tap("movesButton/button"));
+			Player.RunSeconds(0.5f);
+			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
+			Assert.True(Player.Tap("fightButton/button"));
+			Player.RunSeconds(0.5f);
+			FightToResult(PlayCurrentNode(), false);
+			Assert.Equal(1, Global.User.Fighter.ClassIndex);
+			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
+			Player.RunSeconds(1);
 			Fight fight = PlayCurrentNode();
 			Assert.True(fight.scrollerMode);
 			Assert.True(Player.RunUntil(() => fight.State == FightState.Fighting, 20f), Errors);
