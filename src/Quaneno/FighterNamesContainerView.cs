@@ -87,6 +87,7 @@ namespace Pellabex.Quaneno
 			// sliding in.
 			vsImage.CrossFadeAlpha(0.0f, 0.0f, false);
 			// Only the player panel's completion drives the VS animation.
+			playerResultsPanel.UserInfoAnimationComplete -= PlayerResultsPanelOnUserInfoAnimationComplete;
 			playerResultsPanel.UserInfoAnimationComplete += PlayerResultsPanelOnUserInfoAnimationComplete;
 			playerResultsPanel.AnimateUserInfoPanel(-620);
 			opponentResultsPanel.AnimateUserInfoPanel(620);
@@ -118,6 +119,7 @@ namespace Pellabex.Quaneno
 		public void AnimateResults()
 		{
 			// The round-result completion is likewise taken from the player panel only.
+			playerResultsPanel.RoundResultAnimationComplete -= PlayerResultsPanelOnRoundResultAnimationComplete;
 			playerResultsPanel.RoundResultAnimationComplete += PlayerResultsPanelOnRoundResultAnimationComplete;
 			playerResultsPanel.AnimateRoundResultPanel();
 

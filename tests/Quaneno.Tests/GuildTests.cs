@@ -163,7 +163,9 @@ namespace Quaneno.Tests
 			Assert.True(Player.Tap("acceptButtonLabelText"));
 			Assert.True(Player.RunUntil(() => (string)s.Server.Users[bea.Id]["_guildRole"] == "OWNER", 10f));
 			Until("Lions", "Bea", "Leader");
-			Assert.Null(s.Server.Users[Global.User.Id]["_guildId"]);
+			Assert.Equal(id, (int)s.Server.Users[Global.User.Id]["_guildId"]);
+			Run();
+			Assert.True(Player.Find("ChatTab") != null && Player.Find("CreateTab") == null);
 		}
 
 		[Fact]
@@ -180,6 +182,13 @@ namespace Quaneno.Tests
 			Assert.False(button.interactable);
 			Player.Type(Player.Find("nameInputField"), "abc");
 			Assert.True(button.interactable);
+			// A guild switched to closed is open again when the Create tab is opened anew.
+			Player.Tap("switchOpenButton0");
+			Assert.Contains("Closed", Player.Texts());
+			Player.Tap("GuildsTab");
+			Run();
+			Player.Tap("CreateTab");
+			Assert.DoesNotContain("Closed", Player.Texts());
 		}
 
 		[Fact]
