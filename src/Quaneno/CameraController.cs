@@ -116,7 +116,7 @@ namespace Pellabex.Quaneno {
       fightCameraData.flipFighters = flipFighters;
 
       foreach (CameraMovement cameraMovement in cameraMovementMap.Values) {
-        cameraMovement.UpdateDataData();
+        cameraMovement.UpdateCameraData();
       }
     }
 

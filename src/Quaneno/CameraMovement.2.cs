@@ -15,7 +15,7 @@ namespace Pellabex.Quaneno {
 		/// <summary>
 		/// Empty by default, so movements without cached data need not override it.
 		/// </summary>
-		public virtual void UpdateDataData() {
+		public virtual void UpdateCameraData() {
 
 		}
 

@@ -30,7 +30,7 @@ namespace Pellabex.Quaneno {
             }            
         }
 
-        public override void UpdateDataData() {
+        public override void UpdateCameraData() {
             foreach ( CameraShotBase c in shots ) {
                 c.UpdateCameraData();
             }
