@@ -623,11 +623,10 @@ namespace Pellabex.Quaneno
 
       foreach(var defaultItem in defaultEquipmentItems)
       {
-        // Despite its name, this flag is true when no existing item has the default item's type,
-        // which is when the default gets added.
-        bool currentClassItemsContainsDefaultItem = source.All(fighterEquipmentItemClass => fighterEquipmentItemClass.FighterEquipmentItemClass.EquipmentType != defaultItem.Type);
+        // True when no existing item has the default item's type; then the default is added.
+        bool lacksDefaultItemType = source.All(item => item.FighterEquipmentItemClass.EquipmentType != defaultItem.Type);
 
-        if(currentClassItemsContainsDefaultItem)
+        if(lacksDefaultItemType)
           source.Add( new FighterEquipmentInstance(new FighterEquipmentItemClass(defaultItem.Levels[0].FighterClasses[0], defaultItem.Type), false, FighterDye.Default));
       }
     }
