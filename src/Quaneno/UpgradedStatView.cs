@@ -191,13 +191,12 @@ namespace Pellabex.Quaneno
             var statTextValueTween = Go.to(this, statCountTweenDuration, countUpTweenConfig);
             var statTextPulseTween = Go.to(amountText.transform, statCountTweenDuration / totalIterations, pulseTweenConfig);
 
-            // Despite its name, this handler runs on flow completion and writes the final value.
-            StatCountTweenFlow.setOnCompleteHandler(OnFloatCountTweenUpdate);
+            StatCountTweenFlow.setOnCompleteHandler(OnFloatCountUpTweenComplete);
             StatCountTweenFlow.insert(0, statTextValueTween);
             StatCountTweenFlow.insert(0, statTextPulseTween);
         }
 
-        private void OnFloatCountTweenUpdate(AbstractGoTween obj)
+        private void OnFloatCountUpTweenComplete(AbstractGoTween obj)
         {
             SetAmountFloatText();
         }
