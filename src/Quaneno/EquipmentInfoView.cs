@@ -225,21 +225,17 @@ namespace Pellabex.Quaneno
 
         public class Factory : GameObjectFactory<EquipmentInfoView>, IViewFactory
         {
-            /// <summary>
-            /// Injected under the "PopupLayer" id despite the field's name, so the view opens on
-            /// the popup layer.
-            /// </summary>
             [Inject("PopupLayer")]
-            private IViewContainer mainLayerContainer;
+            private IViewContainer popupLayerContainer;
 
             public override EquipmentInfoView Create()
             {
-                var matchCreateView = base.Create();
+                var view = base.Create();
 
                 // Set this view as the active view of the popup layer:
-                mainLayerContainer.SetActiveView(matchCreateView);
+                popupLayerContainer.SetActiveView(view);
 
-                return matchCreateView;
+                return view;
             }
 
             public IView Build()
