@@ -7,10 +7,7 @@ namespace Pellabex.Quaneno
 {
     public class DyeSelectPanel : MonoBehaviour
     {
-        /// <summary>
-        /// The second argument is the FighterDye itself despite its name.
-        /// </summary>
-        public delegate void DyeSelectEventHandler(DyeSelectPanel source, FighterDye dyeId);
+        public delegate void DyeSelectEventHandler(DyeSelectPanel source, FighterDye dye);
         public event DyeSelectEventHandler DyeSelect;
         
         public DyeSelectButton dyeSelectButtonPrefab;
