@@ -361,15 +361,15 @@ namespace Pellabex.Quaneno.Enjin
                 return 1f;
             }
             int classIndex = UserFighter.ClassIndex;
-            float num = 1f;
+            float multiplier = 1f;
             foreach (FighterEquipmentItem item in UserFighter.EquipmentItems)
             {
                 if (item.IsSelected(classIndex))
                 {
-                    num += item.GetDefensiveTacticDurationModifier(tactic.Tags);
+                    multiplier += item.GetDefensiveTacticDurationModifier(tactic.Tags);
                 }
             }
-            return num;
+            return multiplier;
         }
 
         public float GetDamageEquipmentModifier(string tacticId)
@@ -434,8 +434,8 @@ namespace Pellabex.Quaneno.Enjin
 
             if (healthPoints == 0)
             {
-                SMLevel srtlevel = StaticModelManager.GetStaticModelObjectByProperty("Pellabex.Quaneno.SMLevel", "Level", level) as SMLevel;
-                healthPoints = srtlevel.Health;
+                SMLevel smLevel = StaticModelManager.GetStaticModelObjectByProperty("Pellabex.Quaneno.SMLevel", "Level", level) as SMLevel;
+                healthPoints = smLevel.Health;
             }
             height = size.y;
             radius = size.x / 2;
@@ -826,18 +826,18 @@ namespace Pellabex.Quaneno.Enjin
 
         private int GetLevelForCurrentTactic()
         {
-            int num = 0;
+            int level = 0;
             if (CurrentTactic != null && CurrentTactic.Id != string.Empty)
             {
                 // Tactic levels start at 1 while move levels start at 0. The result is clamped so
                 // level 0 or an empty id maps to 0.
-                num = CurrentTactic.Level - 1;
+                level = CurrentTactic.Level - 1;
             }
-            if (num < 0)
+            if (level < 0)
             {
-                num = 0;
+                level = 0;
             }
-            return num;
+            return level;
         }
 
         private void UpdateCounters()
@@ -1231,24 +1231,24 @@ namespace Pellabex.Quaneno.Enjin
         {
             SMTacticParameters parameters = GetParametersForTactic("sacrifice");
             // Without sacrifice parameters, both charge and drain default to 1.
-            int num = parameters != null ? parameters.SpecialCharge : 1;
-            int num2 = parameters != null ? parameters.HealthDrained : 1;
-            if (num2 > 0)
+            int specialCharge = parameters != null ? parameters.SpecialCharge : 1;
+            int healthDrained = parameters != null ? parameters.HealthDrained : 1;
+            if (healthDrained > 0)
             {
-                int num3 = num2;
+                int drained = healthDrained;
                 // The drain is capped so the sacrifice always leaves at least 1 health point. With
                 // 1 health left, nothing is drained and no charge is gained.
-                if (num3 > HealthPoints - 1)
+                if (drained > HealthPoints - 1)
                 {
-                    num3 = HealthPoints - 1;
+                    drained = HealthPoints - 1;
                 }
                 // Special charge is scaled by how much health was actually drained. With
                 // SpecialCharge 30, HealthDrained 20 and 11 health left, the drain is capped at
                 // 10, so 30 * 10 / 20 = 15 points are gained.
-                int points = num * num3 / num2;
+                int points = specialCharge * drained / healthDrained;
                 // This passes blocked = true, so the blocking damage multiplier also scales the
                 // drain, and DoDamage keeps health at 1 or more.
-                DoDamage(num3, true);
+                DoDamage(drained, true);
                 AddSpecialPoints(points);
             }
         }
@@ -1294,38 +1294,38 @@ namespace Pellabex.Quaneno.Enjin
                 }
                 return;
             }
-            Point3D point2 = new Point3D();
+            Point3D localStep = new Point3D();
             UpdateSpeed();
             // Speed is in units per 500th of a frame step, and moveDelta is in hundredths. An
             // impulse of 5000 upward moves 10 units on its first frame, and gravity of -300 takes
             // off 0.6 units per frame after that.
-            point2 = Speed / 500f;
+            localStep = Speed / 500f;
             if (moveCounter > 0)
             {
                 // Scripted move displacement only applies while moveCounter runs, and equipment
                 // speed scales it. For example, a delta of 200 with a multiplier of 1.1 gives 2.2
                 // units per frame.
-                point2 += moveDelta * EquipmentSpeedMultiplier / 100f;
+                localStep += moveDelta * EquipmentSpeedMultiplier / 100f;
             }
-            Point3D point3 = OrientatePoint(point2);
+            Point3D worldStep = OrientatePoint(localStep);
             Point3D worldSpaceForces = GetWorldSpaceForces();
-            point3 += worldSpaceForces;
+            worldStep += worldSpaceForces;
             // Steps of 0.01 or smaller are dropped, so a fighter at rest raises no position
             // events.
-            if (point3.Magnitude() > 0.01f)
+            if (worldStep.Magnitude() > 0.01f)
             {
                 // This method never changes Position itself. The airborne state is read before and
                 // after OnPositionChanged, so landing is only detected if a handler moved the
                 // fighter.
-                bool flag = Position.y > 0f;
+                bool wasAirborne = Position.y > 0f;
                 if (OnPositionChanged != null)
                 {
-                    OnPositionChanged(this, point3);
+                    OnPositionChanged(this, worldStep);
                 }
                 bool flag2 = Position.y <= 0f;
                 if (flag2)
                 {
-                    if (flag)
+                    if (wasAirborne)
                     {
                         // Falling back to the ground while knocked down, or while dead and not
                         // celebrating, plays the aerial knockdown instead of a landing.
@@ -1344,12 +1344,12 @@ namespace Pellabex.Quaneno.Enjin
                             // The landing takes over the remaining frames of a non-looping move,
                             // so the total move length stays the same. For a looping move the
                             // value stays 0, and DoMove then uses the landing's own duration.
-                            int num = 0;
+                            int landingDuration = 0;
                             if (!CurrentMoveLevel.loop)
                             {
-                                num = CurrentMoveDuration - CurrentMoveFrame;
+                                landingDuration = CurrentMoveDuration - CurrentMoveFrame;
                             }
-                            DoMove("landing", true, 0, num);
+                            DoMove("landing", true, 0, landingDuration);
                         }
                         if (OnHitGround != null)
                         {
@@ -1492,23 +1492,23 @@ namespace Pellabex.Quaneno.Enjin
         {
             // The arena is centred on the origin. A width of 800 keeps x between -400 and 400, and
             // the fighter can never be below y = 0.
-            int num = width / 2;
-            int num2 = depth / 2;
-            if (Position.x < (float)(-num))
+            int halfWidth = width / 2;
+            int halfDepth = depth / 2;
+            if (Position.x < (float)(-halfWidth))
             {
-                Position.x = -num;
+                Position.x = -halfWidth;
             }
-            if (Position.x > (float)num)
+            if (Position.x > (float)halfWidth)
             {
-                Position.x = num;
+                Position.x = halfWidth;
             }
-            if (Position.z < (float)(-num2))
+            if (Position.z < (float)(-halfDepth))
             {
-                Position.z = -num2;
+                Position.z = -halfDepth;
             }
-            if (Position.z > (float)num2)
+            if (Position.z > (float)halfDepth)
             {
-                Position.z = num2;
+                Position.z = halfDepth;
             }
             if (Position.y < 0f)
             {
@@ -1589,8 +1589,8 @@ namespace Pellabex.Quaneno.Enjin
                 {
                     SMTacticParameters parameters = TacticManager.GetTacticParameters("catch", GetLevelForTactic("catch"));
                     float multiplier = parameters != null ? DamageMultiplier : 0.3f;
-                    int num = (int)((float)CatchedFire.baseDamage * multiplier);
-                    MoveEventFire ev2 = new MoveEventFire(ev.area.Center(), new Point2D(1000f, -1000f), 0, CatchedFire.area, num, CatchedFire.prefabId, false, false, ev.hitGain, ev.blockGain, ev.startTime, CatchedFire.duration, ev.hitKnockback, ev.specialHitGain, ev.specialBlockGain, 0, ev.stunTime, 0, 1f, false, 0f);
+                    int damage = (int)((float)CatchedFire.baseDamage * multiplier);
+                    MoveEventFire ev2 = new MoveEventFire(ev.area.Center(), new Point2D(1000f, -1000f), 0, CatchedFire.area, damage, CatchedFire.prefabId, false, false, ev.hitGain, ev.blockGain, ev.startTime, CatchedFire.duration, ev.hitKnockback, ev.specialHitGain, ev.specialBlockGain, 0, ev.stunTime, 0, 1f, false, 0f);
                     ev2.Init(CatchedFire.GetMove());
                     // The caught projectile is cleared before the impact is announced, so it can
                     // only be thrown back once.
@@ -1724,31 +1724,31 @@ namespace Pellabex.Quaneno.Enjin
                         // Hit stun length is the attacker's remaining move frames plus the event's
                         // hit advantage. For example, 12 + 3 gives a 15-frame reaction. A value of
                         // 0 or less plays no reaction move.
-                        int num = impact.fighter.RemainingMoveTime + impact.ev.hitAdvantage;
-                        if (num > 0)
+                        int hitStun = impact.fighter.RemainingMoveTime + impact.ev.hitAdvantage;
+                        if (hitStun > 0)
                         {
                             switch (State)
                             {
                             case FighterState.Crouched:
-                                DoMove("crouch_stunned", true, 0, num);
+                                DoMove("crouch_stunned", true, 0, hitStun);
                                 break;
                             case FighterState.Standing:
                             {
                                 // The reaction is chosen from the impact height above the feet.
                                 // Below 20 plays the bottom reaction, from 20 up to 100 plays the
                                 // mid reaction, and 100 or more plays the top reaction.
-                                float num2 = impact.GetVolume().origin.y - Position.y;
-                                if (num2 < 20f)
+                                float impactHeight = impact.GetVolume().origin.y - Position.y;
+                                if (impactHeight < 20f)
                                 {
-                                    DoMove("stand_hit_bottom", true, 0, num);
+                                    DoMove("stand_hit_bottom", true, 0, hitStun);
                                 }
-                                else if (num2 >= 20f && num2 < 100f)
+                                else if (impactHeight >= 20f && impactHeight < 100f)
                                 {
-                                    DoMove("stand_hit_mid", true, 0, num);
+                                    DoMove("stand_hit_mid", true, 0, hitStun);
                                 }
                                 else
                                 {
-                                    DoMove("stand_hit_top", true, 0, num);
+                                    DoMove("stand_hit_top", true, 0, hitStun);
                                 }
                                 break;
                             }
@@ -1786,10 +1786,10 @@ namespace Pellabex.Quaneno.Enjin
                 // Block advantage in frames is this fighter's remaining move time, plus the
                 // event's block advantage, minus the opponent's remaining move time. For example,
                 // 10 + 5 - 8 = 7 frames, which are added to the attacker's current move.
-                int num3 = RemainingMoveTime + impact.ev.blockAdvantage - Opponent.RemainingMoveTime;
-                if (num3 > 0)
+                int blockAdvantage = RemainingMoveTime + impact.ev.blockAdvantage - Opponent.RemainingMoveTime;
+                if (blockAdvantage > 0)
                 {
-                    impact.fighter.AddMoveDuration(num3);
+                    impact.fighter.AddMoveDuration(blockAdvantage);
                 }
                 // Block energy is depleted by the raw damage, before the equipment blocking
                 // multiplier is applied in DoDamage.
@@ -1880,7 +1880,7 @@ namespace Pellabex.Quaneno.Enjin
 
         public void AddSpecialPoints(int points)
         {
-            int num = SpecialPoints;
+            int previousPoints = SpecialPoints;
             SpecialPoints += points;
             if (tacticRunner != null && tacticRunner.IsFlagActive(TacticRunnerFlags.Electrify))
             {
@@ -1896,7 +1896,7 @@ namespace Pellabex.Quaneno.Enjin
             if (SpecialPoints >= SpecialMaxPoints)
             {
                 SpecialPoints = SpecialMaxPoints;
-                if (SpecialPoints != num && Deck != null)
+                if (SpecialPoints != previousPoints && Deck != null)
                 {
                     Deck.DrawSpecialTactic();
                     if (OnSpecialFull != null)
