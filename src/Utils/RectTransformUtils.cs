@@ -45,21 +45,21 @@ namespace Pellabex.Utils
             RectTransform rectTransform = child.GetComponent<RectTransform>();
             if (rectTransform != null)
             {
-                Vector3 vector = new Vector3(3.40282347E+38f, 3.40282347E+38f, 3.40282347E+38f);
-                Vector3 vector2 = new Vector3(-3.40282347E+38f, -3.40282347E+38f, -3.40282347E+38f);
+                Vector3 min = new Vector3(3.40282347E+38f, 3.40282347E+38f, 3.40282347E+38f);
+                Vector3 max = new Vector3(-3.40282347E+38f, -3.40282347E+38f, -3.40282347E+38f);
                 Matrix4x4 worldToLocalMatrix = root.worldToLocalMatrix;
                 rectTransform.GetWorldCorners(s_Corners);
 
                 for (int j = 0; j < 4; j++)
                 {
 
-                    Vector3 vector3 = worldToLocalMatrix.MultiplyPoint3x4(s_Corners[j]);
-                    vector = Vector3.Min(vector3, vector);
-                    vector2 = Vector3.Max(vector3, vector2);
+                    Vector3 corner = worldToLocalMatrix.MultiplyPoint3x4(s_Corners[j]);
+                    min = Vector3.Min(corner, min);
+                    max = Vector3.Max(corner, max);
                 }
 
-                bounds = new Bounds(vector, Vector3.zero);
-                bounds.Encapsulate(vector2);
+                bounds = new Bounds(min, Vector3.zero);
+                bounds.Encapsulate(max);
             }
 
             return bounds;
