@@ -412,9 +412,9 @@ namespace Pellabex.Quaneno.Enjin
         /// </summary>
         private void Fighter_OnTacticAdded(Fighter fighter, Tactic tactic) {
             if (!(tactic is TimedPassiveTactic) && !(tactic is SetFlag) && doppelgangers.ContainsKey(fighter) && doppelgangers[fighter] != null) {
-                Tactic doppeldGangerTactic = doppelgangers[fighter].AddTactic(tactic.Id, fighter.GetLevelForTactic(tactic.Id));
-                if(doppeldGangerTactic != null) {
-                    doppeldGangerTactic.SetLevel(Math.Min(tactic.Level, doppelgangers[fighter].Level));
+                Tactic doppelgangerTactic = doppelgangers[fighter].AddTactic(tactic.Id, fighter.GetLevelForTactic(tactic.Id));
+                if(doppelgangerTactic != null) {
+                    doppelgangerTactic.SetLevel(Math.Min(tactic.Level, doppelgangers[fighter].Level));
                 }
             }
         }
