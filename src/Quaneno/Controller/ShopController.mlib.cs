@@ -571,15 +571,15 @@ namespace Pellabex.Quaneno.Controller
                 int gemAmount = 0;
                 // Rank is 1-based, so the index is zero-based. GetArrayElementAtIndexOrLast is
                 // used for ranks beyond the last entry in the arrays.
-                int gs_playerRank = ((int)Global.User.Fighter.Rank) - 1;
+                int rankIndex = ((int)Global.User.Fighter.Rank) - 1;
 
                 if (reward.MinHardCurrencies.Length > 0)
                 {
-                    gemAmount = reward.MinHardCurrencies.GetArrayElementAtIndexOrLast(gs_playerRank);
+                    gemAmount = reward.MinHardCurrencies.GetArrayElementAtIndexOrLast(rankIndex);
                 }
                 if (reward.MinSoftCurrencies.Length > 0)
                 {
-                    goldAmount = reward.MinSoftCurrencies.GetArrayElementAtIndexOrLast(gs_playerRank);
+                    goldAmount = reward.MinSoftCurrencies.GetArrayElementAtIndexOrLast(rankIndex);
                 }
 
 
