@@ -75,9 +75,9 @@ namespace Pellabex.Quaneno.Controller
 
             foreach (var type in types)
             {
-                bool quantity = PlayerPrefs.GetInt(type.ToString()) >= 1 ? true : false;
+                bool hasRooster = PlayerPrefs.GetInt(type.ToString()) >= 1;
 
-                if (quantity)
+                if (hasRooster)
                 {
                     view.AddRooster(type);
                 }
