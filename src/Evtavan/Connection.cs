@@ -112,7 +112,7 @@ namespace Evtavan {
 				this.stream = new SslStream(this.stream, false, CertificateValidationCallback);
 				// Certificate is a PKCS, but can contain certificate and private key.
 				X509Certificate2 serverCertificate = new X509Certificate2(this.secureServerConfig.certificate, this.secureServerConfig.password);
-				if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsServer((X509Certificate2) serverCertificate, this.secureServerConfig.clientCertificateRequired, SslProtocols.None, false);
+				if((this.stream as SslStream) != null) (this.stream as SslStream).AuthenticateAsServer(serverCertificate, this.secureServerConfig.clientCertificateRequired, SslProtocols.None, false);
 			}
         }
 

@@ -398,7 +398,7 @@ namespace Pellabex.Quaneno
             /// </summary>
             public override LeaderboardView Create()
             {
-                var tNew = base.Create() as LeaderboardView;
+                var tNew = base.Create();
                 parent.SetActiveView(tNew);
                 return tNew;
             }

@@ -92,7 +92,7 @@ namespace Pellabex.Quaneno
                 }
                 else if (smRank.Rank == userRank)
                 {
-                    userPointsFromCurrRank = (int)Global.User.Fighter.RankPoints - smRank.Points;
+                    userPointsFromCurrRank = Global.User.Fighter.RankPoints - smRank.Points;
                 }
                 else
                 {

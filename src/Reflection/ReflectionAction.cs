@@ -327,7 +327,7 @@ namespace Pellabex.Reflection
 
 				case ReflectionActionType.SetStaticClassMember:
 					returnObject = Reflection.SetStaticClassMember(className, memberName, 
-						(object)memberValue);
+						memberValue);
 				break;
 
 				case ReflectionActionType.SetUnityStaticClassMember:

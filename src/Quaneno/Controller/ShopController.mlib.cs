@@ -571,7 +571,7 @@ namespace Pellabex.Quaneno.Controller
                 int gemAmount = 0;
                 // Rank is 1-based, so the index is zero-based. GetArrayElementAtIndexOrLast is
                 // used for ranks beyond the last entry in the arrays.
-                int rankIndex = ((int)Global.User.Fighter.Rank) - 1;
+                int rankIndex = Global.User.Fighter.Rank - 1;
 
                 if (reward.MinHardCurrencies.Length > 0)
                 {
@@ -584,7 +584,7 @@ namespace Pellabex.Quaneno.Controller
 
 
 
-                ShopMultiSlotItemView shopItemView = view.shopItemsContainer.AddOfferItem(reward, reward.Name.Id.ToLocale(), (int)gemAmount, (int)goldAmount, StaticModelUtils.GetShopRewardHardCurrencyPrice(reward));
+                ShopMultiSlotItemView shopItemView = view.shopItemsContainer.AddOfferItem(reward, reward.Name.Id.ToLocale(), gemAmount, goldAmount, StaticModelUtils.GetShopRewardHardCurrencyPrice(reward));
                 shopItemView.OnClick += OnMultiSlotShopItemClick;
                 offerShopItemViews.Add(shopItemView);
             }

@@ -30,7 +30,7 @@ namespace Pellabex.Quaneno.Controller
 			// The locale index is looked up twice, once to switch and once to persist it as an int
 			// preference.
 			LocalisationManager.SwitchLanguage( LocalisationManager.GetLocaleIndex( languageKey ), false );
-			PlayerPrefManager.Language = ( int )LocalisationManager.GetLocaleIndex( languageKey );
+			PlayerPrefManager.Language = LocalisationManager.GetLocaleIndex( languageKey );
 			view.Close();
 		}
 

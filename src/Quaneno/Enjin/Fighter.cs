@@ -1494,19 +1494,19 @@ namespace Pellabex.Quaneno.Enjin
             // the fighter can never be below y = 0.
             int halfWidth = width / 2;
             int halfDepth = depth / 2;
-            if (Position.x < (float)(-halfWidth))
+            if (Position.x < -halfWidth)
             {
                 Position.x = -halfWidth;
             }
-            if (Position.x > (float)halfWidth)
+            if (Position.x > halfWidth)
             {
                 Position.x = halfWidth;
             }
-            if (Position.z < (float)(-halfDepth))
+            if (Position.z < -halfDepth)
             {
                 Position.z = -halfDepth;
             }
-            if (Position.z > (float)halfDepth)
+            if (Position.z > halfDepth)
             {
                 Position.z = halfDepth;
             }
@@ -1589,7 +1589,7 @@ namespace Pellabex.Quaneno.Enjin
                 {
                     SMTacticParameters parameters = TacticManager.GetTacticParameters("catch", GetLevelForTactic("catch"));
                     float multiplier = parameters != null ? DamageMultiplier : 0.3f;
-                    int damage = (int)((float)CatchedFire.baseDamage * multiplier);
+                    int damage = (int)(CatchedFire.baseDamage * multiplier);
                     MoveEventFire ev2 = new MoveEventFire(ev.area.Center(), new Point2D(1000f, -1000f), 0, CatchedFire.area, damage, CatchedFire.prefabId, false, false, ev.hitGain, ev.blockGain, ev.startTime, CatchedFire.duration, ev.hitKnockback, ev.specialHitGain, ev.specialBlockGain, 0, ev.stunTime, 0, 1f, false, 0f);
                     ev2.Init(CatchedFire.GetMove());
                     // The caught projectile is cleared before the impact is announced, so it can

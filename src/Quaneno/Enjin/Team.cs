@@ -58,9 +58,9 @@ namespace Pellabex.Quaneno.Enjin
 
                 SMFighterClass staticModelFighterClass = StaticModelManager.GetStaticModelObject<SMFighterClass>(fighterUser.Fighter.ClassId);
                 
-                Point3D size = new Point3D((float)staticModelFighterClass.Size[0],
-                                           (float)staticModelFighterClass.Size[1],
-                                           (float)staticModelFighterClass.Size[2]);
+                Point3D size = new Point3D(staticModelFighterClass.Size[0],
+                                           staticModelFighterClass.Size[1],
+                                           staticModelFighterClass.Size[2]);
 
                 Fighters[i] = new Fighter(
                     fighterUser,

@@ -1175,7 +1175,7 @@ namespace Pellabex.Quaneno.Net
       // the warning. For example, with a history of 40, 50, 60, 70 and 300, the sum 520 minus 300
       // and 40 gives 180, and 180 / 3 gives 60. The division is integer division, so the result is
       // rounded down.
-      return (int)((clientPingHistory.Sum() - clientPingHistory.Max() - clientPingHistory.Min()) / (clientPingHistory.Count - 2));
+      return (clientPingHistory.Sum() - clientPingHistory.Max() - clientPingHistory.Min()) / (clientPingHistory.Count - 2);
     }
   }
 }

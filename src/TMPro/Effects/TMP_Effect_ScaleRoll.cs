@@ -261,7 +261,7 @@ namespace TMPro.Effects
 
             // Distance in characters from the band's centre, so characters on both sides are
             // scaled alike.
-            int lastCharacterInEffect = (int) Mathf.Abs(index - characterProgress);
+            int lastCharacterInEffect = Mathf.Abs(index - characterProgress);
       
             // Full size within scaleWidth, a smoothed fall to 0 up to scaleFalloff, and 0 beyond.
             // The falloff branch needs scaleFalloff >= distance > scaleWidth, so its divisor is

@@ -415,7 +415,7 @@ namespace Evtavan.Protocols.Websockets {
 				hdr [8] = payloadLengthArray [1];
 				hdr [9] = payloadLengthArray [0];
 			}
-			hdr [0] = (byte)opcode;
+			hdr [0] = opcode;
 			if (mask) {
 				hdr [1] += 128;
 			}
