@@ -596,8 +596,7 @@ namespace Pellabex.Quaneno
 
 		public static Texture GetTexture(FighterEquipmentItemClass equipmentItem)
 		{
-			Texture i = AssetManager.GetUnityAsset<Texture>(equipmentItem.TextureAssetId);
-			return i;
+			return AssetManager.GetUnityAsset<Texture>(equipmentItem.TextureAssetId);
 		}
 		
 		public static GameObject GetModel(FighterEquipmentItemClass equipmentItem)

@@ -425,7 +425,7 @@ namespace Pellabex.Quaneno.Enjin
 		/// </summary>
 		private void Fighter_OnDoppelgangerActivated (Fighter fighter)
 		{
-			Fighter doppelganger = CreateDoppelganger(fighter);
+			CreateDoppelganger(fighter);
 		}
 
 		/// <summary>

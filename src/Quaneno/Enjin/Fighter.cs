@@ -1322,8 +1322,7 @@ namespace Pellabex.Quaneno.Enjin
                 {
                     OnPositionChanged(this, worldStep);
                 }
-                bool flag2 = Position.y <= 0f;
-                if (flag2)
+                if (Position.y <= 0f)
                 {
                     if (wasAirborne)
                     {

@@ -228,8 +228,7 @@ namespace Evtavan.Protocols.AMF3
     private string ReadXMLString () {
       Int32 key;
       if(((key = ReadInt()) & 1) == 1) {
-	      string result = null;
-        return result;
+        return null;
       }
       else {
         return stringlist[key >> 1];
