@@ -617,7 +617,7 @@ namespace Pellabex.Quaneno
                         if (!string.IsNullOrEmpty(experimentMessage.groups))
                         {
                             Global.Groups = experimentMessage.groups;
-                            AnalyticManager.SetCustomDimension(20, "GROUP", Global.Groups);
+                            AnalyticManager.SetCustomDimension(AnalyticManager.CustomDimensions.GROUP, "GROUP", Global.Groups);
                         }
                         if (experimentMessage.overrides != null && experimentMessage.overrides.Length > 0)
                         {

@@ -70,7 +70,7 @@ namespace Pellabex.Quaneno
         {
             // Must run before AddSelectedEmoteAt, SwapEmote or any selection, since those index
             // this array.
-            selectedEmotesSlots = new CustomiseEmoteItem[4];
+            selectedEmotesSlots = new CustomiseEmoteItem[SIZE];
 
             for (int i = 0; i < emoteList.Count; i++)
             {

@@ -18,7 +18,7 @@ namespace Pellabex.Quaneno
 		{
 			if (OnDragEvent != null)
 			{
-				OnDragEvent(-eventData.delta.x * 1334f / Screen.width / 100f);
+				OnDragEvent(-eventData.delta.x * ViewUtils.REF_WIDTH / Screen.width / 100f);
 			}
 		}
 	}

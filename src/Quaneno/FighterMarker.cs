@@ -60,7 +60,7 @@ namespace Pellabex.Quaneno
                 // Scales the screen point by 1334 over the screen width, so x runs 0 to 1334
                 // across any screen; e.g. x 540 on a 1080-wide screen becomes 667. The 125 lifts
                 // the marker above the head.
-                container.anchoredPosition = (screenPoint / Screen.width) * 1334f + new Vector3(0f, 125f, 0f);
+                container.anchoredPosition = (screenPoint / Screen.width) * ViewUtils.REF_WIDTH + new Vector3(0f, 125f, 0f);
 
                 if (enemy)
                 {

@@ -471,13 +471,13 @@ namespace Pellabex.Quaneno
 
 				// Layout works in a 1334 by 750 reference space; this factor makes up for screens
 				// of another aspect ratio. On a 4:3 screen it is about 1.78 / 1.33 ≈ 1.33.
-				float aspectOffset = (1334f/750f)/((float)Screen.width/(float)Screen.height);
+				float aspectOffset = (ViewUtils.REF_WIDTH/ViewUtils.REF_HEIGHT)/((float)Screen.width/(float)Screen.height);
 
-				camPos = new Vector3(camVpPos.x*1334f, camVpPos.y*750f*aspectOffset);
+				camPos = new Vector3(camVpPos.x*ViewUtils.REF_WIDTH, camVpPos.y*ViewUtils.REF_HEIGHT*aspectOffset);
 				
 				// On the left half of the screen the box opens to the right of the node, on the
 				// right half to the left, with the matching carat and a 60 unit gap.
-				if(camPos.x < 1334f/2f)
+				if(camPos.x < ViewUtils.REF_WIDTH/2f)
 				{
 					rt.pivot = new Vector2(0f,0f);
 					camPos.x += 60f;

@@ -492,9 +492,9 @@ namespace Pellabex.Quaneno
                 // unit. Screen height times 1334 over width gives the height in a 1334-wide
                 // reference space. For example, 2436/1125×1334 is about 2889, which is 28.89 world
                 // units.
-                mapContainer.transform.localPosition = (anchoredPosition / 100) + new Vector3(0, ((float)Screen.height / (float)Screen.width * 1334) / 100, 200);
+                mapContainer.transform.localPosition = (anchoredPosition / 100) + new Vector3(0, ((float)Screen.height / (float)Screen.width * ViewUtils.REF_WIDTH) / 100, 200);
 
-                ui.SetScrolledPosition(anchoredPosition + new Vector3(0f, ((float)Screen.height / (float)Screen.width * 1334f), 0f));
+                ui.SetScrolledPosition(anchoredPosition + new Vector3(0f, ((float)Screen.height / (float)Screen.width * ViewUtils.REF_WIDTH), 0f));
 
                 // The UI and map live outside this hierarchy, so their active state is mirrored
                 // here by hand.

@@ -45,8 +45,8 @@ namespace Pellabex.Utils
             RectTransform rectTransform = child.GetComponent<RectTransform>();
             if (rectTransform != null)
             {
-                Vector3 min = new Vector3(3.40282347E+38f, 3.40282347E+38f, 3.40282347E+38f);
-                Vector3 max = new Vector3(-3.40282347E+38f, -3.40282347E+38f, -3.40282347E+38f);
+                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+                Vector3 max = new Vector3(-float.MaxValue, -float.MaxValue, -float.MaxValue);
                 Matrix4x4 worldToLocalMatrix = root.worldToLocalMatrix;
                 rectTransform.GetWorldCorners(s_Corners);
 
