@@ -16,7 +16,7 @@ using GameServer = server::Pellabex.GameServer.Server;
 
 namespace Quaneno.Tests
 {
-	// J2 boot behind the check, J3 login, J4 pushes and reconnect, J23 the network command queue.
+	// The boot behind the check, login, pushes and reconnect, and the network command queue.
 	[Collection("Game")]
 	public class BootTests
 	{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// J16 campaign map fights (1v1) and J18 the tutorial, from the map's play button through the fight to the
+	// Campaign map fights (1v1) and the tutorial, from the map's play button through the fight to the
 	// node's completion.
 	[Collection("Game")]
 	public class CampaignTests

@@ -10,7 +10,7 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// Dojo, decks, tactics (J9), customise and fighter unlock (J10), settings and language (J11), from the open menu.
+	// Dojo, decks, tactics, customise and fighter unlock, settings and language, from the open menu.
 	[Collection("Game")]
 	public class DojoTests
 	{

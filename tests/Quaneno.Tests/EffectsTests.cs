@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// J26 text effects and writers, J27 UI animation and layout helpers, J28 dev tools, on the stand-in player.
+	// Text effects and writers, UI animation and layout helpers, dev tools, on the stand-in player.
 	[Collection("Game")]
 	public class EffectsTests : IDisposable
 	{
@@ -49,7 +49,7 @@ namespace Quaneno.Tests
 		class Holder { public float Value { get; set; } public Vector3 Position { get; set; } }
 
 		[Fact]
-		public void J26_WritersRevealAndEffectsAnimateCharacters()
+		public void WritersRevealAndEffectsAnimateCharacters()
 		{
 			var character = Text<TMP_Writer_Character>("Hi there you");
 			var word = Text<TMP_Writer_Word>("Hi there you");
@@ -81,7 +81,7 @@ namespace Quaneno.Tests
 		}
 
 		[Fact]
-		public void J27_GumTweensLayoutsBubblesAndTimersMoveOverFrames()
+		public void GumTweensLayoutsBubblesAndTimersMoveOverFrames()
 		{
 			var panel = new GameObject("panel", typeof(RectTransform));
 			panel.AddComponent<GumPanel>();
@@ -164,7 +164,7 @@ namespace Quaneno.Tests
 		}
 
 		[Fact]
-		public void J28_MovePreviewBootsBehindTheCheckAndStepsAMove()
+		public void MovePreviewBootsBehindTheCheckAndStepsAMove()
 		{
 			using var session = new Session();
 			var tool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MovePreview"));
@@ -200,7 +200,7 @@ namespace Quaneno.Tests
 		}
 
 		[Fact]
-		public void J28_GuiToolsActOnTheirButtons()
+		public void GuiToolsActOnTheirButtons()
 		{
 			using var session = new Session();
 			var character = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("CharacterTest")).GetComponent<Pellabex.Quaneno.Test.CharacterTest>();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	/// <summary>The fight engine (J19) on the shipped fight model, stepped frame by frame as the fight host does.</summary>
+	/// <summary>The fight engine on the shipped fight model, stepped frame by frame as the fight host does.</summary>
 	[Collection("Game")]
 	public class FightEngineTests
 	{

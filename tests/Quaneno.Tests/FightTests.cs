@@ -13,7 +13,7 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The training fight (J20) and its presentation (J21): from the dojo's Training button through FightController
+	// The training fight and its presentation: from the dojo's Training button through FightController
 	// against TrainingAI to the result screen, and an exit back to the dojo.
 	[Collection("Game")]
 	public class FightTests : IDisposable

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// Leaderboards, rank and guilds (J12, J13): the game's user against a second user on the same server.
+	// Leaderboards, rank and guilds: the game's user against a second user on the same server.
 	[Collection("Game")]
 	public class GuildTests
 	{

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// Leaderboards, rank progression and rank info (J12): other users put on the server through the client's protocol, the
+	// Leaderboards, rank progression and rank info: other users put on the server through the client's protocol, the
 	// boards opened from the user bar's rank icon and switched by their tabs, as the player taps them.
 	[Collection("Game")]
 	public class LeaderboardTests

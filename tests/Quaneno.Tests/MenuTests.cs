@@ -14,7 +14,7 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The menu shell (J5) and the user bar with its profile card, badges and ticker (J6), from the start to the open
+	// The menu shell and the user bar with its profile card, badges and ticker, from the start to the open
 	// menu. Buttons the prefabs wire (src/Resources/Blank) are tapped.
 	[Collection("Game")]
 	public class MenuTests

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// J14 inbox and news feed, J16 campaign map.
+	// Inbox and news feed, campaign map.
 	[Collection("Game")]
 	public class MetaTests
 	{

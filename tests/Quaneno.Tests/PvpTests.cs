@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// PvP (J17) and the fight-time pushes (J4): the game's user against a second user, a small protocol client that
+	// PvP and the fight-time pushes: the game's user against a second user, a small protocol client that
 	// matchmakes, joins the fight server and sends its deck's tactics through the server's FightUpdate ticks.
 	[Collection("Game")]
 	public class PvpTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// J24 DLS scripts through DLSManager, J25 ReflectionComponent actions.
+	// DLS scripts through DLSManager, ReflectionComponent actions.
 	[Collection("Game")]
 	public class ScriptingTests : IDisposable
 	{

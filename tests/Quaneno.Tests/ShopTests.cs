@@ -12,7 +12,7 @@ using Zenject;
 
 namespace Quaneno.Tests
 {
-	// The shop (J7) and the crates (J8), from the open menu. The crate model's open animation is art the project doesn't
+	// The shop and the crates, from the open menu. The crate model's open animation is art the project doesn't
 	// hold: a test sends its event as the clip would.
 	[Collection("Game")]
 	public class ShopTests

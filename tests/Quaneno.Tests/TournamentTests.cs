@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Quaneno.Tests
 {
-	// The tournament (J15): the main menu's tournament button, the tournament screen with its bracket and prize, the
+	// The tournament: the main menu's tournament button, the tournament screen with its bracket and prize, the
 	// replay of a finished fight and the join of a live one, against a tournament set in the server's config.
 	[Collection("Game")]
 	public class TournamentTests
