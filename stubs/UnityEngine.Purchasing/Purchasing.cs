@@ -265,11 +265,3 @@ namespace UnityEngine.Purchasing
 		}
 	}
 }
-
-namespace Stores.Shared
-{
-	// The game imports this namespace and uses nothing from it.
-	internal static class Namespace
-	{
-	}
-}
