@@ -571,20 +571,20 @@ namespace Pellabex.Quaneno.Controller
                 int gemAmount = 0;
                 // Rank is 1-based, so the index is zero-based. GetArrayElementAtIndexOrLast is
                 // used for ranks beyond the last entry in the arrays.
-                int gs_playerRank = ((int)Global.User.Fighter.Rank) - 1;
+                int rankIndex = Global.User.Fighter.Rank - 1;
 
                 if (reward.MinHardCurrencies.Length > 0)
                 {
-                    gemAmount = reward.MinHardCurrencies.GetArrayElementAtIndexOrLast(gs_playerRank);
+                    gemAmount = reward.MinHardCurrencies.GetArrayElementAtIndexOrLast(rankIndex);
                 }
                 if (reward.MinSoftCurrencies.Length > 0)
                 {
-                    goldAmount = reward.MinSoftCurrencies.GetArrayElementAtIndexOrLast(gs_playerRank);
+                    goldAmount = reward.MinSoftCurrencies.GetArrayElementAtIndexOrLast(rankIndex);
                 }
 
 
 
-                ShopMultiSlotItemView shopItemView = view.shopItemsContainer.AddOfferItem(reward, reward.Name.Id.ToLocale(), (int)gemAmount, (int)goldAmount, StaticModelUtils.GetShopRewardHardCurrencyPrice(reward));
+                ShopMultiSlotItemView shopItemView = view.shopItemsContainer.AddOfferItem(reward, reward.Name.Id.ToLocale(), gemAmount, goldAmount, StaticModelUtils.GetShopRewardHardCurrencyPrice(reward));
                 shopItemView.OnClick += OnMultiSlotShopItemClick;
                 offerShopItemViews.Add(shopItemView);
             }
