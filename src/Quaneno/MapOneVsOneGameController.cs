@@ -114,12 +114,6 @@ namespace Pellabex.Quaneno
                     // here.
                     SetFightResult(message.reward, 0);
 
-                    // Puts the user's class back if the map fight switched it.
-                    if (Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
-                    {
-                        Global.User.Fighter.SetClass(Global.mapOldClassIndex);
-                    }
-
                     break;
 
 
@@ -154,6 +148,12 @@ namespace Pellabex.Quaneno
             Result.UserFighters[0] = Global.User.Fighter;
             Result.UserFighters[1] = new UserFighter();
             Result.UserFighters[1].Init(basicFighterData, LocalisationManager.GetLocale(opponent.Name.Id));
+
+            // Puts the user's class back if the map fight switched it, won or lost.
+            if (Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
+            {
+                Global.User.Fighter.SetClass(Global.mapOldClassIndex);
+            }
         }
 
         public override List<FightUpdateMessage> GetUpdates()
@@ -230,12 +230,6 @@ namespace Pellabex.Quaneno
             else
             {
                 SetFightResult(null, 1);
-
-                // Puts the user's class back if the map fight switched it.
-                if (Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
-                {
-                    Global.User.Fighter.SetClass(Global.mapOldClassIndex);
-                }
             }
         }
 

@@ -178,12 +178,6 @@ namespace Pellabex.Quaneno
 						Global.mapLastResultUserFighter = null;
 						Global.mapLastUnlockClassId = null;
 					}
-					// Restores the class saved in Global.mapOldClassIndex if the stage ran with a
-					// different one.
-					if(Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
-					{
-						Global.User.Fighter.SetClass(Global.mapOldClassIndex);
-					}
 				break;
 
 				case ServerCommand.Maintenance:
@@ -219,6 +213,12 @@ namespace Pellabex.Quaneno
 			}
 			Result.VictoryPoints = 0;
 			Result.WinnerIndex = winnerIndex;
+			// Restores the class saved in Global.mapOldClassIndex if the stage ran with a
+			// different one, won or lost.
+			if(Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
+			{
+				Global.User.Fighter.SetClass(Global.mapOldClassIndex);
+			}
 		}
 
 		/// <summary>
@@ -276,12 +276,6 @@ namespace Pellabex.Quaneno
 				else
 				{
 					SetFightResult(null, 1);
-
-					// Puts the user's class back if the stage switched it.
-					if(Global.User.Fighter.ClassIndex != Global.mapOldClassIndex)
-					{
-						Global.User.Fighter.SetClass(Global.mapOldClassIndex);
-					}
 				}
 			}
 		}
