@@ -35,6 +35,16 @@ namespace Quaneno.Tests
 			return App.fightController.fight;
 		}
 
+		// Opens the dojo from the menu, selects the class's button and leaves, which saves the choice.
+		static void ChooseInDojo(string fighterClass)
+		{
+			Assert.True(Player.Tap("movesButton/button"));
+			Player.RunSeconds(0.5f);
+			Assert.True(Player.Tap("DeckSelectionButton_" + fighterClass));
+			Assert.True(Player.Tap("fightButton/button"));
+			Player.RunSeconds(0.5f);
+		}
+
 		/// <summary>
 		/// Fights to the result screen. For a win the user plays as a player does: holds the shield while the opponent's
 		/// attack or projectile comes (as the screen shows it) and otherwise taps the tactic buttons (only charged ones act);
@@ -89,11 +99,7 @@ namespace Quaneno.Tests
 			Assert.Equal("selectedSprite", Player.Find("MapNode5").GetComponent<MapNodeView>().icon.sprite.name);
 			Assert.False(Global.tryingNode);
 
-			Assert.True(Player.Tap("movesButton/button"));
-			Player.RunSeconds(0.5f);
-			Assert.True(Player.Tap("DeckSelectionButton_gladiator"));
-			Assert.True(Player.Tap("fightButton/button"));
-			Player.RunSeconds(0.5f);
+			ChooseInDojo("gladiator");
 			Assert.Equal(3, (int)user["fighter"]["classIndex"]);
 			// The unlock brought its revealed tactic, and the class fights with its start deck.
 			Assert.Contains(Global.User.Fighter.tactics, t => t.Id == "mortar_bot");
@@ -107,11 +113,7 @@ namespace Quaneno.Tests
 			using var s = new Session();
 			StartToMenuAt(s, Global.TutorialChapterCount);
 			var user = s.Server.Users[Global.User.Id];
-			Assert.True(Player.Tap("movesButton/button"));
-			Player.RunSeconds(0.5f);
-			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
-			Assert.True(Player.Tap("fightButton/button"));
-			Player.RunSeconds(0.5f);
+			ChooseInDojo("fisherman");
 			FightToResult(PlayCurrentNode(), false);
 			Assert.Contains("You lose", Player.Texts());
 			// The node fought as the sackman; after the loss the user is the fisherman chosen in the dojo again.
@@ -162,11 +164,7 @@ namespace Quaneno.Tests
 			StartToMenuAt(s, 5);
 			var user = s.Server.Users[Global.User.Id];
 			// The fisherman chosen in the dojo, the stage lost as the sackman it forces: OK returns to the map, the user the fisherman.
-			Assert.True(Player.Tap("movesButton/button"));
-			Player.RunSeconds(0.5f);
-			Assert.True(Player.Tap("DeckSelectionButton_fisherman"));
-			Assert.True(Player.Tap("fightButton/button"));
-			Player.RunSeconds(0.5f);
+			ChooseInDojo("fisherman");
 			FightToResult(PlayCurrentNode(), false);
 			Assert.Equal(1, Global.User.Fighter.ClassIndex);
 			Assert.True(Player.RunUntil(() => Player.Tap("okButton"), 30f), Errors);
