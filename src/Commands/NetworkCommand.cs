@@ -32,15 +32,14 @@ namespace Pellabex.Commands
 			System.Action<ServerError> param2 = null
 			)
 		{
-			// Fields are assigned before enqueueing because AddQueuedCommand calls ExecuteQueued
-			// synchronously when the queue was empty.
+			// Fields are assigned before enqueueing: the copy takes them, and AddQueuedCommand calls
+			// ExecuteQueued synchronously when the queue was empty.
 			this.param1 = param1;
 			this.param2 = param2;
 
-			// The queue holds this instance, not a copy of its arguments. Executing the same
-			// instance twice before it runs overwrites the fields, and both queue entries then use
-			// the latest arguments.
-			networkCommandQueue.AddQueuedCommand(this);
+			// The queue holds a copy of this instance, so executing it again before it runs keeps
+			// each call's own arguments.
+			networkCommandQueue.AddQueuedCommand((INetworkCommand)MemberwiseClone());
 		}
 
 		public void ExecuteQueued()
@@ -81,7 +80,7 @@ namespace Pellabex.Commands
 			this.param2 = param2;
 			this.param3 = param3;
 
-			networkCommandQueue.AddQueuedCommand(this);
+			networkCommandQueue.AddQueuedCommand((INetworkCommand)MemberwiseClone());
 		}
 		
 		public void ExecuteQueued()
@@ -125,7 +124,7 @@ namespace Pellabex.Commands
 			this.param3 = param3;
 			this.param4 = param4;
 
-			networkCommandQueue.AddQueuedCommand(this);
+			networkCommandQueue.AddQueuedCommand((INetworkCommand)MemberwiseClone());
 		}
 		
 		public void ExecuteQueued()
@@ -173,7 +172,7 @@ namespace Pellabex.Commands
 			this.param4 = param4;
 			this.param5 = param5;
 
-			networkCommandQueue.AddQueuedCommand(this);
+			networkCommandQueue.AddQueuedCommand((INetworkCommand)MemberwiseClone());
 		}
 		
 		public void ExecuteQueued()

@@ -183,10 +183,12 @@ namespace Quaneno.Tests
 			var done = new List<string>();
 			container.Resolve<GetMessagesNetworkCommand>().Execute(data => done.Add("messages"), error => done.Add("failed"));
 			container.Resolve<LoadShopItemsNetworkCommand>().Execute(data => done.Add("shop"), error => done.Add("failed"));
+			// The same command again while its first call waits: each call keeps its own callbacks.
+			container.Resolve<LoadShopItemsNetworkCommand>().Execute(data => done.Add("shop again"), error => done.Add("failed"));
 			Assert.Equal(new[] { ClientCommand.GetMessages }, sent);
-			Assert.True(Player.RunUntil(() => done.Count == 2, 10f));
-			Assert.Equal(new[] { "messages", "shop" }, done);
-			Assert.Equal(new[] { ClientCommand.GetMessages, ClientCommand.GetShop }, sent);
+			Assert.True(Player.RunUntil(() => done.Count == 3, 10f));
+			Assert.Equal(new[] { "messages", "shop", "shop again" }, done);
+			Assert.Equal(new[] { ClientCommand.GetMessages, ClientCommand.GetShop, ClientCommand.GetShop }, sent);
 
 			// With the connection gone the request is never answered: it fails after network_timeout.
 			bool dropped = false;
