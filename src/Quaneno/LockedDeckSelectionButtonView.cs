@@ -37,12 +37,12 @@ namespace Pellabex.Quaneno {
                 // it keeps its current state.
                 rankIcon.enabled = false;
                 Sprite sprite = AssetManager.GetUnityAsset<Sprite>(sMFighterClass.PortraitLockedAsset.Id);
-                // Native size is applied before the sprite is assigned, so it follows whatever
-                // sprite the image held until now.
-                portrait.SetNativeSize();
                 if (sprite != null)
                 {
                     portrait.sprite = sprite;
+                    // Native size is applied after the sprite is assigned, so it follows the new
+                    // portrait.
+                    portrait.SetNativeSize();
                 }
                 else
                 {

@@ -107,6 +107,9 @@ namespace Quaneno.Tests
 			using var s = ToMenu();
 			OpenDojo();
 			Assert.DoesNotContain("Gladiator", Player.Texts());
+			// Its button shows the locked portrait at that sprite's own size.
+			var portrait = Player.Find("EmptyDeckSelectionButton_3/portrait").GetComponent<UnityEngine.UI.Image>();
+			Assert.Equal(new Vector2(portrait.preferredWidth, portrait.preferredHeight), portrait.rectTransform.sizeDelta);
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
 			Player.RunSeconds(0.5f);
 			Assert.Contains("Fighter locked", Player.Texts());
