@@ -98,7 +98,7 @@ namespace Pellabex.Quaneno
             Global.User.SetSoftCurrency(message.softCurrency);
 
             data.newEquipmentLevel = message.equipmentLevel;
-            data.newFighterLevel = Global.User.Fighter.Level + 1;
+            data.newFighterLevel = message.fighterLevel;
 
             view.OnUpgradeSuccess(data);
         }
