@@ -25,12 +25,11 @@ namespace Pellabex.Quaneno
             if(sMFighterClass.PortraitAsset != null)
             {
                 var sprite = AssetManager.GetUnityAsset<Sprite>(sMFighterClass.PortraitAsset.Id);
-                // SetNativeSize runs before the new sprite is assigned, so the size comes from
-                // whichever sprite the image held before.
-                portraitSelected.SetNativeSize();
                 if(sprite != null)
                 {
                     portraitSelected.sprite = sprite;
+                    // SetNativeSize runs after the new sprite is assigned, so the size comes from it.
+                    portraitSelected.SetNativeSize();
                 } else
                 {
                     // The portrait is hidden when the asset reference is missing and also when it
@@ -46,10 +45,10 @@ namespace Pellabex.Quaneno
             if (sMFighterClass.PortraitInactiveAsset != null)
             {
                 var sprite = AssetManager.GetUnityAsset<Sprite>(sMFighterClass.PortraitInactiveAsset.Id);
-                portraitDeselected.SetNativeSize();
                 if (sprite != null)
                 {
                     portraitDeselected.sprite = sprite;
+                    portraitDeselected.SetNativeSize();
                 }
                 else
                 {
