@@ -58,8 +58,12 @@ namespace Quaneno.Tests
 			var scale = Text<TMP_Effect_Scale>("Scale");
 			var flash = Text<GumTimer>("Flashing text");
 			flash.gameObject.AddComponent<TMP_Effect_Flash>();
+			var roll = Text<TMP_Effect_ScaleRoll>("Scale");
 
 			Player.RunSeconds(0.1f);
+			// The rolling band starts on the first letter at the top of the range: "S" grows about its middle.
+			Vector3 rolled = roll.textInfo.meshInfo[0].vertices[1];
+			Assert.True(rolled.x < -0.1f && rolled.y > 28.9f, rolled.ToString());
 			Assert.NotEqual(cycler.color, (Color)cycler.textInfo.meshInfo[0].colors32[0]);
 			// The flash band has reached the middle of the text, the copy shows its alpha there.
 			Color32[] flashColors = flash.textInfo.meshInfo[0].colors32;

@@ -279,14 +279,14 @@ namespace TMPro.Effects
             }
             
             // Generate scale offset per character
-            float rangeScale = (scaleRangeX.y - scaleRangeX.x) / 2f;
+            float rangeScale = (scaleRangeX.y - scaleRangeX.x);
             rangeScale *= scaleFactor;
 
-            // Factor 0 gives scaleRangeX.x and factor 1 the range's midpoint: 0.8 and 1.0 with the
+            // Factor 0 gives scaleRangeX.x and factor 1 scaleRangeX.y: 0.8 and 1.2 with the
             // defaults. The same holds for Y.
             float scaleX = scaleRangeX.x + rangeScale;
 
-            rangeScale = (scaleRangeY.y - scaleRangeY.x) / 2f;
+            rangeScale = (scaleRangeY.y - scaleRangeY.x);
             rangeScale *= scaleFactor;
 
             float scaleY = scaleRangeY.x + rangeScale;
