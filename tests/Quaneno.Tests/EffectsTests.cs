@@ -58,12 +58,17 @@ namespace Quaneno.Tests
 			var scale = Text<TMP_Effect_Scale>("Scale");
 			var flash = Text<GumTimer>("Flashing text");
 			flash.gameObject.AddComponent<TMP_Effect_Flash>();
+			var late = Text<GumTimer>("");
+			late.gameObject.AddComponent<TMP_Effect_Flash>();
 			var roll = Text<TMP_Effect_ScaleRoll>("Scale");
 
 			Player.RunSeconds(0.1f);
 			// The rolling band starts on the first letter at the top of the range: "S" grows about its middle.
 			Vector3 rolled = roll.textInfo.meshInfo[0].vertices[1];
 			Assert.True(rolled.x < -0.1f && rolled.y > 28.9f, rolled.ToString());
+			// A flash that began on empty text flashes the text given later (its mesh rebuilt as the canvas would).
+			late.text = "Flashing text";
+			late.ForceMeshUpdate();
 			Assert.NotEqual(cycler.color, (Color)cycler.textInfo.meshInfo[0].colors32[0]);
 			// The flash band has reached the middle of the text, the copy shows its alpha there.
 			Color32[] flashColors = flash.textInfo.meshInfo[0].colors32;
@@ -71,6 +76,7 @@ namespace Quaneno.Tests
 			Assert.Equal(0, flashColors[12 * 4].r);
 			Assert.Equal(255, flash.transform.GetChild(0).GetComponent<TextMeshProUGUI>().textInfo.meshInfo[0].colors32[6 * 4].a);
 			Player.RunSeconds(0.1f);
+			Assert.Equal(255, late.textInfo.meshInfo[0].colors32[9 * 4].r);
 			Assert.InRange(character.maxVisibleCharacters, 2, 4);
 			Assert.Equal(2, word.maxVisibleCharacters);
 

@@ -206,9 +206,9 @@ public class TMP_Effect_Flash : TMP_Effect
 		//Ignores if it's just getting larger than the previous
 		if (this.textInfo.characterInfo.Length >= textInfo.characterCount)
 		{
-			// Initial colours are captured only once; later text changes do not capture them
-			// again.
-			if (initialCharacterLengthColors == null)
+			// Initial colours are captured once the text has characters; later text changes do not
+			// capture them again.
+			if (initialCharacterLengthColors == null || initialCharacterLengthColors.Count == 0)
 			{
 				SetInitialTextColors();
 			}
