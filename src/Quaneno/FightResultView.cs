@@ -146,6 +146,7 @@ namespace Pellabex.Quaneno
         private FightResultScreenState currentState;
         private List<GameObject> menuVictoryObjects;
         private bool exiting;
+        private Coroutine stageDelayCall;
 
         public override void Initialise()
         {
@@ -485,7 +486,7 @@ namespace Pellabex.Quaneno
                 ShowVictoryFireworks();
             }
             fighterNamesContainerView.SnapToWinner();
-            CoroutineManager.Instance.DelayCall(NextState, 2f);
+            stageDelayCall = CoroutineManager.Instance.DelayCall(NextState, 2f);
         }
         /// <summary>
         /// There is no draw branch here: anything that is not a player win shows "you_lose".
@@ -508,7 +509,7 @@ namespace Pellabex.Quaneno
             winnerTextContainer.Show();
 
             fighterNamesContainerView.SnapToWinner();
-            CoroutineManager.Instance.DelayCall(NextState, 2f);
+            stageDelayCall = CoroutineManager.Instance.DelayCall(NextState, 2f);
         }
 
         /// <summary>
@@ -524,7 +525,7 @@ namespace Pellabex.Quaneno
             winnerTextContainer.Show();
             ShowVictoryFireworks();
             fighterNamesContainerView.SnapToWinner();
-            CoroutineManager.Instance.DelayCall(NextState, 2f);
+            stageDelayCall = CoroutineManager.Instance.DelayCall(NextState, 2f);
         }
         
         /// <summary>
@@ -856,7 +857,7 @@ namespace Pellabex.Quaneno
         {
             goldAmountText.text = "+" + amount;
             goldReward.SetActive(true);
-            CoroutineManager.Instance.DelayCall(NextState, 0.5f);
+            stageDelayCall = CoroutineManager.Instance.DelayCall(NextState, 0.5f);
         }
 
         private void HideFighterUnlock()
@@ -1014,7 +1015,8 @@ namespace Pellabex.Quaneno
 
         /// <summary>
         /// Any tap before Finish advances at once, without waiting for the current stage's
-        /// animation or delay. After Exit, taps are ignored until OnStart clears exiting.
+        /// animation or delay; that delay and the stage's completion handlers are dropped, so they
+        /// do not advance again. After Exit, taps are ignored until OnStart clears exiting.
         /// </summary>
         public void OnOkClick()
         {
@@ -1027,6 +1029,15 @@ namespace Pellabex.Quaneno
                     break;
 
                 default:
+                    CoroutineManager.Instance.ExternalStopCoroutine(stageDelayCall);
+                    rankResultsPanel.OnComplete -= OnRankAnimationComplete;
+                    tutorialProgressBar.OnComplete -= OnTutorialProgressBarComplete;
+                    cardRewardView.OnComplete -= OnCardRewardAnimComplete;
+                    fighterUnlockView.OnComplete -= OnFighterUnlockComplete;
+                    if (capsule3d != null)
+                    {
+                        capsule3d.OnComplete -= OnCapsuleAnimationComplete;
+                    }
                     NextState();
                     break;
             }
