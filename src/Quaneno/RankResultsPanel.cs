@@ -288,11 +288,8 @@ namespace Pellabex.Quaneno
 		private void ContinueRankDemote(AbstractGoTween tween)
 		{
 			// After demotion the points sit at the top of the lower rank, so ShowCurrentRank
-			// rebuilds the stars before one is removed.
+			// rebuilds the stars before the next step removes one.
 			ShowCurrentRank();
-			// This starts a hide animation whose callback calls RunStepToTargetRank as well as the
-			// direct call below.
-			RemoveStar(Global.User.Fighter.RankPoints);
 			RunStepToTargetRank();
 		}
 

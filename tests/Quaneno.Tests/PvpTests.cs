@@ -223,6 +223,22 @@ namespace Quaneno.Tests
 			Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
 		}
 
+		// A loss of four points at rank 9's base demotes twice, through rank 10 to rank 11, and ends with two of its three stars
+		// lit: each demotion goes on in the one step chain (a second chain took the stars below the target and back).
+		[Fact]
+		public void ALossThroughTwoRanksDemotesTwiceToItsTarget()
+		{
+			using var s = new Session();
+			using var bea = Matched(s);
+			s.Server.Config["loseRankPoints"] = 4;
+			Fight(s, bea, 9, 6, false);
+			Assert.True(Until(() => Player.Find<FightResultView>().transform.Find("okButton").gameObject.activeInHierarchy), string.Join("\n", Player.Errors));
+			Player.RunSeconds(3f);
+			Assert.True(RankShows("11"));
+			Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())
+				.Select(v => ((UnityEngine.UI.Image)typeof(RankStarIconView).GetField("starFill", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).color.a == 1));
+		}
+
 		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
 		// replays every tick so far, and the fight goes on to the result; the lobby goes with the rejoined fight.
 		[Fact]
