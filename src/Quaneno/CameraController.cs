@@ -142,7 +142,7 @@ namespace Pellabex.Quaneno {
         fightCameraData.currentTactic = null;
       }
 
-      fightCameraData.DisableAllEffects();
+      cameraData.DisableAllEffects();
       LockCamera = false;
 
       if (currentCameraMovement != null)
