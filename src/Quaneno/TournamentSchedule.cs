@@ -294,29 +294,29 @@ namespace Pellabex.Quaneno
                     {
                         refreshCoroutines.Add(StartCoroutine(ScheduledRefresh((float)diffEnd + REFRESH_TIME_OFFSET)));
                     }
+                }
 
-                    // Only the user's own unresolved fights get a notification, and only if that
-                    // fight is the first seen on its level.
-                    if (fight.fighter0Id == fighterId || fight.fighter1Id == fighterId)
+                // Each of the user's own unresolved fights gets a notification, wherever it sits
+                // on its level.
+                if (fight.fighter0Id == fighterId || fight.fighter1Id == fighterId)
+                {
+                    if (fight.resolution == "UNDEFINED")
                     {
-                        if (fight.resolution == "UNDEFINED")
-                        {
-                            // Any older notification with the same per-fight identifier is
-                            // cancelled so a rescheduled time replaces it rather than adding a
-                            // second one.
-                            string identifier = "local:notification:tournament_fight:" + fight.id;
-                            NotificationManager.CancelLocalNotification(identifier);
+                        // Any older notification with the same per-fight identifier is
+                        // cancelled so a rescheduled time replaces it rather than adding a
+                        // second one.
+                        string identifier = "local:notification:tournament_fight:" + fight.id;
+                        NotificationManager.CancelLocalNotification(identifier);
 
-                            double notificationTime = (fight.MatchEndUtcDateTime - dateTime).TotalSeconds;
-                            if (notificationTime > localNotificationTime)
-                            {
-                                NotificationManager.ScheduleLocalNotification(
-                                    identifier,
-                                    (int)notificationTime,
-                                    scheduledNotificationMessage,
-                                    scheduledNotificationlocalTitle,
-                                    "Alert");
-                            }
+                        double notificationTime = (fight.MatchEndUtcDateTime - dateTime).TotalSeconds;
+                        if (notificationTime > localNotificationTime)
+                        {
+                            NotificationManager.ScheduleLocalNotification(
+                                identifier,
+                                (int)notificationTime,
+                                scheduledNotificationMessage,
+                                scheduledNotificationlocalTitle,
+                                "Alert");
                         }
                     }
                 }

@@ -174,6 +174,24 @@ namespace Quaneno.Tests
 			Assert.Null(App.fightController);
 		}
 
+		// The player's own semi, not yet fought and listed after another semi of its level, gets its last-call notification
+		// once the tournament screen opens.
+		[Fact]
+		public void ThePlayersUnfoughtSemiAfterAnotherGetsItsLastCall()
+		{
+			using var s = new Session();
+			int me = Login(s, 99);
+			s.Server.Config["tournament"] = new JObject { ["id"] = 6, ["name"] = "Cup", ["description"] = "A cup", ["resolved"] = false,
+				["startDate"] = Date(-1), ["endDate"] = Date(3), ["rewards"] = new JArray(), ["fights"] = new JArray(Fight(1, "FINALS", 0, 0, 0, 0, 0, "UNDEFINED", 2),
+				Fight(4, "SEMIFINALS", 1, 2, 1, 98, 97, "UNDEFINED", 1), Fight(5, "SEMIFINALS", 1, 1, 1, me, 99, "UNDEFINED", 1)) };
+			Assert.True(Player.RunUntil(() => Player.Find<MainMenuView>() != null, 20f), string.Join("\n", Player.Errors));
+			Assert.True(Player.RunUntil(() => Player.Find<TournamentButtonView>() != null, 5f), "the tournament shows on the menu");
+			Assert.True(Player.Tap(Player.Find<TournamentButtonView>().transform.Find("button").gameObject));
+			Assert.True(Player.RunUntil(() => FightView(5) != null, 5f), string.Join("\n", Player.Errors));
+			var scheduled = (Dictionary<string, DateTime>)typeof(Pellabex.Quaneno.Notifications.NotificationManager).GetField("scheduled", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Assert.Contains("local:notification:tournament_fight:5", scheduled.Keys);
+		}
+
 		// Running semis: the player's own semi (started, the match not yet over) is joined from its Fight button through the
 		// tournament lobby, which shows the rival once they are in; the fight runs on the server's ticks to the player's
 		// result, and the server resolves the tournament fight with its recording for the replay.
