@@ -128,6 +128,32 @@ namespace Quaneno.Tests
 			server.Stop();
 		}
 
+		[Fact]
+		public void AMF3ReferencesFollowTheSpecsTables()
+		{
+			// a typed object "Pt" { a: [[]], c: itself, b: a again, d: the string "b" again }, all by reference as a spec encoder writes them
+			var decoder = new AMF3Decoder();
+			decoder.AddData(new byte[] { 0x0a, 0x0b, 0x05, (byte)'P', (byte)'t',
+				0x03, (byte)'a', 0x09, 0x03, 0x01, 0x09, 0x01, 0x01,
+				0x03, (byte)'c', 0x0a, 0x00,
+				0x03, (byte)'b', 0x09, 0x02,
+				0x03, (byte)'d', 0x06, 0x06, 0x01 });
+			var pt = Assert.IsType<Dictionary<string, object>>(decoder.Decode());
+			Assert.Equal(new List<object> { new List<object>() }, pt["a"]);
+			Assert.Same(pt, pt["c"]);
+			Assert.Same(pt["a"], pt["b"]);
+			Assert.Equal("b", pt["d"]);
+
+			// a date, the object table's 66th entry, sent again by reference: its index takes two bytes
+			var dates = new List<byte> { 0x09, 0x81, 0x05, 0x01 };
+			for (int i = 0; i < 64; i++) dates.AddRange(new byte[] { 0x09, 0x01, 0x01 });
+			dates.AddRange(new byte[] { 0x08, 0x01, 0x42, 0x6D, 0x1A, 0x94, 0xA2, 0, 0, 0, 0x08, 0x81, 0x02, 0, 0, 0, 0, 0, 0, 0 }); // the zeros let a misread end
+			decoder.AddData(dates.ToArray());
+			var list = Assert.IsType<List<object>>(decoder.Decode());
+			Assert.Equal(new DateTime(2001, 9, 9, 1, 46, 40), list[64]);
+			Assert.Equal(list[64], list[65]);
+		}
+
 		// Frames a client sent to the server (after its upgrade request), unmasked; short frames only.
 		static List<(int op, bool masked, byte[] payload)> ClientFrames(List<byte> raw)
 		{

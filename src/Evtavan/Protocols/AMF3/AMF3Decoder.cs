@@ -174,7 +174,7 @@ namespace Evtavan.Protocols.AMF3
 
     private DateTime ReadDate () {
       Int32 key;
-      if(((key = ReadByte()) & 1) == 1) {
+      if(((key = ReadInt()) & 1) == 1) {
         DateTime result = new DateTime (1970, 1, 1, 0, 0, 0, 0);
         double dateValue = ReadFloat();
         result = result.AddMilliseconds(dateValue);
@@ -190,13 +190,13 @@ namespace Evtavan.Protocols.AMF3
       List<object> array = new List<object>();
       int header = ReadInt();
       int count = header / 2;
-      ReadByte();
       if ((header & 1) == 1) {
+        ReadByte();
+        objectlist.Add(array);
         for (int i=0; i<count; i++) {
           object data = ReadData();
           array.Add(data);
         }
-        objectlist.Add(array);
         return array;
       }
       else return (List<object>)objectlist[count];
@@ -209,15 +209,14 @@ namespace Evtavan.Protocols.AMF3
         int head = index >> 1;
         if ((head & 1) == 1) {
 				  string name = ReadString();
-          if (name != string.Empty) { stringlist.Add(name); }
         }
         else {
           string name = stringlist[head >> 1];
         }
+        objectlist.Add(obj);
 			  for(string n=ReadString(); n!=null && n.Length>0; n=ReadString()) {
 				  obj.Add(n, ReadData());
 			  }
-        objectlist.Add(obj);
         return obj;
       }
       else {
