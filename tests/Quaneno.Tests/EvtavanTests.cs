@@ -202,14 +202,16 @@ namespace Quaneno.Tests
 			Assert.Equal("hi ☃", gotServer);
 			Assert.Equal("welcome", gotClient);
 
-			atServer.SendPingFrame("p");
+			atServer.SendPingFrame(""); // an empty frame is whole once its two header bytes are in
 			PumpUntil(() => ClientFrames(raw).Exists(f => f.op == 10));
+			atServer.SendPingFrame("p");
+			PumpUntil(() => ClientFrames(raw).FindAll(f => f.op == 10).Count == 2);
 			atClient.Close();
 			PumpUntil(() => serverClosed);
 
 			var frames = ClientFrames(raw);
 			Assert.All(frames, f => Assert.True(f.masked)); // a client masks every frame, pong included
-			Assert.Equal("p", Encoding.UTF8.GetString(frames.Find(f => f.op == 10).payload));
+			Assert.Equal("p", Encoding.UTF8.GetString(frames.FindLast(f => f.op == 10).payload));
 			Assert.Equal(new byte[] { 0x03, 0xE8 }, frames.Find(f => f.op == 8).payload); // 1000, network order
 			server.Stop();
 		}

@@ -207,6 +207,10 @@ namespace Evtavan.Protocols.Websockets {
 								frameDataLength = aux;
 								if (mask) {
 									state = 12; // mask is set: the client must send a mask encription key
+								} else if (frameDataLength == 0) {
+									state = 0;
+									frameData = new byte[0];
+									ProcessFrame();
 								} else {
 									state = 16;
 									frameDataIndex = 0;
