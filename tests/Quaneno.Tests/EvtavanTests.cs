@@ -216,6 +216,24 @@ namespace Quaneno.Tests
 			server.Stop();
 		}
 
+		[Theory]
+		[InlineData("HTTP/1.1 101 Switching Protocols", "wrong=")]
+		[InlineData("HTTP/1.1 403 Forbidden", "s3pPLMBiTxaQ9kYGzzhZRbK+xOo=")] // the right accept for the default key
+		public void WebsocketClientFailsABadUpgradeReply(string status, string accept)
+		{
+			var (server, atServer, atClient) = Connect();
+			var ws = new WebsocketConnection(atClient, WebsocketMode.MESSAGE, true);
+			bool established = false;
+			string error = null;
+			ws.OnWebsocketConnectionEstablished += w => established = true;
+			ws.OnError += (w, e) => error = e;
+			byte[] reply = Encoding.UTF8.GetBytes(status + "\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+			atServer.Send(reply, 0, reply.Length);
+			PumpUntil(() => error != null || established);
+			Assert.False(established);
+			server.Stop();
+		}
+
 		[Fact]
 		public void RefusedConnectionRaisesOnError()
 		{

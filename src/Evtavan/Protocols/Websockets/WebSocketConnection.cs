@@ -34,6 +34,8 @@ namespace Evtavan.Protocols.Websockets {
 		private string guid = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11";
 		private string secWebSocketKey = string.Empty;
 		private string secWebSocketProtocol = string.Empty;
+		private string handshakeStatus = null;
+		private string secWebSocketAccept = string.Empty;
 		private byte[] key = new byte[] { 0, 0, 0, 0 };
 
 		private WebsocketMode mode;
@@ -109,8 +111,21 @@ namespace Evtavan.Protocols.Websockets {
 		}
 
 		internal void OnStringReceived_client (string str) {
-			if (str.Length == 0) {
-				SwitchToBinary (); // First empty line denotes switch from text to binary protocol
+			if (handshakeStatus == null) {
+				handshakeStatus = str; // The reply's first line is its status line
+			} else if (str.StartsWith ("Sec-WebSocket-Accept:", StringComparison.OrdinalIgnoreCase)) {
+				secWebSocketAccept = str.Substring (str.IndexOf (':') + 1).Trim ();
+			} else if (str.Length == 0) {
+				string[] status = handshakeStatus.Split (new char[] { ' ' });
+				string acceptValue = System.Convert.ToBase64String (SHA1.Create ().ComputeHash (Encoding.UTF8.GetBytes (config.websocketKey + guid)));
+				if (status.Length > 1 && status[1] == "101" && secWebSocketAccept == acceptValue) {
+					SwitchToBinary (); // First empty line denotes switch from text to binary protocol
+				} else {
+					if (OnError != null) {
+						OnError.Invoke (this, "Upgrade reply without a 101 status or the right Sec-WebSocket-Accept");
+					}
+					connection.Close ();
+				}
 			}
 		}
 
