@@ -108,10 +108,9 @@ namespace Quaneno.Tests
 			OpenDojo();
 			Assert.DoesNotContain("Gladiator", Player.Texts());
 			// Its button shows the locked portrait at that sprite's own size, as an open class's button shows its portraits.
-			var portrait = Player.Find("EmptyDeckSelectionButton_3/portrait").GetComponent<UnityEngine.UI.Image>();
-			Assert.Equal(new Vector2(portrait.preferredWidth, portrait.preferredHeight), portrait.rectTransform.sizeDelta);
-			var portraits = Player.Find("DeckSelectionButton_fisherman").GetComponentsInChildren<UnityEngine.UI.Image>(true).Where(i => i.sprite != null).ToList();
-			Assert.Equal(2, portraits.Count);
+			var portraits = Player.Find("DeckSelectionButton_fisherman").GetComponentsInChildren<UnityEngine.UI.Image>(true).Where(i => i.sprite != null)
+				.Append(Player.Find("EmptyDeckSelectionButton_3/portrait").GetComponent<UnityEngine.UI.Image>()).ToList();
+			Assert.Equal(3, portraits.Count);
 			Assert.All(portraits, i => Assert.Equal(new Vector2(i.preferredWidth, i.preferredHeight), i.rectTransform.sizeDelta));
 			Assert.True(Player.Tap("EmptyDeckSelectionButton_3"));
 			Player.RunSeconds(0.5f);

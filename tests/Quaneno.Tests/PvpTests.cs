@@ -171,6 +171,10 @@ namespace Quaneno.Tests
 
 		static bool RankShows(string rank) => Player.TextsByObject().Any(t => t.gameObject.name == "rankNumber" && t.text == rank);
 
+		// Which of the rank panel's three stars are lit.
+		static IEnumerable<bool> StarsLit() => Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())
+			.Select(v => ((UnityEngine.UI.Image)typeof(RankStarIconView).GetField("starFill", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).color.a == 1);
+
 		/// <summary>Sets the user's rank and points on the client and the server; Bea holds back (the user wins with its tactic buttons) or not.</summary>
 		static void Fight(Session s, Rival bea, int rank, int rankPoints, bool userWins)
 		{
@@ -218,8 +222,7 @@ namespace Quaneno.Tests
 			Assert.True(Until(() => Shows("You lose") && RankShows("10")), string.Join("\n", Player.Errors));
 			Assert.True(Until(() => Player.Find<FightResultView>().transform.Find("okButton").gameObject.activeInHierarchy), string.Join("\n", Player.Errors));
 			Assert.True(RankShows("11"));
-			Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())
-				.Select(v => ((UnityEngine.UI.Image)typeof(RankStarIconView).GetField("starFill", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).color.a == 1));
+			Assert.Equal(new[] { true, true, false }, StarsLit());
 			Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
 		}
 
@@ -235,8 +238,7 @@ namespace Quaneno.Tests
 			Assert.True(Until(() => Player.Find<FightResultView>().transform.Find("okButton").gameObject.activeInHierarchy), string.Join("\n", Player.Errors));
 			Player.RunSeconds(3f);
 			Assert.True(RankShows("11"));
-			Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => Player.Find<RankStarPanel>().transform.Find("threeStarContainer/star" + i).GetComponent<RankStarIconView>())
-				.Select(v => ((UnityEngine.UI.Image)typeof(RankStarIconView).GetField("starFill", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).color.a == 1));
+			Assert.Equal(new[] { true, true, false }, StarsLit());
 		}
 
 		// The fight connection drops mid-fight: the reconnect lobby rejoins with the fight's token, the server's FightInitSync
