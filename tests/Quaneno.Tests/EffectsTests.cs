@@ -87,6 +87,10 @@ namespace Quaneno.Tests
 			// Scaled about the letter's middle, above 1 at this time: the top-left corner of "S" moves out from (0, 28.8).
 			Vector3 corner = scale.textInfo.meshInfo[0].vertices[1];
 			Assert.True(corner.x < -0.1f && corner.y > 28.9f, corner.ToString());
+			// A restarted flash replaces its copy.
+			flash.GetComponent<TMP_Effect_Flash>().StartFlashProcess();
+			Player.RunSeconds(0.1f);
+			Assert.Equal(1, flash.transform.childCount);
 			Assert.Empty(Player.Errors);
 		}
 

@@ -152,6 +152,14 @@ namespace Quaneno.Tests
 			var list = Assert.IsType<List<object>>(decoder.Decode());
 			Assert.Equal(new DateTime(2001, 9, 9, 1, 46, 40), list[64]);
 			Assert.Equal(list[64], list[65]);
+
+			// a sealed typed object P { x: 1 }, one more by its traits' reference, an XML document, a byte array, the XML by reference, then 7
+			decoder = new AMF3Decoder(); // the zeros above are still queued
+			decoder.AddData(new byte[] { 0x09, 0x0d, 0x01, 0x0a, 0x13, 0x03, (byte)'P', 0x03, (byte)'x', 0x04, 0x01, 0x0a, 0x01, 0x04, 0x02,
+				0x07, 0x09, (byte)'<', (byte)'a', (byte)'/', (byte)'>', 0x0c, 0x05, 0x01, 0x02, 0x0b, 0x06, 0x04, 0x07 });
+			var items = Assert.IsType<List<object>>(decoder.Decode());
+			Assert.Equal(new List<object> { new Dictionary<string, object> { ["x"] = 1 }, new Dictionary<string, object> { ["x"] = 2 },
+				"<a/>", new byte[] { 1, 2 }, "<a/>", 7 }, items);
 		}
 
 		// Frames a client sent to the server (after its upgrade request), unmasked; short frames only.
@@ -231,6 +239,20 @@ namespace Quaneno.Tests
 			atServer.Send(reply, 0, reply.Length);
 			PumpUntil(() => error != null || established);
 			Assert.False(established);
+			server.Stop();
+		}
+
+		[Fact]
+		public void WebsocketServerAcceptsTheFirstOfferedProtocol()
+		{
+			var (server, atServer, atClient) = Connect();
+			new WebsocketConnection(atServer, WebsocketMode.MESSAGE, false);
+			string reply = "";
+			atClient.OnDataReceived += (c, data) => reply += Encoding.UTF8.GetString(data);
+			byte[] request = Encoding.UTF8.GetBytes("GET / HTTP/1.1\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\nSec-WebSocket-Protocol: chat, superchat\r\n\r\n");
+			atClient.Send(request, 0, request.Length);
+			PumpUntil(() => reply.EndsWith("\r\n\r\n"));
+			Assert.Contains("\r\nSec-WebSocket-Protocol: chat\r\n", reply);
 			server.Stop();
 		}
 

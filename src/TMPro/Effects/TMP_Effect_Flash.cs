@@ -93,9 +93,13 @@ public class TMP_Effect_Flash : TMP_Effect
     /// <summary>
     /// The copy loses its children and effects, and its own flash is destroyed so it does not copy
     /// itself again. It gets its own material so turning the outline off leaves the original alone.
-    /// Its colour is clear so only the alphas written later show.
+    /// Its colour is clear so only the alphas written later show. A restart replaces the last copy.
     /// </summary>
     void DuplicateText() {
+        if (duplicateObject != null) {
+            Destroy(duplicateText.fontMaterial);
+            Destroy(duplicateObject);
+        }
         duplicateObject = Instantiate(this.gameObject);
 
         // Remove Children

@@ -12,6 +12,7 @@ namespace Evtavan.Protocols.AMF3
     private Queue<byte[]> incomingData;
     private List<string> stringlist;
     private List<object> objectlist;
+    private List<(List<string> sealedNames, bool dynamic)> traitslist;
     private byte[] currentData;
     private int dataIndex;
 
@@ -58,10 +59,11 @@ namespace Evtavan.Protocols.AMF3
     /// <summary>
     /// Decodes an object of any valid AMF3 type from the received data.
     /// </summary>
-    /// <returns>String, Int32, Double, DateTime, List, Dictionary, Boolean, or null</returns>
+    /// <returns>String, Int32, Double, DateTime, List, Dictionary, Boolean, byte[], or null</returns>
     public Object Decode () {
       stringlist = new List<string>();
       objectlist = new List<object>();
+      traitslist = new List<(List<string> sealedNames, bool dynamic)>();
       return ReadData();
     }
 
@@ -113,8 +115,13 @@ namespace Evtavan.Protocols.AMF3
           result = ReadObject();
           break;
 
+        case 0x07: // xml document
         case 0x0b: // xml string
           result =  ReadXMLString();
+          break;
+
+        case 0x0c: // byte array
+          result = ReadByteArray();
           break;
       }
 
@@ -207,14 +214,19 @@ namespace Evtavan.Protocols.AMF3
       Int32 index;
 		  if(((index = ReadInt()) & 1) == 1) {
         int head = index >> 1;
+        (List<string> sealedNames, bool dynamic) traits;
         if ((head & 1) == 1) {
 				  string name = ReadString();
+          traits = (new List<string>(), ((head >> 2) & 1) == 1);
+          for (int i=0; i<head >> 3; i++) { traits.sealedNames.Add(ReadString()); }
+          traitslist.Add(traits);
         }
         else {
-          string name = stringlist[head >> 1];
+          traits = traitslist[head >> 1];
         }
         objectlist.Add(obj);
-			  for(string n=ReadString(); n!=null && n.Length>0; n=ReadString()) {
+        foreach (string n in traits.sealedNames) { obj[n] = ReadData(); }
+			  for(string n=traits.dynamic ? ReadString() : null; n!=null && n.Length>0; n=ReadString()) {
 				  obj.Add(n, ReadData());
 			  }
         return obj;
@@ -227,10 +239,27 @@ namespace Evtavan.Protocols.AMF3
     private string ReadXMLString () {
       Int32 key;
       if(((key = ReadInt()) & 1) == 1) {
-        return null;
+        byte[] bytes = new byte[key >> 1];
+        for (int i=0; i<bytes.Length; i++) { bytes[i] = ReadByte(); }
+        string result = System.Text.Encoding.UTF8.GetString(bytes);
+        objectlist.Add(result);
+        return result;
       }
       else {
-        return stringlist[key >> 1];
+        return (string)objectlist[key >> 1];
+      }
+    }
+
+    private byte[] ReadByteArray () {
+      Int32 key;
+      if(((key = ReadInt()) & 1) == 1) {
+        byte[] bytes = new byte[key >> 1];
+        for (int i=0; i<bytes.Length; i++) { bytes[i] = ReadByte(); }
+        objectlist.Add(bytes);
+        return bytes;
+      }
+      else {
+        return (byte[])objectlist[key >> 1];
       }
     }
   }

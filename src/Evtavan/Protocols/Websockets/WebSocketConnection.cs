@@ -187,7 +187,7 @@ namespace Evtavan.Protocols.Websockets {
 			} else if (str.StartsWith ("Sec-WebSocket-Key: ")) {
 				secWebSocketKey = str.Split (new char[] { ' ' })[1];
 			} else if (str.StartsWith ("Sec-WebSocket-Protocol: ")) {
-				secWebSocketProtocol = str.Split (new char[] { ' ' })[1];
+				secWebSocketProtocol = str.Split (new char[] { ' ', ',' })[1]; // the first protocol the client offers
 			}
 		}
 
