@@ -236,18 +236,9 @@ namespace Evtavan.Protocols.AMF3
       }
     }
 
+    // XML travels as a byte array does (in the object table) and is UTF-8 text
     private string ReadXMLString () {
-      Int32 key;
-      if(((key = ReadInt()) & 1) == 1) {
-        byte[] bytes = new byte[key >> 1];
-        for (int i=0; i<bytes.Length; i++) { bytes[i] = ReadByte(); }
-        string result = System.Text.Encoding.UTF8.GetString(bytes);
-        objectlist.Add(result);
-        return result;
-      }
-      else {
-        return (string)objectlist[key >> 1];
-      }
+      return System.Text.Encoding.UTF8.GetString(ReadByteArray());
     }
 
     private byte[] ReadByteArray () {
